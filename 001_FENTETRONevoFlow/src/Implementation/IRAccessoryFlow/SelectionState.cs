@@ -1,0 +1,33 @@
+using FENTETRO.Nevo.Flow.Abstract;
+using FENTETRO.Nevo.Config;
+
+namespace FENTETRO.Nevo.Flow.Implementation.IRAccessoryFlow
+{
+	public class SelectionState: InitialState
+	{
+		#region Methods
+
+		/// <summary>
+		/// This hides InitialState.Handle rather than overriding it, so a call made through IState
+		/// runs the base method.
+		/// </summary>
+		protected new void Handle (IContext context)
+		{
+			IRAccessoryContext ctx = (IRAccessoryContext)context;
+			// IR_Blaster and Slingbox go to the finish step. iTach leaves the state unchanged
+			// before the Handle call below.
+			switch (ctx.AccessoryType){
+				case HomeControl.IRAccessoryType.IR_Blaster:
+					ctx.SetState (new FinishState()); break;
+				case HomeControl.IRAccessoryType.Slingbox:
+					ctx.SetState (new FinishState());break;
+				case HomeControl.IRAccessoryType.iTach:
+					break;
+			}
+
+			ctx.Handle ();
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,15 @@
+using Android.OS;
+
+using FENTETRO.Services.Blaster.PortalBlaster;
+
+namespace FENTETRO.Services
+{
+    /// <summary>
+    /// Derives from Android IInterface so the callback fits the platform's binder interface
+    /// pattern.
+    /// </summary>
+    internal interface IBatteryStatusCallback : IInterface
+    {
+        void BatteryStatusUpdate(BatteryStatus status);
+    }
+}

@@ -1,0 +1,36 @@
+using System.CodeDom.Compiler;
+using System.Xml.Serialization;
+
+
+namespace FENTETRO.Services.Rovi
+{
+    [System.Serializable]
+    [GeneratedCode("System.Xml", "4.6.1055.0")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://api.rovicorp.com/v9/listings")]
+    public enum SourceType {
+        
+        /// <remarks/>
+        PPV,
+        
+        /// <remarks/>
+        Premium,
+        
+        /// <remarks/>
+        LO,
+        
+        /// <remarks/>
+        Basic,
+        
+        /// <remarks/>
+        Broadcast,
+        
+        /// <remarks/>
+        Blend,
+        
+        /// <remarks/>
+        VOD,
+        
+        /// <remarks/>
+        Network,
+    }
+}

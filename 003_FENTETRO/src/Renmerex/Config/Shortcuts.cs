@@ -1,0 +1,31 @@
+using System.Xml.Serialization;
+using FENTETRO.Renmerex.Common.Constants;
+using FENTETRO.Renmerex.ObjectStore;
+
+namespace FENTETRO.Renmerex.Config
+{
+    #region Shortcuts
+
+    /// <summary>
+    /// Where a shortcut finishes; TargetDeviceRN is relevant only when Target is Device.
+    /// </summary>
+    public enum EndStateType
+    {
+        None,
+        Shows,
+        Guide,
+        Device
+    }
+
+    [XmlRoot("EndState")]
+    public class EndState
+    {
+        [XmlElement("Target")]
+        public EndStateType Target { get; set; }
+
+        [XmlElement("TargetDeviceRN")]
+        public int TargetDeviceRN { get; set; }
+
+    }
+    #endregion
+}

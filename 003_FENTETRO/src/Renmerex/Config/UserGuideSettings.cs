@@ -1,0 +1,17 @@
+using System.Xml.Serialization;
+
+namespace FENTETRO.Renmerex.Config
+{
+    public class UserGuideSettings
+    {
+        public UserGuideSettings()
+        {
+        }
+
+        [XmlElement("GuideRN")]
+        private int GuideRN { get; set; }
+
+        [XmlElement("Filters")]
+        public uint Filters { get; set; }
+    }
+}

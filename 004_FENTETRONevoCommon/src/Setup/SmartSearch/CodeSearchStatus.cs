@@ -1,0 +1,11 @@
+namespace FENTETRO.NevoCommon.Setup.SmartSearch
+{
+    /// <summary>
+    /// Progress of the codeset search, from Idle through the failure and match outcomes.
+    /// </summary>
+    public enum CodeSearchStatus : int
+    {
+        Idle = 0,
+        Searching, Candidate, Failed, FailedMaxTests, BestMatch, BestMatchMaxTests, PerfectMatch
+    };
+}

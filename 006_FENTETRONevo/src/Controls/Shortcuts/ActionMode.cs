@@ -1,0 +1,13 @@
+namespace FENTETRO.Nevo.Controls.Shortcuts
+{
+    /// <summary>
+    /// Modes of a shortcut action editor.
+    /// </summary>
+    public enum ActionMode
+    {
+        AddOnlyMode = 0,
+        Edit = 1,
+        Recording = 2,
+        EditRecorded = 3
+    }
+}

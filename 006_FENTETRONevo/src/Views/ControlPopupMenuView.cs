@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using System.Linq;
+using com.fentetro.nevo.render;
+using FENTETRO.Nevo.Controls;
+using FENTETRO.Nevo.Controls.Menu;
+using FENTETRO.Nevo.Controllers;
+using FENTETRO.Nevo.Graphics;
+using FENTETRO.Nevo.Views.Interfaces;
+
+namespace FENTETRO.Nevo.Views
+{
+    /// <summary>
+    /// Horizontal row of popup menu items.
+    /// </summary>
+    public class ControlPopupMenuView : Panel, IControlPopupMenuView, IView
+    {
+        private List<ControlPopupMenuItem> _menuItems = new List<ControlPopupMenuItem>();
+
+        #region Constructors
+
+        public ControlPopupMenuView(int width, int height)
+            : base(width, height)
+        {
+        }
+        #endregion
+
+        #region Properties
+
+        public List<ControlPopupMenuItem> MenuItems
+        {
+            get { return _menuItems; }
+            set { _menuItems = value; }
+        }
+
+        #endregion
+
+        #region Public Methods
+
+        public void AddItem(ControlPopupMenuItem menuItem)
+        {
+            if (menuItem != null)
+            {
+                _menuItems.Add(menuItem);
+
+                // Placed one item width per item already present, so the first item sits one width
+                // from the left edge.
+                Add(menuItem.Width*_menuItems.Count, 0, menuItem);
+            }
+            else
+                throw new System.NullReferenceException();
+        }
+
+        /// <summary>
+        /// Removes the item from the list only; its drawable stays on the panel. Negative indexes
+        /// throw from the list.
+        /// </summary>
+        public void RemoveItem(int index)
+        {
+            if (_menuItems.Count > index)
+            {
+                _menuItems.RemoveAt(index);
+            }
+            else
+                throw new System.IndexOutOfRangeException();
+        }
+
+        #endregion
+
+        #region IView 
+
+        int IView.CenterX { get { return CenterX; } }
+
+        int IView.CenterY { get { return CenterY; } }
+
+        Panel IView.Parent { get { return Parent; } }
+
+        object IView.Tag { get { return Tag; } set { Tag = value; } }
+
+        bool IView.Contains(int x, int y)
+        {
+            return Contains(x, y);
+        }
+
+        #endregion
+    }
+}

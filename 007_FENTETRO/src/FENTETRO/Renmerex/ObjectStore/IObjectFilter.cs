@@ -1,0 +1,12 @@
+namespace FENTETRO.Renmerex.ObjectStore
+{
+
+    /// <summary>
+    /// Decides whether an object belongs in a result.
+    /// </summary>
+    public interface IObjectFilter
+    {
+        bool accept(IStorable obj);
+    }
+
+}

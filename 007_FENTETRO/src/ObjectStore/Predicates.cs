@@ -1,0 +1,10 @@
+namespace ObjectStore
+{
+    /// <summary>
+    /// Holds no members yet.
+    /// </summary>
+    public class Predicates
+    {
+    }
+
+}
