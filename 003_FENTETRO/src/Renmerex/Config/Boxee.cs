@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
     static public class BoxeeTV
     {

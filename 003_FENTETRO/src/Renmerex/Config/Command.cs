@@ -1,6 +1,6 @@
-using FENTETRO.Renmerex.ObjectStore;
+using FENTETRO.Nevo.ObjectStore;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
 	/// <summary>
 	/// Holds only a Target value.

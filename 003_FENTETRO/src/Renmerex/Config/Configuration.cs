@@ -4,7 +4,7 @@ using System.IO;
 using System.IO.IsolatedStorage;
 using System.Collections.Generic;
 
-using FENTETRO.Renmerex.ObjectStore;
+using FENTETRO.Nevo.ObjectStore;
 
 #if !JS_CONFIG && !__MonoCS__
 using System.Xml.Schema;
@@ -12,7 +12,7 @@ using System.Xml.Schema;
 
 using System.Linq;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
     /// <summary>
     /// Configuration

@@ -1,11 +1,11 @@
 using System;
 using System.Xml.Serialization;
 using System.Linq;
-using FENTETRO.Renmerex.Config.HomeControl;
+using FENTETRO.Nevo.Config.HomeControl;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
-	public abstract class Control : RenmerexBase
+	public abstract class Control : NevoBase
 	{
 		#region Members
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Xml.Serialization;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
     [XmlRootAttribute("DeviceTemplate")]
     public class DeviceTemplate

@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Reflection;
 using System.Xml.Serialization;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
     [Obfuscation(Exclude = true)]
     public enum Anchor

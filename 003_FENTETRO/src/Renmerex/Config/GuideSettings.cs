@@ -2,13 +2,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Serialization;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
     /// <summary>
     /// Represents settings for guides. Supports Xml serialization.
     /// </summary>
     [System.Xml.Serialization.XmlRoot("GuideSettings")]
-    public class GuideSettings : RenmerexBase
+    public class GuideSettings : NevoBase
     {
         #region Constructors
 

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Serialization;
-using FENTETRO.Renmerex.ObjectStore;
+using FENTETRO.Nevo.ObjectStore;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
     /// <summary>
     /// Marks a property with a numeric tag; the value is kept exactly as given, with no range

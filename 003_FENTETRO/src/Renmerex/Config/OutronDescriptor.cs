@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
     [XmlRoot("OutronDescriptor")]
     public class OutronDescriptor

@@ -4,11 +4,9 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Config;
-using FENTETRO.Renmerex.Common.Constants;
-using FENTETRO.Renmerex.ObjectStore;
-using FENTETRO.Renmerex.Xml;
+using FENTETRO.Nevo.ObjectStore;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
     /// <summary>
     /// Namespace for Code to modify the user interface after it has been loaded from template.

@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
     [XmlRoot("PowerInputList")]
     public class PowerInputDescriptor

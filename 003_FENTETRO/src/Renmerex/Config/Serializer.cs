@@ -4,7 +4,7 @@ using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
 	/// <summary>
 	/// Base for XML-persisted config types; T is the concrete type that Load and the Xml* helpers

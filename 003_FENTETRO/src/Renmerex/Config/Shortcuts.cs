@@ -1,8 +1,7 @@
 using System.Xml.Serialization;
-using FENTETRO.Renmerex.Common.Constants;
-using FENTETRO.Renmerex.ObjectStore;
+using FENTETRO.Nevo.ObjectStore;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
     #region Shortcuts
 

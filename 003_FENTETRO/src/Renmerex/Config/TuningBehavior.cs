@@ -1,6 +1,6 @@
 using System.Xml.Serialization;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
     /// <summary>
     /// TuningBehavior defines selected optional behaviors when tuning a channel on a set top box.

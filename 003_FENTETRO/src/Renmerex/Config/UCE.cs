@@ -2,15 +2,13 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using FENTETRO.Renmerex.Common.Constants;
-using FENTETRO.Renmerex.ObjectStore;
-using FENTETRO.Renmerex.Xml;
+using FENTETRO.Nevo.ObjectStore;
 
-namespace FENTETRO.Renmerex.Config
+namespace FENTETRO.Nevo.Config
 {
     public class UCE
     {
-        static public FENTETRO.Renmerex.Config.Room Import( Stream docStream, Configuration c)
+        static public Room Import( Stream docStream, Configuration c)
         {
             XmlDocument document = new XmlDocument();
             // A null resolver keeps external entities and DTDs from being fetched while loading.

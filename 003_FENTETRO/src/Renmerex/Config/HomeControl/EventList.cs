@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Config;
 
-namespace FENTETRO.Renmerex.Config.HomeControl
+namespace FENTETRO.Nevo.Config.HomeControl
 {
     /// <summary>
     /// Adding through this class sets each event's parent control.

@@ -1,10 +1,8 @@
 using System.Reflection;
 using System.Xml.Serialization;
-using FENTETRO.Renmerex.Common.Constants;
-using FENTETRO.Renmerex.ObjectStore;
-using FENTETRO.Renmerex.Xml;
+using FENTETRO.Nevo.ObjectStore;
 
-namespace FENTETRO.Renmerex.Config.HomeControl
+namespace FENTETRO.Nevo.Config.HomeControl
 {
     [System.Reflection.Obfuscation(Exclude = true)]
     public enum IRAccessoryType

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 
-namespace FENTETRO.Renmerex.ObjectStore
+namespace FENTETRO.Nevo.ObjectStore
 {
 
   /// <summary>

@@ -1,4 +1,4 @@
-namespace FENTETRO.Renmerex.ObjectStore
+namespace FENTETRO.Nevo.ObjectStore
 {
 
     /// <summary>

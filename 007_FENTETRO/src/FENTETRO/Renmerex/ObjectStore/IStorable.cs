@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using ObjectStore;
 
-namespace FENTETRO.Renmerex.ObjectStore
+namespace FENTETRO.Nevo.ObjectStore
 {
   /// <summary>
   /// An object stays in at most one store, found by its registration number. That number is above

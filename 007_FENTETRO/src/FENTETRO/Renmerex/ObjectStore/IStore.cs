@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace FENTETRO.Renmerex.ObjectStore
+namespace FENTETRO.Nevo.ObjectStore
 {
   /// <summary>
   /// An IStore is essentially the global ObjectStore between different objects.  On construction it

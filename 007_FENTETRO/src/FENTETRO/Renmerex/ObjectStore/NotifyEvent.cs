@@ -1,4 +1,4 @@
-namespace FENTETRO.Renmerex.ObjectStore
+namespace FENTETRO.Nevo.ObjectStore
 {
 	/// <summary>
 	/// Helper enum for knowing the NotifyEvent, so that the IStorables can understand where in the ObjectStore execution we are.

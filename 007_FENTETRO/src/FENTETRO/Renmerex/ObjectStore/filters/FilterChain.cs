@@ -1,4 +1,4 @@
-namespace FENTETRO.Renmerex.ObjectStore.filters
+namespace FENTETRO.Nevo.ObjectStore.filters
 {
     public class FilterChain : IObjectFilter
     {

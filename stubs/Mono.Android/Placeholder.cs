@@ -1,0 +1,1 @@
+namespace Android.App { }
