@@ -17,6 +17,14 @@ namespace FENTETRO.Services
         Other,
         Adult,
         AllShows,
-        MyShows
+        MyShows,
+
+        // Other spellings used by the guide views.
+        Movie = Movies,
+        MOVIES = Movies,
+        NEWS = News,
+        SPORTS = Sports,
+        ALLSHOWS = AllShows,
+        USER = MyShows
     }
 }

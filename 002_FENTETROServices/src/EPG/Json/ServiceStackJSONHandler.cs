@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using FENTETRO.Services.Rovi;
 using FENTETRO.Services.EPG.Model;
-using FENTETRO.Services.EPG.Web;
 using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.NevoCommon.Utils;
-using FENTETRO.Services.EPG.Logic;
-using FENTETRO.Services.EPG.Data;
 
+using ServiceStack;
 using ServiceStack.Text;
 
 using ArrayOperations = ServiceStack.Text.JsonArrayObjects;
@@ -262,7 +260,7 @@ namespace FENTETRO.Services.EPG.Json
                 }
                 if (imageKey != null)
                 {
-                    credit.Image = DeserializeFromJson<Image>(cr.Values.ElementAt(cr.Keys.ToList().IndexOf(imageKey)));
+                    credit.Image = DeserializeFromJson<Rovi.Image>(cr.Values.ElementAt(cr.Keys.ToList().IndexOf(imageKey)));
                 }
 
                 TvProgramCredit nr = new TvProgramCredit(credit);

@@ -16,6 +16,21 @@ namespace FENTETRO.Services.EPG.Model
         Sports = 0x20,
         Music = 0x40,
         Pay_Per_View = 0x80,
-        Adult = 0x100
+        Adult = 0x100,
+        /// <summary>
+        /// The channels the user picked for the line-up, and the favourite channels.
+        /// </summary>
+        MyChannels = 0x200,
+        Favorites = 0x400,
+
+        // Other spellings used by the guide views.
+        ALL = All,
+        BASIC = Standard,
+        LimitedBasicChannel = Standard,
+        HDTV = HighDefinition,
+        PREMIUM = Premium,
+        PremiumChannel = Premium,
+        PPV = Pay_Per_View,
+        ADULT = Adult
     }
 }

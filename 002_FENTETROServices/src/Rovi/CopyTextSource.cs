@@ -1,0 +1,43 @@
+using System;
+using System.Web.Services;
+using System.Diagnostics;
+using System.Web.Services.Protocols;
+using System.Xml.Serialization;
+using System.ComponentModel;
+
+namespace FENTETRO.Services.Rovi {
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.6.1055.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://api.rovicorp.com/v9/listings")]
+    public class CopyTextSource {
+        
+        private string nameField;
+        
+        private System.Nullable<int> providerIdField;
+        
+        /// <remarks/>
+        public string Name {
+            get {
+                return this.nameField;
+            }
+            set {
+                this.nameField = value;
+            }
+        }
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(IsNullable=true)]
+        public System.Nullable<int> ProviderId {
+            get {
+                return this.providerIdField;
+            }
+            set {
+                this.providerIdField = value;
+            }
+        }
+    }
+}
