@@ -11,7 +11,7 @@ using com.fentetro.nevo.render;
 
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controls;
-using FENTETRO.Nevo.Controls.Theme;
+using static FENTETRO.Nevo.Controls.Theme;
 using FENTETRO.Nevo.EPG;
 using FENTETRO.Nevo.ObjectStore;
 using FENTETRO.Nevo.Utils;

@@ -23,7 +23,7 @@ using JavaFile = Java.IO.File;
 using Debug = FENTETRO.NevoCommon.Diagnostic.Debug;
 using FENTETRO.Services;
 using FENTETRO.Nevo.Controls.ImportUCEActivities;
-using FENTETRO.NevoSmart.Tools.IpDiscovery.Delegates;
+using static FENTETRO.NevoSmart.Tools.IpDiscovery.Delegates;
 
 namespace FENTETRO.Nevo
 {

@@ -8,7 +8,7 @@ using FENTETRO.Nevo.Actions;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controls;
 using FENTETRO.Nevo.Controls.KeyEdit;
-using FENTETRO.Nevo.Controls.NevoTheme;
+using static FENTETRO.Nevo.Controls.NevoTheme;
 using FENTETRO.Nevo.Controls.PopUp;
 using FENTETRO.Nevo.Controls.Settings;
 using FENTETRO.Nevo.Flow.Implementation.Setup;

@@ -4,8 +4,8 @@ using FENTETRO.NevoCommon;
 using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.Services;
 using FENTETRO.Nevo.Controls;
-using FENTETRO.Nevo.Controls.NevoTheme;
-using FENTETRO.Nevo.Controls.TutorialTheme;
+using static FENTETRO.Nevo.Controls.NevoTheme;
+using static FENTETRO.Nevo.Controls.TutorialTheme;
 using FENTETRO.Nevo.Views.Landscape;
 
 namespace FENTETRO.Nevo.Controllers

@@ -4,7 +4,7 @@ using FENTETRO.Nevo.Abstract;
 using FENTETRO.Nevo.Actions;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controls;
-using FENTETRO.Nevo.Controls.NevoTheme;
+using static FENTETRO.Nevo.Controls.NevoTheme;
 using FENTETRO.Nevo.Controls.Settings;
 using FENTETRO.Nevo.Flow.Implementation.ProgramGuideSetupFlow;
 using FENTETRO.Nevo.Views;

@@ -1,6 +1,6 @@
 using System.Drawing;
 
-using com.fentetro.nevo.render.App;
+using static com.fentetro.nevo.render.App;
 using FENTETRO.Nevo.Controls;
 
 namespace FENTETRO.Nevo.Views.Portrait

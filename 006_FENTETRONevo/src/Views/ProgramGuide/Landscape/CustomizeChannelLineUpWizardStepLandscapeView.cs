@@ -7,7 +7,7 @@ namespace FENTETRO.Nevo.Views.ProgramGuide.Landscape
 
 	using FENTETRO.Nevo.Abstract.View.Wizard;
 	using FENTETRO.Nevo.Controls;
-	using FENTETRO.Nevo.Controls.NevoTheme;
+	using static FENTETRO.Nevo.Controls.NevoTheme;
 	using FENTETRO.Nevo.Flow.Abstract;
 	using FENTETRO.Nevo.Flow.Implementation.ProgramGuideSetupFlow;
 	using FENTETRO.Services.EPG.Model;

@@ -11,7 +11,7 @@ using FENTETRO.Services.EPG.Model;
 using FENTETRO.Services.Rovi;
 
 using com.fentetro.nevo.render;
-using com.fentetro.nevo.render.App;
+using static com.fentetro.nevo.render.App;
 using FENTETRO.Nevo.Abstract.View.Wizard;
 using FENTETRO.Nevo.Channels;
 using FENTETRO.Nevo.Controls;

@@ -15,7 +15,7 @@ using FENTETRO.Nevo.Channels;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controllers;
 using FENTETRO.Nevo.Controls;
-using FENTETRO.Nevo.Controls.NevoTheme;
+using static FENTETRO.Nevo.Controls.NevoTheme;
 using FENTETRO.Nevo.Flow;
 using FENTETRO.Nevo.Helpers;
 using FENTETRO.Nevo.Models;
