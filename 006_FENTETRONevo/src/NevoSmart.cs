@@ -10,7 +10,6 @@ using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controllers;
 using FENTETRO.Nevo.Controls;
 using FENTETRO.Nevo.Controls.Settings;
-using FENTETRO.Nevo.Data.Config;
 using FENTETRO.Nevo.Diagnostic;
 using FENTETRO.Nevo.Helpers;
 using FENTETRO.Nevo.Native;

@@ -7,7 +7,6 @@ namespace FENTETRO.Nevo.Abstract
     using FENTETRO.Nevo.Models;
     using FENTETRO.Nevo.Views.Interfaces;
     using FENTETRO.NevoCommon.Collections;
-    using FENTETRO.NevoCommon.Configuration;
     using FENTETRO.NevoCommon.Diagnostic;
     using FENTETRO.NevoCommon.XMLSerialization;
 

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Java.Util;
-using Nevo.Config;
+using FENTETRO.Nevo.Config;
 using FENTETRO.Diagnostics;
 using FENTETRO.Services.EPG;
 using FENTETRO.Services.EPG.Model;
