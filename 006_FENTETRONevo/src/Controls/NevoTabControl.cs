@@ -27,7 +27,7 @@ namespace FENTETRO.Nevo.Controls
         ///     Program category selected delegate
         /// </summary>
         /// <param name="category"> category selected </param>
-        public delegate void ProgramCategorySelected(Services.ProgramCategory category);
+        public delegate void ProgramCategorySelected(FENTETRO.Services.ProgramCategory category);
 
         /// <summary>
         ///     delegate - Which tab item is selected
@@ -119,7 +119,7 @@ namespace FENTETRO.Nevo.Controls
         /// <summary>
         ///     Gets current program category selected.
         /// </summary>
-        public Services.ProgramCategory Category
+        public FENTETRO.Services.ProgramCategory Category
         {
             get { return _progGuideMenu.Category; }
         }

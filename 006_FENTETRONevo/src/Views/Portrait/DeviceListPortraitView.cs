@@ -166,7 +166,7 @@ namespace FENTETRO.Nevo.Views.Portrait
 					{
 						UCEActivityImportManager.Instance.Pause();
 
-						string mode = Services.BlasterManager.Singleton.GetUCECurrentMode();
+						string mode = FENTETRO.Services.BlasterManager.Singleton.GetUCECurrentMode();
 						if (!string.IsNullOrEmpty(mode))
 						{
 							var defaultDevice = _room.Devices.Where(d => d.UCEId == mode).FirstOrDefault();
@@ -177,7 +177,7 @@ namespace FENTETRO.Nevo.Views.Portrait
 						}
 						else
 						{
-							var tmp = Services.BlasterManager.Singleton.LastBlasterReturnStatus;
+							var tmp = FENTETRO.Services.BlasterManager.Singleton.LastBlasterReturnStatus;
 						}
 
 						UCEActivityImportManager.Instance.Resume();
@@ -596,7 +596,7 @@ namespace FENTETRO.Nevo.Views.Portrait
 							_switchMode = true;
 							UCEActivityImportManager.Instance.Pause();
 
-							bool result = Services.BlasterManager.Singleton.UCESwitchMode(selectedItem.Device.ModeKey, selectedItem.Device.Name);
+							bool result = FENTETRO.Services.BlasterManager.Singleton.UCESwitchMode(selectedItem.Device.ModeKey, selectedItem.Device.Name);
 							Debug.DebugWriteLine("---------- UCE Switch device to: " + selectedItem.Device.Name + " result = " + result);
 
 							UCEActivityImportManager.Instance.Resume();

@@ -18,7 +18,7 @@ namespace FENTETRO.Nevo.Controls.EPG.About
     {
         protected NevoTheme _theme;
 
-        private Services.EPG.Model.TvAiring _airing;
+        private FENTETRO.Services.EPG.Model.TvAiring _airing;
         /// <summary>
         /// current room
         /// </summary>
@@ -48,7 +48,7 @@ namespace FENTETRO.Nevo.Controls.EPG.About
         /// </summary>
         /// <param name="theme">The theme to apply the resources to the program description</param>
         /// <param name="airing">The airing to show</param>
-        public ProgramDescriptionControl(Room current,NevoTheme theme, Services.EPG.Model.TvAiring airing, int width, int height,string channel)
+        public ProgramDescriptionControl(Room current,NevoTheme theme, FENTETRO.Services.EPG.Model.TvAiring airing, int width, int height,string channel)
             : base(width, height)
         {
             _theme = theme;
@@ -150,7 +150,7 @@ namespace FENTETRO.Nevo.Controls.EPG.About
     /// </summary>
     class NextProgramControl : Panel, IDisposable
     {
-        private Services.EPG.Model.TvProgram _program;
+        private FENTETRO.Services.EPG.Model.TvProgram _program;
         /// <summary>
         /// Left margin of the control, used to move the logo to a left position
         /// 
@@ -167,7 +167,7 @@ namespace FENTETRO.Nevo.Controls.EPG.About
         /// <summary>
         /// The airing 
         /// </summary>
-        private Services.EPG.Model.TvAiring _airing;
+        private FENTETRO.Services.EPG.Model.TvAiring _airing;
         /// <summary>
         /// The next control, for recursive loading all items in screen
         /// </summary>
@@ -179,7 +179,7 @@ namespace FENTETRO.Nevo.Controls.EPG.About
         /// <summary>
         /// Contructor
         /// </summary>
-        public NextProgramControl(Room current, Services.EPG.Model.TvAiring airing, NevoTheme theme, int width, int height, bool isFirst)
+        public NextProgramControl(Room current, FENTETRO.Services.EPG.Model.TvAiring airing, NevoTheme theme, int width, int height, bool isFirst)
             : base(width, height)
         {
             // The program must already be in ProgramManager under the airing's program id; the
