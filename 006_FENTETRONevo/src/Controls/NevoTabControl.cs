@@ -21,7 +21,7 @@ namespace FENTETRO.Nevo.Controls
         ///     Filter selected delegate
         /// </summary>
         /// <param name="filter"> filter selected </param>
-        public delegate void ChannelFilterSelected(EPG.ChannelFilter filter);
+        public delegate void ChannelFilterSelected(Nevo.EPG.ChannelFilter filter);
 
         /// <summary>
         ///     Program category selected delegate
@@ -127,7 +127,7 @@ namespace FENTETRO.Nevo.Controls
         /// <summary>
         ///     Filter selected.
         /// </summary>
-        public EPG.ChannelFilter ChannelGuideFilter
+        public Nevo.EPG.ChannelFilter ChannelGuideFilter
         {
             get { return _chanGuideMenu.CurrentFilter; }
             set
