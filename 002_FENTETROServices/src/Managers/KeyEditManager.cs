@@ -41,7 +41,7 @@ namespace FENTETRO.Services.Managers
 
             // A missing, malformed or duplicate-id entry in the main file throws out of the
             // constructor, and the singleton is then left unset.
-            Stream functionStream = Config.GetTemplateStream(NevoStringManager.GetResourceString("FunctionsFileName"));
+            Stream functionStream = FENTETRO.Nevo.Config.Config.GetTemplateStream(NevoStringManager.GetResourceString("FunctionsFileName"));
 
             XmlDocument doc = new XmlDocument();
             doc.Load(functionStream);
@@ -73,7 +73,7 @@ namespace FENTETRO.Services.Managers
             // null or only partly filled.
             try
             {
-                functionStream = Config.GetTemplateStream(NevoStringManager.GetResourceString("UCEFunctionsFileName"));
+                functionStream = FENTETRO.Nevo.Config.Config.GetTemplateStream(NevoStringManager.GetResourceString("UCEFunctionsFileName"));
                 doc = new XmlDocument();
                 doc.Load(functionStream);
                 XmlNodeList nodes = doc.SelectNodes("//Function");
