@@ -1,5 +1,6 @@
 using FENTETRO.Nevo.Flow.Abstract;
 using FENTETRO.Nevo.Config;
+using FENTETRO.Nevo.Config.HomeControl;
 
 
 namespace FENTETRO.Nevo.Flow.Implementation.IRAccessoryFlow
@@ -21,7 +22,7 @@ namespace FENTETRO.Nevo.Flow.Implementation.IRAccessoryFlow
 		#region Properties
 
 		public NevoBase CurrentIRAccessory { get; set; }
-		public HomeControl.IRAccessoryType AccessoryType { get; set;}
+		public IRAccessoryType AccessoryType { get; set;}
 
 		#endregion
 
@@ -33,7 +34,7 @@ namespace FENTETRO.Nevo.Flow.Implementation.IRAccessoryFlow
 		public override void Init ()
 		{
 			CurrentIRAccessory = null;
-			AccessoryType = HomeControl.IRAccessoryType.Unknown;
+			AccessoryType = IRAccessoryType.Unknown;
 		}
 
 		#endregion

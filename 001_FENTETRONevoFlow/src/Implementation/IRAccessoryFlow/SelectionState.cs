@@ -1,5 +1,6 @@
 using FENTETRO.Nevo.Flow.Abstract;
 using FENTETRO.Nevo.Config;
+using FENTETRO.Nevo.Config.HomeControl;
 
 namespace FENTETRO.Nevo.Flow.Implementation.IRAccessoryFlow
 {
@@ -17,11 +18,11 @@ namespace FENTETRO.Nevo.Flow.Implementation.IRAccessoryFlow
 			// IR_Blaster and Slingbox go to the finish step. iTach leaves the state unchanged
 			// before the Handle call below.
 			switch (ctx.AccessoryType){
-				case HomeControl.IRAccessoryType.IR_Blaster:
+				case IRAccessoryType.IR_Blaster:
 					ctx.SetState (new FinishState()); break;
-				case HomeControl.IRAccessoryType.Slingbox:
+				case IRAccessoryType.Slingbox:
 					ctx.SetState (new FinishState());break;
-				case HomeControl.IRAccessoryType.iTach:
+				case IRAccessoryType.iTach:
 					break;
 			}
 
