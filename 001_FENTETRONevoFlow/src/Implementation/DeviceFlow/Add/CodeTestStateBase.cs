@@ -8,8 +8,6 @@ using FENTETRO.NevoCommon.DataType;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.ObjectStore;
 using FENTETRO.Nevo.Services.Interfaces;
-using NevoWS = FENTETRO.Nevo.Services;
-using SD = FENTETRO.SystemDiagnostics;
 
 namespace FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Add
 {

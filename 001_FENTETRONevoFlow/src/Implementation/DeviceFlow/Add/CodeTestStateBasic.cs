@@ -4,8 +4,6 @@ using System.Linq;
 using FENTETRO.Nevo.Flow.Abstract;
 using FENTETRO.Nevo.Services.Interfaces;
 using FENTETRO.NevoCommon;
-using NevoWS = FENTETRO.Nevo.Services;
-using SD = FENTETRO.SystemDiagnostics;
 using FENTETRO.NevoCommon.Diagnostic;
 
 namespace FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Add

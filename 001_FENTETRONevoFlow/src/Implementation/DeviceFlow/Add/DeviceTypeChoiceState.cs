@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using FENTETRO.Nevo.Flow.Abstract;
 using FENTETRO.NevoCommon;
-using NevoWS = FENTETRO.Nevo.Services;
-using SD = FENTETRO.SystemDiagnostics;
 using FENTETRO.NevoCommon.Diagnostic;
 namespace FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Add
 {

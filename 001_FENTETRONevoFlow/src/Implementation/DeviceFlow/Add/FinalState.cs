@@ -1,7 +1,5 @@
 using System;
 using FENTETRO.Nevo.Flow.Abstract;
-using NevoWS = FENTETRO.Nevo.Services;
-using SD = FENTETRO.SystemDiagnostics;
 using FENTETRO.NevoCommon.Diagnostic;
 namespace FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Add
 {

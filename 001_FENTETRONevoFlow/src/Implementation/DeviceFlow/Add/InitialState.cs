@@ -3,8 +3,6 @@ using System.Linq;
 using FENTETRO.Nevo.Flow.Abstract;
 using FENTETRO.NevoCommon;
 using FENTETRO.NevoCommon.DataType;
-using NevoWS = FENTETRO.Nevo.Services;
-using SD = FENTETRO.SystemDiagnostics;
 using FENTETRO.NevoCommon.Diagnostic;
 namespace FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Add
 {

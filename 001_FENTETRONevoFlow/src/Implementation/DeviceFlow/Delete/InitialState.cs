@@ -1,12 +1,10 @@
 using Device = FENTETRO.Nevo.Config.Device;
 using Debug = FENTETRO.NevoCommon.Diagnostic.Debug;
 using Blaster = FENTETRO.Nevo.Config.Blaster;
-using IStorable = FENTETRO.Nevo.ObjectStore.IStorable;
 using FENTETRO.Nevo.Flow.Abstract;
 using System;
 using BlasterManager = FENTETRO.Services.BlasterManager;
 using BlasterBinary = FENTETRO.Nevo.Config.BlasterBinary;
-using Codes = FENTETRO.Services.Codes;
 
 namespace FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Delete
 {
