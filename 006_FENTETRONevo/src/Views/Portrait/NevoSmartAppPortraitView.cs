@@ -12,7 +12,6 @@ using com.fentetro.nevo.render.io;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controls.EPG;
 using FENTETRO.Nevo.Views.EPG;
-using Activity = FENTETRO.Services.Activity;
 using FENTETRO.Nevo.Views.Widget;
 using FENTETRO.Nevo.Views.IPRemotes;
 
