@@ -2,6 +2,7 @@ using com.fentetro.nevo.render;
 using System;
 using System.Drawing;
 using FENTETRO.NevoCommon;
+using Diagnostic = FENTETRO.NevoCommon.Diagnostic;
 using Android.Content;
 
 namespace FENTETRO.Nevo.Controls.BridgeLocation

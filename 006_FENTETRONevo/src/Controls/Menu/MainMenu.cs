@@ -8,6 +8,7 @@ using com.fentetro.nevoprimarygen.binding;
 using FENTETRO.Nevo.ObjectStore;
 using FENTETRO.Nevo.Config;
 using FENTETRO.NevoCommon;
+using Diagnostic = FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.Services;
 using FENTETRO.Nevo.Interfaces;
 using FENTETRO.Nevo.Tutorial;

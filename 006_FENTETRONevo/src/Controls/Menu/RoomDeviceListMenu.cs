@@ -13,6 +13,7 @@ using FENTETRO.Nevoecs.binding;
 using FENTETRO;
 using com.fentetro.sharedaccounts.binding;
 using FENTETRO.NevoCommon;
+using Diagnostic = FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.Nevo.Loaders;
 using FENTETRO.Guide;
 using FENTETRO.Services;

@@ -8,6 +8,7 @@ using System.Drawing;
 using FENTETRO.Nevo.Controls.Menu;
 using FENTETRO.Nevo.Interfaces;
 using FENTETRO.NevoCommon;
+using Diagnostic = FENTETRO.NevoCommon.Diagnostic;
 using System.Threading.Tasks;
 
 namespace FENTETRO.Nevo.Controls.Menu
