@@ -6,7 +6,7 @@ namespace FENTETRO.Nevo.Abstract
     /// T must be a button type that names itself as the sender type, so ButtonDown and ButtonUp
     /// handlers receive the concrete button.
     /// </summary>
-    public abstract class DevicePowerInputPanelBase<T> : PowerInputPanel.DropDownButtonContainer where T : DevicePowerInputButtonBase<T>
+    public abstract class DevicePowerInputPanelBase<T> : FENTETRO.Nevo.Controls.PowerInputPanel.DropDownButtonContainer where T : DevicePowerInputButtonBase<T>
     {
         protected ThemeManager _themes;
 

@@ -147,7 +147,7 @@ namespace FENTETRO.Nevo.Controllers
             if (sender is IShortcutWizardView)
                 _shortcutWizardVisible = visible;
 
-            if (sender is PowerInputPanel.PowerInputPopup)
+            if (sender is FENTETRO.Nevo.Controls.PowerInputPanel.PowerInputPopup)
                 _powerInputPopupVisible = visible;
 
             //shared dialogs

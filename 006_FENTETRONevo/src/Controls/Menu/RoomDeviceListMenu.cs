@@ -15,7 +15,7 @@ using com.fentetro.sharedaccounts.binding;
 using FENTETRO.NevoCommon;
 using Diagnostic = FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.Nevo.Loaders;
-using FENTETRO.Guide;
+using FENTETRO.Nevo.Config;
 using FENTETRO.Services;
 using FENTETRO.Nevo.Views.Interfaces;
 
