@@ -6,7 +6,6 @@ using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
-using FENTETRO.Services.Web;
 using FENTETRO.Services.Managers;
 using System.Json;
 

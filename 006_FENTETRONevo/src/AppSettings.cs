@@ -15,10 +15,8 @@ using static FENTETRO.Nevo.Controls.Theme;
 using FENTETRO.Nevo.EPG;
 using FENTETRO.Nevo.ObjectStore;
 using FENTETRO.Nevo.Utils;
-using FENTETRO.Nevo.Zip;
 using FENTETRO.NevoCommon;
 using FENTETRO.NevoCommon.Diagnostic;
-using FENTETRO.NevoSmart.Utils.Android;
 
 namespace FENTETRO.Nevo
 {

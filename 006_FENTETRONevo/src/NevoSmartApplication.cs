@@ -10,7 +10,6 @@ using Android.Appwidget;
 using Android.Runtime;
 using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.Nevo.Actions;
-using FENTETRO.Nevo.Util;
 using FENTETRO.Nevo.Helpers;
 using FENTETRO.NevoSmart.Tools.IpDiscovery;
 using FENTETRO.NevoSmart.Tools.IpDiscovery.Abstract;

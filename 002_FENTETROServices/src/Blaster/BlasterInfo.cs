@@ -1,5 +1,4 @@
 using FENTETRO.Nevo.Config;
-using FENTETRO.Services.IR;
 namespace FENTETRO.Services.Blaster
 {
     /// <summary>

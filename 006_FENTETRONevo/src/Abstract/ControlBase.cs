@@ -4,11 +4,8 @@ namespace FENTETRO.Nevo.Abstract
     using com.fentetro.nevo.render;
     using System.Linq;
     using FENTETRO.Nevo.Enums;
-    using FENTETRO.Nevo.Models;
     using FENTETRO.Nevo.Views.Interfaces;
-    using FENTETRO.NevoCommon.Collections;
     using FENTETRO.NevoCommon.Diagnostic;
-    using FENTETRO.NevoCommon.XMLSerialization;
 
     /// <summary>
     /// Holds one view per orientation and exposes whichever one matches the current orientation.

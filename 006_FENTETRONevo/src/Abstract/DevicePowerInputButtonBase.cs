@@ -4,7 +4,6 @@ namespace FENTETRO.Nevo.Abstract
     using com.fentetro.nevo.render;
     using FENTETRO.Nevo.Config;
     using FENTETRO.Nevo.Controls;
-    using FENTETRO.Nevo.DeviceTypes;
 
     /// <summary>
     /// Base for a single power or input button. It reports press and release only when a function

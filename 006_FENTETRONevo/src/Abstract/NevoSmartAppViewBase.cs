@@ -10,7 +10,6 @@ using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.Services;
 using FENTETRO.Services.Blaster;
 using FENTETRO.Nevo.Config;
-using FENTETRO.Nevo.Config.Configurations;
 using FENTETRO.Nevo.Config.HomeControl;
 using FENTETRO.Nevo.Controllers;
 using FENTETRO.Nevo.Controls;
@@ -27,18 +26,14 @@ using FENTETRO.Nevo.Enums;
 using FENTETRO.Nevo.EPG;
 using FENTETRO.Nevo.Interfaces;
 using FENTETRO.Nevo.ObjectStore;
-using FENTETRO.Nevo.Extentions;
 using FENTETRO.Nevo.Flow.Implementation.RoomFlow.Delete;
 using FENTETRO.Nevo.Utils;
 using FENTETRO.Nevo.Views;
 using FENTETRO.Nevo.Views.Landscape;
-using FENTETRO.Nevo.Views.Settings;
 using FENTETRO.Nevo.Views.Interfaces;
 using FENTETRO.Nevo.Browser;
 using com.fentetro.nevo.render;
 using ThreadState = System.Diagnostics.ThreadState;
-using FENTETRO.Nevo.ResourceStrings;
-using FENTETRO.Nevo.Views.WalkThrough;
 
 namespace FENTETRO.Nevo.Abstract
 {

@@ -1,14 +1,12 @@
 using System;
 using System.Text;
 using FENTETRO.Nevo.Views.Interfaces;
-using FENTETRO.Nevo.Controllers.Factories;
 using FENTETRO.Nevo.Abstract;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.ObjectStore;
 using FENTETRO.Nevo.Views;
 using FENTETRO.Nevo.Controls.Shortcuts;
 using System.Timers;
-using FENTETRO.NevoCommon.Presentation;
 using FENTETRO.NevoCommon.Interfaces;
 using FENTETRO.Nevo.Flow.Implementation.ShortcutFlow.Add;
 using FENTETRO.Services;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using com.fentetro.nevo.render;
-using com.fentetro.nevo.app;
 using FENTETRO.NevoCommon.DataType;
 using System.Drawing;
 

@@ -1,5 +1,4 @@
 using com.fentetro.nevo.render;
-using FENTETRO.Config;
 
 namespace FENTETRO.Nevo.Controls
 {

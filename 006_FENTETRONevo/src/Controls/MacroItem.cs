@@ -1,7 +1,6 @@
 using System.Drawing;
 
 using com.fentetro.nevo.render;
-using FENTETRO.Nevo.Commands;
 using FENTETRO.Nevo.Interfaces;
 using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.NevoCommon.Actions;

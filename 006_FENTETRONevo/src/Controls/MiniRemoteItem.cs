@@ -5,7 +5,6 @@ namespace FENTETRO.Nevo.Controls
 	using System.Linq;
 	using FENTETRO.Nevo.Config;
 	using FENTETRO.Nevo.Enums;
-	using FENTETRO.Nevo.Footprint;
 	using FENTETRO.Nevo.Interfaces;
 
 	/// <summary>

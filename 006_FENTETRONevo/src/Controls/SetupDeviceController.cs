@@ -6,8 +6,6 @@ using com.fentetro.nevo.render;
 using FENTETRO.Nevo.Abstract;
 using FENTETRO.Nevo.Abstract.View;
 using FENTETRO.Nevo.Actions;
-using FENTETRO.Nevo.Cloud.ChannelGuide;
-using FENTETRO.Nevo.Cloud.ChannelGuide.DataType;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controllers;
 using FENTETRO.Nevo.Flow.Abstract;

@@ -1,6 +1,5 @@
 using System;
 using com.fentetro.nevo.render;
-using FENTETRO.Config;
 
 namespace FENTETRO.Nevo.Controls
 {

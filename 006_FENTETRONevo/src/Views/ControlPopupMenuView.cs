@@ -4,7 +4,6 @@ using com.fentetro.nevo.render;
 using FENTETRO.Nevo.Controls;
 using FENTETRO.Nevo.Controls.Menu;
 using FENTETRO.Nevo.Controllers;
-using FENTETRO.Nevo.Graphics;
 using FENTETRO.Nevo.Views.Interfaces;
 
 namespace FENTETRO.Nevo.Views

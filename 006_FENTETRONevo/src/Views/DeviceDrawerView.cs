@@ -10,7 +10,6 @@ using FENTETRO.NevoCommon;
 using FENTETRO.NevoCommon.Actions;
 using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.NevoCommon.Interfaces;
-using FENTETRO.RFTechnologiesIRProtocolLib;
 using com.fentetro.nevo.render;
 using ConfigurationChangeType = FENTETRO.Nevo.Config.Configuration.ChangeType;
 

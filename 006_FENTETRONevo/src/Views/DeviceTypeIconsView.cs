@@ -8,7 +8,6 @@ using FENTETRO.Nevo.Enums;
 using FENTETRO.NevoCommon;
 using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.NevoCommon.Interfaces;
-using FENTETRO.RFTechnologiesIRProtocolLib;
 using com.fentetro.nevo.render;
 
 #endregion

@@ -4,11 +4,9 @@ using System.Linq;
 
 using com.fentetro.nevo.render;
 
-using FENTETRO.Nevo.Commands;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controls;
 using FENTETRO.Nevo.Controls.Menu;
-using FENTETRO.Nevo.Fonts;
 using FENTETRO.Nevo.Interfaces;
 using FENTETRO.Nevo.Utils;
 using FENTETRO.Nevo.Views.Interfaces;

@@ -1,7 +1,5 @@
 using System;
 
-using FENTETRO.Logging.Extensions;
-using FENTETRO.Services.RemoteKey.Firmware;
 
 namespace FENTETRO.Services.Blaster.UCE
 {

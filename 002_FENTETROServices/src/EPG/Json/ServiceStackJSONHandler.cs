@@ -3,11 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using FENTETRO.Services.Rovi;
 using FENTETRO.Services.EPG.Model;
-using FENTETRO.Services.EPG.Web;
 using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.NevoCommon.Utils;
-using FENTETRO.Services.EPG.Logic;
-using FENTETRO.Services.EPG.Data;
 
 using ServiceStack.Text;
 

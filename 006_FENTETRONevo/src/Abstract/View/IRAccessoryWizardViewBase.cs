@@ -2,7 +2,6 @@ using com.fentetro.nevo.render;
 using System;
 using System.Collections.Generic;
 using FENTETRO.Nevo.Abstract;
-using FENTETRO.Nevo.Android.Shared;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Config.HomeControl;
 using FENTETRO.Nevo.Controls;

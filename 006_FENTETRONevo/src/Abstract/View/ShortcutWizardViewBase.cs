@@ -7,7 +7,6 @@ using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controls;
 using FENTETRO.Nevo.Controls.Shortcuts;
 using FENTETRO.Nevo.Enums;
-using FENTETRO.Nevo.ViewModel;
 using FENTETRO.Nevo.Views.Interfaces;
 using FENTETRO.NevoCommon;
 using FENTETRO.NevoCommon.Diagnostic;

@@ -9,7 +9,6 @@ using FENTETRO.Services.EPG.Model;
 using FENTETRO.Nevo.EPG;
 using FENTETRO.Nevo.Config;
 using FENTETRO.NevoCommon.Diagnostic;
-using FENTETRO.Nevo.Resources;
 using FENTETRO.NevoCommon.Actions;
 using FENTETRO.Nevo.Helpers;
 using FENTETRO.Nevo.Controls.EPG.About;

@@ -5,10 +5,8 @@ using com.fentetro.nevo.render;
 
 using FENTETRO.Services.EPG.Model;
 using FENTETRO.Nevo.EPG;
-using FENTETRO.Services.EPG.Model.Enum;
 using FENTETRO.NevoCommon.Diagnostic;
 using System.Drawing;
-using FENTETRO.Nevo.Resources;
 
 namespace FENTETRO.Nevo.Controls.EPG
 {

@@ -2,20 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using com.fentetro.nevo.render;
-using FENTETRO.Diagnostics;
-using FENTETRO.Diagnostics.Writers;
 using FENTETRO.Nevo;
-using FENTETRO.Nevo.BC;
 using FENTETRO.Nevo.Config;
-using FENTETRO.Nevo.Tools.LearningLibrary;
 using FENTETRO.NevoCommon;
 using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.NevoSmart.Tools.IpDiscovery;
 using FENTETRO.Services;
-using FENTETRO.Services.Devices;
-using FENTETRO.Services.Interfaces;
 using FENTETRO.Services.Managers;
-using FENTETRO.Services.CommonCacheData;
 using System.Linq;
 
 namespace FENTETRO.Nevo.Controls.ImportUCEActivities

@@ -7,7 +7,6 @@ using FENTETRO.NevoCommon.Constants;
 using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.Services.Data;
 using FENTETRO.Nevo.Views.Interfaces;
-using FENTETRO.AocServicesWrapper;
 using FENTETRO.Nevo.Controls.Menu;
 
 namespace FENTETRO.Nevo.Controls.KeyEdit

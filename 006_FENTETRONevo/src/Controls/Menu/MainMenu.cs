@@ -3,15 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using com.fentetro.nevo.render;
-using com.fentetro.nevo.render.opengles;
-using com.fentetro.nevoprimarygen.binding;
 using FENTETRO.Nevo.ObjectStore;
 using FENTETRO.Nevo.Config;
 using FENTETRO.NevoCommon;
 using Diagnostic = FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.Services;
 using FENTETRO.Nevo.Interfaces;
-using FENTETRO.Nevo.Tutorial;
 
 namespace FENTETRO.Nevo.Controls.Menu
 {

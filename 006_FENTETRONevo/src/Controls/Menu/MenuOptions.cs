@@ -1,5 +1,4 @@
 using com.fentetro.nevo.render;
-using FENTETRO.Nevo.Controls.Browser;
 
 namespace FENTETRO.Nevo.Controls.Menu
 {

@@ -2,20 +2,12 @@ using System.Collections.Generic;
 using System.Text;
 using FENTETRO.Nevo.Controls.EPG;
 using com.fentetro.nevo.render;
-using com.fentetro.nevo.render.opengles;
-using com.fentetro.nevo.render.console;
-using com.fentetro.nevoprimarygen.binding;
 using FENTETRO.Nevo.ObjectStore;
-using FENTETRO.Nevoecs.binding;
 using FENTETRO;
-using com.fentetro.sharedaccounts.binding;
 using FENTETRO.NevoCommon;
-using FENTETRO.Nevo.Loaders;
-using FENTETRO.Guide;
 using FENTETRO.Services;
 using FENTETRO.Nevo.Interfaces;
 using FENTETRO.Nevo.Controls;
-using FENTETRO.Nevo.Tutorial;
 
 namespace FENTETRO.Nevo.Controls.Menu
 {

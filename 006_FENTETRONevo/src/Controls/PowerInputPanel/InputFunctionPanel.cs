@@ -7,7 +7,6 @@ using System.Drawing;
 using FENTETRO.Nevo.Controls.PowerInputPanel.Buttons;
 using FENTETRO.Nevo.Controls.Menu;
 using FENTETRO.Nevo.Config;
-using FENTETRO.Nevo.Controls.DiscreetPanel.Buttons;
 using FENTETRO.NevoCommon.Diagnostic;
 
 namespace FENTETRO.Nevo.Controls.PowerInputPanel

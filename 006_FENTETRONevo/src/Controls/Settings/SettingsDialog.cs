@@ -7,7 +7,6 @@ using System.Linq;
 using com.fentetro.nevo.render;
 using FENTETRO.Nevo.Abstract;
 using FENTETRO.Nevo.Config;
-using FENTETRO.Nevo.Controls.Settings.Pages;
 using FENTETRO.Nevo.EPG;
 using FENTETRO.Nevo.ObjectStore;
 using FENTETRO.Nevo.Utils;

@@ -4,7 +4,6 @@ using FENTETRO.Nevo.Abstract.View;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controls.ActionList;
 using FENTETRO.Nevo.Interfaces;
-using FENTETRO.Nevo.Serializers;
 using FENTETRO.Services;
 
 namespace FENTETRO.Nevo.Controls.Shortcuts {

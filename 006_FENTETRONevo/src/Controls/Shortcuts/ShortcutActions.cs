@@ -1,5 +1,4 @@
 using System;
-using FENTETRO.Nevo.Base.Views.Controls.Components.Popups;
 using FENTETRO.Nevo.Config;
 
 namespace FENTETRO.Nevo.Controls.Shortcuts {

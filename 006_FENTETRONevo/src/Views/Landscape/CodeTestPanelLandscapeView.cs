@@ -3,7 +3,6 @@ using com.fentetro.nevo.render;
 using System.Drawing;
 using FENTETRO.Nevo.Views.Portrait;
 using FENTETRO.Nevo.Views.Buttons;
-using com.fentetro.nevo.render.io;
 using FENTETRO.Nevo.Abstract.View;
 
 namespace FENTETRO.Nevo.Views.Landscape

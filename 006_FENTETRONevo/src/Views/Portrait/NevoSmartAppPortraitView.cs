@@ -1,5 +1,4 @@
 using com.fentetro.nevo.render;
-using FENTETRO.DataAccess.Schema;
 using FENTETRO.Nevo.Abstract;
 using FENTETRO.Nevo.Abstract.View;
 using FENTETRO.Nevo.Controllers;
@@ -8,12 +7,8 @@ using FENTETRO.Nevo.Views.Landscape;
 using FENTETRO.Nevo.Views.Buttons;
 using FENTETRO.Services;
 using System.Drawing;
-using com.fentetro.nevo.render.io;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controls.EPG;
-using FENTETRO.Nevo.Views.EPG;
-using FENTETRO.Nevo.Views.Widget;
-using FENTETRO.Nevo.Views.IPRemotes;
 
 
 namespace FENTETRO.Nevo.Views.Portrait

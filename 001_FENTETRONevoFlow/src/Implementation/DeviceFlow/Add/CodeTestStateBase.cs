@@ -7,7 +7,6 @@ using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.NevoCommon.DataType;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.ObjectStore;
-using FENTETRO.Nevo.Services.Interfaces;
 
 namespace FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Add
 {

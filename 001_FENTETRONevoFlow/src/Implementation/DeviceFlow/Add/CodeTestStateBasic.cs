@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENTETRO.Nevo.Flow.Abstract;
-using FENTETRO.Nevo.Services.Interfaces;
 using FENTETRO.NevoCommon;
 using FENTETRO.NevoCommon.Diagnostic;
 

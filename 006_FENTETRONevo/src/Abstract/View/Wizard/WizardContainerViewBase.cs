@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using com.fentetro.nevo.render;
 using FENTETRO.Nevo.Controls;
-using FENTETRO.Nevo.Logs;
 
 namespace FENTETRO.Nevo.Abstract.View.Wizard
 {

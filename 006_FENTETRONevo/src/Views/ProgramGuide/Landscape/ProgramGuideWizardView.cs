@@ -9,10 +9,8 @@ namespace FENTETRO.Nevo.Views.ProgramGuide.Landscape
 	using FENTETRO.Nevo.Controls;
 	using FENTETRO.Nevo.Controls.EPG;
 	using FENTETRO.Nevo.Controls.SetupWizard;
-	using FENTETRO.Nevo.Extensions.Interfaces;
 	using FENTETRO.Nevo.Views.Interfaces;
 	using FENTETRO.Services.EPG.Model;
-	using FENTETRO.Services.TunerDiscovery;
 
 	/// <summary>
 	/// The channel filter changed.

@@ -11,17 +11,12 @@ using com.fentetro.nevo.render;
 
 using FENTETRO.Nevo;
 using FENTETRO.Nevo.Actions;
-using FENTETRO.Nevo.Channels;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controllers;
 using FENTETRO.Nevo.Controls;
 using static FENTETRO.Nevo.Controls.NevoTheme;
 using FENTETRO.Nevo.Flow;
 using FENTETRO.Nevo.Helpers;
-using FENTETRO.Nevo.Models;
-using FENTETRO.Nevo.Remotes;
-using FENTETRO.Nevo.Tasks;
-using FENTETRO.Nevo.Tasks.Setup;
 using FENTETRO.Nevo.Flow.Implementation.ProgramGuideSetupFlow;
 using FENTETRO.Nevo.Views.Controls;
 using FENTETRO.Nevo.Views.Interfaces;
@@ -31,7 +26,6 @@ using Diagnostic = FENTETRO.NevoCommon.Diagnostic;
 
 using FENTETRO.Services.EPG.Model;
 
-using FENTETRO.NevoInterfacesCommon;
 #endregion
 
 namespace FENTETRO.Nevo.Views.ProgramGuide.Landscape
