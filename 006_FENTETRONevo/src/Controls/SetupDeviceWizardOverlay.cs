@@ -2,7 +2,6 @@
 
 using System.Xml.Linq;
 using com.fentetro.nevo.render;
-using FENTETRO.Nevo.Views.Controls;
 using FENTETRO.Nevo;
 using FENTETRO.Nevo.Interfaces;
 using FENTETRO.Nevo.Config;

@@ -8,7 +8,6 @@ using FENTETRO.Nevo.Controls;
 using FENTETRO.Nevo.Controls.Shortcuts;
 using FENTETRO.Nevo.Enums;
 using FENTETRO.Nevo.Views;
-using FENTETRO.Nevo.Views.Abstract;
 using FENTETRO.Nevo.Views.Interfaces;
 
 namespace FENTETRO.Nevo.Abstract.View

@@ -18,7 +18,6 @@ using static FENTETRO.Nevo.Controls.NevoTheme;
 using FENTETRO.Nevo.Flow;
 using FENTETRO.Nevo.Helpers;
 using FENTETRO.Nevo.Flow.Implementation.ProgramGuideSetupFlow;
-using FENTETRO.Nevo.Views.Controls;
 using FENTETRO.Nevo.Views.Interfaces;
 
 using FENTETRO.NevoCommon.Actions;
