@@ -6,7 +6,6 @@ using com.fentetro.nevo.render;
 using FENTETRO.Nevo.Controls;
 using Android.Graphics;
 using System.Drawing;
-using FENTETRO.NevoCommon.IO;
 using FENTETRO.NevoCommon.Diagnostic;
 
 namespace FENTETRO.Nevo.Helpers
