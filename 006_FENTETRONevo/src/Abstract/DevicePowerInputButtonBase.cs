@@ -2,6 +2,7 @@ namespace FENTETRO.Nevo.Abstract
 {
     using System;
     using com.fentetro.nevo.render;
+    using Button = com.fentetro.nevo.render.Button;
     using FENTETRO.Nevo.Config;
     using FENTETRO.Nevo.Controls;
 

@@ -10,7 +10,6 @@ using FENTETRO.Nevo.Controls.KeyEdit;
 using FENTETRO.Nevo.Controls.Menu;
 
 using com.fentetro.nevo.render;
-using Image = com.fentetro.nevo.render.Image;
 
 #endregion
 

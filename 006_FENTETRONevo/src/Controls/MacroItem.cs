@@ -4,7 +4,6 @@ using com.fentetro.nevo.render;
 using FENTETRO.Nevo.Interfaces;
 using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.NevoCommon.Actions;
-using Button = com.fentetro.nevo.render.Button;
 using Debug = FENTETRO.NevoCommon.Diagnostic.Debug;
 
 namespace FENTETRO.Nevo.Controls

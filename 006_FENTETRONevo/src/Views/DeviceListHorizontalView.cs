@@ -13,6 +13,7 @@ namespace FENTETRO.Nevo.Views
     using FENTETRO.Nevo.Views.Interfaces;
 
     using com.fentetro.nevo.render;
+    using Button = com.fentetro.nevo.render.Button;
 
     using FENTETRO.NevoCommon.Diagnostic;
     using FENTETRO.Services;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Linq;
 using com.fentetro.nevo.render;
 using FENTETRO.NevoCommon.Utils;
-using Image = com.fentetro.nevo.render.Image;
 using TimeUtils = FENTETRO.NevoCommon.Utils.TimeUtils;
 
 namespace FENTETRO.Nevo.Controls.EPG

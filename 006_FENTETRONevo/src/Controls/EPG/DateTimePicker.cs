@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Text;
 using com.fentetro.nevo.render;
 using Debug = FENTETRO.NevoCommon.Diagnostic.Debug;
-using Image = com.fentetro.nevo.render.Image;
 
 namespace FENTETRO.Nevo.Controls.EPG
 {

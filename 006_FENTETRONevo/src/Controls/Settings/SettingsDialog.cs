@@ -15,7 +15,6 @@ using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.Services;
 using FENTETRO.Nevo.Controls.ImportUCEActivities;
 using FENTETRO.Nevo.Controls;
-using Image = com.fentetro.nevo.render.Image;
 
 namespace FENTETRO.Nevo.Controls.Settings
 {

@@ -6,6 +6,7 @@ namespace FENTETRO.Nevo.Views.Landscape
     using FENTETRO.Nevo.Controls;
 
     using com.fentetro.nevo.render;
+    using Button = com.fentetro.nevo.render.Button;
     using Flow.Abstract;
     using Flow.Implementation.RoomFlow;
     using Flow.Implementation.RoomFlow.Add;
