@@ -401,7 +401,7 @@ namespace FENTETRO.Nevo.Views
             {
                 // Finds the device whose saved Order equals the selected index. If none matches,
                 // the list is left as it is and only ItemsReordered fires.
-                foreach (var orderedDevicePair in Config.LastOrderedDevices)
+                foreach (var orderedDevicePair in Utils.Config.LastOrderedDevices)
                 {
                     if (orderedDevicePair.Key.Order == this._deviceList.SelectedIndex)
                     {
@@ -414,7 +414,7 @@ namespace FENTETRO.Nevo.Views
                 {
                     // The current DeviceItems are passed as IOrderable so Config can reassign
                     // their previous Order values. The returned list is in restored order.
-                    var sortedDevices = Config.RollBackLastDevicesSort(
+                    var sortedDevices = Utils.Config.RollBackLastDevicesSort(
                         this._deviceList.Cast<DeviceItem>().ToList().Cast<IOrderable<Device>>().ToList());
                     this.SetDevices(sortedDevices.Select(f => f.OrderableConfigEntity).ToArray());
                     // Single throws unless exactly one item wraps the selected device. The catch
@@ -436,7 +436,7 @@ namespace FENTETRO.Nevo.Views
 
         private void SortDevices()
         {
-            if (Config.SortDevices(this._deviceList.Cast<IOrderable<Device>>().ToList()))
+            if (Utils.Config.SortDevices(this._deviceList.Cast<IOrderable<Device>>().ToList()))
             {
                 Debug.DebugWriteLine("FireItemsReordered...");
                 this.FireItemsReordered();
