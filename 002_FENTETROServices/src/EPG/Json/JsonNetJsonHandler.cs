@@ -70,7 +70,7 @@ namespace FENTETRO.Services.EPG.Json
                   Channel = (string)t["Channel"],
                   VirtualChannelNumber = (string)t["VirtualChannelNumber"],
                   DisplayName = (string)t["DisplayName"],
-                  SourceType = DeserializeAs<SourceType>(t["SourceType"]),
+                  SourceType = DeserializeAs<Rovi.SourceType>(t["SourceType"]),
                   FullName = (string)t["FullName"],
                   ServiceType = (string)t["ServiceType"],
                   SourceAttributeTypes = DeserializeAs<SourceAttributeType[]>(t["SourceAttributeTypes"]),
