@@ -1,6 +1,7 @@
 namespace FENTETRO.Nevo.Controls
 {
 	using com.fentetro.nevo.render;
+	using Image = com.fentetro.nevo.render.Image;
 	using System.Drawing;
 	using System.Linq;
 	using FENTETRO.Nevo.Config;

@@ -1,6 +1,7 @@
 namespace FENTETRO.Nevo.Controls
 {
 	using com.fentetro.nevo.render;
+	using Image = com.fentetro.nevo.render.Image;
 	using System;
 	using System.Drawing;
 
