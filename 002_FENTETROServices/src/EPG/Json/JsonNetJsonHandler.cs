@@ -74,7 +74,7 @@ namespace FENTETRO.Services.EPG.Json
                   FullName = (string)t["FullName"],
                   ServiceType = (string)t["ServiceType"],
                   SourceAttributeTypes = DeserializeAs<SourceAttributeType[]>(t["SourceAttributeTypes"]),
-                  ChannelImages = DeserializeAs<Image[]>(t["ChannelImages"])
+                  ChannelImages = DeserializeAs<Rovi.Image[]>(t["ChannelImages"])
               })).ToList();
         }
 
@@ -262,7 +262,7 @@ namespace FENTETRO.Services.EPG.Json
                        (string)o["Profession"],
                        (string)o["LastName"],
                        DeserializeAs<bool>(o["IsCelebrity"]),
-                       DeserializeAs<Image[]>(o["Images"]).Where(t=> t.ImageUrl != null && t.ImageUrl.StartsWith("http")).Select(t => t.ImageUrl).ToArray()
+                       DeserializeAs<Rovi.Image[]>(o["Images"]).Where(t=> t.ImageUrl != null && t.ImageUrl.StartsWith("http")).Select(t => t.ImageUrl).ToArray()
                        );
 
             return celeb;

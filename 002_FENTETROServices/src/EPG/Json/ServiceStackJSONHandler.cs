@@ -259,7 +259,7 @@ namespace FENTETRO.Services.EPG.Json
                 }
                 if (imageKey != null)
                 {
-                    credit.Image = DeserializeFromJson<Image>(cr.Values.ElementAt(cr.Keys.ToList().IndexOf(imageKey)));
+                    credit.Image = DeserializeFromJson<Rovi.Image>(cr.Values.ElementAt(cr.Keys.ToList().IndexOf(imageKey)));
                 }
 
                 TvProgramCredit nr = new TvProgramCredit(credit);

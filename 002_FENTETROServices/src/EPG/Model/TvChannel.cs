@@ -48,7 +48,7 @@ namespace FENTETRO.Services.EPG.Model
             }
         }
 
-        public ChannelImages(string channel, Image[] images)
+        public ChannelImages(string channel, Rovi.Image[] images)
         {
             Channel = channel;
             if(images != null)
