@@ -10,6 +10,7 @@ using System.Drawing;
 using FENTETRO.NevoCommon.Interfaces;
 using System.Text.RegularExpressions;
 using FENTETRO.NevoCommon.Diagnostic;
+using Debug = FENTETRO.NevoCommon.Diagnostic.Debug;
 
 namespace FENTETRO.NevoCommon
 {
