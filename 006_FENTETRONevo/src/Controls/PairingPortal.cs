@@ -2,6 +2,7 @@ using com.fentetro.nevo.render;
 using FENTETRO.Nevo.Config.HomeControl;
 using FENTETRO.Nevo.Abstract.View;
 using FENTETRO.Services;
+using Error = FENTETRO.Services.Protocol.UAPIPacket.Error;
 using FENTETRO.NevoCommon;
 
 namespace FENTETRO.Nevo.Controls

@@ -10,6 +10,7 @@ using System.Text;
 using com.fentetro.nevo.render;
 
 using FENTETRO.Nevo;
+using FENTETRO.Nevo.Abstract.View.Wizard;
 using FENTETRO.Nevo.Actions;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controllers;
