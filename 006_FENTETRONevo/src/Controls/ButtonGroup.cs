@@ -539,7 +539,7 @@ namespace FENTETRO.Nevo.Controls
                     if (drawable is ControlPanelButton)
                     {
                         ControlPanelButton btn = drawable as ControlPanelButton;
-                        Config.Button controlButton = control as Config.Button;
+                        FENTETRO.Nevo.Config.Button controlButton = control as FENTETRO.Nevo.Config.Button;
                         ShowMode ShowMode = controlButton.ShowMode;
                         // IconOnly clears the icon and shows the label; All swaps in the icon with
                         // an empty label; any other show mode leaves the button as it is.
