@@ -7,7 +7,6 @@ using System.Linq;
 using com.fentetro.nevo.render;
 using FENTETRO.Nevo.Abstract;
 using FENTETRO.Nevo.Config;
-using FENTETRO.Nevo.Controls.Settings.Pages;
 using FENTETRO.Nevo.EPG;
 using FENTETRO.Nevo.ObjectStore;
 using FENTETRO.Nevo.Utils;
@@ -16,7 +15,6 @@ using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.Services;
 using FENTETRO.Nevo.Controls.ImportUCEActivities;
 using FENTETRO.Nevo.Controls;
-using Image = com.fentetro.nevo.render.Image;
 
 namespace FENTETRO.Nevo.Controls.Settings
 {
