@@ -10,6 +10,11 @@ namespace FENTETRO.NevoCommon
         MiddleEast_Aferica = 3,
         AsiaPacific = 4,
         LatinAmerica = 5,
+        Canada = 6,
+
+        // Other spellings of the members above; declared after them so the original name is
+        // the one XmlSerializer writes.
+        Us = USA,
     }
 
     /// <summary>
@@ -25,6 +30,20 @@ namespace FENTETRO.NevoCommon
         BlasterError = 4,
         ConfigurationNotMatch = 5,
         WiFiConnectionError = 6, //indicates wifi/network connection issue
-        NoCodesetDataFound = 7
+        NoCodesetDataFound = 7,
+        ItemNotFound = 8, // the setup service has no such device
+        TargetDeviceNotConfigured = 9, // the target blaster is unknown or has no connection
+        OperationNotNeccessary = 10, // nothing had to be sent to the blaster
+
+        // Other spellings of the members above, as the blaster and device managers write them.
+        OK = Success,
+        Successful = Success,
+        ERROR = Error,
+        Failed = Error,
+        SERVICEERROR = ServiceError,
+        DBERROR = BlasterError, // the blaster service could not send, store or remove a codeset
+        NOVALIDCONNECTION = WiFiConnectionError,
+        CODESETNOTDOWNLOADED = NoCodesetDataFound,
+        DataUnavailable = NoCodesetDataFound
     }
 }

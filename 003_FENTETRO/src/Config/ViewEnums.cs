@@ -23,6 +23,12 @@ namespace Config
         [Description("settings_DeviceViewGrid")]
         GridView = 0,
         [Description("settings_DeviceViewWheel")]
-        WheelView = 1
+        WheelView = 1,
+        // The default setting: the view picks grid or wheel by the number of devices.
+        FitToScreenHeight = 2,
+
+        // Other spellings, as the portrait device list writes them.
+        Grid = GridView,
+        Wheel = WheelView
     }
 }

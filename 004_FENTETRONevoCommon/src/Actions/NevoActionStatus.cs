@@ -7,7 +7,11 @@ namespace FENTETRO.NevoCommon.Actions
     {
         Success = 0,
         Failed,
-        NoConnection
+        NoConnection,
+
+        // Other spellings, as NevoActionManager writes them.
+        Fail = Failed,
+        Timeout = NoConnection
     }
 
     public enum ActionType : int
@@ -30,6 +34,9 @@ namespace FENTETRO.NevoCommon.Actions
         /// </summary>
         SendSimpleHTTP = 100,
         SendSimpleSerial = 101,
+
+        // Another spelling, as NevoActionManager writes it.
+        SendIrDuration = SendIRDuration,
     }
 
     public enum NevoActionStatus : int
@@ -38,7 +45,22 @@ namespace FENTETRO.NevoCommon.Actions
         IRStop,
         IRSuccess,
         IRFail,
-        IRNoConnection
+        IRNoConnection,
+
+        // Other spellings, as the action manager and the views write them. Completed is the end
+        // of a macro or a stop, so it is IRStop; Error is counted towards the IR-bridge warning,
+        // so it is the no-connection status.
+        SendIR = IRStart,
+        SendingIR = IRStart,
+        InProgress = IRStart,
+        Processing = IRStart,
+        Completed = IRStop,
+        Complete = IRStop,
+        Success = IRSuccess,
+        Fail = IRFail,
+        Failed = IRFail,
+        Error = IRNoConnection,
+        ConnectionTimeout = IRNoConnection
     }
 
     public delegate void NevoActionStatusEvent(NevoActionStatus status, NevoAction action);

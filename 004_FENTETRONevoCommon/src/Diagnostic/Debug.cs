@@ -413,6 +413,14 @@ namespace FENTETRO.NevoCommon.Diagnostic
         }
 
         /// <summary>
+        /// The log is written line by line, so the message becomes one line, as with WriteLine.
+        /// </summary>
+        public static void Write(string message)
+        {
+            WriteLine(message);
+        }
+
+        /// <summary>
         /// Writes each byte as two uppercase hex digits, e.g. 0x1F, and starts a new line after
         /// every ten bytes.
         /// </summary>

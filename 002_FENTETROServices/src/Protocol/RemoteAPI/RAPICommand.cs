@@ -33,6 +33,30 @@ namespace FENTETRO.Services.Protocol.RemoteAPI
         CMD_LONGRECORDSET       = 0x8C,
         CMD_LIST_UPGRADE        = 0x8D,
         CMD_REMOVE_UPGRADE      = 0x8E,
-        CMD_TEST_DEVICE_CODE    = 0x8F
+        CMD_TEST_DEVICE_CODE    = 0x8F,
+
+        // The names RAPI uses for the same command bytes. DataReadXF reads mode setup records,
+        // XFFDREAWrite and XFFDREBWrite set and remove a record, and XFFDRAWrite writes a
+        // codeset or mode record too long for a plain record set.
+        DataRead                = CMD_DATAREAD,
+        DataWrite               = CMD_DATAWRITE,
+        EraseXF                 = CMD_DATAERASE,
+        ICInfoRequest           = CMD_ICINFO,
+        EnterBootLoader         = CMD_ENTERBL,
+        Exit                    = CMD_EXIT,
+        GetVersion              = CMD_GET_VERSION,
+        DataRMWriteXF           = CMD_DATARMWRITE,
+        DataReadXF              = CMD_RECORDGET,
+        XFFDREAWrite            = CMD_RECORDSET,
+        XFFDREBWrite            = CMD_RECORDREMOVE,
+        XFFDRMemGet             = CMD_FDRAMEMGET,
+        SendIRFunctionXF        = CMD_SENDIRFUNCTION,
+        SendKey                 = CMD_SENDKEY,
+        RemoveUnusedUpgrade     = CMD_REMOVE_UNUSED_UPG,
+        XFAppInfoGet            = CMD_APPINFOGET,
+        XFFDRAWrite             = CMD_LONGRECORDSET,
+        ListUpgradeCode         = CMD_LIST_UPGRADE,
+        RemoveUpgradeCode       = CMD_REMOVE_UPGRADE,
+        RAPITestDevice          = CMD_TEST_DEVICE_CODE
     }
 }

@@ -101,7 +101,7 @@ namespace FENTETRO.Nevo.Config
             {
                 if (!Maps.ContainsKey(Blaster))
                 {
-                    result = Serializer<KeyMap>.Load(Blaster.ToString());
+                    result = Serializer<KeyMap>.Load(EnumNames.First(Blaster));
                     if (result == null)
                         return null;
                     Maps.Add(Blaster, result);

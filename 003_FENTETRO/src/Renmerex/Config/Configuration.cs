@@ -36,6 +36,23 @@ namespace FENTETRO.Nevo.Config
             Remove = 1,
             Modify = 2,
             Selection = 3,
+            Reload = 4,
+            Reorder = 5,
+
+            // Other spellings, as the views write them. ConfigSettings reports a settings change
+            // as Modify, so UserSettings is Modify.
+            Create = Add,
+            Added = Add,
+            Inserted = Add,
+            Delete = Remove,
+            Deleted = Remove,
+            Removed = Remove,
+            Changed = Modify,
+            Edit = Modify,
+            Updated = Modify,
+            UserSettings = Modify,
+            ChangeSelection = Selection,
+            Set = Selection,
         }
 
         /// <summary>

@@ -14,7 +14,18 @@ namespace FENTETRO.Nevo.Config
         Bottom = 3,
         Left = 4,
         Button = 5,
-        OK = 6
+        OK = 6,
+        // The anchor of a control's current state; no template sets it yet.
+        CurrentState = 7,
+
+        // Other spellings, declared after the originals so the original name is the one
+        // XmlSerializer writes. Full is the whole of a plain button; Center and Middle are the
+        // select key in the middle of a navigation pad.
+        Up = Top,
+        Down = Bottom,
+        Full = Button,
+        Center = OK,
+        Middle = OK
     }
 
     [Obfuscation(Exclude = true)]
@@ -34,13 +45,33 @@ namespace FENTETRO.Nevo.Config
         WifiBridge = 3,
         UCE = 4,
         QSMini = 5,
-        Portal = 6
+        Portal = 6,
+        Hashi = 7,
+        UUB3 = 8,
+        Xtreme = 9,
+        Xtreme1 = 10,
+        XtremeL = 11,
+        // The key map used when a room has no blaster.
+        Outron = 12,
+        // Demo mode: no blaster and no codeset database.
+        All = 13,
+        Unknown = 14,
+
+        // Other spellings. The tablet's own IR emitter runs on QuickSet (BlasterManager opens
+        // the QuickSet database for it), so LocalIR, IR and QS1 are QS.
+        BLASTER_NONE = None,
+        LocalIR = QS,
+        IR = QS,
+        QS1 = QS,
+        BlasterUCE = UCE
     }
 
     public enum ControlMode
     {
         Loading = 0,
-        Normal = 1
+        Normal = 1,
+        // Edited in a configuration tool: changes are not promoted to the device.
+        ConfigTool = 2
     }
 
     public enum ControlStrategy
@@ -48,7 +79,14 @@ namespace FENTETRO.Nevo.Config
         Default = 0,
         Blaster = 1,
         SimpleHTTP = 2,
-        SimpleSerial = 3
+        SimpleSerial = 3,
+        NetworkPlayer = 4,
+        Script = 5,
+
+        // Other spellings. A device's strategy is Default unless set, and it is sent by IR; a
+        // Blaster device is sent by IR through a network or Bluetooth blaster.
+        IR = Default,
+        IrNetworkOrBluetooth = Blaster
     }
 
     [Obfuscation(Exclude = true)]
@@ -74,7 +112,34 @@ namespace FENTETRO.Nevo.Config
         Color_A = 17,
         Color_B = 18,
         Color_C = 19,
-        Color_D = 20
+        Color_D = 20,
+
+        // Other spellings: the shape names ButtonGroup switches on, in the same order as above,
+        // and the names the key editor gives the four multi-function controls.
+        lt_sq = Small_Button,
+        smlt_sq = Medium_Button,
+        w_lt = Large_Button,
+        dot = Center_Button,
+        ltup_rt = TopLeft_Button,
+        rtup_lt = TopRight_Button,
+        ltdown_rt = BottomLeft_Button,
+        rtdown_lt = BottomRight_Button,
+        slider = Slider,
+        nav = Navigation,
+        rocker = Rocker,
+        rocker_small = SmallRocker,
+        red = Color_Red,
+        green = Color_Green,
+        yellow = Color_Yellow,
+        blue = Color_Blue,
+        a = Color_A,
+        b = Color_B,
+        c = Color_C,
+        d = Color_D,
+        GestureButton = Navigation,
+        ProgramSelectorButton = Slider,
+        VolSelectorRocker = Rocker,
+        ProgramSelectorRocker = SmallRocker
     }
 
     /// <summary>
@@ -92,7 +157,19 @@ namespace FENTETRO.Nevo.Config
         Delete = 16,
         None = 32,
         All = 64,
-        DefaultLabel = 128
+        DefaultLabel = 128,
+
+        // Other spellings, as the key editor writes them. Each flag forbids what it names, so
+        // NoReplace is Function and NoEdit is All; DefaultLabel keeps the template's label from
+        // being replaced by a function name.
+        NoIcon = Icon,
+        IconDisabled = Icon,
+        NoLabel = Label,
+        LabelDisabled = Label,
+        NoReplace = Function,
+        NoRemove = Delete,
+        NoEdit = All,
+        LabelChangeRestriction = DefaultLabel
     }
 
     public enum IPDeviceType
@@ -139,7 +216,22 @@ namespace FENTETRO.Nevo.Config
         NavRight = 7,
         NavLeft = 8,
         NavDown = 9,
-        NavSelect = 10
+        NavSelect = 10,
+        // All function keys of a codeset; MasterControl.ValidKeys has no list for it yet.
+        FUNCTION = 11,
+
+        // Other spellings, as the power and input panels write them.
+        POWER_TOGGLE = Power,
+        PowerToggle = Power,
+        POWER_ON = PowerOn,
+        POWER_OFF = PowerOff,
+        Discrete = DiscreteInput,
+        INPUT = Input,
+        UP = NavUp,
+        RIGHT = NavRight,
+        LEFT = NavLeft,
+        DOWN = NavDown,
+        ENTER = NavSelect
     }
 
     [Obfuscation(Exclude = true)]
@@ -186,7 +278,10 @@ namespace FENTETRO.Nevo.Config
         /// <summary>
         /// Unpicked has no use in this code; Layout builds unpicked pages from Slim3x5.
         /// </summary>
-        Unpicked = 20
+        Unpicked = 20,
+
+        // Another spelling: no page template.
+        Unknown = None
     }
 
     [Obfuscation(Exclude = true)]
@@ -195,14 +290,38 @@ namespace FENTETRO.Nevo.Config
         [Description("settings_USRegion")]
         US = 0,
         [Description("settings_RestOfWorldRegion")]
-        ROW = 1
+        ROW = 1,
+        [Description("settings_CanadaRegion")]
+        CA = 2,
+
+        // Other spellings, with their original's description (the region settings page lists
+        // every member by its description). EU is the rest of the world.
+        [Description("settings_USRegion")]
+        USA = US,
+        [Description("settings_USRegion")]
+        ChannelGuideUs = US,
+        [Description("settings_RestOfWorldRegion")]
+        EU = ROW,
+        [Description("settings_CanadaRegion")]
+        ChannelGuideCa = CA
     }
 
     public enum ShowMode
     {
         Default = 0,
         ShowOnlyLabel = 1,
-        ShowOnlyIcon = 2
+        ShowOnlyIcon = 2,
+        IconLabel = 3,
+
+        // Other spellings, as the key editor, the button views and the device setup write them.
+        Unknown = Default,
+        LabelOnly = ShowOnlyLabel,
+        TextOnly = ShowOnlyLabel,
+        LABEL = ShowOnlyLabel,
+        IconOnly = ShowOnlyIcon,
+        ICON = ShowOnlyIcon,
+        IconText = IconLabel,
+        All = IconLabel
     }
 
     [Obfuscation(Exclude = true)]
@@ -224,7 +343,29 @@ namespace FENTETRO.Nevo.Config
         Drapes = 13,
         HVAC = 14,
         GenericHomeControl = 15,
-        HomeActivities = 16
+        HomeActivities = 16,
+        // "V" codesets other than TiVo; loads Templates/Device/DVR_<region>.xml.
+        DVR = 17,
+
+        // Another spelling (Device.InitTemplate); the file name is upper-cased either way.
+        TiVO = TIVO
+    }
+
+    /// <summary>
+    /// Enum.ToString may print any of the names that share a value (Regions.US can print as
+    /// "USA"), so names that pick a file are taken from the first declared member.
+    /// </summary>
+    internal static class EnumNames
+    {
+        internal static string First(Enum value)
+        {
+            foreach (FieldInfo field in value.GetType().GetFields(BindingFlags.Public | BindingFlags.Static))
+            {
+                if (value.Equals(field.GetValue(null)))
+                    return field.Name;
+            }
+            return value.ToString();
+        }
     }
 
     /// <summary>

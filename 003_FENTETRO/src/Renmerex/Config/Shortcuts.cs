@@ -13,7 +13,11 @@ namespace FENTETRO.Nevo.Config
         None,
         Shows,
         Guide,
-        Device
+        Device,
+
+        // Other spellings of a device target, as the shortcut wizard writes them.
+        OfDevice = Device,
+        Hardkey = Device
     }
 
     [XmlRoot("EndState")]

@@ -172,7 +172,7 @@ namespace FENTETRO.Nevo.Config
 			StringBuilder stringBuilder = new StringBuilder();
 			stringBuilder.Append(type.ToString().ToUpperInvariant());
 			stringBuilder.Append("_");
-			stringBuilder.Append(region.ToString().ToUpperInvariant());
+			stringBuilder.Append(EnumNames.First(region).ToUpperInvariant());
 			stringBuilder.Append(".xml");
 			return OpenStream(Path.Combine(Path.Combine("Templates", "Device"), stringBuilder.ToString()));
 		}

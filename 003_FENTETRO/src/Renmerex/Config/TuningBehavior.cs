@@ -59,7 +59,14 @@ namespace FENTETRO.Nevo.Config
             None,
             TwoDigits,
             ThreeDigits,
-            FourDigits
+            FourDigits,
+
+            // Other spellings, as the tuning wizard and ChannelFavoriteHelper write them.
+            Double = TwoDigits,
+            Triple = ThreeDigits,
+            FormatMajor = TwoDigits,
+            FormatMinor = ThreeDigits,
+            FormatMinorAmerica = FourDigits
         }
         private ChannelDigitFormat _digitFormat;
 

@@ -6,6 +6,17 @@ namespace FENTETRO.NevoCommon.Setup.SmartSearch
     public enum CodeSearchStatus : int
     {
         Idle = 0,
-        Searching, Candidate, Failed, FailedMaxTests, BestMatch, BestMatchMaxTests, PerfectMatch
+        Searching, Candidate, Failed, FailedMaxTests, BestMatch, BestMatchMaxTests, PerfectMatch,
+        // Never returned by SetupMap.
+        DecreaseAccuracy,
+
+        // Other spellings, as the smart code test writes them.
+        ContinueSearch = Searching,
+        IncreaseAccuracy = Candidate,
+        NoMatch = Failed,
+        Err = FailedMaxTests,
+        ModerateMatch = BestMatch,
+        BorderLineMatch = BestMatchMaxTests,
+        ExactMatch = PerfectMatch
     };
 }

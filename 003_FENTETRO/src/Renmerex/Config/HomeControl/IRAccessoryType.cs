@@ -10,6 +10,20 @@ namespace FENTETRO.Nevo.Config.HomeControl
         None = 0,
         WiFiIRbridge,
         BLEPortal,
-        Demo
+        Demo,
+        IR_Blaster,
+        Slingbox,
+        iTach,
+        IAS,
+
+        // Other spellings, as the accessory wizard writes them. AIO goes on to pairing, which
+        // only the Portal has.
+        Unknown = None,
+        IrBridge = WiFiIRbridge,
+        Bridge = WiFiIRbridge,
+        Portal = BLEPortal,
+        AIO = BLEPortal,
+        DemoMode = Demo,
+        Blaster = IR_Blaster
     }
 }

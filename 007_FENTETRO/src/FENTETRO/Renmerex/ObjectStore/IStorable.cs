@@ -59,8 +59,10 @@ namespace FENTETRO.Nevo.ObjectStore
   }
 
   /// <summary>
-  /// Helper enum denoting the imported type for an IStore.
+  /// Helper enum denoting the imported type for an IStore. FULL is the configuration's XML save;
+  /// Lightweight leaves out pages and buttons.
   /// </summary>
-  public enum SaveType { None, XML, Template }
+  public enum SaveType { None, XML, Template, Lightweight,
+    NONE = None, normal = None, FULL = XML, deviceTemplate = Template }
 
 }

@@ -21,5 +21,31 @@ namespace FENTETRO.Nevo.ObjectStore
 		PreDelete,
 		PostDelete,
 		PostUpdate,
+		/// <summary>
+		/// Not sent by the store: Remove is sent by the app to a parent whose collection lost an
+		/// item (From is the item); the rest name store states that Blaster lists.
+		/// </summary>
+		Remove,
+		CLOSING,
+		CLOSED,
+		REFRESH,
+		LOADED,
+		OPENED,
+
+		// Other spellings, as the config entities write them. A blaster only learns that a
+		// device or room was deleted from the disassociation, so DELETED is PostDissassociate.
+		Associate = PreAssociate,
+		Associated = PostAssociate,
+		Disassociate = PreDissassociate,
+		Dissasociating = PreDissassociate,
+		Disassociated = PostDissassociate,
+		Dissasociated = PostDissassociate,
+		DissasociatedComplete = PostDissassociate,
+		DELETED = PostDissassociate,
+		ADDED = PostAdd,
+		ENTITY_ADDED = PostAdd,
+		MODIFIED = PostUpdate,
+		Update = PostUpdate,
+		COLLECTION_ITEM_DELETE = Remove,
 	}//end NotifyEvent
 }
