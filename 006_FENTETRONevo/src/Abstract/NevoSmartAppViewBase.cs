@@ -31,7 +31,6 @@ using FENTETRO.Nevo.Utils;
 using FENTETRO.Nevo.Views;
 using FENTETRO.Nevo.Views.Landscape;
 using FENTETRO.Nevo.Views.Interfaces;
-using FENTETRO.Nevo.Browser;
 using com.fentetro.nevo.render;
 using ThreadState = System.Diagnostics.ThreadState;
 
@@ -1651,7 +1650,7 @@ namespace FENTETRO.Nevo.Abstract
 
             AddRoomList();
 
-            if (roomDialog.WizardMode == WizardMode.RoomAdd)
+            if (roomDialog.WizardMode == RoomEditDialog.Mode.Add)
             {
                 AppSettings.Instance.SetDefaultDevice(roomDialog.Room.RegistrationNumber, roomDialog.Room.DefaultDevice);
                 if (_irBridgesFoundDialog != null)

@@ -8,6 +8,7 @@ using FENTETRO.Nevo.Controls.Menu;
 using FENTETRO.Nevo.Views.Landscape;
 using FENTETRO.Services.Data;
 using FENTETRO.Services.Managers;
+using EditableActions = FENTETRO.Nevo.Config.EditRestriction;
 
 namespace FENTETRO.Nevo.Controllers
 {

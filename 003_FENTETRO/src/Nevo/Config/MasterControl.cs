@@ -5,7 +5,7 @@ using FENTETRO.Nevo.ObjectStore;
 
 namespace FENTETRO.Nevo.Config
 {
-    public class MasterControl
+    public class MasterControl : Interfaces.IMasterControl
     {
         private static MasterControl instance = null;
         private Configuration config;

@@ -8,6 +8,9 @@ namespace FENTETRO.Nevo.Controls.Shortcuts
         AddOnlyMode = 0,
         Edit = 1,
         Recording = 2,
-        EditRecorded = 3
+        EditRecorded = 3,
+
+        // The wizard's spelling of the add mode.
+        Add = AddOnlyMode
     }
 }
