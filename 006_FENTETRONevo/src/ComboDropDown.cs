@@ -87,7 +87,7 @@ namespace FENTETRO.Nevo
 
         protected virtual void Init(NevoTheme theme)
         {
-            _button = theme.CreateComboboxButton(Width, 12);
+            _button = theme.CreateComboboxButton(Width, 12, Alignment.Left);
             _button.Margin = 10;
             _button.Padding = 5;
             _button.HorizontalAlignment = Alignment.Left;

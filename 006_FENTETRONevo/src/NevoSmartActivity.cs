@@ -13,7 +13,7 @@ using FENTETRO.Nevo.Helpers;
 using FENTETRO.Nevo.Services;
 using FENTETRO.Nevo.Utils;
 using FENTETRO.NevoCommon;
-using FENTETRO.Services;
+using FENTETRO.Services.Managers;
 
 using Debug = FENTETRO.NevoCommon.Diagnostic.Debug;
 

@@ -63,12 +63,12 @@ namespace FENTETRO.Nevo.Controls
 			_originalImageSize.Width = _image.Width;
 			_originalImageSize.Height = _image.Height;
 
-			Add (x:(this.Width - _image.Width) / 2, y:0, drawable:_image);
-			Add (x:(this.Width - _image.Width) / 2, y:0, drawable:_imageSelected);
+			Add (x:(this.Width - _image.Width) / 2, y:0, d:_image);
+			Add (x:(this.Width - _image.Width) / 2, y:0, d:_imageSelected);
 
 			Add (x:(this.Width - _label.Width) / 2, 
 			     y:_image.Height, 
-			     drawable:_label);
+			     d:_label);
 
 			UpdateState();
 		}
@@ -101,12 +101,12 @@ namespace FENTETRO.Nevo.Controls
 			_originalImageSize.Width = _image.Width;
 			_originalImageSize.Height = _image.Height;
 
-			Add (x:(this.Width - _image.Width) / 2, y:0, drawable:_image);
-			Add (x:(this.Width - _image.Width) / 2, y:0, drawable:_imageSelected);
+			Add (x:(this.Width - _image.Width) / 2, y:0, d:_image);
+			Add (x:(this.Width - _image.Width) / 2, y:0, d:_imageSelected);
 
 			Add (x:(this.Width - _label.Width) / 2, 
 			     y:_image.Height, 
-			     drawable:_label);
+			     d:_label);
 
 			this.Visible = true;
 			Enabled = true;

@@ -43,7 +43,7 @@ namespace FENTETRO.Nevo.Controls.ActionList
         protected override void InitSeparator()
         {
             var s = new Image(_data.Theme[NevoTheme.Setup.line_seperator]);
-            s.Repeat = RepeatDirection.Horizontal;
+            s.Repeat = RepeatDirection.X;
             // The separator image is tiled across the full item width and placed flush with the
             // bottom edge.
             s.RepeatLength = Width;

@@ -447,7 +447,7 @@ namespace FENTETRO.Nevo.Controls.BridgeLocation
 
         private void roomAssociationList_OnRemoveBridgeClicked(RoomAssociationList sender)
         {
-            ((sender.Tag as IrBridgeModel).Status = IrBridgeStatus.Removed);
+            (sender.Tag as IrBridgeModel).Status = IrBridgeStatus.Removed;
         }
 
         private void roomAssociationList_OnSetupLaterClicked(RoomAssociationList sender)

@@ -93,7 +93,7 @@ namespace FENTETRO.Nevo.Controls.Help
 
         private void AddTitle(ThemeManager themes)
         {
-            Text tbTitle = new Text(themes.AppTheme.GetFontFor(this), NevoResourceManager.GetString(nameof(Resource.MenuHelp)));
+            Text tbTitle = new Text(themes.AppTheme.GetFontFor(this), NevoResourceManager.GetString(nameof(Resource.String.MenuHelp)));
             AddControl(tbTitle, Alignment.CenterX, Alignment.End, 0, 20, 0);
         }
 

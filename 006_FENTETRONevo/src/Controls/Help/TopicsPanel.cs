@@ -81,7 +81,7 @@ namespace FENTETRO.Nevo.Controls.Help
             _lpTopics.SelectedIndex = -1;
             if (needDraw)
             {
-                _lpTopics.Draw();
+                _lpTopics.Draw(0);
             }
         }
 

@@ -131,7 +131,7 @@ namespace FENTETRO.Nevo.Controls.ImportUCEActivities
         {
             int funcId;
             BlasterVariant blaster = BlasterVariant.BlasterUCE;
-            List<Device> devices = room.Devices;
+            Device[] devices = room.Devices;
             foreach (Device device in devices)
             {
                 var pages = device.Pages;

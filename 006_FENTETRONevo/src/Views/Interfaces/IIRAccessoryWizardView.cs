@@ -16,7 +16,10 @@ namespace FENTETRO.Nevo.Views.Interfaces
         Scanning,
         Connected,
         Information,
-        DidNotConnect
+        DidNotConnect,
+
+        // The controller's spelling of the failed connection step.
+        Failed = DidNotConnect
     }
 
     /// <summary>

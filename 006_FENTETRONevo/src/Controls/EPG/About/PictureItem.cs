@@ -68,7 +68,7 @@ namespace FENTETRO.Nevo.Controls.EPG.About
 				_icon.Width = sz.Width;
 				_icon.Height = sz.Height;
 
-				Insert(CenterX - _icon.CenterX, (PictureHeight - _icon.Height) / 2, _icon);
+				Insert(CenterX - _icon.CenterX, (PictureHeight - _icon.Height) / 2, _icon, 0);
 			}
 			// Requires _theme, so only the labelled constructor may pass a label.
 			if (string.IsNullOrEmpty(_label) == false)
