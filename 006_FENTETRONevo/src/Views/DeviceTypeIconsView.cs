@@ -64,7 +64,7 @@ namespace FENTETRO.Nevo.Views
         /// </summary>
         private void UpdateDeviceList()
         {
-            foreach (var d in _deviceList)
+            foreach (Drawable d in _deviceList)
             {
                 if (d == _selectedItem)
                 {

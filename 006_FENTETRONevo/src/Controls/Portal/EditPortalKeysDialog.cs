@@ -353,7 +353,7 @@ namespace FENTETRO.Nevo.Controls.Portal
             {
                 case NevoPortalKeyGroup.Power:
                     itemText = NevoResourceManager.GetString("EditPortalKeys_PowerKey");
-                    lock_index = (int)DeviceCode.OtherDevice;
+                    lock_index = (int)DeviceCode.Power;
                     break;
                 case NevoPortalKeyGroup.Channel:
                     itemText = NevoResourceManager.GetString("EditPortalKeys_ChannelKeys");

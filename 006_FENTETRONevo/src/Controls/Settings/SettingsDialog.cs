@@ -135,7 +135,7 @@ namespace FENTETRO.Nevo.Controls.Settings
 										true);
 			// The appearance row is disabled whenever the device orientation is known. It stays
 			// enabled only when the orientation is Unknown.
-			if (DeviceOrientationHelper.GetDeviceOrientation() != DeviceOrientationHelper.DeviceOrientation.Unknown)
+			if (DeviceOrientationHelper.GetDeviceOrientation() != Android.Content.PM.ScreenOrientation.Unspecified)
 			{
 				panel2.Enabled = false;
 			}
@@ -227,7 +227,7 @@ namespace FENTETRO.Nevo.Controls.Settings
 		{
 			if (i >= 0 && i < _options.Count)
 			{
-				var placeHolder = _options[i][0] as Toggle;
+				var placeHolder = (_options[i] as Panel)[0] as Toggle;
 				if (placeHolder != null)
 				{
 					placeHolder.IsPressed = enable;

@@ -38,7 +38,7 @@ namespace FENTETRO.Nevo.Controls.Shortcuts {
             _pnlRec.Add(_pnlRec.CenterX - _lblRemove.CenterX, txtIntro.Height + 20, _lblRemove);
 
             _btnRemove = theme.CreateWizardButton(NevoResourceManager.GetString("Bt_Remove" ),
-                new com.fentetro.nevo.render.Image(theme[NevoTheme.Icons.editicondelete]));
+                new com.fentetro.nevo.render.Image(theme[NevoTheme.Icons.editicondelete]), null, null);
 
             _btnRemove.Clicked += onRemove;
             // The X given here is replaced on the next line; the final positions are set again
@@ -47,7 +47,7 @@ namespace FENTETRO.Nevo.Controls.Shortcuts {
             _btnRemove.X = _pnlRec.CenterX - _btnRemove.Width - ButtonGaps;
 
             _btnAdd = theme.CreateWizardGreenButton(NevoResourceManager.GetString("RecShortcut"),
-                new com.fentetro.nevo.render.Image(theme[NevoTheme.Setup.record_now_button]));
+                new com.fentetro.nevo.render.Image(theme[NevoTheme.Setup.record_now_button]), null, null);
 
             _btnAdd.Clicked += onStart;
             // Add shares the remove button's Y so both buttons sit on one row.
@@ -73,7 +73,7 @@ namespace FENTETRO.Nevo.Controls.Shortcuts {
                 };
             _pnlStop.Add(_pnlStop.CenterX - lblRec.CenterX, txtRec.Height + 20, lblRec);
             var btnStop = theme.CreateWizardGreenButton(NevoResourceManager.GetString("StopRecShortcut" ),
-                new com.fentetro.nevo.render.Image(theme[NevoTheme.Setup.stop_recording_button]));
+                new com.fentetro.nevo.render.Image(theme[NevoTheme.Setup.stop_recording_button]), null, null);
 
             btnStop.Clicked += onStop;
             // Reuses the remove button's Y so the stop button lines up with the record row.

@@ -7,13 +7,13 @@ namespace FENTETRO.Nevo.Views.Landscape
     {
         /// <summary>
         /// Landscape volume drawer that uses the "_w" background and the mute up/down images from
-        /// the theme. The base parameter is spelled "theame".
+        /// the theme.
         /// </summary>
         public VolumeDrawerLandscapeView(NevoTheme theme)
-            : base(theame:theme,
-            backgroundDrawable: theme[NevoTheme.ImageResource.vol_bg_w] ,
-            muteImage: new Button(new Image(theme[NevoTheme.ImageResource.vol_mute_w]),
-            new Image(theme[NevoTheme.ImageResource.vol_mute_down_w])))
+            : base(theme:theme,
+            bg: theme[NevoTheme.ImageResource.vol_bg_w] ,
+            mute: new Button(new Image(theme[NevoTheme.ImageResource.vol_mute_w]),
+            new Image(theme[NevoTheme.ImageResource.vol_mute_down_w]), null, null))
         {
             
         }
