@@ -193,7 +193,7 @@ namespace FENTETRO.Nevo.Controls
         {
 
             this._errorDialog.Message = _validationError;
-            this.ShowPopup(this._errorDialog, null);
+            this.ShowPopup(this._errorDialog);
         }
 
         void _background_StateChanged(Button sender)
@@ -215,7 +215,7 @@ namespace FENTETRO.Nevo.Controls
             
             uToggle.Width = Width;
             dToggle.Width = Width;
-            _background = new Toggle(uToggle, dToggle, null, null);
+            _background = new Toggle(uToggle, dToggle);
             _background.StateChanged += new ButtonDelegate(_background_StateChanged);
             _background.IsPressed = false;
             Add(0, 0, _background);

@@ -939,7 +939,7 @@ namespace FENTETRO.Nevo.Controls
                 _icon = icon;
                 // The toggle is added first so icon, divider and arrow draw on top of its pressed
                 // background.
-                _toggle = new Toggle(null, new Image(theme[NevoTheme.Setup.tabbardown]), null, null);
+                _toggle = new Toggle(null, new Image(theme[NevoTheme.Setup.tabbardown]), null);
 
                 Add(0, 0, _toggle);
                 if (_icon != null)
@@ -959,7 +959,7 @@ namespace FENTETRO.Nevo.Controls
                 : base(width, height)
             {
                 _icon = icon;
-                _toggle = new Toggle(null, new Image(theme[NevoTheme.Setup.tabbardown]), null, null);
+                _toggle = new Toggle(null, new Image(theme[NevoTheme.Setup.tabbardown]), null);
 
                 Add(0, 0, _toggle);
                 // The icon size is stored before the icon is sized; HighlightedIcon later uses

@@ -178,7 +178,7 @@ namespace FENTETRO.Nevo.Controls.EPG
                 Shape panelBG = new Shape(x, height, ShapeType.Square, Color.FromArgb(26, 26, 26));
                 Add(20, 20, panelBG);
 
-                _listDate = new ListPanel(width/2 + ListMargin + 20, height, Orientation.Vertical);
+                _listDate = new ListPanel(width/2 + ListMargin + 20, height);
                 _listDate.AllowSorting = false;
                 _listDate.DrawDivider = true;
                 _listDate.ClipControls = true;
@@ -194,7 +194,7 @@ namespace FENTETRO.Nevo.Controls.EPG
                     new Shape(width - x, height, ShapeType.Square, Color.Black);
                 Add(panelBG.Right, 20, rightBG);
                 
-                _listTime = new ListPanel(rightBG.Width - ListMargin - 20, height, Orientation.Vertical);
+                _listTime = new ListPanel(rightBG.Width - ListMargin - 20, height);
                 _listTime.AllowSorting = false;
                 _listTime.DrawDivider = true;
                 _listTime.ClipControls = true;
