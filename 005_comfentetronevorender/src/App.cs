@@ -79,7 +79,10 @@ namespace com.fentetro.nevo.render
 			Number, 
 			Email, 
 			URL, 
-			Phone
+			Phone,
+
+			// Other spellings the callers use for the same types.
+			Normal = Text, TEXT = Text, NUMBERS = Number, Numeric = Number, PHONE = Phone
 		}
 		#endregion
 

@@ -63,7 +63,7 @@ namespace com.fentetro.nevo.render
 			}
 		}
 
-		public int MarginBottom
+		public override int MarginBottom
 		{
 			get
 			{
@@ -75,7 +75,7 @@ namespace com.fentetro.nevo.render
 			}
 		}
 
-		public int MarginLeft
+		public override int MarginLeft
 		{
 			get
 			{
@@ -83,7 +83,7 @@ namespace com.fentetro.nevo.render
 			}
 		}
 
-		public int MarginRight
+		public override int MarginRight
 		{
 			get
 			{
@@ -91,7 +91,7 @@ namespace com.fentetro.nevo.render
 			}
 		}
 
-		public int MarginTop
+		public override int MarginTop
 		{
 			get
 			{

@@ -21,6 +21,10 @@ namespace com.fentetro.nevo.render
 		protected object _tag = null;
 		protected bool _visible = true;
 		protected int _xOffset = 0;
+		/// <summary>
+		/// Shown when Enabled is false: white at low alpha, so the drawable looks faded.
+		/// </summary>
+		public Color DisabledTint = Color.FromArgb(50, 255, 255, 255);
 		#endregion
 
 		#region Constructors
@@ -63,6 +67,41 @@ namespace com.fentetro.nevo.render
 			get
 			{
 				return Height / 2;
+			}
+		}
+
+		/// <summary>
+		/// Margins inside the drawable's bounds; a plain drawable has none.
+		/// </summary>
+		public virtual int MarginBottom
+		{
+			get
+			{
+				return 0;
+			}
+		}
+
+		public virtual int MarginLeft
+		{
+			get
+			{
+				return 0;
+			}
+		}
+
+		public virtual int MarginRight
+		{
+			get
+			{
+				return 0;
+			}
+		}
+
+		public virtual int MarginTop
+		{
+			get
+			{
+				return 0;
 			}
 		}
 

@@ -8,10 +8,6 @@ namespace com.fentetro.nevo.render {
 	/// </summary>
 	public class Image : Drawable {
 		protected Texture _texture;
-		/// <summary>
-		/// Shown when Enabled is false: white at low alpha, so the image looks faded.
-		/// </summary>
-		public Color DisabledTint = Color.FromArgb(50,255,255,255);
 		public Color Tint = Color.White;
 
 		public Image(Texture t) {

@@ -1,7 +1,6 @@
 using OpenTK;
 using OpenTK.Graphics;
 using OpenTK.Graphics.ES20;
-using OpenTK.Input;
 
 namespace com.fentetro.nevo.render
 {

@@ -23,7 +23,31 @@ namespace com.fentetro.nevo.render
         /// <summary>
         /// User cancels
         /// </summary>
-        Cancel
+        Cancel,
+
+        /// <summary>
+        /// Closed by a button that neither accepts nor cancels
+        /// </summary>
+        Pressed,
+
+        /// <summary>
+        /// Closed by the default action of the popup
+        /// </summary>
+        Default,
+
+        /// <summary>
+        /// Closed because its content no longer applies
+        /// </summary>
+        Invalid,
+
+        /// <summary>
+        /// Closed by the secondary (close) button
+        /// </summary>
+        Secondary,
+
+        // Other spellings the callers use for the same answers.
+        Ok = Yes, OK = Yes, YES = Yes, Accepted = Yes, Close = Yes,
+        Cancelled = Cancel, CANCEL = Cancel, Back = Cancel
     };
 
     /// <summary>
@@ -70,11 +94,6 @@ namespace com.fentetro.nevo.render
         /// Determines if the line spacing should be multiplied by a specified amount
         /// </summary>
         public float CharacterHeightRatio = 1.0f;
-
-        /// <summary>
-        /// Tint of the text when it is disabled
-        /// </summary>
-        public Color DisabledTint = Color.FromArgb(50, 255, 255, 255);
 
         /// <summary>
         /// Tint of the text

@@ -87,7 +87,21 @@ namespace com.fentetro.nevo.render
         /// <summary>
         /// Any other position the developer decides to place the control
         /// </summary>
-        Custom
+        Custom,
+
+        /// <summary>
+        /// Takes the whole dimension
+        /// </summary>
+        Fill,
+
+        // Other spellings the callers use for the same places.
+        Left = Near, LEFT = Near, Top = Near, TOP = Near, Beginning = Near, Start = Near, Lo = Near, Low = Near,
+        Side1 = Near, TOP_LEFT = Near, LeftCenter = Near,
+        CENTER = Center, CenterX = Center, CenterY = Center, Middle = Center, MiddleCenter = Center,
+        CenterVertical = Center, innerCenter = Center, Horizontal = Center,
+        Right = Far, RIGHT = Far, Bottom = Far, BOTTOM = Far, End = Far, Hi = Far, FarRight = Far, TOP_RIGHT = Far,
+        None = Custom, NONE = Custom,
+        Stretch = Fill
     };
     
     /// <summary>
@@ -103,7 +117,11 @@ namespace com.fentetro.nevo.render
         /// <summary>
         /// Slide this way
         /// </summary>
-        Vertical
+        Vertical,
+
+        // Other spellings the callers use for the same two ways.
+        Landscape = Horizontal, HORIZONTAL = Horizontal, horizontal = Horizontal, Right = Horizontal,
+        Portrait = Vertical, VERTICAL = Vertical, UpDown = Vertical, List = Vertical
     };
 
     /// <summary>
@@ -122,7 +140,23 @@ namespace com.fentetro.nevo.render
         /// <summary>
         /// The confirm action on the pad.
         /// </summary>
-        Select
+        Select,
+
+        /// <summary>
+        /// Both sides (a context menu placed left and right).
+        /// </summary>
+        LeftAndRight,
+
+        /// <summary>
+        /// Above and below (a context menu placed vertically).
+        /// </summary>
+        Vertical,
+
+        // Other spellings the callers use for the same directions.
+        NONE = None, Stop = None,
+        UP = Up, Top = Up, North = Up, Inc = Up,
+        DOWN = Down, Bottom = Down, South = Down, Dec = Down,
+        Ok = Select, Enter = Select
     };
 
     /// <summary>
@@ -148,7 +182,9 @@ namespace com.fentetro.nevo.render
         /// <summary>
         /// No repeat.
         /// </summary>
-        None
+        None,
+
+        Horizontal = X
     };
 
     /// <summary>
@@ -159,6 +195,31 @@ namespace com.fentetro.nevo.render
         /// <summary>
         /// Shape is a rectangle
         /// </summary>
-        RECTANGLE = 1
+        RECTANGLE = 1,
+
+        /// <summary>
+        /// Rectangle with rounded corners
+        /// </summary>
+        RoundedRectangle,
+
+        /// <summary>
+        /// Rectangle shaded from top to bottom
+        /// </summary>
+        VerticalGradient,
+
+        /// <summary>
+        /// Slanted rectangle
+        /// </summary>
+        Rhombus,
+
+        /// <summary>
+        /// Rounded shape with shaded sides
+        /// </summary>
+        Round_Grad_Sides,
+
+        // Other spellings the callers use for the same shapes.
+        Rectangle = RECTANGLE, Rect = RECTANGLE, Box = RECTANGLE, Square = RECTANGLE, Solid = RECTANGLE,
+        Fill = RECTANGLE, fill = RECTANGLE, FillRectangle = RECTANGLE, RectangleFilled = RECTANGLE,
+        Round = RoundedRectangle
     };
 }
