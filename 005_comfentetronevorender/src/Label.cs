@@ -44,7 +44,7 @@ namespace com.fentetro.nevo.render
         /// <summary>
         /// Wraps instead of truncating, so text can span lines within the given width.
         /// </summary>
-        public Label(string text, GLFont font, int width, int height, Alignment alignment)
+        public Label(string text, GLFont font, int width, int height, Alignment alignment = Alignment.Center)
             : base(width, height)
         {
             this.ClipControls = true;

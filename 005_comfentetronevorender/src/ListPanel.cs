@@ -80,7 +80,7 @@ namespace com.fentetro.nevo.render
         public int VisibilityMargin;
         protected Drawable _divider;
 
-        public ListPanel(int width, int height, Orientation o) : base(width, height)
+        public ListPanel(int width, int height, Orientation o = Orientation.Vertical) : base(width, height)
         {
             ClipControls = true;
             _listOrientation = o;

@@ -598,7 +598,7 @@ namespace com.fentetro.nevo.render
         /// </summary>
         /// <param name="p">The popup</param>
         /// <param name="callback">The function to call when the popup closes</param>
-        public virtual void ShowPopup(Popup p, PopupDelegate callback)
+        public virtual void ShowPopup(Popup p, PopupDelegate callback = null)
         {
             // The popup is centred on this panel before being passed up to the root.
             if (p != null)

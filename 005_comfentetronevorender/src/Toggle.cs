@@ -8,7 +8,7 @@ namespace com.fentetro.nevo.render
     {
         public event ButtonDelegate StateChanged;
 
-        public Toggle(Drawable u, Drawable d, Drawable i, Text l) : base(u, d, i, l) { }
+        public Toggle(Drawable u, Drawable d, Drawable i = null, Text l = null) : base(u, d, i, l) { }
         public Toggle(Drawable u, Drawable d, Drawable i, Text l, Orientation o) : base(u, d, i, l, o) { }
 
         public void FireStateChanged()
