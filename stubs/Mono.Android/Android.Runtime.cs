@@ -55,11 +55,11 @@ namespace Android.Runtime
 			if (instance == null)
 				return null;
 			var direct = instance as TResult;
+			if (direct != null)
+				return direct;
 			var registered = Java.Lang.Object.GetObject(instance.Handle) as TResult;
 			if (registered != null)
 				return registered;
-			if (direct != null)
-				return direct;
 			throw new InvalidCastException(string.Format("Unable to convert instance of type '{0}' to type '{1}'.", instance.GetType().FullName, typeof(TResult).FullName));
 		}
 	}

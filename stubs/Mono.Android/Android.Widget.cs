@@ -108,7 +108,7 @@ namespace Android.Widget
 
 		public void SetText(string s) { Text = s; }
 
-		public void Show() { StandInHost.Print("[toast] " + (Text ?? string.Empty).Trim()); }
+		public void Show() { StandInHost.Print("[toast] " + Text); }
 
 		public void Cancel() { }
 	}

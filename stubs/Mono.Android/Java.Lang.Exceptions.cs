@@ -3,11 +3,11 @@ namespace Java.Lang
 {
 	public class Throwable : System.Exception, Android.Runtime.IJavaObject
 	{
-		readonly Object _peer = new Object();
+		Object _peer;
 		public Throwable() { }
 		public Throwable(string message) : base(message) { }
 		public Throwable(string message, System.Exception inner) : base(message, inner) { }
-		public System.IntPtr Handle { get { return _peer.Handle; } }
+		public System.IntPtr Handle { get { return (_peer ?? (_peer = new Object())).Handle; } }
 	}
 
 	public class Exception : Throwable

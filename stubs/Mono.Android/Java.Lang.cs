@@ -10,30 +10,36 @@ namespace Java.Lang
 	public class Object : IJavaObject, IDisposable
 	{
 		static long _nextHandle = 0x1000;
+		// Only objects whose handle was asked for (JNI style use) are kept here, so other objects
+		// are collected as usual.
 		static readonly Dictionary<IntPtr, Object> _peers = new Dictionary<IntPtr, Object>();
 
 		IntPtr _handle;
 
 		public Object()
 		{
-			_handle = new IntPtr(Interlocked.Increment(ref _nextHandle));
-			lock (_peers) _peers[_handle] = this;
 		}
 
-		/// <summary>Wraps an existing handle (JNI style); an unknown handle gives a bare object.</summary>
+		/// <summary>Wraps an existing handle (JNI style); GetObject finds the peer registered under it.</summary>
 		public Object(IntPtr handle, JniHandleOwnership transfer)
 		{
-			if (handle == IntPtr.Zero)
-				handle = new IntPtr(Interlocked.Increment(ref _nextHandle));
 			_handle = handle;
-			lock (_peers)
-			{
-				if (!_peers.ContainsKey(handle))
-					_peers[handle] = this;
-			}
 		}
 
-		public IntPtr Handle { get { return _handle; } }
+		public IntPtr Handle
+		{
+			get
+			{
+				lock (_peers)
+				{
+					if (_handle == IntPtr.Zero)
+						_handle = new IntPtr(++_nextHandle);
+					if (!_peers.ContainsKey(_handle))
+						_peers[_handle] = this;
+					return _handle;
+				}
+			}
+		}
 
 		public Class Class { get { return Class.FromType(GetType()); } }
 
