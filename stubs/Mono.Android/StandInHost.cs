@@ -10,6 +10,8 @@
 //  - CreateApplication / LaunchActivity / PressBack / PauseTop / ResumeTop / SendBroadcast /
 //    AddAppWidget: what the system does to the app's components; they run on the main looper
 //    when the host runs one (Looper.PrepareMainLooper + Looper.Loop), else at once.
+//  - DispatchTouchEvent / DispatchKeyEvent / TypeText / DescribeScreen, Dialogs (press a button
+//    with GetButton(which).PerformClick()), Notifications, AppWidgets (RemoteViews.PerformClick).
 //  - Out (user-visible lines: dialogs, toasts, notifications, outside intents) and LogOut (Log).
 using System;
 using System.Collections.Generic;
@@ -642,8 +644,82 @@ namespace Android.Runtime
 		}
 		#endregion
 
-		#region Input focus
+		#region Input (the Host's hand on the screen)
 		internal static View FocusedView;
+
+		/// <summary>The view that has the input focus (RequestFocus), or null.</summary>
+		public static View Focus { get { return FocusedView; } }
+
+		/// <summary>A touch on the top activity's window (ignored while a dialog is open, as the dialog is modal).</summary>
+		public static void DispatchTouchEvent(MotionEvent e)
+		{
+			PostToMain(() =>
+			{
+				var top = TopActivity;
+				if (top == null || Dialogs.Count > 0)
+					return;
+				top.Window.DecorView.DispatchTouchEvent(e);
+			});
+		}
+
+		/// <summary>A key: to the focused view first; unhandled keys go to the activity (Back finishes it).</summary>
+		public static void DispatchKeyEvent(KeyEvent e)
+		{
+			PostToMain(() =>
+			{
+				var top = TopActivity;
+				if (Dialogs.Count > 0)
+				{
+					if (e.KeyCode == Keycode.Back && e.Action == KeyEventActions.Up)
+						PressBack();
+					return;
+				}
+				var focus = FocusedView;
+				if (focus != null && focus.DispatchKeyEvent(e))
+					return;
+				if (top != null && e.Action == KeyEventActions.Down)
+					top.OnKeyDown(e.KeyCode, e);
+				else if (top != null && e.Action == KeyEventActions.Up)
+					top.OnKeyUp(e.KeyCode, e);
+			});
+		}
+
+		/// <summary>Typed text: through the soft keyboard's input connection when it is shown, else to the focused view.</summary>
+		public static void TypeText(string text)
+		{
+			var imm = (Android.Views.InputMethods.InputMethodManager)EnsureApplication().GetSystemService(Context.InputMethodService);
+			var conn = imm.CurrentConnection;
+			if (conn != null)
+				conn.CommitText(text, 1);
+			else
+				DispatchKeyEvent(new KeyEvent(SystemClock.UptimeMillis(), text, 0, KeyEventFlags.None));
+		}
+
+		/// <summary>What the Android side shows: the top activity's views, dialogs, notifications and widgets.</summary>
+		public static IList<string> DescribeScreen()
+		{
+			var lines = new List<string>();
+			var top = TopActivity;
+			lines.Add("activity: " + (top == null ? "(none)" : top.GetType().FullName + (IsPortrait ? " portrait " : " landscape ") + ScreenWidth + "x" + ScreenHeight));
+			if (top != null && top.Window.ContentView != null)
+				Describe(top.Window.ContentView, "  ", lines);
+			foreach (var d in Dialogs)
+				lines.Add("dialog: " + d.Describe());
+			foreach (var n in Notifications)
+				lines.Add("notification " + n.Key.TrimStart(':') + ": " + n.Value.Describe());
+			foreach (var w in AppWidgets)
+				lines.Add("widget " + w.Key + ": " + (w.Value == null ? "(empty)" : w.Value.Describe()));
+			return lines;
+		}
+
+		static void Describe(View v, string indent, List<string> lines)
+		{
+			lines.Add(indent + v.Describe());
+			var g = v as ViewGroup;
+			if (g != null)
+				for (int i = 0; i < g.ChildCount; i++)
+					Describe(g.GetChildAt(i), indent + "  ", lines);
+		}
 		#endregion
 	}
 }
