@@ -180,7 +180,7 @@ namespace Android.OS
 		public string ReadString()
 		{
 			int len = ReadInt();
-			if (len < 0)
+			if (len < 0 || (len + 1) * 2 > DataAvail())
 				return null;
 			var bytes = ReadRaw((len + 1) * 2);
 			return Encoding.Unicode.GetString(bytes, 0, len * 2);
@@ -207,14 +207,14 @@ namespace Android.OS
 		public byte[] CreateByteArray()
 		{
 			int len = ReadInt();
-			return len < 0 ? null : ReadRaw(len);
+			return len < 0 || len > DataAvail() ? null : ReadRaw(len);
 		}
 
 		/// <summary>Reads a length and the bytes into val; the length must equal val's.</summary>
 		public void ReadByteArray(byte[] val)
 		{
 			int len = ReadInt();
-			if (val == null || len != val.Length)
+			if (val == null || len != val.Length || len > DataAvail())
 				throw new Java.Lang.RuntimeException("bad array lengths");
 			Buffer.BlockCopy(ReadRaw(len), 0, val, 0, len);
 		}
