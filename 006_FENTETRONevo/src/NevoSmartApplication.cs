@@ -10,7 +10,6 @@ using Android.Appwidget;
 using Android.Runtime;
 using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.Nevo.Actions;
-using FENTETRO.Nevo.Util;
 using FENTETRO.Nevo.Helpers;
 using FENTETRO.NevoSmart.Tools.IpDiscovery;
 using FENTETRO.NevoSmart.Tools.IpDiscovery.Abstract;
@@ -23,7 +22,7 @@ using JavaFile = Java.IO.File;
 using Debug = FENTETRO.NevoCommon.Diagnostic.Debug;
 using FENTETRO.Services;
 using FENTETRO.Nevo.Controls.ImportUCEActivities;
-using FENTETRO.NevoSmart.Tools.IpDiscovery.Delegates;
+using static FENTETRO.NevoSmart.Tools.IpDiscovery.Delegates;
 
 namespace FENTETRO.Nevo
 {

@@ -2,9 +2,9 @@ namespace FENTETRO.Nevo.Abstract
 {
     using System;
     using com.fentetro.nevo.render;
+    using Button = com.fentetro.nevo.render.Button;
     using FENTETRO.Nevo.Config;
     using FENTETRO.Nevo.Controls;
-    using FENTETRO.Nevo.DeviceTypes;
 
     /// <summary>
     /// Base for a single power or input button. It reports press and release only when a function

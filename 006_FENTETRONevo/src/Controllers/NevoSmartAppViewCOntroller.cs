@@ -8,10 +8,8 @@ using FENTETRO.Nevo.Actions;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controls;
 using FENTETRO.Nevo.Controls.KeyEdit;
-using FENTETRO.Nevo.Controls.NevoTheme;
-using FENTETRO.Nevo.Controls.PopUp;
+using static FENTETRO.Nevo.Controls.NevoTheme;
 using FENTETRO.Nevo.Controls.Settings;
-using FENTETRO.Nevo.Flow.Implementation.Setup;
 using FENTETRO.Nevo.Views;
 using FENTETRO.Nevo.Views.Interfaces;
 using FENTETRO.Nevo.Views.Landscape;
@@ -147,7 +145,7 @@ namespace FENTETRO.Nevo.Controllers
             if (sender is IShortcutWizardView)
                 _shortcutWizardVisible = visible;
 
-            if (sender is PowerInputPanel.PowerInputPopup)
+            if (sender is FENTETRO.Nevo.Controls.PowerInputPanel.PowerInputPopup)
                 _powerInputPopupVisible = visible;
 
             //shared dialogs

@@ -21,13 +21,13 @@ namespace FENTETRO.Nevo.Controls
         ///     Filter selected delegate
         /// </summary>
         /// <param name="filter"> filter selected </param>
-        public delegate void ChannelFilterSelected(EPG.ChannelFilter filter);
+        public delegate void ChannelFilterSelected(Nevo.EPG.ChannelFilter filter);
 
         /// <summary>
         ///     Program category selected delegate
         /// </summary>
         /// <param name="category"> category selected </param>
-        public delegate void ProgramCategorySelected(Services.ProgramCategory category);
+        public delegate void ProgramCategorySelected(FENTETRO.Services.ProgramCategory category);
 
         /// <summary>
         ///     delegate - Which tab item is selected
@@ -119,7 +119,7 @@ namespace FENTETRO.Nevo.Controls
         /// <summary>
         ///     Gets current program category selected.
         /// </summary>
-        public Services.ProgramCategory Category
+        public FENTETRO.Services.ProgramCategory Category
         {
             get { return _progGuideMenu.Category; }
         }
@@ -127,7 +127,7 @@ namespace FENTETRO.Nevo.Controls
         /// <summary>
         ///     Filter selected.
         /// </summary>
-        public EPG.ChannelFilter ChannelGuideFilter
+        public Nevo.EPG.ChannelFilter ChannelGuideFilter
         {
             get { return _chanGuideMenu.CurrentFilter; }
             set

@@ -4,16 +4,14 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Java.Util;
-using Nevo.Config;
-using FENTETRO.Diagnostics;
+using FENTETRO.Nevo.Config;
 using FENTETRO.Services.EPG;
 using FENTETRO.Services.EPG.Model;
 using FENTETRO.Services.Rovi;
 
 using com.fentetro.nevo.render;
-using com.fentetro.nevo.render.App;
+using static com.fentetro.nevo.render.App;
 using FENTETRO.Nevo.Abstract.View.Wizard;
-using FENTETRO.Nevo.Channels;
 using FENTETRO.Nevo.Controls;
 using FENTETRO.Nevo.Controls.EPG;
 using FENTETRO.Nevo.EPG;
