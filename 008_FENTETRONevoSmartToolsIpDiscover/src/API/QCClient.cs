@@ -19,7 +19,10 @@ namespace FENTETRO.NevoSmart.Tools.IpDiscovery.API
     /// </summary>
     internal class QCClient
     {
-        private const string ServiceUrl = "https://www.setup-service.example/QuickSetLite.svc";
+        /// <summary>
+        /// Setting: the QuickSetLite service address. The app sets it before discovery; runs point it here.
+        /// </summary>
+        public static string ServiceUrl { get; set; } = "https://www.setup-service.example/QuickSetLite.svc";
         private string _fentetroRc;
         private string _oemId;
         private string _userId;

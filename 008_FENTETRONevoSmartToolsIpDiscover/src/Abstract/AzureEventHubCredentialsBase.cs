@@ -33,7 +33,12 @@ namespace FENTETRO.NevoSmart.Tools.IpDiscovery.Abstract
             _authorizationKeyName = authorizationKeyName;
             _haser = hasher;
         }
-        internal string PostLink { get { return string.Format("https://{0}.servicebus.windows.net/{1}/messages{2}", _servicebusNamespace, _eventHubPath, "?timeout=60&api-version=2014-01"); } }
+        /// <summary>
+        /// Setting: the event hub service address; {0} is the service bus namespace. The app sets it before
+        /// discovery; runs point it here.
+        /// </summary>
+        public static string EventHubBaseUrl { get; set; } = "https://{0}.servicebus.windows.net";
+        internal string PostLink { get { return string.Format("{0}/{1}/messages{2}", string.Format(EventHubBaseUrl, _servicebusNamespace), _eventHubPath, "?timeout=60&api-version=2014-01"); } }
         internal string AuthorizationHeaderValue
         {
             get

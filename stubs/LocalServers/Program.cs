@@ -1,0 +1,33 @@
+// LocalServers: stand-ins of the outside servers NevoSmart reaches. Starts every server below on 127.0.0.1,
+// prints each one's name and address, and serves until stopped (Ctrl+C). Add a server: one file, one line.
+using System;
+using System.Collections.Generic;
+using System.Threading;
+
+namespace LocalServers
+{
+    public static class Program
+    {
+        public static void Main()
+        {
+            var ssdp = new SsdpResponder(SsdpResponder.DefaultDescriptionFile);
+            var servers = new List<ILocalServer>
+            {
+                new QuickSetLiteServer(),
+                new EventHubSink(),
+                ssdp,
+                new MdnsResponder(ssdp.DescriptionFile, ssdp.Port),
+            };
+            foreach (var server in servers)
+            {
+                server.Start();
+                Console.WriteLine("{0}\t{1}", server.Name, server.Address);
+            }
+            var stop = new ManualResetEvent(false);
+            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
+            stop.WaitOne();
+            foreach (var server in servers)
+                server.Dispose();
+        }
+    }
+}
