@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using FENTETRO.NevoSmart.Tools.IpDiscovery;
 using FENTETRO.NevoSmart.Tools.IpDiscovery.Abstract;
@@ -103,7 +104,7 @@ namespace NevoSmart.Tests
         {
             if (await Task.WhenAny(run, Task.Delay(TimeSpan.FromSeconds(120))) != run)
                 throw new TimeoutException("discovery did not finish");
-            return run.Result;
+            return await run;
         }
 
         /// <summary>What DiscoveryFinished reported.</summary>
@@ -168,8 +169,27 @@ namespace NevoSmart.Tests
                 var done = new TaskCompletionSource<Run>();
                 locator.DiscoveryFinished += (sender, found, restCallResult, devices, trackResult) =>
                     done.TrySetResult(new Run { Found = found, RestCallResult = restCallResult, Devices = devices, TrackResult = trackResult });
-                locator.Discover();
+                // Discover is async void: what it throws goes to its context, here the run's result.
+                var previous = SynchronizationContext.Current;
+                SynchronizationContext.SetSynchronizationContext(new Catching(done));
+                try { locator.Discover(); }
+                finally { SynchronizationContext.SetSynchronizationContext(previous); }
                 return done.Task;
+            }
+
+            private class Catching : SynchronizationContext
+            {
+                private readonly TaskCompletionSource<Run> _done;
+                public Catching(TaskCompletionSource<Run> done) { _done = done; }
+                public override void Post(SendOrPostCallback d, object state)
+                {
+                    ThreadPool.QueueUserWorkItem(_ =>
+                    {
+                        SetSynchronizationContext(this);
+                        try { d(state); }
+                        catch (Exception ex) { _done.TrySetException(ex); }
+                    });
+                }
             }
 
             public void Dispose()
