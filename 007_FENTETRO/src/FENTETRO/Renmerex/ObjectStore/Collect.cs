@@ -370,7 +370,8 @@ namespace FENTETRO.Nevo.ObjectStore
     [System.Xml.Serialization.XmlIgnore]
     protected SaveType SaveTypeInProgress { get { return Store == null ? SaveType.None : Store.SaveTypeInProgress; } }
 
-    [System.Xml.Serialization.XmlElement("Associations")]
+    // XmlArray: the XmlSerializer that Mono runs here generates no code for XmlElement on a list of arrays.
+    [System.Xml.Serialization.XmlArray("Associations")]
     public List<int[]> Associations
     {
       get
