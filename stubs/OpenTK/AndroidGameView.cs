@@ -1,15 +1,20 @@
-// Stand-in of OpenTK.Platform.Android.AndroidGameView: the GL view the app's GLView derives from.
-// There is no GPU or surface here. When the view gets its size, the frame buffer is created and
-// OnLoad runs; Run(fps) then starts a frame loop on its own thread that calls OnResize after each
-// size change, and OnUpdateFrame and OnRenderFrame at the rate asked, until Pause, Stop or Dispose.
+// Stand-in of OpenTK.Platform.Android.AndroidGameView: the GL view the app's GLView derives from,
+// a SurfaceView of the Android stand-in. There is no GPU or surface here. When the host lays the
+// view out with a size, the frame buffer is created and OnLoad runs; Run(fps) then starts a frame
+// loop on its own thread that calls OnResize after each size change, and OnUpdateFrame and
+// OnRenderFrame at the rate asked, until Pause, Stop, detaching from the window or Dispose.
 using System;
 using System.Diagnostics;
 using System.Threading;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
 using OpenTK.Graphics;
 
 namespace OpenTK.Platform.Android
 {
-    public class AndroidGameView : IDisposable
+    public class AndroidGameView : SurfaceView
     {
         private readonly object _lock = new object();
         private Thread _loop;
@@ -21,7 +26,15 @@ namespace OpenTK.Platform.Android
         private bool _disposed;
         private double _framesPerSecond = 60;
 
-        public AndroidGameView()
+        public AndroidGameView(Context context) : base(context)
+        {
+        }
+
+        public AndroidGameView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public AndroidGameView(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
         }
 
@@ -142,11 +155,41 @@ namespace OpenTK.Platform.Android
             }
         }
 
+        protected override void OnSizeChanged(int w, int h, int oldw, int oldh)
+        {
+            base.OnSizeChanged(w, h, oldw, oldh);
+            if (w > 0 && h > 0)
+                SurfaceSizeChanged();
+        }
+
+        protected override void OnAttachedToWindow()
+        {
+            base.OnAttachedToWindow();
+            if (Width > 0 && Height > 0 && !_frameBufferCreated)
+                SurfaceSizeChanged();
+        }
+
+        /// <summary>
+        /// The surface goes with the window: the loop ends and the frame buffer is destroyed; the
+        /// next size creates it again and runs OnLoad again.
+        /// </summary>
+        protected override void OnDetachedFromWindow()
+        {
+            base.OnDetachedFromWindow();
+            Stop();
+            if (_frameBufferCreated)
+            {
+                _frameBufferCreated = false;
+                _loaded = false;
+                DestroyFrameBuffer();
+            }
+        }
+
         /// <summary>
         /// Called when the view gets a size: the first time the frame buffer is created and OnLoad
         /// runs, and the frame loop calls OnResize before its next frame.
         /// </summary>
-        protected void SurfaceSizeChanged()
+        private void SurfaceSizeChanged()
         {
             if (_disposed)
                 return;
@@ -211,24 +254,20 @@ namespace OpenTK.Platform.Android
             }
         }
 
-        public void Dispose()
+        protected override void Dispose(bool disposing)
         {
-            Dispose(true);
-            GC.SuppressFinalize(this);
-        }
-
-        protected virtual void Dispose(bool disposing)
-        {
-            if (_disposed)
-                return;
-            _disposed = true;
-            Stop();
-            if (_frameBufferCreated)
+            if (!_disposed)
             {
-                _frameBufferCreated = false;
-                DestroyFrameBuffer();
+                _disposed = true;
+                Stop();
+                if (_frameBufferCreated)
+                {
+                    _frameBufferCreated = false;
+                    DestroyFrameBuffer();
+                }
+                OnDisposed(EventArgs.Empty);
             }
-            OnDisposed(EventArgs.Empty);
+            base.Dispose(disposing);
         }
     }
 }
