@@ -1,8 +1,9 @@
 // Stand-in of OpenTK.Platform.Android.AndroidGameView: the GL view the app's GLView derives from,
 // a SurfaceView of the Android stand-in. There is no GPU or surface here. When the host lays the
-// view out with a size, the frame buffer is created and OnLoad runs; Run(fps) then starts a frame
-// loop on its own thread that calls OnResize after each size change, and OnUpdateFrame and
-// OnRenderFrame at the rate asked, until Pause, Stop, detaching from the window or Dispose.
+// view out with a size, the view's render thread starts: it creates the frame buffer and runs
+// OnLoad, and once Run(fps) has been called it calls OnResize after each size change and
+// OnUpdateFrame and OnRenderFrame at the rate asked, until Pause or Stop. Detaching the view from
+// its window or disposing it ends the thread and destroys the frame buffer.
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -17,12 +18,11 @@ namespace OpenTK.Platform.Android
     public class AndroidGameView : SurfaceView
     {
         private readonly object _lock = new object();
-        private Thread _loop;
-        private volatile bool _running;
-        private volatile bool _paused;
+        private Thread _thread;
+        private bool _surface;          // the view has a size and is not detached or disposed
+        private bool _running;          // Run was called and Stop was not
+        private bool _paused;
         private volatile bool _resizePending;
-        private bool _frameBufferCreated;
-        private bool _loaded;
         private bool _disposed;
         private double _framesPerSecond = 60;
 
@@ -44,11 +44,11 @@ namespace OpenTK.Platform.Android
         public GLContextVersion GLContextVersion { get; set; }
 
         /// <summary>
-        /// Whether the frame loop is running.
+        /// Whether frames are being run (Run was called, and neither Stop nor Pause since).
         /// </summary>
         public bool IsRunning
         {
-            get { return _running; }
+            get { lock (_lock) return _running && !_paused; }
         }
 
         protected virtual void CreateFrameBuffer()
@@ -94,7 +94,7 @@ namespace OpenTK.Platform.Android
         }
 
         /// <summary>
-        /// Starts the frame loop at 60 frames a second.
+        /// Runs frames at 60 a second.
         /// </summary>
         public void Run()
         {
@@ -102,7 +102,8 @@ namespace OpenTK.Platform.Android
         }
 
         /// <summary>
-        /// Starts the frame loop, or changes its rate when it runs already.
+        /// Runs frames at the rate asked, or changes the rate when they run already. Frames start
+        /// once the view has a size.
         /// </summary>
         /// <param name="updatesPerSecond">Frames a second.</param>
         public void Run(double updatesPerSecond)
@@ -110,41 +111,36 @@ namespace OpenTK.Platform.Android
             lock (_lock)
             {
                 _framesPerSecond = updatesPerSecond > 0 ? updatesPerSecond : 60;
-                if (_running)
-                    return;
                 _running = true;
-                _loop = new Thread(Loop) { IsBackground = true, Name = "AndroidGameView" };
-                _loop.Start();
+                Monitor.PulseAll(_lock);
             }
         }
 
         /// <summary>
-        /// Ends the frame loop.
+        /// Stops running frames until the next Run.
         /// </summary>
         public void Stop()
         {
-            Thread loop;
             lock (_lock)
             {
                 _running = false;
-                loop = _loop;
-                _loop = null;
                 Monitor.PulseAll(_lock);
             }
-            if (loop != null && loop != Thread.CurrentThread)
-                loop.Join();
         }
 
         /// <summary>
-        /// Holds the frame loop until Resume.
+        /// Holds the frames until Resume.
         /// </summary>
         public virtual void Pause()
         {
-            _paused = true;
+            lock (_lock)
+            {
+                _paused = true;
+            }
         }
 
         /// <summary>
-        /// Lets a paused frame loop go on.
+        /// Lets paused frames go on.
         /// </summary>
         public virtual void Resume()
         {
@@ -159,67 +155,106 @@ namespace OpenTK.Platform.Android
         {
             base.OnSizeChanged(w, h, oldw, oldh);
             if (w > 0 && h > 0)
-                SurfaceSizeChanged();
+            {
+                _resizePending = true;
+                StartSurface();
+            }
         }
 
         protected override void OnAttachedToWindow()
         {
             base.OnAttachedToWindow();
-            if (Width > 0 && Height > 0 && !_frameBufferCreated)
-                SurfaceSizeChanged();
+            if (Width > 0 && Height > 0)
+            {
+                _resizePending = true;
+                StartSurface();
+            }
         }
 
         /// <summary>
-        /// The surface goes with the window: the loop ends and the frame buffer is destroyed; the
+        /// The surface goes with the window: the thread ends and the frame buffer is destroyed; the
         /// next size creates it again and runs OnLoad again.
         /// </summary>
         protected override void OnDetachedFromWindow()
         {
             base.OnDetachedFromWindow();
-            Stop();
-            if (_frameBufferCreated)
+            EndSurface();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            bool first;
+            lock (_lock)
             {
-                _frameBufferCreated = false;
-                _loaded = false;
-                DestroyFrameBuffer();
+                first = !_disposed;
+                _disposed = true;
+            }
+            if (first)
+            {
+                EndSurface();
+                OnDisposed(EventArgs.Empty);
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// Starts the render thread when there is none.
+        /// </summary>
+        private void StartSurface()
+        {
+            lock (_lock)
+            {
+                if (_disposed || _surface)
+                    return;
+                _surface = true;
+                _thread = new Thread(RenderThread) { IsBackground = true, Name = "AndroidGameView" };
+                _thread.Start();
             }
         }
 
         /// <summary>
-        /// Called when the view gets a size: the first time the frame buffer is created and OnLoad
-        /// runs, and the frame loop calls OnResize before its next frame.
+        /// Ends the render thread, which destroys the frame buffer as it ends.
         /// </summary>
-        private void SurfaceSizeChanged()
+        private void EndSurface()
         {
-            if (_disposed)
-                return;
-            if (!_frameBufferCreated)
+            Thread thread;
+            lock (_lock)
             {
-                _frameBufferCreated = true;
-                CreateFrameBuffer();
+                _surface = false;
+                thread = _thread;
+                _thread = null;
+                Monitor.PulseAll(_lock);
             }
-            _resizePending = true;
-            if (!_loaded)
-            {
-                _loaded = true;
-                OnLoad(EventArgs.Empty);
-            }
+            if (thread != null && thread != Thread.CurrentThread)
+                thread.Join();
         }
 
-        private void Loop()
+        private void RenderThread()
         {
+            try
+            {
+                CreateFrameBuffer();
+                OnLoad(EventArgs.Empty);
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("AndroidGameView: loading failed: " + e);
+            }
+
             var clock = Stopwatch.StartNew();
             double last = clock.Elapsed.TotalSeconds;
             double next = last;
-            while (_running)
+            while (true)
             {
+                double period;
                 lock (_lock)
                 {
-                    while (_running && _paused)
+                    while (_surface && (!_running || _paused))
                         Monitor.Wait(_lock);
+                    if (!_surface)
+                        break;
+                    period = 1.0 / _framesPerSecond;
                 }
-                if (!_running)
-                    break;
 
                 double now = clock.Elapsed.TotalSeconds;
                 try
@@ -239,35 +274,28 @@ namespace OpenTK.Platform.Android
                 }
                 last = now;
 
-                // The next frame is due one period after this one was; a late frame does not
-                // bring on a burst of frames to catch up.
-                next = Math.Max(next + 1.0 / _framesPerSecond, clock.Elapsed.TotalSeconds);
+                // The next frame is due one period after this one; a late frame brings on one
+                // frame at once, not a burst to catch up.
+                next = Math.Max(next + period, clock.Elapsed.TotalSeconds);
                 int wait = (int)((next - clock.Elapsed.TotalSeconds) * 1000);
                 if (wait > 0)
                 {
                     lock (_lock)
                     {
-                        if (_running)
+                        if (_surface)
                             Monitor.Wait(_lock, wait);
                     }
                 }
             }
-        }
 
-        protected override void Dispose(bool disposing)
-        {
-            if (!_disposed)
+            try
             {
-                _disposed = true;
-                Stop();
-                if (_frameBufferCreated)
-                {
-                    _frameBufferCreated = false;
-                    DestroyFrameBuffer();
-                }
-                OnDisposed(EventArgs.Empty);
+                DestroyFrameBuffer();
             }
-            base.Dispose(disposing);
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("AndroidGameView: destroying the frame buffer failed: " + e);
+            }
         }
     }
 }
