@@ -251,6 +251,51 @@ namespace FENTETRO.Nevo {
 			// aapt resource value: 0x7f020039
 			public const int vcrsilver = 2130837561;
 			
+			// aapt resource value: 0x7f02003a
+			public const int splash = 2130837562;
+			
+			// aapt resource value: 0x7f02003b
+			public const int splash_portrait = 2130837563;
+			
+			// aapt resource value: 0x7f02003c
+			public const int logo32 = 2130837564;
+			
+			// aapt resource value: 0x7f02003d
+			public const int tv1black = 2130837565;
+			
+			// aapt resource value: 0x7f02003e
+			public const int tv2black = 2130837566;
+			
+			// aapt resource value: 0x7f02003f
+			public const int audio1black = 2130837567;
+			
+			// aapt resource value: 0x7f020040
+			public const int audio2black = 2130837568;
+			
+			// aapt resource value: 0x7f020041
+			public const int dvd1silver = 2130837569;
+			
+			// aapt resource value: 0x7f020042
+			public const int dvd2black = 2130837570;
+			
+			// aapt resource value: 0x7f020043
+			public const int dvd3black = 2130837571;
+			
+			// aapt resource value: 0x7f020044
+			public const int va1 = 2130837572;
+			
+			// aapt resource value: 0x7f020045
+			public const int vaultrav = 2130837573;
+			
+			// aapt resource value: 0x7f020046
+			public const int vagtv = 2130837574;
+			
+			// aapt resource value: 0x7f020047
+			public const int vacoolpad = 2130837575;
+			
+			// aapt resource value: 0x7f020048
+			public const int vaipad = 2130837576;
+			
 			static Drawable() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -324,6 +369,57 @@ namespace FENTETRO.Nevo {
 			// aapt resource value: 0x7f0c0007
 			public const int statusbtnplay = 2131296263;
 			
+			// aapt resource value: 0x7f090015
+			public const int Image = 2131296277;
+			
+			// aapt resource value: 0x7f090016
+			public const int Layout = 2131296278;
+			
+			// aapt resource value: 0x7f090017
+			public const int Icon = 2131296279;
+			
+			// aapt resource value: 0x7f090018
+			public const int RoomLabel = 2131296280;
+			
+			// aapt resource value: 0x7f090019
+			public const int DeviceLabel = 2131296281;
+			
+			// aapt resource value: 0x7f09001a
+			public const int PlayImageButton = 2131296282;
+			
+			// aapt resource value: 0x7f09001b
+			public const int PauseImageButton = 2131296283;
+			
+			// aapt resource value: 0x7f09001c
+			public const int MuteImageButton = 2131296284;
+			
+			// aapt resource value: 0x7f09001d
+			public const int RemoteWidgetLayout_LinearLayout1_Button1 = 2131296285;
+			
+			// aapt resource value: 0x7f09001e
+			public const int RemoteWidgetLayout_LinearLayout1_Button2 = 2131296286;
+			
+			// aapt resource value: 0x7f09001f
+			public const int RemoteWidgetLayout_LinearLayout1_Button3 = 2131296287;
+			
+			// aapt resource value: 0x7f090020
+			public const int RemoteWidgetLayout_LinearLayout1_Button4 = 2131296288;
+			
+			// aapt resource value: 0x7f090021
+			public const int RemoteWidgetLayout_LinearLayout1_Button5 = 2131296289;
+			
+			// aapt resource value: 0x7f090022
+			public const int RemoteWidgetLayout_LinearLayout1_Button6 = 2131296290;
+			
+			// aapt resource value: 0x7f090023
+			public const int RemoteWidgetLayout_LinearLayout_AUTODETECT = 2131296291;
+			
+			// aapt resource value: 0x7f090024
+			public const int RemoteWidgetLayout_ImageViewAdd = 2131296292;
+			
+			// aapt resource value: 0x7f090025
+			public const int RemoteWidgetLayout_TextViewSelect = 2131296293;
+			
 			static Id() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -364,6 +460,15 @@ namespace FENTETRO.Nevo {
 			
 			// aapt resource value: 0x7f030003
 			public const int widget = 2130903043;
+			
+			// aapt resource value: 0x7f030004
+			public const int SplashScreen = 2130903044;
+			
+			// aapt resource value: 0x7f030005
+			public const int miniremotewidget = 2130903045;
+			
+			// aapt resource value: 0x7f030006
+			public const int ForegroundNotification = 2130903046;
 			
 			static Layout() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
@@ -2241,6 +2346,30 @@ namespace FENTETRO.Nevo {
 			// aapt resource value: 0x7f07006b
 			public const int txt_WidgetStatusbar = 2131034219;
 			
+			// aapt resource value: 0x7f05026e
+			public const int OEM_ID = 2131034734;
+			
+			// aapt resource value: 0x7f05026f
+			public const int APP_Server_URL = 2131034735;
+			
+			// aapt resource value: 0x7f050270
+			public const int Reporting_URL = 2131034736;
+			
+			// aapt resource value: 0x7f050271
+			public const int PRODUCT_Code = 2131034737;
+			
+			// aapt resource value: 0x7f050272
+			public const int Encryption_IV = 2131034738;
+			
+			// aapt resource value: 0x7f050273
+			public const int NevoNotification_Notification = 2131034739;
+			
+			// aapt resource value: 0x7f050274
+			public const int OnlineOEMId_Motorola = 2131034740;
+			
+			// aapt resource value: 0x7f050275
+			public const int EPG_Server_URL = 2131034741;
+			
 			static String() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}
@@ -2284,6 +2413,9 @@ namespace FENTETRO.Nevo {
 			
 			// aapt resource value: 0x7f040000
 			public const int nevo_screen_widget_info = 2130968576;
+			
+			// aapt resource value: 0x7f040001
+			public const int nevo_mini_remote_widget_provider = 2130968577;
 			
 			static Xml() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
