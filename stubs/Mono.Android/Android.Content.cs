@@ -107,6 +107,12 @@ namespace Android.Content
 			return new Java.IO.File(path);
 		}
 
+		/// <summary>The app's folder on external storage ("external/files[/type]" under the data folder), created when missing.</summary>
+		public virtual Java.IO.File GetExternalFilesDir(string type)
+		{
+			return Dir(string.IsNullOrEmpty(type) ? Path.Combine("external", "files") : Path.Combine("external", "files", type));
+		}
+
 		/// <summary>The private folder "app_name" under the data folder, created when missing.</summary>
 		public virtual Java.IO.File GetDir(string name, [GeneratedEnum] FileCreationMode mode)
 		{
