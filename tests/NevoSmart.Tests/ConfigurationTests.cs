@@ -45,7 +45,7 @@ namespace NevoSmart.Tests
             config.DeleteItem(kitchen);
             Assert.DoesNotContain(kitchen, location.Rooms);
             Assert.Equal(new[] { Configuration.ChangeType.Add, Configuration.ChangeType.Remove },
-                changes.Where(c => c != Configuration.ChangeType.Modify));
+                changes.Where(c => c != Configuration.ChangeType.Modify).ToArray());
         }
 
         [Fact]
