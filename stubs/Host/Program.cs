@@ -1,0 +1,171 @@
+// The Host: plays the Android system for the app and no more. It reads the app's manifest, creates the
+// Application class and calls OnCreate, starts the launcher activity, runs the main thread's message
+// loop, and takes typed commands on standard input (or from a file), as a person's hand on the tablet.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+using com.fentetro.nevo.render;
+
+namespace Host
+{
+	static class Program
+	{
+		static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+
+		static int Main(string[] args)
+		{
+			string appDir = FindAppDirectory();
+			StandInHost.AppDirectory = appDir;
+			var size = (Environment.GetEnvironmentVariable("NEVO_SCREEN") ?? "1280x800").Split('x');
+			StandInHost.ScreenLong = Math.Max(int.Parse(size[0]), int.Parse(size[1]));
+			StandInHost.ScreenShort = Math.Min(int.Parse(size[0]), int.Parse(size[1]));
+			StandInHost.DataDirectory = Environment.GetEnvironmentVariable("NEVO_DATA") ?? StandInHost.DataDirectory;
+
+			var manifest = XDocument.Load(Path.Combine(appDir, "Properties", "AndroidManifest.xml"));
+			StandInHost.PackageName = (string)manifest.Root.Attribute("package");
+			var application = manifest.Root.Element("application");
+			var launcher = application.Elements("activity").First(a => a.Descendants("action").Any(x => (string)x.Attribute(AndroidNs + "name") == "android.intent.action.MAIN")
+				&& a.Descendants("category").Any(x => (string)x.Attribute(AndroidNs + "name") == "android.intent.category.LAUNCHER"));
+			Type appType = StandInHost.FindType((string)application.Attribute(AndroidNs + "name"));
+			Type launcherType = StandInHost.FindType((string)launcher.Attribute(AndroidNs + "name"));
+
+			int exitCode = 0;
+			StandInHost.Exiting += code => { exitCode = code; Looper.MainLooper.Quit(); };
+			Looper.PrepareMainLooper();
+			StandInHost.PostToMain(() =>
+			{
+				StandInHost.CreateApplication(appType);
+				StandInHost.LaunchActivity(launcherType);
+			});
+			TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
+			new Thread(() => ReadCommands(input)) { IsBackground = true, Name = "host-input" }.Start();
+			Looper.Loop();
+			return exitCode;
+		}
+
+		static string FindAppDirectory()
+		{
+			string env = Environment.GetEnvironmentVariable("NEVO_APP_DIR");
+			if (env != null)
+				return Path.GetFullPath(env);
+			for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
+				if (File.Exists(Path.Combine(dir.FullName, "006_FENTETRONevo", "Properties", "AndroidManifest.xml")))
+					return Path.Combine(dir.FullName, "006_FENTETRONevo");
+			throw new DirectoryNotFoundException("006_FENTETRONevo/Properties/AndroidManifest.xml not found; set NEVO_APP_DIR");
+		}
+
+		static void ReadCommands(TextReader input)
+		{
+			string line;
+			while ((line = input.ReadLine()) != null)
+			{
+				line = line.Trim();
+				if (line.Length == 0 || line.StartsWith("#"))
+					continue;
+				Console.WriteLine("> " + line);
+				try
+				{
+					if (!Run(line))
+						break;
+				}
+				catch (Exception e)
+				{
+					Console.WriteLine("! " + e.Message);
+				}
+			}
+			StandInHost.RunOnMain(() => Looper.MainLooper.Quit());
+		}
+
+		static bool Run(string line)
+		{
+			var words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			var n = words.Skip(1).Select(w => int.TryParse(w, out int v) ? v : 0).ToArray();
+			switch (words[0])
+			{
+				case "tap": Touch(n[0], n[1], n[0], n[1], 80); break;
+				case "longpress": Touch(n[0], n[1], n[0], n[1], 1500); break;
+				case "drag": Touch(n[0], n[1], n[2], n[3], 600); break;
+				case "text": StandInHost.TypeText(line.Substring(5)); break;
+				case "back":
+					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Back));
+					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Back));
+					break;
+				case "dialog": PressDialogButton(line.Substring(7).Trim()); break;
+				case "broadcast": StandInHost.SendBroadcast(new Intent(words[1])); break;
+				case "screen": Screen(); break;
+				case "wait": Thread.Sleep(n[0]); break;
+				case "quit": return false;
+				default: Console.WriteLine("! unknown command: " + words[0]); break;
+			}
+			Thread.Sleep(100);
+			return true;
+		}
+
+		static void Touch(int x1, int y1, int x2, int y2, int ms)
+		{
+			long down = SystemClock.UptimeMillis();
+			StandInHost.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, x1, y1, 0));
+			const int steps = 5;
+			for (int i = 1; i <= steps; i++)
+			{
+				Thread.Sleep(ms / steps);
+				if (x1 != x2 || y1 != y2)
+					StandInHost.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Move, x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps, 0));
+			}
+			StandInHost.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Up, x2, y2, 0));
+		}
+
+		static void PressDialogButton(string text)
+		{
+			StandInHost.RunOnMain(() =>
+			{
+				var dialog = StandInHost.Dialogs.OfType<AlertDialog>().LastOrDefault();
+				var button = dialog?.Buttons.Values.FirstOrDefault(b => string.Equals(b.Text, text, StringComparison.OrdinalIgnoreCase));
+				if (button == null)
+					Console.WriteLine("! no dialog button \"" + text + "\"");
+				else
+					button.PerformClick();
+			});
+		}
+
+		static void Screen()
+		{
+			var lines = new List<string>();
+			var done = new ManualResetEvent(false);
+			StandInHost.RunOnMain(() =>
+			{
+				lines.AddRange(StandInHost.DescribeScreen());
+				var app = FENTETRO.Nevo.NevoSmart.Instance;
+				if (app != null)
+					Describe(app, 0, 0, "", lines);
+				done.Set();
+			});
+			done.WaitOne(5000);
+			foreach (var l in lines)
+				Console.WriteLine(l);
+		}
+
+		// The toolkit's drawable tree: type, screen bounds, visible, and label or text.
+		static void Describe(Drawable d, int x, int y, string indent, List<string> lines)
+		{
+			x += d.X;
+			y += d.Y;
+			string text = (d as com.fentetro.nevo.render.Button)?.Label ?? (d as Text)?.Value;
+			lines.Add(string.Format("{0}{1} [{2},{3} {4}x{5}]{6}{7}", indent, d.GetType().Name, x, y, d.Width, d.Height,
+				d.Visible ? "" : " hidden", string.IsNullOrEmpty(text) ? "" : " \"" + text + "\""));
+			var panel = d as Panel;
+			if (panel != null && d.Visible)
+				for (int i = 0; i < panel.Count; i++)
+					if (panel[i] != null)
+						Describe(panel[i], x, y, indent + "  ", lines);
+		}
+	}
+}
