@@ -926,15 +926,16 @@ namespace FENTETRO.Nevo.Abstract
         }
 
         /// <summary>
-        /// Yes opens the IR accessory wizard and returns without any further change. No, OK and any
-        /// other result turn demo mode on and sync UCE devices.
+        /// Cancel (the dialog's Try again) opens the IR accessory wizard and returns without any
+        /// further change. No, OK (its Demo button; the same value as Yes) and any other result
+        /// turn demo mode on and sync UCE devices.
         /// </summary>
         private void OnNoIrBridgesFoundDialogClosed(Popup p)
         {
             bool demoMode = true;
             switch (p.DialogResult)
             {
-                case PopupResult.Yes: // Scan
+                case PopupResult.Cancel: // Try again -> Scan
                     demoMode = false;
                     ShowHideIRAccessoryWizard(true, false);
                     return;
