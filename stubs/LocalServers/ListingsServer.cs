@@ -1,6 +1,6 @@
 // Replacement of the TV listings service (REST/JSON, "TVlistings/v9/listings") that the guide's
-// RoviEpgRestManager (002 EPG) reaches. It answers the requests the app sends, in the reply shapes
-// JsonNetJsonHandler reads, from the line-up data file Data/lineup.json:
+// RoviEpgRestManager (002 EPG) reaches, on 127.0.0.1:8080. It answers the requests the app sends, in the
+// reply shapes JsonNetJsonHandler reads, from the line-up data file Data/lineup.json:
 //   services/postalcode/{postal}/info           the services of a country (countrycode) serving a postal code
 //   servicedetails/serviceid/{id}/info          a service's channel line-up (includechannelimages)
 //   linearschedule/{id}/info                    airings in time order for a window (startdate, duration,
@@ -20,15 +20,14 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace LocalServers
 {
-    public class ListingsServer
+    public class ListingsServer : HttpServer
     {
-        public const string DefaultPrefix = "http://127.0.0.1:8080/TVlistings/v9/listings/";
+        public const string PathPrefix = "/TVlistings/v9/listings/";
         /// <summary>Longest window a schedule request may ask for, in minutes (14 days).</summary>
         public const int MaxDuration = 14 * 24 * 60;
         private const int DefaultDuration = 60;
@@ -40,12 +39,15 @@ namespace LocalServers
         private const int CreditHasImages = 4;
 
         private readonly Lineup _lineup;
-        private readonly string _pathPrefix;
 
-        public ListingsServer(Lineup lineup, string prefix)
+        /// <summary>
+        /// Serves the listings of the line-up file (default Data/lineup.json beside the program) on
+        /// 127.0.0.1:port under /TVlistings/v9/listings; port 0 takes a free port.
+        /// </summary>
+        public ListingsServer(int port = 8080, string dataFile = null)
+            : base("Listings", port)
         {
-            _lineup = lineup;
-            _pathPrefix = new Uri(prefix).AbsolutePath.TrimEnd('/') + "/";
+            _lineup = Lineup.Load(dataFile ?? DefaultDataFile);
         }
 
         public static string DefaultDataFile
@@ -53,82 +55,29 @@ namespace LocalServers
             get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "lineup.json"); }
         }
 
-        /// <summary>
-        /// Serves the listings under prefix (an HttpListener prefix ending in '/') from the line-up
-        /// file until the returned listener is closed.
-        /// </summary>
-        public static HttpListener Start(string prefix = DefaultPrefix, string dataFile = null)
-        {
-            if (!prefix.EndsWith("/"))
-            {
-                prefix += "/";
-            }
-            var server = new ListingsServer(Lineup.Load(dataFile ?? DefaultDataFile), prefix);
-            var listener = new HttpListener();
-            listener.Prefixes.Add(prefix);
-            listener.Start();
-            Task.Run(() => server.Listen(listener));
-            return listener;
-        }
+        /// <summary>The listings service's base address, as the app's RoviEpgRestManager.BaseUrl takes it.</summary>
+        public override string Address { get { return base.Address + PathPrefix.TrimEnd('/'); } }
 
-        private async Task Listen(HttpListener listener)
+        protected override void Handle(HttpListenerContext context)
         {
-            while (listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = await listener.GetContextAsync();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                var _ = Task.Run(() => Serve(context));
-            }
-        }
-
-        private void Serve(HttpListenerContext context)
-        {
-            try
-            {
-                Reply reply = Handle(context.Request);
-                context.Response.StatusCode = reply.Status;
-                context.Response.ContentType = reply.ContentType;
-                context.Response.ContentLength64 = reply.Body.Length;
-                context.Response.OutputStream.Write(reply.Body, 0, reply.Body.Length);
-            }
-            catch (Exception ex)
-            {
-                Console.Error.WriteLine("Listings: {0}", ex);
-                try
-                {
-                    context.Response.StatusCode = 500;
-                }
-                catch (Exception)
-                {
-                }
-            }
-            finally
-            {
-                context.Response.Close();
-            }
+            Answer answer = Handle(context.Request);
+            Reply(context.Response, answer.Status, answer.ContentType, answer.Body);
         }
 
         /// <summary>
         /// Answers one request; the path is taken relative to the prefix.
         /// </summary>
-        public Reply Handle(HttpListenerRequest request)
+        public Answer Handle(HttpListenerRequest request)
         {
             string path = request.Url.AbsolutePath;
-            if (request.HttpMethod != "GET" || !path.StartsWith(_pathPrefix, StringComparison.OrdinalIgnoreCase))
+            if (request.HttpMethod != "GET" || !path.StartsWith(PathPrefix, StringComparison.OrdinalIgnoreCase))
             {
-                return Reply.Error(404, "No such resource.");
+                return Answer.Error(404, "No such resource.");
             }
-            string[] parts = path.Substring(_pathPrefix.Length).Split(new[] {'/'}, StringSplitOptions.RemoveEmptyEntries)
+            string[] parts = path.Substring(PathPrefix.Length).Split(new[] {'/'}, StringSplitOptions.RemoveEmptyEntries)
                 .Select(Uri.UnescapeDataString).ToArray();
             var query = request.QueryString;
-            string baseUrl = request.Url.GetLeftPart(UriPartial.Authority) + _pathPrefix.TrimEnd('/');
+            string baseUrl = request.Url.GetLeftPart(UriPartial.Authority) + PathPrefix.TrimEnd('/');
 
             if (parts.Length == 3 && parts[0] == "images")
             {
@@ -138,7 +87,7 @@ namespace LocalServers
             string format = query["format"];
             if (!string.IsNullOrEmpty(format) && !string.Equals(format, "json", StringComparison.OrdinalIgnoreCase))
             {
-                return Reply.Error(400, "Only format=json is served.");
+                return Answer.Error(400, "Only format=json is served.");
             }
 
             try
@@ -173,15 +122,15 @@ namespace LocalServers
             }
             catch (FormatException ex)
             {
-                return Reply.Error(400, ex.Message);
+                return Answer.Error(400, ex.Message);
             }
 
-            return Reply.Error(404, "No such resource.");
+            return Answer.Error(404, "No such resource.");
         }
 
         #region Requests
 
-        private Reply Services(string countryCode, string postalCode)
+        private Answer Services(string countryCode, string postalCode)
         {
             string postal = NormalizePostalCode(postalCode);
             var services = _lineup.Services
@@ -200,18 +149,18 @@ namespace LocalServers
                     ["TimeZones"] = new JArray(new JObject {["Name"] = s.TimeZone, ["UtcOffset"] = s.UtcOffset})
                 });
 
-            return Reply.Json(new JObject
+            return Answer.Json(new JObject
             {
                 ["ServicesResult"] = new JObject {["Services"] = new JObject {["Service"] = new JArray(services)}}
             });
         }
 
-        private Reply ServiceDetails(int serviceId, bool includeImages, string baseUrl)
+        private Answer ServiceDetails(int serviceId, bool includeImages, string baseUrl)
         {
             Lineup.Service service = _lineup.FindService(serviceId);
             if (service == null)
             {
-                return Reply.Error(404, string.Format("Unknown service {0}.", serviceId));
+                return Answer.Error(404, string.Format("Unknown service {0}.", serviceId));
             }
 
             var channels = service.Channels.Select(c =>
@@ -232,7 +181,7 @@ namespace LocalServers
                 };
             });
 
-            return Reply.Json(new JObject
+            return Answer.Json(new JObject
             {
                 ["ServiceDetailsResult"] = new JObject
                 {
@@ -246,12 +195,12 @@ namespace LocalServers
             });
         }
 
-        private Reply LinearSchedule(int serviceId, DateTime start, int duration, bool inProgress, int[] sourceIds, string baseUrl)
+        private Answer LinearSchedule(int serviceId, DateTime start, int duration, bool inProgress, int[] sourceIds, string baseUrl)
         {
             Lineup.Service service = _lineup.FindService(serviceId);
             if (service == null)
             {
-                return Reply.Error(404, string.Format("Unknown service {0}.", serviceId));
+                return Answer.Error(404, string.Format("Unknown service {0}.", serviceId));
             }
 
             DateTime end = start.AddMinutes(duration);
@@ -290,7 +239,7 @@ namespace LocalServers
                 return item;
             });
 
-            return Reply.Json(new JObject
+            return Answer.Json(new JObject
             {
                 ["LinearScheduleResult"] = new JObject
                 {
@@ -305,12 +254,12 @@ namespace LocalServers
             });
         }
 
-        private Reply GridSchedule(int serviceId, DateTime start, int duration, int[] sourceIds, bool includeImages, string baseUrl)
+        private Answer GridSchedule(int serviceId, DateTime start, int duration, int[] sourceIds, bool includeImages, string baseUrl)
         {
             Lineup.Service service = _lineup.FindService(serviceId);
             if (service == null)
             {
-                return Reply.Error(404, string.Format("Unknown service {0}.", serviceId));
+                return Answer.Error(404, string.Format("Unknown service {0}.", serviceId));
             }
 
             DateTime end = start.AddMinutes(duration);
@@ -335,7 +284,7 @@ namespace LocalServers
                     };
                 });
 
-            return Reply.Json(new JObject
+            return Answer.Json(new JObject
             {
                 ["GridScheduleResult"] = new JObject
                 {
@@ -347,16 +296,16 @@ namespace LocalServers
             });
         }
 
-        private Reply ProgramDetails(string programId, int? serviceId, string baseUrl)
+        private Answer ProgramDetails(string programId, int? serviceId, string baseUrl)
         {
             Lineup.Program program = _lineup.FindProgram(programId);
             if (program == null)
             {
-                return Reply.Error(404, string.Format("Unknown program {0}.", programId));
+                return Answer.Error(404, string.Format("Unknown program {0}.", programId));
             }
             if (serviceId.HasValue && _lineup.FindService(serviceId.Value) == null)
             {
-                return Reply.Error(404, string.Format("Unknown service {0}.", serviceId));
+                return Answer.Error(404, string.Format("Unknown service {0}.", serviceId));
             }
 
             var credits = program.Credits.Select(c =>
@@ -426,15 +375,15 @@ namespace LocalServers
                 })
             };
 
-            return Reply.Json(new JObject {["ProgramDetailsResult"] = new JObject {["Program"] = details}});
+            return Answer.Json(new JObject {["ProgramDetailsResult"] = new JObject {["Program"] = details}});
         }
 
-        private Reply CelebrityDetails(string nameId, string baseUrl)
+        private Answer CelebrityDetails(string nameId, string baseUrl)
         {
             Lineup.Celebrity celebrity = _lineup.FindCelebrity(nameId);
             if (celebrity == null)
             {
-                return Reply.Error(404, string.Format("Unknown celebrity {0}.", nameId));
+                return Answer.Error(404, string.Format("Unknown celebrity {0}.", nameId));
             }
 
             var details = new JObject
@@ -466,14 +415,14 @@ namespace LocalServers
                 })
             };
 
-            return Reply.Json(new JObject {["CelebrityDetailsResult"] = new JObject {["Celebrity"] = details}});
+            return Answer.Json(new JObject {["CelebrityDetailsResult"] = new JObject {["Celebrity"] = details}});
         }
 
-        private Reply Image(string kind, string file)
+        private Answer Image(string kind, string file)
         {
             if (!file.EndsWith(".png", StringComparison.OrdinalIgnoreCase))
             {
-                return Reply.Error(404, "Only PNG images are served.");
+                return Answer.Error(404, "Only PNG images are served.");
             }
             string id = file.Substring(0, file.Length - 4);
             switch (kind)
@@ -485,22 +434,22 @@ namespace LocalServers
                     {
                         break;
                     }
-                    return Reply.Png(Png.Banner(LogoWidth, LogoHeight, Png.ParseColor(source.LogoColor, source.SourceId)));
+                    return Answer.Png(Png.Banner(LogoWidth, LogoHeight, Png.ParseColor(source.LogoColor, source.SourceId)));
                 case "program":
                     Lineup.Program program = _lineup.FindProgram(id);
                     if (program == null)
                     {
                         break;
                     }
-                    return Reply.Png(Png.Banner(ProgramImageWidth, ProgramImageHeight, Png.ParseColor(null, program.ProgramId.GetHashCode())));
+                    return Answer.Png(Png.Banner(ProgramImageWidth, ProgramImageHeight, Png.ParseColor(null, program.ProgramId.GetHashCode())));
                 case "celebrity":
                     if (_lineup.FindCelebrity(id) == null)
                     {
                         break;
                     }
-                    return Reply.Png(Png.Banner(CelebrityImageWidth, CelebrityImageHeight, Png.ParseColor(null, id.GetHashCode())));
+                    return Answer.Png(Png.Banner(CelebrityImageWidth, CelebrityImageHeight, Png.ParseColor(null, id.GetHashCode())));
             }
-            return Reply.Error(404, string.Format("No image {0}/{1}.", kind, file));
+            return Answer.Error(404, string.Format("No image {0}/{1}.", kind, file));
         }
 
         #endregion
@@ -667,15 +616,15 @@ namespace LocalServers
         /// <summary>
         /// Status, content type and body of one reply.
         /// </summary>
-        public class Reply
+        public class Answer
         {
             public int Status;
             public string ContentType;
             public byte[] Body;
 
-            public static Reply Json(JToken json)
+            public static Answer Json(JToken json)
             {
-                return new Reply
+                return new Answer
                 {
                     Status = 200,
                     ContentType = "application/json; charset=utf-8",
@@ -683,16 +632,16 @@ namespace LocalServers
                 };
             }
 
-            public static Reply Error(int status, string message)
+            public static Answer Error(int status, string message)
             {
-                var reply = Json(new JObject {["Error"] = new JObject {["Code"] = status, ["Message"] = message}});
-                reply.Status = status;
-                return reply;
+                var answer = Json(new JObject {["Error"] = new JObject {["Code"] = status, ["Message"] = message}});
+                answer.Status = status;
+                return answer;
             }
 
-            public static Reply Png(byte[] png)
+            public static Answer Png(byte[] png)
             {
-                return new Reply {Status = 200, ContentType = "image/png", Body = png};
+                return new Answer {Status = 200, ContentType = "image/png", Body = png};
             }
         }
     }
