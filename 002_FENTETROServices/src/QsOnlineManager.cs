@@ -32,6 +32,13 @@ namespace FENTETRO.Services
 		private string _reportingUrl = null;
 		private string _fentetroRc = null;
 
+		/// <summary>
+		/// Setting: where the availability probe goes. When set, IsOnlineAvailable probes this URL
+		/// instead of the host its caller names (www.google.com, google.com, www.qsonline.example);
+		/// it points at the local QuickSet online replacement (stubs/LocalServers), whose "/" answers.
+		/// </summary>
+		public static string ProbeUrl { get; set; } = "http://127.0.0.1:8081";
+
 		private QsOnlineManager()
 		{
 		}
@@ -646,6 +653,10 @@ namespace FENTETRO.Services
 
 						try
 						{
+							if (!string.IsNullOrEmpty(ProbeUrl))
+							{
+								url = ProbeUrl;
+							}
 							if (!url.StartsWith("http"))
 							{
 								url = "http://" + url;
