@@ -664,8 +664,12 @@ namespace FENTETRO.Services
 
 							HttpWebRequest myReq = (HttpWebRequest)WebRequest.Create(url);
 							myReq.Timeout = WaitInterval;
-							if (myReq.GetResponse() != null)
+							// The response is closed at once: left open it holds one of the few
+							// connections to the host, and later calls to that host wait for it.
+							WebResponse response = myReq.GetResponse();
+							if (response != null)
 							{
+								response.Close();
 								_lastOnlineState = true;
 							}
 						}

@@ -1,0 +1,206 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using FENTETRO.Services;
+using LocalServers;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace NevoSmart.Tests
+{
+    /// <summary>
+    /// The local QuickSet online replacement, started in this process, with the app's
+    /// QsOnlineManager pointed at it and signed in as one tablet user.
+    /// </summary>
+    public class QsOnlineFixture
+    {
+        public const string OemId = "TestOEM";
+        public const string ProductId = "NevoSmart";
+        /// <summary>A user the server does not know yet: the tablet's id, new per run.</summary>
+        public readonly string UserId = "tablet-" + Guid.NewGuid().ToString("N");
+
+        public QuicksetOnlineServer Server { get; private set; }
+        public string OnlineUrl { get; private set; }
+        public string ReportingUrl { get; private set; }
+        public int FirstSignIn { get; private set; }
+        public int CreateResult { get; private set; }
+        public int SignIn { get; private set; }
+        public string Token { get; private set; }
+
+        public QsOnlineFixture()
+        {
+            Server = QuicksetOnlineServer.Start(QuicksetOnlineServer.DefaultPort, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "codes.json"));
+            OnlineUrl = Server.BaseUrl + "/QuicksetService";
+            ReportingUrl = Server.BaseUrl + "/ReportingService";
+            QsOnlineManager.ProbeUrl = Server.BaseUrl;
+            QsOnlineManager.Instance.QuicksetUrl = OnlineUrl;
+            QsOnlineManager.Instance.ReportingUrl = ReportingUrl;
+
+            // As SetupManager opens its session: sign in, create the user when it is not known yet.
+            string rc;
+            FirstSignIn = QsOnlineManager.Instance.AuthenticateUser(OemId, UserId, out rc);
+            CreateResult = QsOnlineManager.Instance.CreateUser(OemId, ProductId, UserId, out rc);
+            SignIn = QsOnlineManager.Instance.AuthenticateUser(OemId, UserId, out rc);
+            Token = rc;
+        }
+    }
+
+    /// <summary>
+    /// QsOnlineManager against the local QuickSet online server. ReportHelper (006) is not in the
+    /// build yet, so reports go through QsOnlineManager.SubmitReport as ReportHelper sends them.
+    /// </summary>
+    public class QsOnlineTests : IClassFixture<QsOnlineFixture>
+    {
+        private readonly QsOnlineFixture _fixture;
+
+        public QsOnlineTests(QsOnlineFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        [Fact]
+        public void SignInCreatesTheUnknownUserThenAuthenticates()
+        {
+            Assert.NotEqual(0, _fixture.FirstSignIn);
+            Assert.Equal(0, _fixture.CreateResult);
+            Assert.Equal(0, _fixture.SignIn);
+            Assert.False(string.IsNullOrEmpty(_fixture.Token));
+        }
+
+        [Fact]
+        public void BrandsByPrefix()
+        {
+            string[] brands;
+            Assert.Equal(0, QsOnlineManager.Instance.GetBrandsLike(1, "T", "s", out brands));
+            Assert.Equal(new[] { "Samsung", "Sony", "Sharp" }, brands);
+
+            Assert.Equal(0, QsOnlineManager.Instance.GetBrandsLike(1, "Y", "s", out brands));
+            Assert.Equal(new[] { "Sony", "Samsung" }, brands);
+        }
+
+        [Fact]
+        public void BrandsOfATypeInPages()
+        {
+            string[] first, second;
+            Assert.Equal(0, QsOnlineManager.Instance.GetBrands("En", 1, "T", 0, 5, out first));
+            Assert.Equal(0, QsOnlineManager.Instance.GetBrands("En", 1, "T", 1, 5, out second));
+            Assert.Equal(new[] { "Samsung", "Sony", "LG", "Vizio", "Panasonic" }, first);
+            Assert.Equal(new[] { "Sharp", "Toshiba", "Hisense" }, second);
+        }
+
+        [Fact]
+        public void CodesOfABrand()
+        {
+            string[] codes;
+            int[] isInternal;
+            Assert.Equal(0, QsOnlineManager.Instance.GetCodes("En", 1, "T", "Samsung", "T0054", true, 0, 10, out codes, out isInternal));
+            Assert.Equal(new[] { "T0812", "T2051" }, codes);
+            Assert.Equal(new[] { 1, 0 }, isInternal);
+        }
+
+        [Fact]
+        public void PicksAreTheCodesetBinary()
+        {
+            byte[] data;
+            Assert.Equal(0, QsOnlineManager.Instance.GetCodeData("T", "T0812", out data));
+            Assert.Equal("QSCB", Encoding.ASCII.GetString(data, 0, 4));
+            Assert.Equal("T0812", Encoding.ASCII.GetString(data, 5, 5));
+            Assert.Equal(59, data[10]);
+            Assert.Equal(11 + 59, data.Length);
+
+            Assert.NotEqual(0, QsOnlineManager.Instance.GetCodeData("T", "T9999", out data));
+            Assert.Null(data);
+        }
+
+        [Fact]
+        public void ModelSearchScoresFuzzily()
+        {
+            string[] codes, models;
+            int[] isInternal, fuzzy;
+            Assert.Equal(0, QsOnlineManager.Instance.ModelSearch(1, "T", "Samsung", "UN55F63", 50, true, 0, 10, out codes, out models, out isInternal, out fuzzy));
+            Assert.Equal("UN55F6300", models[0]);
+            Assert.Equal(new[] { "T0054", "T0812" }, codes.Take(2));
+            Assert.True(fuzzy[0] >= 80 && fuzzy[0] < 100);
+            Assert.True(fuzzy.All(f => f >= 50));
+            Assert.Equal(codes.Length, isInternal.Length);
+        }
+
+        [Fact]
+        public void StoredConfigurationReadsBack()
+        {
+            byte[] stored = Encoding.UTF8.GetBytes("<Configuration><Room Name=\"Living\"/></Configuration>");
+            Assert.Equal(0, QsOnlineManager.Instance.StoreUserConfiguration("User@Example.org", stored, null));
+            Assert.Equal(0, QsOnlineManager.Instance.StoreUserConfiguration("user@example.org", Encoding.UTF8.GetBytes("<Configuration/>"), "backup"));
+
+            byte[] read;
+            Assert.Equal(0, QsOnlineManager.Instance.GetUserConfiguration("user@example.org", null, out read));
+            Assert.Equal(stored, read);
+            Assert.Equal(0, QsOnlineManager.Instance.GetUserConfiguration("USER@example.org", "backup", out read));
+            Assert.Equal("<Configuration/>", Encoding.UTF8.GetString(read));
+
+            Assert.NotEqual(0, QsOnlineManager.Instance.GetUserConfiguration("nobody@example.org", null, out read));
+            Assert.Empty(read);
+        }
+
+        [Fact]
+        public void ReportsAreKept()
+        {
+            byte[] data = Encoding.UTF8.GetBytes("<SystemInfo Email=\"user@example.org\"/>");
+            Assert.Equal(0, QsOnlineManager.Instance.SubmitReport("SystemInfo", 1, "user@example.org", "5c:31:3e:00:12:7f", data));
+
+            QuicksetOnlineServer.Report report = _fixture.Server.Reports.Last(r => r.ReportType == "SystemInfo");
+            Assert.Equal("user@example.org", report.ReportId);
+            Assert.Equal("5c:31:3e:00:12:7f", report.BlasterId);
+            Assert.Equal(data, report.Data);
+            Assert.Equal(QsOnlineFixture.OemId + "/" + _fixture.UserId, report.User);
+        }
+
+        [Fact]
+        public void CallWithoutSignInIsRefused()
+        {
+            // A manager that never signed in refuses before calling out.
+            QsOnlineManager fresh = (QsOnlineManager)Activator.CreateInstance(typeof(QsOnlineManager), true);
+            fresh.QuicksetUrl = _fixture.OnlineUrl;
+            fresh.ReportingUrl = _fixture.ReportingUrl;
+            string[] brands;
+            Assert.Throws<ApplicationException>(() => fresh.GetBrands("En", 1, "T", 0, 10, out brands));
+
+            // The server refuses a token it did not hand out.
+            JObject reply = Post("GetBrands", new JObject(
+                new JProperty("fentetroRc", "not-a-session"), new JProperty("language", "En"), new JProperty("region", 1),
+                new JProperty("deviceTypes", "T"), new JProperty("resultPageIndex", 0), new JProperty("resultPageSize", 10)));
+            Assert.Equal(QuicksetOnlineServer.ResultNotSignedIn, (int)reply["GetBrandsResult"]);
+            Assert.Empty((JArray)reply["brands"]);
+        }
+
+        [Fact]
+        public void GetSoftwareVersion()
+        {
+            SoftwareVersion version = QsOnlineManager.Instance.GetSoftwareVersion(_fixture.OnlineUrl, "NevoSmart");
+            Assert.Equal(0, version.ResultCode);
+            Assert.Equal(24, version.VersionCode);
+            Assert.Equal("2.4.0", version.VersionName);
+        }
+
+        [Fact]
+        public void AvailabilityProbeAnswersLocally()
+        {
+            Assert.True(QsOnlineManager.Instance.IsOnlineAvailable("google.com"));
+            using (WebClient client = new WebClient())
+            {
+                Assert.Equal("QuickSet online", client.DownloadString(_fixture.Server.BaseUrl + "/"));
+            }
+        }
+
+        private JObject Post(string method, JObject body)
+        {
+            using (WebClient client = new WebClient())
+            {
+                client.Headers[HttpRequestHeader.ContentType] = "application/json";
+                return JObject.Parse(client.UploadString(_fixture.OnlineUrl + "/" + method, body.ToString()));
+            }
+        }
+    }
+}
