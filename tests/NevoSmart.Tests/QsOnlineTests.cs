@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -14,7 +13,7 @@ namespace NevoSmart.Tests
     /// The local QuickSet online replacement, started in this process, with the app's
     /// QsOnlineManager pointed at it and signed in as one tablet user.
     /// </summary>
-    public class QsOnlineFixture
+    public class QsOnlineFixture : IDisposable
     {
         public const string OemId = "TestOEM";
         public const string ProductId = "NevoSmart";
@@ -31,10 +30,12 @@ namespace NevoSmart.Tests
 
         public QsOnlineFixture()
         {
-            Server = QuicksetOnlineServer.Start(QuicksetOnlineServer.DefaultPort, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "codes.json"));
-            OnlineUrl = Server.BaseUrl + "/QuicksetService";
-            ReportingUrl = Server.BaseUrl + "/ReportingService";
-            QsOnlineManager.ProbeUrl = Server.BaseUrl;
+            // A free port, so a LocalServers run on this machine does not get in the way.
+            Server = new QuicksetOnlineServer(0);
+            Server.Start();
+            OnlineUrl = Server.Address + "/QuicksetService";
+            ReportingUrl = Server.Address + "/ReportingService";
+            QsOnlineManager.ProbeUrl = Server.Address;
             QsOnlineManager.Instance.QuicksetUrl = OnlineUrl;
             QsOnlineManager.Instance.ReportingUrl = ReportingUrl;
 
@@ -44,6 +45,11 @@ namespace NevoSmart.Tests
             CreateResult = QsOnlineManager.Instance.CreateUser(OemId, ProductId, UserId, out rc);
             SignIn = QsOnlineManager.Instance.AuthenticateUser(OemId, UserId, out rc);
             Token = rc;
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
         }
     }
 
@@ -190,7 +196,7 @@ namespace NevoSmart.Tests
             Assert.True(QsOnlineManager.Instance.IsOnlineAvailable("google.com"));
             using (WebClient client = new WebClient())
             {
-                Assert.Equal("QuickSet online", client.DownloadString(_fixture.Server.BaseUrl + "/"));
+                Assert.Equal("QuickSet online", client.DownloadString(_fixture.Server.Address + "/"));
             }
         }
 
