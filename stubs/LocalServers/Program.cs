@@ -15,6 +15,7 @@ namespace LocalServers
             {
                 new QuickSetLiteServer(),
                 new EventHubSink(),
+                new QuicksetOnlineServer(),
                 ssdp,
                 new MdnsResponder(ssdp.DescriptionFile, ssdp.Port),
             };
