@@ -16,6 +16,7 @@ namespace LocalServers
                 new QuickSetLiteServer(),
                 new EventHubSink(),
                 new QuicksetOnlineServer(),
+                new ListingsServer(),
                 ssdp,
                 new MdnsResponder(ssdp.DescriptionFile, ssdp.Port),
             };
