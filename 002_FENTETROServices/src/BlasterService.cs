@@ -6,7 +6,6 @@ using Parcel = Android.OS.Parcel;
 using ParcelFormatException = Android.OS.ParcelFormatException;
 using Android.Runtime;
 using ServiceStack;
-using FENTETRO.Services.Blaster.PortalBlaster;
 using System.Runtime.CompilerServices;
 
 namespace FENTETRO.Services

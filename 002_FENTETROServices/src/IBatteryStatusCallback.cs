@@ -1,6 +1,6 @@
 using Android.OS;
 
-using FENTETRO.Services.Blaster.PortalBlaster;
+using BatteryStatus = FENTETRO.Services.Blaster.PortalBlaster.BatteryStatus;
 
 namespace FENTETRO.Services
 {

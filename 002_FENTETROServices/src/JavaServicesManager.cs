@@ -515,4 +515,331 @@ namespace FENTETRO.Services
             return tvdevicetype;
         }
     }
+
+    /// <summary>
+    /// Binds the companion Java service (the package named by the string resource
+    /// JavaServicePackageName) and holds its three binder proxies: BlasterService (IR),
+    /// QuicksetService (the local code database) and SetupService (blasters, sessions, devices).
+    /// A proxy is null until the service has connected and again after it disconnects, so callers
+    /// test it before use. The authentication key and the session are asked for on first use.
+    /// </summary>
+    public class JavaServicesManager : IDisposable
+    {
+        public const string JavaServicePackageNameId = "JavaServicePackageName";
+
+        private static readonly object _lockSingleton = new object();
+        private static JavaServicesManager _singleton;
+
+        private readonly object _lockServices = new object();
+        private Android.Content.Context _context;
+        private readonly List<ServiceConnection> _connections = new List<ServiceConnection>();
+        private BlasterService _blasterService;
+        private QuicksetService _quicksetService;
+        private SetupService _setupService;
+        private string _authenticationKey;
+        private int _session;
+
+        private JavaServicesManager()
+        {
+        }
+
+        /// <summary>
+        /// Never null; before InitJavaServicesManager it holds no service.
+        /// </summary>
+        public static JavaServicesManager Singleton
+        {
+            get
+            {
+                lock (_lockSingleton)
+                {
+                    if (_singleton == null)
+                    {
+                        _singleton = new JavaServicesManager();
+                    }
+                }
+                return _singleton;
+            }
+        }
+
+        /// <summary>
+        /// Binds the three interfaces of the companion service, one Intent each (action = the
+        /// interface descriptor, package = JavaServicePackageName). A second call while bound does
+        /// nothing.
+        /// </summary>
+        public static void InitJavaServicesManager(Android.Content.Context context)
+        {
+            Singleton.Bind(context);
+        }
+
+        public BlasterService BlasterService
+        {
+            get { return _blasterService; }
+        }
+
+        public QuicksetService QuicksetService
+        {
+            get { return _quicksetService; }
+        }
+
+        public SetupService SetupService
+        {
+            get { return _setupService; }
+        }
+
+        /// <summary>
+        /// The key the companion service issued when it accepted this app's caller token (built
+        /// from SetupManager.EncryptionVector). Empty while the Quickset service is not connected
+        /// or refused the token; the next read tries again.
+        /// </summary>
+        public string AuthenticationKey
+        {
+            get
+            {
+                lock (_lockServices)
+                {
+                    if (string.IsNullOrEmpty(_authenticationKey) && _quicksetService != null)
+                    {
+                        try
+                        {
+                            byte[] secret = SetupManager.Singleton.EncryptionKey;
+                            if (secret != null)
+                            {
+                                string callerToken = new FENTETRO.Services.Encryption.CallerHelper().GetEncryptedStringBase64(secret);
+                                if (_quicksetService.ActivateQuicksetService(callerToken))
+                                {
+                                    _authenticationKey = _quicksetService.GetAuthToken();
+                                }
+                                else
+                                {
+                                    FENTETRO.NevoCommon.Diagnostic.Debug.WriteLine("JavaServicesManager: the Quickset service refused the caller token");
+                                }
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            FENTETRO.NevoCommon.Diagnostic.Debug.WriteLine(ex.ToString());
+                        }
+                    }
+                    return _authenticationKey ?? string.Empty;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The current setup session, opened on first use; 0 while there is no setup service.
+        /// </summary>
+        public int Session
+        {
+            get
+            {
+                lock (_lockServices)
+                {
+                    if (_session == 0 && _setupService != null)
+                    {
+                        try
+                        {
+                            _session = _setupService.GetSession();
+                        }
+                        catch (Exception ex)
+                        {
+                            FENTETRO.NevoCommon.Diagnostic.Debug.WriteLine(ex.ToString());
+                        }
+                    }
+                    return _session;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Opens a new session after the service reported the old one as expired, and returns it.
+        /// </summary>
+        public int RenewSession()
+        {
+            lock (_lockServices)
+            {
+                _session = 0;
+            }
+            return Session;
+        }
+
+        public bool OpenQuicksetDatabase()
+        {
+            return OpenDatabase(QuicksetService.DatabaseType.QuciksetWWDB);
+        }
+
+        public bool OpenQSMiniDatabase()
+        {
+            return OpenDatabase(QuicksetService.DatabaseType.QSMiniWWDB);
+        }
+
+        private bool OpenDatabase(QuicksetService.DatabaseType dbType)
+        {
+            bool opened = false;
+            QuicksetService qs = _quicksetService;
+            if (qs != null)
+            {
+                try
+                {
+                    opened = qs.OpenDatabase(dbType);
+                }
+                catch (Exception ex)
+                {
+                    FENTETRO.NevoCommon.Diagnostic.Debug.WriteLine(ex.ToString());
+                }
+            }
+            Logger.DebugWriteLine("OpenDatabase " + dbType + ": " + opened);
+            return opened;
+        }
+
+        /// <summary>
+        /// Unbinds the service and drops the proxies, the key and the session.
+        /// </summary>
+        public void Dispose()
+        {
+            lock (_lockServices)
+            {
+                if (_context != null)
+                {
+                    foreach (ServiceConnection connection in _connections)
+                    {
+                        try
+                        {
+                            _context.UnbindService(connection);
+                        }
+                        catch (Exception ex)
+                        {
+                            FENTETRO.NevoCommon.Diagnostic.Debug.WriteLine(ex.ToString());
+                        }
+                    }
+                }
+                _connections.Clear();
+                _context = null;
+                _blasterService = null;
+                _quicksetService = null;
+                _setupService = null;
+                _authenticationKey = null;
+                _session = 0;
+            }
+        }
+
+        private void Bind(Android.Content.Context context)
+        {
+            lock (_lockServices)
+            {
+                if (_context != null || context == null)
+                {
+                    return;
+                }
+                _context = context;
+            }
+
+            string package = GetServicePackageName(context);
+            Logger.DebugWriteLine("Binding companion service: " + package);
+            if (string.IsNullOrEmpty(package))
+            {
+                FENTETRO.NevoCommon.Diagnostic.Debug.WriteLine("JavaServicesManager: no JavaServicePackageName resource");
+                return;
+            }
+
+            BindInterface(context, package, BlasterService.Descriptor, binder =>
+            {
+                _blasterService = (binder != null) ? new BlasterService(binder) : null;
+            });
+            BindInterface(context, package, QuicksetService.Descriptor, binder =>
+            {
+                _quicksetService = (binder != null) ? new QuicksetService(binder) : null;
+                _authenticationKey = null;
+            });
+            BindInterface(context, package, SetupService.Descriptor, binder =>
+            {
+                _setupService = (binder != null) ? new SetupService(binder) : null;
+                _session = 0;
+            });
+        }
+
+        private void BindInterface(Android.Content.Context context, string package, string descriptor, Action<Android.OS.IBinder> connected)
+        {
+            var connection = new ServiceConnection(this, descriptor, connected);
+            var intent = new Android.Content.Intent(descriptor);
+            intent.SetPackage(package);
+            try
+            {
+                if (context.BindService(intent, connection, Android.Content.Bind.AutoCreate))
+                {
+                    lock (_lockServices)
+                    {
+                        _connections.Add(connection);
+                    }
+                }
+                else
+                {
+                    FENTETRO.NevoCommon.Diagnostic.Debug.WriteLine("JavaServicesManager: cannot bind " + descriptor + " in " + package);
+                }
+            }
+            catch (Exception ex)
+            {
+                FENTETRO.NevoCommon.Diagnostic.Debug.WriteLine(ex.ToString());
+            }
+        }
+
+        /// <summary>
+        /// The package name from the app's string lookup; before that is set up (the application
+        /// binds first), straight from the context's string resources.
+        /// </summary>
+        private static string GetServicePackageName(Android.Content.Context context)
+        {
+            string package = NevoStringManager.GetResourceString(JavaServicePackageNameId);
+            if (string.IsNullOrEmpty(package))
+            {
+                try
+                {
+                    int id = context.Resources.GetIdentifier(JavaServicePackageNameId, "string", context.PackageName);
+                    if (id != 0)
+                    {
+                        package = context.Resources.GetString(id);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    FENTETRO.NevoCommon.Diagnostic.Debug.WriteLine(ex.ToString());
+                }
+            }
+            return package;
+        }
+
+        /// <summary>
+        /// One connection per bound interface; it builds or drops that interface's proxy.
+        /// </summary>
+        private class ServiceConnection : Java.Lang.Object, Android.Content.IServiceConnection
+        {
+            private readonly JavaServicesManager _owner;
+            private readonly string _descriptor;
+            private readonly Action<Android.OS.IBinder> _connected;
+
+            public ServiceConnection(JavaServicesManager owner, string descriptor, Action<Android.OS.IBinder> connected)
+            {
+                _owner = owner;
+                _descriptor = descriptor;
+                _connected = connected;
+            }
+
+            public void OnServiceConnected(Android.Content.ComponentName name, Android.OS.IBinder service)
+            {
+                Logger.DebugWriteLine("Companion service connected: " + _descriptor);
+                lock (_owner._lockServices)
+                {
+                    _connected(service);
+                }
+            }
+
+            public void OnServiceDisconnected(Android.Content.ComponentName name)
+            {
+                Logger.DebugWriteLine("Companion service disconnected: " + _descriptor);
+                lock (_owner._lockServices)
+                {
+                    _connected(null);
+                }
+            }
+        }
+    }
 }

@@ -341,6 +341,16 @@ namespace FENTETRO.Services.Protocol
             ThroughputReport = 0x0B
         }
 
+        /// <summary>
+        /// Opcodes of replies the blasters look for. The remote-info request (opcode 0x44) is
+        /// answered with the status response 0x45, whose payload lists the bridge's virtual remotes.
+        /// A byte constant, so it compares with OpCode directly.
+        /// </summary>
+        public static class OpCodeType
+        {
+            public const byte FENTETRO_OP_STATUS_RESP = (byte)UAPIOpCode.AppInfoReply;
+        }
+
         public AppID Application = AppID.UAPI;
         public byte OpCode;
         public BaseOptions Options = BaseOptions.None;

@@ -1,7 +1,5 @@
 using System;
 
-using FENTETRO.Logging.Extensions;
-using FENTETRO.Services.RemoteKey.Firmware;
 
 namespace FENTETRO.Services.Blaster.UCE
 {
@@ -18,6 +16,27 @@ namespace FENTETRO.Services.Blaster.UCE
         /// their values.
         /// </summary>
         public static readonly byte[] UEIMAGIC = new byte[] { (byte)'U', (byte)'E', (byte)'I', (byte)'c' };
+
+
+        /// <summary>
+        /// Command option byte passed with a UCE request: NonSync for a plain request and
+        /// reply, FENTETROConnectionSetting for requests about the box itself.
+        /// </summary>
+        public enum CommandMapping : byte
+        {
+            NonSync = 0x00,
+            FENTETROConnectionSetting = 0x01
+        }
+
+        /// <summary>
+        /// Sub-requests of FENTETROConnectionSetting. The blaster passes the value as the send
+        /// count of the request, so each is at least 1.
+        /// </summary>
+        public enum SubCommandMapping : byte
+        {
+            ClientRequestVersion = 0x01,
+            ClientRequestDeviceList = 0x02
+        }
 
 
         public sealed class UCECommands
