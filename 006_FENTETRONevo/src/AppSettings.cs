@@ -11,14 +11,12 @@ using com.fentetro.nevo.render;
 
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Controls;
-using FENTETRO.Nevo.Controls.Theme;
+using static FENTETRO.Nevo.Controls.Theme;
 using FENTETRO.Nevo.EPG;
 using FENTETRO.Nevo.ObjectStore;
 using FENTETRO.Nevo.Utils;
-using FENTETRO.Nevo.Zip;
 using FENTETRO.NevoCommon;
 using FENTETRO.NevoCommon.Diagnostic;
-using FENTETRO.NevoSmart.Utils.Android;
 
 namespace FENTETRO.Nevo
 {

@@ -1,11 +1,11 @@
 namespace FENTETRO.Nevo.Controls
 {
 	using com.fentetro.nevo.render;
+	using Image = com.fentetro.nevo.render.Image;
 	using System.Drawing;
 	using System.Linq;
 	using FENTETRO.Nevo.Config;
 	using FENTETRO.Nevo.Enums;
-	using FENTETRO.Nevo.Footprint;
 	using FENTETRO.Nevo.Interfaces;
 
 	/// <summary>

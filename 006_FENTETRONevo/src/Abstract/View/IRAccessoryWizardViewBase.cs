@@ -2,14 +2,12 @@ using com.fentetro.nevo.render;
 using System;
 using System.Collections.Generic;
 using FENTETRO.Nevo.Abstract;
-using FENTETRO.Nevo.Android.Shared;
 using FENTETRO.Nevo.Config;
 using FENTETRO.Nevo.Config.HomeControl;
 using FENTETRO.Nevo.Controls;
 using FENTETRO.Nevo.Controls.Shortcuts;
 using FENTETRO.Nevo.Enums;
 using FENTETRO.Nevo.Views;
-using FENTETRO.Nevo.Views.Abstract;
 using FENTETRO.Nevo.Views.Interfaces;
 
 namespace FENTETRO.Nevo.Abstract.View

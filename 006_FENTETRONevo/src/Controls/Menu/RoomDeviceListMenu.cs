@@ -5,16 +5,11 @@ using System.Text;
 using System.Threading.Tasks;
 using FENTETRO.Nevo.Controls.EPG;
 using com.fentetro.nevo.render;
-using com.fentetro.nevo.render.opengles;
-using com.fentetro.nevo.render.console;
-using com.fentetro.nevoprimarygen.binding;
 using FENTETRO.Nevo.ObjectStore;
-using FENTETRO.Nevoecs.binding;
 using FENTETRO;
-using com.fentetro.sharedaccounts.binding;
 using FENTETRO.NevoCommon;
-using FENTETRO.Nevo.Loaders;
-using FENTETRO.Guide;
+using Diagnostic = FENTETRO.NevoCommon.Diagnostic;
+using FENTETRO.Nevo.Config;
 using FENTETRO.Services;
 using FENTETRO.Nevo.Views.Interfaces;
 

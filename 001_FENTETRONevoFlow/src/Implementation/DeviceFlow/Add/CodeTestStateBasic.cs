@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FENTETRO.Nevo.Flow.Abstract;
-using FENTETRO.Nevo.Services.Interfaces;
 using FENTETRO.NevoCommon;
-using NevoWS = FENTETRO.Nevo.Services;
-using SD = FENTETRO.SystemDiagnostics;
 using FENTETRO.NevoCommon.Diagnostic;
 
 namespace FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Add
