@@ -151,17 +151,42 @@ namespace CompanionService
         {
             try
             {
-                byte[] randoms = (byte[])(object)new CryptographyTEA().decryptData((sbyte[])(object)token, (sbyte[])(object)secret);
+                // The TEA and random helpers work on sbyte arrays seen as byte arrays; copy them into
+                // plain byte arrays before comparing.
+                byte[] randoms = Plain(new CryptographyTEA().decryptData(Signed(token), Signed(secret)));
+                // The window of now, and the windows of now minus and plus the allowed error (the
+                // lower and higher seeds of RandomHelper).
+                long now = Java.Lang.JavaSystem.CurrentTimeMillis();
                 RandomHelper helper = new RandomHelper();
-                helper.TimeMs = Java.Lang.JavaSystem.CurrentTimeMillis();
-                helper.CalculateRandoms();
-                helper.CalculatePossibles();
-                return randoms.SequenceEqual(helper.RandomBytes) || helper.PossibleBytes.Any(p => randoms.SequenceEqual(p));
+                foreach (long time in new[] { now, now - helper.ErrorMs, now + helper.ErrorMs })
+                {
+                    helper.TimeMs = time;
+                    helper.CalculateRandoms();
+                    if (randoms.SequenceEqual(Plain(helper.RandomBytes)))
+                    {
+                        return true;
+                    }
+                }
+                return false;
             }
             catch (Exception)
             {
                 return false;
             }
+        }
+
+        private static sbyte[] Signed(byte[] bytes)
+        {
+            sbyte[] copy = new sbyte[bytes.Length];
+            Buffer.BlockCopy(bytes, 0, copy, 0, bytes.Length);
+            return copy;
+        }
+
+        private static byte[] Plain(Array bytes)
+        {
+            byte[] copy = new byte[Buffer.ByteLength(bytes)];
+            Buffer.BlockCopy(bytes, 0, copy, 0, copy.Length);
+            return copy;
         }
 
         public string AuthToken

@@ -42,6 +42,26 @@ namespace FENTETRO.Services.Blaster
 			ClearUpgradeAndLeanredCodes
 		}
 
+		/// <summary>
+		/// Option bits of the command option byte a blaster's Blast gets: wait for the reply, and
+		/// keep the reply stored before the send (for a command whose answer may already be in).
+		/// </summary>
+		[Flags]
+		public enum CommandOptions : byte
+		{
+			NoOptions = 0x00,
+			WaitForReply = 0x01,
+			KeepPreviousReply = 0x02
+		}
+
+		/// <summary>
+		/// First byte of a StopIR status: the IR went out (followed by the status, 0 = done).
+		/// </summary>
+		public enum ReturnStatusCode : byte
+		{
+			IRSent = 0x01
+		}
+
 		#endregion Enums
 
 		public static byte[] NEVO_LEARN_CODEID = new byte[2] { 0x03, 0x64 };
