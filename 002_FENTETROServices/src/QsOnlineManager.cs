@@ -32,6 +32,13 @@ namespace FENTETRO.Services
 		private string _reportingUrl = null;
 		private string _fentetroRc = null;
 
+		/// <summary>
+		/// Setting: where the availability probe goes. When set, IsOnlineAvailable probes this URL
+		/// instead of the host its caller names (www.google.com, google.com, www.qsonline.example);
+		/// it points at the local QuickSet online replacement (stubs/LocalServers), whose "/" answers.
+		/// </summary>
+		public static string ProbeUrl { get; set; } = "http://127.0.0.1:8081";
+
 		private QsOnlineManager()
 		{
 		}
@@ -646,6 +653,10 @@ namespace FENTETRO.Services
 
 						try
 						{
+							if (!string.IsNullOrEmpty(ProbeUrl))
+							{
+								url = ProbeUrl;
+							}
 							if (!url.StartsWith("http"))
 							{
 								url = "http://" + url;
@@ -653,8 +664,12 @@ namespace FENTETRO.Services
 
 							HttpWebRequest myReq = (HttpWebRequest)WebRequest.Create(url);
 							myReq.Timeout = WaitInterval;
-							if (myReq.GetResponse() != null)
+							// The response is closed at once: left open it holds one of the few
+							// connections to the host, and later calls to that host wait for it.
+							WebResponse response = myReq.GetResponse();
+							if (response != null)
 							{
+								response.Close();
 								_lastOnlineState = true;
 							}
 						}

@@ -15,6 +15,8 @@ namespace LocalServers
             {
                 new QuickSetLiteServer(),
                 new EventHubSink(),
+                new QuicksetOnlineServer(),
+                new ListingsServer(),
                 ssdp,
                 new MdnsResponder(ssdp.DescriptionFile, ssdp.Port),
             };
