@@ -37,6 +37,9 @@ namespace Host
 			Type appType = StandInHost.FindType((string)application.Attribute(AndroidNs + "name"));
 			Type launcherType = StandInHost.FindType((string)launcher.Attribute(AndroidNs + "name"));
 
+			// The companion service is installed beside the app, as on the tablet.
+			CompanionService.CompanionHost.Start(Environment.GetEnvironmentVariable("NEVO_COMPANION") ?? "com.fentetro.companion");
+
 			int exitCode = 0;
 			StandInHost.Exiting += code => { exitCode = code; Looper.MainLooper.Quit(); };
 			Looper.PrepareMainLooper();
