@@ -20,9 +20,9 @@ namespace FENTETRO.NevoSmart.Tools.IpDiscovery.API
     internal class QCClient
     {
         /// <summary>
-        /// Setting: the QuickSetLite service address. The app sets it before discovery; runs point it here.
+        /// Setting: the QuickSetLite service address. It points at this machine (stubs/LocalServers).
         /// </summary>
-        public static string ServiceUrl { get; set; } = "https://www.setup-service.example/QuickSetLite.svc";
+        public static string ServiceUrl { get; set; } = "http://127.0.0.1:8701/QuickSetLite.svc";
         private string _fentetroRc;
         private string _oemId;
         private string _userId;

@@ -34,10 +34,10 @@ namespace FENTETRO.NevoSmart.Tools.IpDiscovery.Abstract
             _haser = hasher;
         }
         /// <summary>
-        /// Setting: the event hub service address; {0} is the service bus namespace. The app sets it before
-        /// discovery; runs point it here.
+        /// Setting: the event hub service address ({0}, if present, is the service bus namespace); it points
+        /// at this machine (stubs/LocalServers).
         /// </summary>
-        public static string EventHubBaseUrl { get; set; } = "https://{0}.servicebus.windows.net";
+        public static string EventHubBaseUrl { get; set; } = "http://127.0.0.1:8702";
         internal string PostLink { get { return string.Format("{0}/{1}/messages{2}", string.Format(EventHubBaseUrl, _servicebusNamespace), _eventHubPath, "?timeout=60&api-version=2014-01"); } }
         internal string AuthorizationHeaderValue
         {
