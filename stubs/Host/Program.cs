@@ -29,6 +29,7 @@ namespace Host
 			StandInHost.ScreenShort = Math.Min(int.Parse(size[0]), int.Parse(size[1]));
 			StandInHost.DataDirectory = Environment.GetEnvironmentVariable("NEVO_DATA") ?? StandInHost.DataDirectory;
 
+			System.Reflection.Assembly.Load("NevoSmart");
 			var manifest = XDocument.Load(Path.Combine(appDir, "Properties", "AndroidManifest.xml"));
 			StandInHost.PackageName = (string)manifest.Root.Attribute("package");
 			var application = manifest.Root.Element("application");
@@ -51,6 +52,7 @@ namespace Host
 			TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In;
 			new Thread(() => ReadCommands(input)) { IsBackground = true, Name = "host-input" }.Start();
 			Looper.Loop();
+			Environment.Exit(exitCode);
 			return exitCode;
 		}
 

@@ -40,7 +40,7 @@ namespace FENTETRO.Nevo.Controls
             fntScaled.TrailingSpace = 0;
             Text _text = new Text(fntScaled, "A");
             _text.Tint = NevoTheme.ItemSelectedBackgroundColor;
-            _AlphabetIndexBox = new Button(new Image(theme[(int)NevoTheme.ImageResource.alphabetbox]), null, null, _text);
+            _AlphabetIndexBox = new Button(new Image(theme[NevoTheme.ImageResource.alphabetbox]), null, null, _text);
             _AlphabetIndexBox.HorizontalAlignment = Alignment.Center;
             _AlphabetIndexBox.VerticalAlignment = Alignment.Center;
             _AlphabetIndexBox.Visible = false;

@@ -51,8 +51,8 @@ namespace FENTETRO.Nevo.Controls
             this.Width = _background.Width;
             this.Height = maxHeight;
             _background.X = _background.Y = 0;
-            _panelHandleUp = new Image(_theme[(int)NevoTheme.Setup.draghandleup]);
-            _panelHandleDown = new Image(_theme[(int)NevoTheme.Setup.draghandledown]);
+            _panelHandleUp = new Image(_theme[NevoTheme.Setup.draghandleup]);
+            _panelHandleDown = new Image(_theme[NevoTheme.Setup.draghandledown]);
             _currentHandle = _panelHandleDown;
             _rectDragHandle = new Rectangle(0, Height - DragHandleHeight,
                                             Width, DragHandleHeight);

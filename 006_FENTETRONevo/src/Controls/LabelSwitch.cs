@@ -19,13 +19,13 @@ namespace FENTETRO.Nevo.Controls
         public LabelSwitch(NevoTheme theme, Text text, bool isOn, int width)
             : base(width, DefaultHeight)
         {
-            _background = new CompositeDrawable(theme[(int)NevoTheme.Setup.switch_bg_lt]
-                                                , theme[(int)NevoTheme.Setup.switch_bg_tile]
-                                                , theme[(int)NevoTheme.Setup.switch_bg_rt]);
+            _background = new CompositeDrawable(theme[NevoTheme.Setup.switch_bg_lt]
+                                                , theme[NevoTheme.Setup.switch_bg_tile]
+                                                , theme[NevoTheme.Setup.switch_bg_rt]);
             
             _background.Width = width;
 
-            this.Height = _background.Height = theme[(int)NevoTheme.Setup.switch_bg_lt].Height;
+            this.Height = _background.Height = theme[NevoTheme.Setup.switch_bg_lt].Height;
 
             Add(0, 0, _background);
 
@@ -43,9 +43,9 @@ namespace FENTETRO.Nevo.Controls
 
                 // This gives a negative width because _switch.X is less than Width; the label
                 // starts after the left cap.
-                _text.Width = _switch.X - this.Width - theme[(int)NevoTheme.Setup.switch_bg_lt].Width;
+                _text.Width = _switch.X - this.Width - theme[NevoTheme.Setup.switch_bg_lt].Width;
 
-                Add(theme[(int)NevoTheme.Setup.switch_bg_lt].Width, this.CenterY - _text.CenterY, _text);
+                Add(theme[NevoTheme.Setup.switch_bg_lt].Width, this.CenterY - _text.CenterY, _text);
             }
         }
 
