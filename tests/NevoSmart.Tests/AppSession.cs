@@ -1,0 +1,57 @@
+// Test helper: starts the app as the README's start command does (the LocalServers program, then the Host
+// with the app) and types a command script into the Host, as a person's hand on the tablet.
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NevoSmart.Tests
+{
+    public sealed class AppSession : IDisposable
+    {
+        static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+        readonly Process _servers;
+
+        /// <summary>The app's data folder (configuration, settings), kept between the runs of one session.</summary>
+        public readonly string DataDirectory = Path.Combine(Path.GetTempPath(), "nevo-test-" + Guid.NewGuid().ToString("N"));
+
+        /// <summary>The companion service's IR log: one line per IR send.</summary>
+        public string IrLog { get { var f = Path.Combine(DataDirectory, "ir.log"); return File.Exists(f) ? File.ReadAllText(f) : ""; } }
+
+        public AppSession()
+        {
+            Directory.CreateDirectory(DataDirectory);
+            _servers = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "LocalServers.exe") + "\"") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Bin });
+            _servers.StandardOutput.ReadLine();
+        }
+
+        public void Dispose()
+        {
+            _servers.Kill();
+            _servers.WaitForExit();
+        }
+
+        /// <summary>Starts the app, types the commands (then quit) and returns what the Host printed.</summary>
+        public string Run(params string[] commands)
+        {
+            var script = Path.Combine(DataDirectory, "commands.txt");
+            File.WriteAllLines(script, commands);
+            File.AppendAllText(script, "quit\n");
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "Host.exe") + "\" \"" + script + "\"")
+            {
+                UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = DataDirectory,
+            };
+            start.EnvironmentVariables["NEVO_DATA"] = DataDirectory;
+            using (var host = Process.Start(start))
+            {
+                host.ErrorDataReceived += (s, e) => { };
+                host.BeginErrorReadLine();
+                string output = host.StandardOutput.ReadToEnd();
+                Assert.True(host.WaitForExit(180000), "the Host did not quit");
+                return output;
+            }
+        }
+    }
+}
