@@ -122,7 +122,7 @@ namespace FENTETRO.Services
         {
             _SetupManager = SetupManager.Singleton;
             _SetupManager.BlasterManager = this;
-            UCEBlaster uceBlaster = new UCEBlaster(new UCETCPDataComm("10.41.5.50", "UCESetopBox", 2307));
+            UCEBlaster uceBlaster = new UCEBlaster(new UCETCPDataComm(UCEBlaster.UCEAddress, "UCESetopBox", UCEBlaster.UCEPort));
             _blasters.Add("UCESetopBox", uceBlaster);
         }
 
@@ -923,7 +923,7 @@ namespace FENTETRO.Services
             // cast assumes that key always holds a UCEBlaster.
             if (!this._blasters.TryGetValue("UCESetopBox", out uceBlaster))
             {
-                uceBlaster = new UCEBlaster(new UCETCPDataComm("10.41.5.50", "UCESetopBox", 2307));
+                uceBlaster = new UCEBlaster(new UCETCPDataComm(UCEBlaster.UCEAddress, "UCESetopBox", UCEBlaster.UCEPort));
                 this._blasters.Add("UCESetopBox", uceBlaster);
             }
             return ((UCEBlaster)uceBlaster).GetConfiguration();
@@ -949,7 +949,7 @@ namespace FENTETRO.Services
             FENTETROBlaster uceBlaster = null;
             if (!this._blasters.TryGetValue("UCESetopBox", out uceBlaster))
             {
-                uceBlaster = new UCEBlaster(new UCETCPDataComm("10.41.5.50", "UCESetopBox", 2307));
+                uceBlaster = new UCEBlaster(new UCETCPDataComm(UCEBlaster.UCEAddress, "UCESetopBox", UCEBlaster.UCEPort));
                 this._blasters.Add("UCESetopBox", uceBlaster);
             }
             return ((UCEBlaster)uceBlaster).GetFirmwareVersion();

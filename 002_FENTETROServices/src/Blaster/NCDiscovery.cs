@@ -26,6 +26,11 @@ namespace FENTETRO.Services.Blaster
         public const int REPORT_SEARCHES = 1;
         public const int REPORT_SEARCH_RESPONSES = 2;
         private const int UDP_PORT = 58888;
+        public const string DefaultGroupAddress = "239.255.255.123";
+        /// <summary>Where the search goes and the port it listens on (settings; the code's group is
+        /// DefaultGroupAddress:58888, here the LocalServers bridge on 127.0.0.2).</summary>
+        public static string DiscoveryAddress { get; set; } = "127.0.0.2";
+        public static int DiscoveryPort { get; set; } = UDP_PORT;
         private IPAddress _addNC;
         private byte[] _bufRecv;
         private byte[] _bufSend;
@@ -48,7 +53,7 @@ namespace FENTETRO.Services.Blaster
         /// SocketsOpen joins this address as a multicast group, so it must be a valid IPv4
         /// multicast address.
         /// </summary>
-        private string _udpHostAddress = "239.255.255.123";
+        private string _udpHostAddress = DiscoveryAddress;
 
         /// <summary>
         /// Nevo Central proxy discovery class constructor.
@@ -141,7 +146,7 @@ namespace FENTETRO.Services.Blaster
         {
             get
             {
-                return UDP_PORT;
+                return DiscoveryPort;
             }
         }
 
@@ -481,7 +486,7 @@ namespace FENTETRO.Services.Blaster
             }
             // The receive socket always binds the fixed port 58888 on the local address, whatever
             // port was passed to the constructor.
-            _epRecvNC = new IPEndPoint(ipAddr, UDP_PORT);
+            _epRecvNC = new IPEndPoint(ipAddr, DiscoveryPort);
             try
             {
                 _sockRecvNC.Bind(_epRecvNC);

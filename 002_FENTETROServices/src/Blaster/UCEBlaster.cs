@@ -26,6 +26,9 @@ namespace FENTETRO.Services.Blaster
         private const int SyncInterval = 5 * 1000; //5 seconds.
         public const int UCDPort = 2307;
         public const string UCEStaticIP = "10.41.5.50";
+        /// <summary>Where the set-top box is reached (setting; the box's own address is UCEStaticIP:UCDPort).</summary>
+        public static string UCEAddress { get; set; } = "127.0.0.1";
+        public static int UCEPort { get; set; } = UCDPort;
         private const string UCEVersion = "1.0.0";
             
         //UCE related variables
