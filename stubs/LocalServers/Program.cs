@@ -18,6 +18,8 @@ namespace LocalServers
                 new QuicksetOnlineServer(),
                 ssdp,
                 new MdnsResponder(ssdp.DescriptionFile, ssdp.Port),
+                new UceSetTopBox(),
+                new IrBridge(),
             };
             foreach (var server in servers)
             {
