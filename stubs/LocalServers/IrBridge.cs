@@ -24,7 +24,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace LocalServers
 {
@@ -113,8 +113,8 @@ namespace LocalServers
             _listener = new TcpListener(_address, Port);
             _listener.Start();
             Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            Task.Run(AnswerSearches);
-            Task.Run(Listen);
+            new Thread(AnswerSearches) { IsBackground = true, Name = Name }.Start();
+            new Thread(Listen) { IsBackground = true, Name = Name }.Start();
         }
 
         public void Dispose()
@@ -127,20 +127,21 @@ namespace LocalServers
 
         #region Discovery
 
-        private async Task AnswerSearches()
+        private void AnswerSearches()
         {
             while (true)
             {
-                UdpReceiveResult received;
+                IPEndPoint sender = null;
+                byte[] received;
                 try
                 {
-                    received = await _discovery.ReceiveAsync();
+                    received = _discovery.Receive(ref sender);
                 }
                 catch (Exception)
                 {
                     return;
                 }
-                string[] lines = Encoding.ASCII.GetString(received.Buffer).Split(new[] { "\r\n" }, StringSplitOptions.None);
+                string[] lines = Encoding.ASCII.GetString(received).Split(new[] { "\r\n" }, StringSplitOptions.None);
                 if (lines[0].Trim() != "SEARCH UEIBLASTER")
                     continue;
                 string reply = string.Format("RESPONSE UEIBLASTER\r\nUUID:{0}\r\nNID:IRBridge\r\nPlatform:Hashi\r\nPort:{1}\r\nKeepAlive:true\r\nIPAddress:{2}\r\n\r\n",
@@ -148,7 +149,7 @@ namespace LocalServers
                 byte[] bytes = Encoding.ASCII.GetBytes(reply);
                 try
                 {
-                    await _discovery.SendAsync(bytes, bytes.Length, received.RemoteEndPoint);
+                    _discovery.Send(bytes, bytes.Length, sender);
                     SearchesAnswered++;
                 }
                 catch (SocketException)
@@ -161,20 +162,20 @@ namespace LocalServers
 
         #region Commands
 
-        private async Task Listen()
+        private void Listen()
         {
             while (true)
             {
                 TcpClient client;
                 try
                 {
-                    client = await _listener.AcceptTcpClientAsync();
+                    client = _listener.AcceptTcpClient();
                 }
                 catch (Exception)
                 {
                     return;
                 }
-                var _ = Task.Run(() => Serve(client));
+                new Thread(() => Serve(client)) { IsBackground = true, Name = Name }.Start();
             }
         }
 

@@ -15,7 +15,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Security;
 using System.Text;
-using System.Threading.Tasks;
+using System.Threading;
 using System.Xml.Linq;
 
 namespace LocalServers
@@ -101,7 +101,7 @@ namespace LocalServers
             _listener = new TcpListener(IPAddress.Loopback, Port);
             _listener.Start();
             Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            Task.Run(Listen);
+            new Thread(Listen) { IsBackground = true, Name = Name }.Start();
         }
 
         public void Dispose()
@@ -110,20 +110,20 @@ namespace LocalServers
                 _listener.Stop();
         }
 
-        private async Task Listen()
+        private void Listen()
         {
             while (true)
             {
                 TcpClient client;
                 try
                 {
-                    client = await _listener.AcceptTcpClientAsync();
+                    client = _listener.AcceptTcpClient();
                 }
                 catch (Exception)
                 {
                     return;
                 }
-                var _ = Task.Run(() => Serve(client));
+                new Thread(() => Serve(client)) { IsBackground = true, Name = Name }.Start();
             }
         }
 

@@ -23,7 +23,7 @@ namespace FENTETRO.Services.Blaster
 
         private Dictionary<byte, byte> _ModeKeyTable;
 
-        private object _objLockPacket;
+        private object _objLockPacket = new object(); // the base constructor calls SetDataComm, which sends, before this constructor runs
         private UAPI _UAPI;
         private UAPIPacket _uapiPacket;
         private int _virtualRemoteCount;
