@@ -50,8 +50,8 @@ namespace FENTETRO.Services.Blaster
         private int _multicastTimeToLive = DEF_MULTICAST_TIME_TO_LIVE;
         private int _socketBufferSize = DEF_SOCKET_BUFFER_SIZE;
         /// <summary>
-        /// SocketsOpen joins this address as a multicast group, so it must be a valid IPv4
-        /// multicast address.
+        /// SocketsOpen joins this address as a multicast group; for a unicast address (a bridge
+        /// itself) the join fails, which is caught, and the search goes to that address alone.
         /// </summary>
         private string _udpHostAddress = DiscoveryAddress;
 
