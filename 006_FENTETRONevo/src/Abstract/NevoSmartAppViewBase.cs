@@ -31,7 +31,6 @@ using FENTETRO.Nevo.Utils;
 using FENTETRO.Nevo.Views;
 using FENTETRO.Nevo.Views.Landscape;
 using FENTETRO.Nevo.Views.Interfaces;
-using FENTETRO.Nevo.Browser;
 using com.fentetro.nevo.render;
 using ThreadState = System.Diagnostics.ThreadState;
 
@@ -927,15 +926,16 @@ namespace FENTETRO.Nevo.Abstract
         }
 
         /// <summary>
-        /// Yes opens the IR accessory wizard and returns without any further change. No, OK and any
-        /// other result turn demo mode on and sync UCE devices.
+        /// Cancel (the dialog's Try again) opens the IR accessory wizard and returns without any
+        /// further change. No, OK (its Demo button; the same value as Yes) and any other result
+        /// turn demo mode on and sync UCE devices.
         /// </summary>
         private void OnNoIrBridgesFoundDialogClosed(Popup p)
         {
             bool demoMode = true;
             switch (p.DialogResult)
             {
-                case PopupResult.Yes: // Scan
+                case PopupResult.Cancel: // Try again -> Scan
                     demoMode = false;
                     ShowHideIRAccessoryWizard(true, false);
                     return;
@@ -1651,7 +1651,7 @@ namespace FENTETRO.Nevo.Abstract
 
             AddRoomList();
 
-            if (roomDialog.WizardMode == WizardMode.RoomAdd)
+            if (roomDialog.WizardMode == RoomEditDialog.Mode.Add)
             {
                 AppSettings.Instance.SetDefaultDevice(roomDialog.Room.RegistrationNumber, roomDialog.Room.DefaultDevice);
                 if (_irBridgesFoundDialog != null)
