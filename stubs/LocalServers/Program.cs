@@ -19,6 +19,8 @@ namespace LocalServers
                 new ListingsServer(),
                 ssdp,
                 new MdnsResponder(ssdp.DescriptionFile, ssdp.Port),
+                new UceSetTopBox(),
+                new IrBridge(),
             };
             foreach (var server in servers)
             {
