@@ -29,8 +29,8 @@ namespace NevoSmart.Tests
 
         public void Dispose()
         {
-            _servers.Kill();
-            _servers.WaitForExit();
+            if (!_servers.HasExited)
+                _servers.Kill();
         }
 
         /// <summary>Starts the app, types the commands (then quit) and returns what the Host printed.</summary>
