@@ -105,6 +105,8 @@ namespace FENTETRO.Nevo.Abstract.View
             this.Add(this.CenterX - _finishButton.CenterX, _deviceNameY + _deviceName.Height + 40, this._finishButton);
 
             AddRemoteCustomizationView(themes, resourceIcons);
+            // The remote look drawer (colour, keys, shape) slides in from the left, above the other controls.
+            Add(0, ControlsTopMargin, _customizationRemoteView);
             // While the remote customization view is open, it hides the name field and the icon
             // selector so they do not overlap.
             _customizationRemoteView.StateChanged += Handle_customizationRemoteViewStateChanged;
