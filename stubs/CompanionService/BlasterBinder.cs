@@ -1,5 +1,5 @@
 // Replacement of the companion Java service's com.fentetro.control.IBlaster binder: IR sends
-// (written to the IR log) and the selected blaster's memory of downloaded codesets.
+// and the selected blaster's memory of downloaded codesets (both written to the IR log).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -93,6 +93,7 @@ namespace CompanionService
                         int result = Service.Selected == null ? Result.NoBlaster
                             : Service.Selected.Memory.Remove(codeset ?? string.Empty) ? Result.Ok : Result.UnknownCodeset;
                         Service.LastResult = result;
+                        Service.LogIR("RemoveCodeset", codeset, 0, 0, result);
                         reply.WriteInt(result);
                         return true;
                     }
@@ -294,6 +295,7 @@ namespace CompanionService
                 result = Result.Ok;
             }
             Service.LastResult = result;
+            Service.LogIR("Download", codeset, 0, 0, result);
             return result;
         }
 

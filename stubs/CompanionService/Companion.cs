@@ -306,7 +306,7 @@ namespace CompanionService
         #region IR log
 
         /// <summary>
-        /// One line per IR request: time, call, blaster, codeset, key, duration, result.
+        /// One line per IR request or codeset download/removal: time, call, blaster, codeset, key, duration, result.
         /// </summary>
         public void LogIR(string call, string codeset, int key, int duration, int result)
         {

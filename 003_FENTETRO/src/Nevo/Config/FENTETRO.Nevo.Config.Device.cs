@@ -665,8 +665,9 @@ namespace FENTETRO.Nevo.Config
 					Room[] array2 = _tmpRooms;
 					for (int j = 0; j < array2.Length; j++) {
 						Room room2 = array2 [j];
+						// The room's collection lost this device: the room reports it as removed.
 						room2.Notify (new FENTETRO.Nevo.ObjectStore.NotifyParams {
-							Event = p.Event,
+							Event = FENTETRO.Nevo.ObjectStore.NotifyEvent.COLLECTION_ITEM_DELETE,
 							From = this
 						});
 					}
