@@ -43,7 +43,6 @@ namespace FENTETRO.Nevo.Config
             // as Modify, so UserSettings is Modify.
             Create = Add,
             Added = Add,
-            Inserted = Add,
             Delete = Remove,
             Deleted = Remove,
             Removed = Remove,
@@ -52,6 +51,9 @@ namespace FENTETRO.Nevo.Config
             Updated = Modify,
             UserSettings = Modify,
             ChangeSelection = Selection,
+            // The control panel binds the selected device and shows a selected page on Inserted:
+            // the only change Room.DefaultDevice and Device.DefaultPage raise, Selection.
+            Inserted = Selection,
             Set = Selection,
         }
 
@@ -550,6 +552,11 @@ namespace FENTETRO.Nevo.Config
         {
             Configuration config = ((ConfigXmlBag)new XmlSerializer(typeof(ConfigXmlBag)).Deserialize(InputStream)).UnBag();
             config.RemoveUCEActivities();
+            // Saved pages come back without their device (ParentDevice is not serialized).
+            foreach (Device device in config.AllDevices)
+                if (device.TemplatePages != null)
+                    foreach (Page page in device.TemplatePages)
+                        page.SetParents(device);
             return config;
         }
 
