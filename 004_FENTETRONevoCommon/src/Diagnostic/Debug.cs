@@ -378,7 +378,6 @@ namespace FENTETRO.NevoCommon.Diagnostic
         /// </summary>
         public static void DebugWriteLine(string message)
         {
-            if (Environment.GetEnvironmentVariable("NEVO_TMPDEBUG") != null) WriteLine("DBG " + message);
         }
 
         /// <summary>

@@ -2322,10 +2322,6 @@ namespace FENTETRO.Nevo.Abstract
                 }
 
                 _room = rooms[i];
-                // The handler is detached before attaching so selecting the same room again does
-                // not subscribe it twice.
-                _room.DeviceChanged -= OnRoomDeviceChanged;
-                _room.DeviceChanged += OnRoomDeviceChanged;
                 _config.DefaultUser.DefaultRoom = _room;
                 _location.DefaultRoom = _room;
                 AppSettings.Instance.SetDefaultRoom(_room);
@@ -2369,6 +2365,10 @@ namespace FENTETRO.Nevo.Abstract
                 _deviceList.Room = _room;
                 _shortcutList.Room = _room;
                 _tabControl.CurrentRoom = _room;
+                // The handler is detached before attaching so selecting the same room again does
+                // not subscribe it twice. It comes after the views', so it sees their new selection.
+                _room.DeviceChanged -= OnRoomDeviceChanged;
+                _room.DeviceChanged += OnRoomDeviceChanged;
 
                 if (setDeviceSetupWizardRoom)
                 {

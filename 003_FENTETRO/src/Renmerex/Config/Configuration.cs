@@ -36,7 +36,6 @@ namespace FENTETRO.Nevo.Config
             Remove = 1,
             Modify = 2,
             Selection = 3,
-            Reload = 4,
             Reorder = 5,
 
             // Other spellings, as the views write them. ConfigSettings reports a settings change
@@ -54,6 +53,9 @@ namespace FENTETRO.Nevo.Config
             // The control panel binds the selected device and shows a selected page on Inserted:
             // the only change Room.DefaultDevice and Device.DefaultPage raise, Selection.
             Inserted = Selection,
+            // The main view closes the device wizard, shows the remote and offers the set-up button
+            // of a ghosted device on Reload: the selection of a room's device.
+            Reload = Selection,
             Set = Selection,
         }
 
