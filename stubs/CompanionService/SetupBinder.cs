@@ -61,6 +61,7 @@ namespace CompanionService
                             }
                         }
                         Service.LastResult = result;
+                        Android.Util.Log.Debug("Companion", "SelectBlaster " + (name ?? "null") + ": " + Result.Describe(result));
                         reply.WriteInt(result);
                         return true;
                     }

@@ -1838,7 +1838,7 @@ namespace FENTETRO.Nevo.Abstract
 
         public void DoRoomEditCallBack(Popup p)
         {
-            BlasterManager.Singleton.SelectBlaster(null, false);
+            BlasterManager.Singleton.SelectBlaster(string.Empty, false);
             if (ShowIRWizardAfterEdit)
             {
                 NevoSmart.Instance.ActiveView.ShowHideIRAccessoryWizard(true, true);

@@ -49,8 +49,12 @@ namespace FENTETRO.Nevo.Controls.Menu
 				items.Add(item);
 			}
 
-			items.AddRange(CreateAdditionItems(items).Cast<Drawable>());
+			List<Panel> additionalItems = CreateAdditionItems(items);
+			items.AddRange(additionalItems.Cast<Drawable>());
 			SetList(items);
+			// The additional items take their own taps (their buttons' Clicked), so they are not
+			// list rows: no selection, no drop target.
+			additionalItems.ForEach(item => item.CanHandleEvents = true);
 		}
 	}
 }
