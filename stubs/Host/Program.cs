@@ -179,11 +179,6 @@ namespace Host
 				for (int i = 0; i < panel.Count; i++)
 					if (panel[i] != null)
 						Describe(panel[i], x, y, indent + "  ", lines);
-			// A drop-down list's context menu (edit, delete) is drawn by its popup, not one of its controls.
-			var menu = d is FENTETRO.Nevo.Controls.DropDownButton.ListPopup && d.Visible
-				? typeof(FENTETRO.Nevo.Controls.DropDownButton.ListPopup).GetField("_contextMenu", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(d) as Drawable : null;
-			if (menu != null && menu.Visible)
-				Describe(menu, x, y, indent + "  ", lines);
 		}
 	}
 }
