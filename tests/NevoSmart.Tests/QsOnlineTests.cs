@@ -54,8 +54,8 @@ namespace NevoSmart.Tests
     }
 
     /// <summary>
-    /// QsOnlineManager against the local QuickSet online server. ReportHelper (006) is not in the
-    /// build yet, so reports go through QsOnlineManager.SubmitReport as ReportHelper sends them.
+    /// QsOnlineManager against the local QuickSet online server; configurations and reports through
+    /// ReportHelper, as OnlineHelper sends them.
     /// </summary>
     public class QsOnlineTests : IClassFixture<QsOnlineFixture>
     {
@@ -133,33 +133,42 @@ namespace NevoSmart.Tests
             Assert.Equal(codes.Length, isInternal.Length);
         }
 
+        // Configurations and reports go as the app sends them: ReportHelper, through SetupManager's session.
+        private static void UseSetupManager(QsOnlineFixture fixture)
+        {
+            SetupManager setup = SetupManager.Singleton;
+            setup.OEMId = QsOnlineFixture.OemId;
+            setup.ProductCode = QsOnlineFixture.ProductId;
+            setup.UserId = fixture.UserId;
+            setup.OnlineURL = fixture.OnlineUrl;
+            setup.ReportingURL = fixture.ReportingUrl;
+        }
+
         [Fact]
         public void StoredConfigurationReadsBack()
         {
-            byte[] stored = Encoding.UTF8.GetBytes("<Configuration><Room Name=\"Living\"/></Configuration>");
-            Assert.Equal(0, QsOnlineManager.Instance.StoreUserConfiguration("User@Example.org", stored, null));
-            Assert.Equal(0, QsOnlineManager.Instance.StoreUserConfiguration("user@example.org", Encoding.UTF8.GetBytes("<Configuration/>"), "backup"));
+            UseSetupManager(_fixture);
+            Assert.True(FENTETRO.Nevo.Helpers.ReportHelper.StoreUserConfiguration("User@Example.org", "<Configuration><Room Name=\"Living\"/></Configuration>", null));
+            Assert.True(FENTETRO.Nevo.Helpers.ReportHelper.StoreUserConfiguration("user@example.org", "<Configuration/>", "backup"));
 
             byte[] read;
-            Assert.Equal(0, QsOnlineManager.Instance.GetUserConfiguration("user@example.org", null, out read));
-            Assert.Equal(stored, read);
-            Assert.Equal(0, QsOnlineManager.Instance.GetUserConfiguration("USER@example.org", "backup", out read));
+            Assert.True(SetupManager.Singleton.GetUserConfigurationOnline("user@example.org", null, out read));
+            Assert.Equal("<Configuration><Room Name=\"Living\"/></Configuration>", Encoding.UTF8.GetString(read));
+            Assert.True(SetupManager.Singleton.GetUserConfigurationOnline("USER@example.org", "backup", out read));
             Assert.Equal("<Configuration/>", Encoding.UTF8.GetString(read));
-
-            Assert.NotEqual(0, QsOnlineManager.Instance.GetUserConfiguration("nobody@example.org", null, out read));
-            Assert.Empty(read);
+            Assert.False(SetupManager.Singleton.GetUserConfigurationOnline("nobody@example.org", null, out read));
         }
 
         [Fact]
         public void ReportsAreKept()
         {
-            byte[] data = Encoding.UTF8.GetBytes("<SystemInfo Email=\"user@example.org\"/>");
-            Assert.Equal(0, QsOnlineManager.Instance.SubmitReport("SystemInfo", 1, "user@example.org", "5c:31:3e:00:12:7f", data));
+            UseSetupManager(_fixture);
+            Assert.True(FENTETRO.Nevo.Helpers.ReportHelper.SubmitSystemInfo("user@example.org", "5c:31:3e:00:12:7f", "", "127.0.0.1", 1, "4.4.2", "S1", "U1", "Tab", "1280x800"));
 
             QuicksetOnlineServer.Report report = _fixture.Server.Reports.Last(r => r.ReportType == "SystemInfo");
             Assert.Equal("user@example.org", report.ReportId);
             Assert.Equal("5c:31:3e:00:12:7f", report.BlasterId);
-            Assert.Equal(data, report.Data);
+            Assert.Contains("Screen=\"1280x800\"", Encoding.UTF8.GetString(report.Data));
             Assert.Equal(QsOnlineFixture.OemId + "/" + _fixture.UserId, report.User);
         }
 
