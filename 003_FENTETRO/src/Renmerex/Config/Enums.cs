@@ -217,10 +217,10 @@ namespace FENTETRO.Nevo.Config
         NavLeft = 8,
         NavDown = 9,
         NavSelect = 10,
-        // All function keys of a codeset; MasterControl.ValidKeys has no list for it yet.
-        FUNCTION = 11,
 
-        // Other spellings, as the power and input panels write them.
+        // Other spellings, as the power and input panels write them (FUNCTION: the input
+        // picker's list of discrete input functions).
+        FUNCTION = DiscreteInput,
         POWER_TOGGLE = Power,
         PowerToggle = Power,
         POWER_ON = PowerOn,
