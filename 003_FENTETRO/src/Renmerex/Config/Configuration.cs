@@ -40,10 +40,10 @@ namespace FENTETRO.Nevo.Config
             Reorder = 5,
 
             // Other spellings, as the views write them. ConfigSettings reports a settings change
-            // as Modify, so UserSettings is Modify.
+            // as Modify, so UserSettings is Modify. The control panel's Inserted is a device or
+            // page put in it: the selection the room and the device report.
             Create = Add,
             Added = Add,
-            Inserted = Add,
             Delete = Remove,
             Deleted = Remove,
             Removed = Remove,
@@ -53,6 +53,7 @@ namespace FENTETRO.Nevo.Config
             UserSettings = Modify,
             ChangeSelection = Selection,
             Set = Selection,
+            Inserted = Selection,
         }
 
         /// <summary>
