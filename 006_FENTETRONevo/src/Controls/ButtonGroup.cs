@@ -541,11 +541,12 @@ namespace FENTETRO.Nevo.Controls
                         ControlPanelButton btn = drawable as ControlPanelButton;
                         FENTETRO.Nevo.Config.Button controlButton = control as FENTETRO.Nevo.Config.Button;
                         ShowMode ShowMode = controlButton.ShowMode;
-                        // IconOnly clears the icon and shows the label; All swaps in the icon with
-                        // an empty label; any other show mode leaves the button as it is.
-                        if (ShowMode != ShowMode.IconOnly)
+                        // TextOnly clears the icon and shows the label; IconOnly swaps in the icon
+                        // with an empty label (as the buttons are built); any other show mode
+                        // leaves the button as it is.
+                        if (ShowMode != ShowMode.TextOnly)
                         {
-                            if (ShowMode == ShowMode.All)
+                            if (ShowMode == ShowMode.IconOnly)
                             {
                                 btn.Label = string.Empty;
                                 btn.Icon = _buttonTheme.GetImageForButton(controlButton.Icon);

@@ -314,12 +314,14 @@ namespace FENTETRO.Nevo.Config
         IconLabel = 3,
 
         // Other spellings, as the key editor, the button views and the device setup write them.
+        // The key label dialog names the mode by what the edit replaces: a new label is sent with
+        // ICON, a new icon with LABEL.
         Unknown = Default,
         LabelOnly = ShowOnlyLabel,
         TextOnly = ShowOnlyLabel,
-        LABEL = ShowOnlyLabel,
+        ICON = ShowOnlyLabel,
         IconOnly = ShowOnlyIcon,
-        ICON = ShowOnlyIcon,
+        LABEL = ShowOnlyIcon,
         IconText = IconLabel,
         All = IconLabel
     }
