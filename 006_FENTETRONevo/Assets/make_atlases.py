@@ -25,9 +25,9 @@ def theme(file, name, prefix=''):
 SPECIAL = [  # first match wins
     (r'^sym_', 40, 40), (r'^(dev|bicon)_', 64, 64), (r'_icon$|^progress_\d|irsignal|^mini_ir|sendingir', 48, 48),
     (r'^splashlogo$', 360, 120), (r'^nevos_logo$', 300, 90), (r'^tourtop$', 960, 40), (r'^wizard_top$', 8, 60),
-    (r'^vol_bg_w$', 276, 440), (r'^vol_bg$', 226, 440),  # the dial (at x 38 / 13) and mute (y 364) inside
+    (r'^vol_bg_w$', 176, 440), (r'^vol_bg$', 126, 440),  # the dial (at x 38 / 13) and mute (y 364) inside
     (r'^(mini_drawer_bg|setup_miniremote_mask_up)$', 98, 300), (r'^vol_drawer_(top|bottom)$', 120, 40),
-    (r'^vol_drawer_row$', 120, 60), (r'^devicelabel$', 160, 32), (r'shadow', 16, 16), (r'^volumedial', 200, 200),
+    (r'^vol_drawer_row$', 120, 60), (r'^devicelabel$', 160, 32), (r'shadow', 16, 16), (r'^volumedial', 100, 100),
     (r'^(audio|box|cd|dvd|tv|va|vcr|hvac|light|shades)\d?', 160, 120), (r'^peel_logo$', 120, 40),
     (r'^(PeanutShape|AtlasStyle|Rectangular\w*|miniremote)$', 98, 300), (r'^miniremote_arrow$', 24, 24),
     (r'^miniremote_', 98, 66), (r'^edit_portal$', 272, 272), (r'^edit_play$', 172, 24),
