@@ -227,6 +227,7 @@ namespace FENTETRO.Nevo.Views
                 case ConfigurationChangeType.Added:
                     if (_room == null || _room.Devices == null || _room.Devices.Length == 0) Visible = false;
                     break;
+                case ConfigurationChangeType.Selection:   // the room's device selected (Room.DefaultDevice)
                 case ConfigurationChangeType.Updated:
                     Debug.DebugWriteLine("DeviceDrawer._room_DeviceChanged...");
                     if (device != null)
