@@ -39,7 +39,8 @@ namespace FENTETRO.Nevo.Config
             Reorder = 5,
 
             // Other spellings, as the views write them. ConfigSettings reports a settings change
-            // as Modify, so UserSettings is Modify.
+            // as Modify, so UserSettings is Modify. The control panel's Inserted is a device or
+            // page put in it: the selection the room and the device report.
             Create = Add,
             Added = Add,
             Delete = Remove,
@@ -57,6 +58,7 @@ namespace FENTETRO.Nevo.Config
             // of a ghosted device on Reload: the selection of a room's device.
             Reload = Selection,
             Set = Selection,
+            Inserted = Selection,
         }
 
         /// <summary>

@@ -217,10 +217,10 @@ namespace FENTETRO.Nevo.Config
         NavLeft = 8,
         NavDown = 9,
         NavSelect = 10,
-        // All function keys of a codeset; MasterControl.ValidKeys has no list for it yet.
-        FUNCTION = 11,
 
-        // Other spellings, as the power and input panels write them.
+        // Other spellings, as the power and input panels write them (FUNCTION: the input
+        // picker's list of discrete input functions).
+        FUNCTION = DiscreteInput,
         POWER_TOGGLE = Power,
         PowerToggle = Power,
         POWER_ON = PowerOn,
@@ -314,12 +314,14 @@ namespace FENTETRO.Nevo.Config
         IconLabel = 3,
 
         // Other spellings, as the key editor, the button views and the device setup write them.
+        // The key label dialog names the mode by what the edit replaces: a new label is sent with
+        // ICON, a new icon with LABEL.
         Unknown = Default,
         LabelOnly = ShowOnlyLabel,
         TextOnly = ShowOnlyLabel,
-        LABEL = ShowOnlyLabel,
+        ICON = ShowOnlyLabel,
         IconOnly = ShowOnlyIcon,
-        ICON = ShowOnlyIcon,
+        LABEL = ShowOnlyIcon,
         IconText = IconLabel,
         All = IconLabel
     }
