@@ -550,6 +550,11 @@ namespace FENTETRO.Nevo.Config
         {
             Configuration config = ((ConfigXmlBag)new XmlSerializer(typeof(ConfigXmlBag)).Deserialize(InputStream)).UnBag();
             config.RemoveUCEActivities();
+            // Saved pages come back without their device (ParentDevice is not serialized).
+            foreach (Device device in config.AllDevices)
+                if (device.TemplatePages != null)
+                    foreach (Page page in device.TemplatePages)
+                        page.SetParents(device);
             return config;
         }
 
