@@ -43,7 +43,9 @@ namespace FENTETRO.Nevo.ObjectStore
 		DissasociatedComplete = PostDissassociate,
 		DELETED = PostDissassociate,
 		ADDED = PostAdd,
-		ENTITY_ADDED = PostAdd,
+		// The shortcut wizard tells its room of a new shortcut with ENTITY_ADDED (From is the
+		// shortcut); the room passes shortcut updates on to the shortcut list.
+		ENTITY_ADDED = PostUpdate,
 		MODIFIED = PostUpdate,
 		Update = PostUpdate,
 		COLLECTION_ITEM_DELETE = Remove,
