@@ -97,8 +97,15 @@ namespace Host
 			{
 				case "tap": Touch(n[0], n[1], n[0], n[1], 80); break;
 				case "longpress": Touch(n[0], n[1], n[0], n[1], 1500); break;
-				case "drag": Touch(n[0], n[1], n[2], n[3], 600); break;
+				case "drag": Touch(n[0], n[1], n[2], n[3], 600, n.Length > 4 ? n[4] : 0); break;   // optional: hold MS first
 				case "text": StandInHost.TypeText(line.Substring(5)); break;
+				case "del":   // the keyboard's delete key, N times (default once)
+					for (int i = 0; i < Math.Max(1, n.FirstOrDefault()); i++)
+					{
+						StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Del));
+						StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Del));
+					}
+					break;
 				case "back":
 					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Back));
 					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Back));
@@ -114,10 +121,11 @@ namespace Host
 			return true;
 		}
 
-		static void Touch(int x1, int y1, int x2, int y2, int ms)
+		static void Touch(int x1, int y1, int x2, int y2, int ms, int hold = 0)
 		{
 			long down = SystemClock.UptimeMillis();
 			StandInHost.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, x1, y1, 0));
+			Thread.Sleep(hold);   // press and hold before moving (a list's drag to reorder)
 			const int steps = 5;
 			for (int i = 1; i <= steps; i++)
 			{

@@ -200,9 +200,9 @@ namespace FENTETRO.Nevo.Controls
 
         private void b_Pressed(Render.Button sender)
         {
-            // In Default mode a press only anchors the key-editing menu on the button and sends
+            // In Edit mode a press only anchors the key-editing menu on the button and sends
             // nothing. Only other modes fire the key function.
-            if (_mode == ButtonGroupMode.Default)
+            if (_mode == ButtonGroupMode.Edit)
             {
                 _keyEditController.AnchorContextMenu(sender);
             }
@@ -238,7 +238,7 @@ namespace FENTETRO.Nevo.Controls
 
             // The menu is anchored on the wrapping ButtonContainer (the parent), since that is the
             // object added to the pad.
-            if (_mode == ButtonGroupMode.Default)
+            if (_mode == ButtonGroupMode.Edit)
             {
                 _keyEditController.AnchorContextMenu(sender.Parent);
             }
@@ -393,9 +393,9 @@ namespace FENTETRO.Nevo.Controls
                 _activeWidget = sender;
             }
 
-            // Nothing is sent in Default mode, with no subscriber, or for a control without
+            // Nothing is sent in Edit mode, with no subscriber, or for a control without
             // events. The active widget is still recorded so a later release clears it.
-            if (FunctionPressed != null && control != null && control.Events != null && _mode != ButtonGroupMode.Default)
+            if (FunctionPressed != null && control != null && control.Events != null && _mode != ButtonGroupMode.Edit)
             {
                 AudioHelper.AudioClick();
                 // Only the first event whose anchor matches the pressed part is sent; a control
@@ -420,7 +420,7 @@ namespace FENTETRO.Nevo.Controls
             {
                 _activeWidget = null;
             }
-            if (_mode != ButtonGroupMode.Default && FunctionReleased != null)
+            if (_mode != ButtonGroupMode.Edit && FunctionReleased != null)
             {
                 FunctionReleased();
             }
@@ -519,7 +519,7 @@ namespace FENTETRO.Nevo.Controls
                     break;
             }
 
-            if (_mode == ButtonGroupMode.Default)
+            if (_mode == ButtonGroupMode.Edit)
             {
                 _keyEditController.AnchorContextMenu(sender.Parent);
             }
@@ -594,7 +594,7 @@ namespace FENTETRO.Nevo.Controls
 
         private void WrappedControlPressed(Drawable sender)
         {
-            if (_mode == ButtonGroupMode.Default)
+            if (_mode == ButtonGroupMode.Edit)
             {
                 _keyEditController.AnchorContextMenu(sender);
             }

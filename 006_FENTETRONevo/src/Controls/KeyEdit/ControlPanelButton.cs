@@ -12,7 +12,7 @@ using FENTETRO.Nevo.Controls.Menu;
 namespace FENTETRO.Nevo.Controls.KeyEdit
 {
 	/// <summary>
-	/// Panel key that can be dragged while in the default mode and opens the key menu on long
+	/// Panel key that can be dragged while in the edit mode and opens the key menu on long
 	/// press.
 	/// </summary>
 	public class ControlPanelButton : Button, IHasMode
@@ -38,7 +38,7 @@ namespace FENTETRO.Nevo.Controls.KeyEdit
 		/// <param name="sender"></param>
 		protected void OnLongPress(Button sender)
 		{
-			if (Mode == ButtonGroupMode.Default)
+			if (Mode == ButtonGroupMode.Edit)
 				_menu.Visible = true;
 		}
 		
@@ -82,9 +82,9 @@ namespace FENTETRO.Nevo.Controls.KeyEdit
 		public override bool HandleDown(int x, int y)
 		{
 
-			// Default-mode buttons take the press even when disabled, so they can still be dragged
+			// Edit-mode buttons take the press even when disabled, so they can still be dragged
 			// and long-pressed.
-			if (Enabled || Mode == ButtonGroupMode.Default)
+			if (Enabled || Mode == ButtonGroupMode.Edit)
 			{
 				_origin = new Point(x, y);
 				_initPosition = new Point(X,Y);
@@ -106,7 +106,7 @@ namespace FENTETRO.Nevo.Controls.KeyEdit
 			}
 			//not moving the up, down and disabled images here because we display the down image while dragging this
 			//and when we stop drawing the down image the up image will be drawn automatically
-			if (Mode == ButtonGroupMode.Default) 
+			if (Mode == ButtonGroupMode.Edit) 
 			{
 				// Shifts the button by how far the touch moved from where the press began, so it
 				// follows the finger.
