@@ -9,6 +9,7 @@ using Android.Views;
 
 using com.fentetro.nevo.render;
 
+using FENTETRO.Nevo.Controls.ImportUCEActivities;
 using FENTETRO.Nevo.Helpers;
 using FENTETRO.Nevo.Services;
 using FENTETRO.Nevo.Utils;
@@ -137,6 +138,7 @@ namespace FENTETRO.Nevo
             _view.RequestFocus();
 
             ExternalResourcesManager.Instance.Start();
+            UCEActivityImportManager.Instance.Start();
             UpdateStatusBarService();
         }
 

@@ -1592,6 +1592,9 @@ namespace FENTETRO.Nevo.Abstract
             NevoSmart.Instance.IRBridgeErrorStatusEvent -= IRBridgeErrorStatusEvent;
             NevoSmart.Instance.IRBridgeErrorStatusEvent += IRBridgeErrorStatusEvent;
 
+            UCEActivityImportManager.Instance.HomeActivitiesAvailable -= HomeActivitiesAvailable;
+            UCEActivityImportManager.Instance.HomeActivitiesAvailable += HomeActivitiesAvailable;
+
             _runShortcutDialog = RunShortcutDialog.Singleton;
         }  
         /// <summary>

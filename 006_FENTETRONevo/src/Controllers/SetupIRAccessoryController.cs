@@ -183,6 +183,16 @@ namespace FENTETRO.Nevo.Controllers
                 if (type == IRAccessoryType.Bridge)
                     NevoSmart.Instance.ActiveView.ScanIRBridges();
             }
+            else if (type == IRAccessoryType.DemoMode)
+            {
+                // Demo needs no accessory: the wizard closes and demo mode is turned on, as the
+                // Demo button of the no-bridges dialog does.
+                CurrentIRAccessory = null;
+                CurrentView.SetMode(WizardViewMode.Empty);
+                NevoSmart.Instance.ActiveView.ShowHideIRAccessoryWizard(false, false);
+                NevoSmart.Instance.ActiveView.DemoMode = true;
+                AppSettings.Instance.Save();
+            }
             else
             {
                 this._addController.ProcessRequest();

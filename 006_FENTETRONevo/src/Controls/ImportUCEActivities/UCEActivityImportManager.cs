@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Text;
 using System.Threading;
 using com.fentetro.nevo.render;
 using FENTETRO.Nevo;
@@ -8,6 +10,7 @@ using FENTETRO.NevoCommon;
 using FENTETRO.NevoCommon.Diagnostic;
 using FENTETRO.NevoSmart.Tools.IpDiscovery;
 using FENTETRO.Services;
+using FENTETRO.Services.Blaster;
 using FENTETRO.Services.Managers;
 using System.Linq;
 
@@ -95,6 +98,7 @@ namespace FENTETRO.Nevo.Controls.ImportUCEActivities
                       
                         if (HomeActivitiesAvailable != null)
                         {
+                            HomeActivitiesAvailable();
                         }
                     }
 
@@ -181,6 +185,15 @@ namespace FENTETRO.Nevo.Controls.ImportUCEActivities
             // An out parameter must be assigned on every path.
             available = false;
 
+            // The box answers with its configuration when it is reachable. Only the activities
+            // are compared (from the first "<a "), so a changed mode alone is no change.
+            string configuration = BlasterManager.Singleton.GetUCEConfiguration();
+            if (!string.IsNullOrEmpty(configuration))
+            {
+                available = true;
+                result = GetPartialConfiguration(configuration) != GetPartialConfiguration(currentConfig);
+            }
+
             return result;
         }
          
@@ -206,12 +219,59 @@ namespace FENTETRO.Nevo.Controls.ImportUCEActivities
 
         }
 
+        /// <summary>
+        /// Runs on a worker thread: after delay ms the box's configuration is read and its
+        /// activities replace the UCE room of config (none when the box lists no activities);
+        /// the room list is rebuilt and the configuration saved. The checks resume afterwards.
+        /// </summary>
         public void SearchAndImportUCEActivities(Configuration config, int delay)
         {
+            Pause();
+            new Thread(() =>
+            {
+                Thread.Sleep(delay);
+                lock (_objLock)
+                {
+                    try
+                    {
+                        string configuration = BlasterManager.Singleton.GetUCEConfiguration();
+                        if (config != null && !string.IsNullOrEmpty(configuration))
+                        {
+                            Debug.DebugWriteLine("######## Importing UCE activities #########");
+                            config.RemoveUCEActivities();
+                            Room room = UCE.Import(new MemoryStream(Encoding.UTF8.GetBytes(configuration)), config);
+                            if (room != null)
+                            {
+                                // The room's blaster is the box, reached where UCEBlaster reaches
+                                // it: selecting the room finds the UCE blaster by this address.
+                                if (room.Blaster != null)
+                                    room.Blaster.Address = UCEBlaster.UCEAddress;
+                                room.UCEConfiguration = configuration;
+                                UpdatePages(room);
+                            }
+                            NevoSmart.Instance.ActiveView.ResetRoomList();
+                            NevoSmart.Instance.SaveConfigurationInBackground();
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Debug.WriteLine(ex.ToString());
+                    }
+                }
+                Resume();
+            }) { IsBackground = true, Name = "UCE import" }.Start();
         }
 
+        /// <summary>
+        /// Starts the checks for the UCE box: the first after InitCheckUCEInterval, then every
+        /// CheckUCEInterval.
+        /// </summary>
         public void Start()
         {
+            if (_timerCheckUCE != null)
+            {
+                _timerCheckUCE.Change(InitCheckUCEInterval, CheckUCEInterval);
+            }
         }
 
         public void Stop()
@@ -232,8 +292,16 @@ namespace FENTETRO.Nevo.Controls.ImportUCEActivities
         public delegate void HomeActivitiesImportFinished(Room room);
 
 
+        /// <summary>
+        /// Checks the UCE box now, on the timer's thread: a changed or new configuration is
+        /// imported, an unreachable box off the UCE network removes the UCE room.
+        /// </summary>
         public void SyncUCEDevices()
         {
+            if (_timerCheckUCE != null)
+            {
+                _timerCheckUCE.Change(0, CheckUCEInterval);
+            }
         }
     }
 }
