@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Android.OS;
 
 namespace CompanionService
@@ -14,6 +15,16 @@ namespace CompanionService
         private const int TRANSACTION_BatteryStatusUpdate = 1;
 
         private readonly List<IBinder> _batteryCallbacks = new List<IBinder>();
+
+        /// <summary>
+        /// How long the blaster takes to flash a firmware image.
+        /// </summary>
+        private const int OTAFlashMilliseconds = 2000;
+
+        /// <summary>
+        /// How long the blaster takes to report its battery state.
+        /// </summary>
+        private const int BatteryReadMilliseconds = 500;
 
         public BlasterBinder(Companion service) : base(service)
         {
@@ -207,27 +218,40 @@ namespace CompanionService
                 case 21: // GetReleaseVersion()
                     reply.WriteString(Service.Selected == null ? null : Service.Selected.Release);
                     return true;
-                case 22: // OTAUpdate(image)
+                case 22: // OTAUpdate(image): flashing takes OTAFlashMilliseconds; logged
                     {
                         byte[] image = data.CreateByteArray();
                         bool updated = Service.Selected != null && image != null && image.Length > 0;
-                        if (updated && !string.IsNullOrEmpty(Service.Database.UpdatedRelease))
+                        string release = Service.Selected == null ? null : Service.Selected.Release;
+                        if (updated)
                         {
-                            Service.Selected.Release = Service.Database.UpdatedRelease;
+                            Thread.Sleep(OTAFlashMilliseconds);
+                            if (!string.IsNullOrEmpty(Service.Database.UpdatedRelease))
+                            {
+                                Service.Selected.Release = Service.Database.UpdatedRelease;
+                            }
                         }
+                        Service.Log("OTAUpdate", string.Format("bytes={0}\trelease={1}->{2}\tresult={3}",
+                            image == null ? 0 : image.Length, release ?? "-", Service.Selected == null ? "-" : Service.Selected.Release, updated ? Result.Ok : Result.Failed));
                         WriteBool(reply, updated);
                         return true;
                     }
                 case 23: // GetBatteryStatus()
                     reply.WriteInt(BatteryStatus());
                     return true;
-                case 24: // RegisterBatteryStatusCallback(binder): told the current state at once
+                case 24: // RegisterBatteryStatusCallback(binder): told the state once the blaster
+                         // has reported it (BatteryReadMilliseconds later, from a thread of the service)
                     {
                         IBinder callback = data.ReadStrongBinder();
                         if (callback != null && !_batteryCallbacks.Contains(callback))
                         {
                             _batteryCallbacks.Add(callback);
-                            NotifyBattery(callback, BatteryStatus());
+                            int status = BatteryStatus();
+                            new Thread(() =>
+                            {
+                                Thread.Sleep(BatteryReadMilliseconds);
+                                NotifyBattery(callback, status);
+                            }) { IsBackground = true, Name = "CompanionService battery" }.Start();
                         }
                         return true;
                     }

@@ -310,8 +310,17 @@ namespace CompanionService
         /// </summary>
         public void LogIR(string call, string codeset, int key, int duration, int result)
         {
-            string line = string.Format("{0:yyyy-MM-ddTHH:mm:ss.fff}\t{1}\tblaster={2}\tcodeset={3}\tkey={4}\tduration={5}\tresult={6}",
-                DateTime.Now, call, Selected == null ? "-" : Selected.Info.Name, codeset ?? "-", key, duration, result);
+            Log(call, string.Format("codeset={0}\tkey={1}\tduration={2}\tresult={3}", codeset ?? "-", key, duration, result));
+        }
+
+        /// <summary>
+        /// One line for another request to the blaster (e.g. a firmware update): time, call,
+        /// blaster, then the fields given.
+        /// </summary>
+        public void Log(string call, string fields)
+        {
+            string line = string.Format("{0:yyyy-MM-ddTHH:mm:ss.fff}\t{1}\tblaster={2}\t{3}",
+                DateTime.Now, call, Selected == null ? "-" : Selected.Info.Name, fields);
             lock (_lockLog)
             {
                 File.AppendAllText(_irLogFile, line + Environment.NewLine);
