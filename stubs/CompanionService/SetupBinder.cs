@@ -154,6 +154,8 @@ namespace CompanionService
                             blaster.ChannelCodeset = CodesetOf(channel);
                             blaster.TransportCodeset = CodesetOf(transport);
                             blaster.PowerToggles = toggles.Select(CodesetOf).Where(c => c.Length > 0).ToList();
+                            Service.Log("SetupTopKeyDevices", string.Format("volume={0}\tchannel={1}\ttransport={2}\ttoggles={3}",
+                                blaster.VolumeCodeset, blaster.ChannelCodeset, blaster.TransportCodeset, string.Join(",", blaster.PowerToggles)));
                         }
                         reply.WriteInt(result);
                         return true;

@@ -179,8 +179,9 @@ namespace FENTETRO.Nevo.Controls.Menu
                 // tab.
                 _menuBtnAddMacro.Visible = (mode == NevoTabControl.TabIndex.Shortcuts && !isFireTV);
                 _menuBtnEditPage.Visible = (mode == NevoTabControl.TabIndex.Room && currentRoom != null);
-                // Portal key editing only applies to rooms whose blaster is the UUB3 variant.
-                _menuBtnEditPortalKeys.Visible = (mode == NevoTabControl.TabIndex.Room && currentRoom != null && currentRoom.Blaster != null && currentRoom.Blaster.Variant == BlasterVariant.UUB3);
+                // Portal key editing only applies to rooms whose blaster is the UUB3 variant, or
+                // the Portal itself (a paired Portal is kept as BlasterVariant.Portal).
+                _menuBtnEditPortalKeys.Visible = (mode == NevoTabControl.TabIndex.Room && currentRoom != null && currentRoom.Blaster != null && (currentRoom.Blaster.Variant == BlasterVariant.UUB3 || currentRoom.Blaster.Variant == BlasterVariant.Portal));
                 // Editing a page also needs the room's default device to have a non-empty code
                 // set; Visible already implies currentRoom is non-null here.
                 if (_menuBtnEditPage.Visible)
