@@ -1,8 +1,10 @@
 // Replacement of the companion Java service's setup binder (com.fentetro.control.ISetup):
-// sessions, blaster selection and discovery, the device list and the Portal top keys.
+// sessions, blaster selection and discovery (a Wi-Fi bridge is found when it answers on its
+// address: the LocalServers IR bridge), the device list and the Portal top keys.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Android.OS;
@@ -20,6 +22,7 @@ namespace CompanionService
         /// How long a search takes before the callback is told.
         /// </summary>
         private const int DiscoveryMilliseconds = 500;
+        private const int BridgeConnectMilliseconds = 1000;
 
         private List<BlasterInfo> _foundBridges = new List<BlasterInfo>();
 
@@ -209,7 +212,7 @@ namespace CompanionService
                 string[] names;
                 lock (Service.Lock)
                 {
-                    List<BlasterInfo> found = Service.Database.Blasters.Where(b => b.Kind == kind).ToList();
+                    List<BlasterInfo> found = Service.Database.Blasters.Where(b => b.Kind == kind && (kind != "bridge" || Answers(b))).ToList();
                     if (kind == "bridge")
                     {
                         _foundBridges = found;
@@ -241,6 +244,25 @@ namespace CompanionService
             thread.IsBackground = true;
             thread.Name = "CompanionService discovery";
             thread.Start();
+        }
+
+        /// <summary>
+        /// A Wi-Fi bridge is found when it is on the network: it takes a connection on its address
+        /// and port within BridgeConnectMilliseconds.
+        /// </summary>
+        private static bool Answers(BlasterInfo bridge)
+        {
+            try
+            {
+                using (TcpClient client = new TcpClient())
+                {
+                    return client.ConnectAsync(bridge.Address, bridge.Port).Wait(BridgeConnectMilliseconds) && client.Connected;
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>

@@ -105,6 +105,7 @@ namespace Host
 					break;
 				case "dialog": PressDialogButton(line.Substring(7).Trim()); break;
 				case "broadcast": StandInHost.SendBroadcast(new Intent(words[1])); break;
+				case "wifi": StandInHost.WifiEnabled = words.Length < 2 || words[1] != "off"; break;
 				case "screen": Screen(); break;
 				case "wait": Thread.Sleep(n[0]); break;
 				case "quit": return false;
