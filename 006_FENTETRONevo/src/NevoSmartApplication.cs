@@ -200,6 +200,7 @@ namespace FENTETRO.Nevo
                     SetupMgr.ReportingURL = Resources.GetString(Resource.String.Reporting_URL);
                     SetupMgr.ProductCode = Resources.GetString(Resource.String.PRODUCT_Code);
                     SetupMgr.EncryptionVector = Resources.GetString(Resource.String.Encryption_IV);
+                    FENTETRO.Services.EPG.RoviEpgRestManager.BaseUrl = Resources.GetString(Resource.String.EPG_Server_URL);
 
                     NevoStringManager.InitStringManager(NevoResourceManager.Singleton);
                     Config.StringResourcesManager.InitStringManager(NevoResourceManager.Singleton);

@@ -103,6 +103,10 @@ namespace Host
 					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Back));
 					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Back));
 					break;
+				case "enter":   // the keyboard's Enter key
+					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Enter));
+					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Enter));
+					break;
 				case "dialog": PressDialogButton(line.Substring(7).Trim()); break;
 				case "broadcast": StandInHost.SendBroadcast(new Intent(words[1])); break;
 				case "screen": Screen(); break;

@@ -684,13 +684,14 @@ namespace Android.Runtime
 			});
 		}
 
-		/// <summary>Typed text: through the soft keyboard's input connection when it is shown, else to the focused view.</summary>
+		/// <summary>Typed text: key by key through the soft keyboard's input connection when it is shown, else to the focused view.</summary>
 		public static void TypeText(string text)
 		{
 			var imm = (Android.Views.InputMethods.InputMethodManager)EnsureApplication().GetSystemService(Context.InputMethodService);
 			var conn = imm.CurrentConnection;
 			if (conn != null)
-				conn.CommitText(text, 1);
+				foreach (char c in text)   // a key at a time, as the soft keyboard commits them
+					conn.CommitText(c.ToString(), 1);
 			else
 				DispatchKeyEvent(new KeyEvent(SystemClock.UptimeMillis(), text, 0, KeyEventFlags.None));
 		}

@@ -1895,6 +1895,7 @@ namespace FENTETRO.Nevo.Abstract
             AddSetupDeviceView(_themes);
             AddSetupShortcutView();
             AddIRAccessoryWizardView();
+            AddProgramGuideSetupView();
             _warningDialog = new WarningPopupDialog(_themes.AppTheme);
             _helpWindow = new FENTETRO.Nevo.Controls.Help.HelpWindow(_themes);
             _aboutWindow = new AboutWindow(_themes);

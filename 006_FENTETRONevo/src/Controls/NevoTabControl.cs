@@ -626,6 +626,24 @@ namespace FENTETRO.Nevo.Controls
                             };
             _list.Add(_roomItem);
 
+            // Channel guide Tab (shown by UpdateTabStates), its filter drop-down under it
+            icon = new Image(_theme[NevoTheme.Icons.guide]);
+            hiliteIcon = new Image(_theme[NevoTheme.Icons.guide]);
+            hiliteIcon.Tint = NevoTheme.ItemSelectedBackgroundColor;
+            _chanViewItem = new TabItem(icon, _theme, _tabItemSize.Width, _tabItemSize.Height, TabIndex.ChannelGuide)
+                                {
+                                    HighlightedIcon = hiliteIcon,
+                                    Arrow = new Image(_theme[NevoTheme.ImageResource.dropdown_arrow])
+                                };
+            _chanGuideMenu = new FENTETRO.Nevo.Controls.Menu.ChanGuideMenuOptions(_theme) { ShowProxy = false, Visible = false };
+            _chanGuideMenu.SelectedIndex = 0;
+            _chanGuideMenu.IndexSelected += _chanGuideMenu_IndexSelected;
+            Insert(0, Height, _chanGuideMenu, 0);
+            _progGuideMenu = new FENTETRO.Nevo.Controls.Menu.ProgramGuideMenuOptions(_theme) { ShowProxy = false, Visible = false };
+            _progGuideMenu.SelectedIndex = 0;
+            _progGuideMenu.IndexSelected += _progGuideMenu_IndexSelected;
+            Insert(0, Height, _progGuideMenu, 0);
+
             // Shortcuts Tab
             icon = new Image(_theme[NevoTheme.Icons.shortcuts]);
             hiliteIcon = new Image(_theme[NevoTheme.Icons.shortcuts]);

@@ -47,6 +47,7 @@ namespace FENTETRO.Nevo.Views
         
         private void _btnSetup_Clicked(Button sender)
         {
+            NevoSmart.Instance.ActiveView.ShowHideProgramSetupGuide(true);
         }
     }
 }
