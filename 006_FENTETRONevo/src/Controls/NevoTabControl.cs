@@ -512,8 +512,12 @@ namespace FENTETRO.Nevo.Controls
                     
                     // The list is rebuilt from scratch each time, so item indices can shift and
                     // _curSelectedIndex may point past the end or at a different tab.
+                    var selectedItem = _list.SelectedIndex >= 0 && _list.SelectedIndex < _list.Count ? _list[_list.SelectedIndex] : null;
                     _list.Clear();
                     _list.AddRange(itemToBeShown);
+                    // Clear drops the list's selection: the selected tab, if still shown, stays selected.
+                    if (itemToBeShown.IndexOf(selectedItem) >= 0)
+                        _list.SelectedIndex = itemToBeShown.IndexOf(selectedItem);
                 }
                 catch (Exception)
                 {
