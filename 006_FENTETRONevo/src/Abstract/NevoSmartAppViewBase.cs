@@ -1979,7 +1979,6 @@ namespace FENTETRO.Nevo.Abstract
 
                     // _room must be non-null here. Rooms without guide settings show the initial
                     // EPG setup view instead of the guide.
-                    Debug.WriteLine("TMPDBG guide tab valid=" + _room.HasValidGuideSettings);
                     if (!_room.HasValidGuideSettings)
                     {
                         _contentBg.Visible = true;
@@ -2562,7 +2561,7 @@ namespace FENTETRO.Nevo.Abstract
 
             if (ProgramGuideWizardView != null)
             {
-                Debug.WriteLine("TMPDBG ShowHideProgramSetupGuide(" + visible + ")");
+                Debug.DebugWriteLine("ShowHideProgramSetupGuide(" + visible + ")");
                 ProgramGuideWizardView.CurrentView.Visible = visible;
                 if (!visible)
                 {

@@ -643,10 +643,6 @@ namespace FENTETRO.Nevo.Controls
             _chanGuideMenu.SelectedIndex = 0;
             _chanGuideMenu.IndexSelected += _chanGuideMenu_IndexSelected;
             Insert(0, Height, _chanGuideMenu, 0);
-            _progGuideMenu = new FENTETRO.Nevo.Controls.Menu.ProgramGuideMenuOptions(_theme) { ShowProxy = false, Visible = false };
-            _progGuideMenu.SelectedIndex = 0;
-            _progGuideMenu.IndexSelected += _progGuideMenu_IndexSelected;
-            Insert(0, Height, _progGuideMenu, 0);
 
             // Shortcuts Tab
             icon = new Image(_theme[NevoTheme.Icons.shortcuts]);

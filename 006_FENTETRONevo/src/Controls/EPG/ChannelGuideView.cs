@@ -1189,6 +1189,8 @@ namespace FENTETRO.Nevo.Controls.EPG
                 _currentSelectedChannel.IsFavoriteChannel = check;
             }
             NevoSmart.IsConfigDirty = true;
+            // The favourites are kept with the room: the configuration is saved.
+            NevoSmart.Instance.SaveConfigurationInBackground();
         }
 
         protected override void OnProgramLiked(TvAiring airing, bool liked)
