@@ -744,6 +744,9 @@ namespace FENTETRO.Services
             BindInterface(context, package, BlasterService.Descriptor, binder =>
             {
                 _blasterService = (binder != null) ? new BlasterService(binder) : null;
+                // The tablet's own IR emitter, when the service reports one, is the local blaster.
+                if (_blasterService != null && _blasterService.HasLocalIRBLaster())
+                    BlasterManager.Singleton.AddLocalBlaster();
             });
             BindInterface(context, package, QuicksetService.Descriptor, binder =>
             {

@@ -13,7 +13,7 @@ using FENTETRO.NevoCommon.Diagnostic;
 namespace FENTETRO.Nevo
 {
     /// <summary>
-    /// About dialog: a version and credits panel above a three-item list (terms, feedback, tour),
+    /// About dialog: a version and credits panel above a four-item list (terms, feedback, tour, check for updates),
     /// plus hidden pages that replace the panel when one of them opens.
     /// </summary>
     public class AboutWindow : DialogBox
@@ -107,29 +107,29 @@ namespace FENTETRO.Nevo
             string versionText = string.Format(NevoResourceManager.GetString("About_SoftwareVersionLabel"), GetProductVersion());
             Text versionLabel = new Text(hintFont, versionText);
             versionLabel.Tint = Color.Gray;
-            _panel.AddControl(versionLabel, Alignment.Center | Alignment.Top, Alignment.Center, CenterX - versionLabel.CenterX, 10);
+            _panel.AddControl(versionLabel, Alignment.Custom, Alignment.Center, CenterX - versionLabel.CenterX, 10);
 
             Text patentsLabel = new Text(hintFont, NevoResourceManager.GetString("About_PatentsLabel"));
             // Setting a width lets the longer texts wrap inside a 30 pixel margin on each side.
             patentsLabel.Width = Width - padding * 2;
             patentsLabel.Tint = Color.Gray;
-            _panel.AddControl(patentsLabel, Alignment.Center | Alignment.Top, Alignment.Center, CenterX - patentsLabel.CenterX, versionLabel.Bottom + 20);
+            _panel.AddControl(patentsLabel, Alignment.Custom, Alignment.Center, CenterX - patentsLabel.CenterX, versionLabel.Bottom + 20);
 
             Text roviLabel = new Text(hintFont, NevoResourceManager.GetString("About_Rovi"));
             roviLabel.Tint = Color.Gray;
             roviLabel.Width = Width - padding * 2;
-            _panel.AddControl(roviLabel, Alignment.Center | Alignment.Top, Alignment.Center, CenterX - roviLabel.CenterX, patentsLabel.Bottom + 5);
+            _panel.AddControl(roviLabel, Alignment.Custom, Alignment.Center, CenterX - roviLabel.CenterX, patentsLabel.Bottom + 5);
 
             Text designedLabel = new Text(hintFont, NevoResourceManager.GetString("About_DesignedLabel"));
             designedLabel.Tint = Color.Gray;
-            _panel.AddControl(designedLabel, Alignment.Center | Alignment.Top, Alignment.Center, CenterX - designedLabel.CenterX, roviLabel.Bottom + 5);
+            _panel.AddControl(designedLabel, Alignment.Custom, Alignment.Center, CenterX - designedLabel.CenterX, roviLabel.Bottom + 5);
 
             _listOptions = new ListPanel(Width - padding * 2, _listHeight, Orientation.Vertical);
             _listOptions.DrawDivider = true;
             _listOptions.AllowSorting = false;
             _listOptions.ItemSize = new Size(_listOptions.Width, _listItemSize);
-            // The list holds exactly three items, so all of them fit without scrolling.
-            _listOptions.FitVisibleItems(3);
+            // The list holds four items, so all of them fit without scrolling.
+            _listOptions.FitVisibleItems(4);
             _listOptions.IndexPressed += new IntDelegate(list_IndexPressed);
             _listOptions.IndexSelected += new IntDelegate(list_IndexSelected);
 
@@ -153,6 +153,12 @@ namespace FENTETRO.Nevo
                 pressedShape,
                 null,
                 new Text(_themes.AppTheme.GetFontFor(NevoTheme.Elements.PopupText), NevoResourceManager.GetString("TurnWizardCaption"))
+            ));
+            _listOptions.Add(new Toggle(
+                toggleShape,
+                pressedShape,
+                null,
+                new Text(_themes.AppTheme.GetFontFor(NevoTheme.Elements.PopupText), NevoResourceManager.GetString("AboutMenu_CheckUpdates"))
             ));
 
             _panel.Add(CenterX - _listOptions.CenterX, designedLabel.Bottom + 10, _listOptions);
@@ -179,7 +185,7 @@ namespace FENTETRO.Nevo
         }
 
         /// <summary>
-        /// The list only has items 0 to 2, so case 3 cannot be reached from it.
+        /// Item 3, the update check, opens the update page.
         /// </summary>
         private void list_IndexSelected(int i)
         {
@@ -297,15 +303,14 @@ namespace FENTETRO.Nevo
                 {
                     int pageIndex = -1;
 
-                    // SelectedIndex 2 maps to the update page, although item 2 in the list is the
-                    // tour.
+                    // SelectedIndex 3, the update check, maps to the update page.
                     switch (_listOptions.SelectedIndex)
                     {
                         case 0:
                             pageIndex = 0;
                             break;
 
-                        case 2:
+                        case 3:
                             pageIndex = 1;
                             break;
                     }

@@ -2370,6 +2370,9 @@ namespace FENTETRO.Nevo {
 			// aapt resource value: 0x7f050275
 			public const int EPG_Server_URL = 2131034741;
 			
+			// aapt resource value: 0x7f050276
+			public const int settings_CanadaRegion = 2131034742;
+			
 			static String() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}

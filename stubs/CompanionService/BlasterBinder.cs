@@ -1,4 +1,4 @@
-// Replacement of the companion Java service's com.fentetro.control.IBlaster binder: IR sends
+// Replacement of the companion Java service's com.fentetro.control.IBlaster binder: IR sends and master resets
 // (written to the IR log) and the selected blaster's memory of downloaded codesets.
 using System;
 using System.Collections.Generic;
@@ -150,6 +150,7 @@ namespace CompanionService
                             }
                             result = Result.Ok;
                         }
+                        Service.LogIR("MasterReset", null, level, 0, result);
                         reply.WriteInt(result);
                         return true;
                     }

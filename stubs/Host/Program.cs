@@ -32,6 +32,8 @@ namespace Host
 			System.Reflection.Assembly.Load("NevoSmart");
 			var manifest = XDocument.Load(Path.Combine(appDir, "Properties", "AndroidManifest.xml"));
 			StandInHost.PackageName = (string)manifest.Root.Attribute("package");
+			StandInHost.VersionCode = (int?)manifest.Root.Attribute(AndroidNs + "versionCode") ?? StandInHost.VersionCode;
+			StandInHost.VersionName = (string)manifest.Root.Attribute(AndroidNs + "versionName") ?? StandInHost.VersionName;
 			var application = manifest.Root.Element("application");
 			var launcher = application.Elements("activity").First(a => a.Descendants("action").Any(x => (string)x.Attribute(AndroidNs + "name") == "android.intent.action.MAIN")
 				&& a.Descendants("category").Any(x => (string)x.Attribute(AndroidNs + "name") == "android.intent.category.LAUNCHER"));
@@ -39,7 +41,7 @@ namespace Host
 			Type launcherType = StandInHost.FindType((string)launcher.Attribute(AndroidNs + "name"));
 
 			// The companion service is installed beside the app, as on the tablet.
-			CompanionService.CompanionHost.Start(Environment.GetEnvironmentVariable("NEVO_COMPANION") ?? "com.fentetro.companion");
+			CompanionService.CompanionHost.Start(Environment.GetEnvironmentVariable("NEVO_COMPANION") ?? "com.fentetro.companion", Environment.GetEnvironmentVariable("NEVO_COMPANION_CODES"));
 
 			int exitCode = 0;
 			StandInHost.Exiting += code => { exitCode = code; Looper.MainLooper.Quit(); };

@@ -2098,10 +2098,9 @@ namespace FENTETRO.Nevo.Abstract
                     break;
 
                 case MainMenu.MenuOption.Help:
-                    // The fallback help address is used unless the first settings entry's region
-                    // is CA.
+                    // The help address is the HelpURL string; the region CA reads the same string.
                     ConfigSettings[] settings = MasterControl.Instance.Configuration.AllSettings;
-                    String HelpUrl = "http://help.example/nevo";
+                    String HelpUrl = NevoStringManager.GetResourceString("HelpURL");
                     if (settings != null && settings.Any())
                     if (settings[0].Region == Regions.CA)
                         HelpUrl = NevoStringManager.GetResourceString("HelpURL");

@@ -39,6 +39,14 @@ namespace FENTETRO.Nevo.Controls
 
         #endregion
         #region Private Methods
+        /// <summary>
+        /// True when the server answered (ResultCode 0) with a version code above the installed one.
+        /// </summary>
+        internal static bool IsUpdate(SoftwareVersion offered, int installedVersionCode)
+        {
+            return offered != null && offered.ResultCode == 0 && offered.VersionCode > installedVersionCode;
+        }
+
         private void CheckForUpdates()
         {
             DoBusyAnimation(true);
@@ -73,19 +81,21 @@ namespace FENTETRO.Nevo.Controls
             {
                 _newVersion = string.Empty;
                 String currVersion = NevoSmartApplication.ProductVersion;
+                int currVersionCode = NevoSmartApplication.Singleton.PackageManager.GetPackageInfo(NevoSmartApplication.Singleton.PackageName, 0).VersionCode;
 
                 SoftwareVersion swVersion = QsOnlineManager.Instance.GetSoftwareVersion(NevoResourceManager.GetString("CheckForUpdateURL"), NevoResourceManager.GetString("ProductOEMId"));
                 // The result is applied no sooner than three seconds after the query returns.
                 System.Threading.Thread.Sleep(3000);
 
-                if (swVersion != null)
+                if (IsUpdate(swVersion, currVersionCode))
                 {
-                    _newVersion = "1.0.0";
+                    _newVersion = swVersion.VersionName;
                     _txtMessage.Value = string.Format(NevoResourceManager.GetString("HasUpdates"), _newVersion);
                     _btnUpdate.Visible = true;
                     ShowNotification();
                 }
-    
+                else if (swVersion != null && swVersion.ResultCode == 0)
+                    _txtMessage.Value = NevoResourceManager.GetString("NoUpdates");
                 else
                     _txtMessage.Value = NevoResourceManager.GetString("CheckForUpdatedFailed");
 

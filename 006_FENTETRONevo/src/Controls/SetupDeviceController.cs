@@ -388,6 +388,8 @@ namespace FENTETRO.Nevo.Controls
                                                    _room,
                                                    _config);
             SubscribeControllerEvents();
+            // The code database region follows the region chosen in the settings.
+            OnSettingsChanged(Configuration.ChangeType.UserSettings);
 
             _dController = new DeleteDeviceController(SetupManager.Singleton, 
                                                       BlasterManager.Singleton, 

@@ -39,7 +39,8 @@ namespace FENTETRO.Nevo.Enums
                     var attribute = attributes.First() as DescriptionAttribute;
                     return attribute;
                 })
-                .Select(f => NevoResourceManager.GetString(f.Description));
+                .Select(f => NevoResourceManager.GetString(f.Description))
+                .Distinct(); // other spellings of a member carry its description
         }
 
         /// <summary>

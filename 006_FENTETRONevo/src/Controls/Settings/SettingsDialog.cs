@@ -520,6 +520,7 @@ namespace FENTETRO.Nevo.Controls.Settings
 		private void SoundSettings_StateChanged(bool state)
 		{
 			AppSettings.Instance.SoundOn = state;
+			AppSettings.Instance.Save();
 		}
 
 		public override void Close(PopupResult r)

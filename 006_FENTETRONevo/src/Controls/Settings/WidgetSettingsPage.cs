@@ -174,6 +174,7 @@ namespace FENTETRO.Nevo.Controls.Settings
                 {
                     AppSettings.Instance.StatusBarOn = StatusBarCheckBox.IsOn;
                     AppSettings.Instance.HomeScreenWidget = DeviceRegionstrationNumber;
+                    NevoSmartActivity.Instance.UpdateStatusBarService();
                 }
 
                 CommitChanges();
