@@ -744,9 +744,11 @@ namespace FENTETRO.Services
             BindInterface(context, package, BlasterService.Descriptor, binder =>
             {
                 _blasterService = (binder != null) ? new BlasterService(binder) : null;
-                // The tablet's own IR emitter, when the service reports one, is the local blaster.
+                // The tablet's own IR emitter, when the service has one, is the blaster "LOCALIR".
                 if (_blasterService != null && _blasterService.HasLocalIRBLaster())
+                {
                     BlasterManager.Singleton.AddLocalBlaster();
+                }
             });
             BindInterface(context, package, QuicksetService.Descriptor, binder =>
             {

@@ -91,7 +91,7 @@ namespace FENTETRO.Nevo
         /// Starts the status-bar remote service when AppSettings.StatusBarOn is set (it posts the
         /// notification for the current room and device), otherwise stops it.
         /// </summary>
-        public void UpdateStatusBarService()
+        private void UpdateStatusBarService()
         {
             try
             {

@@ -154,6 +154,7 @@ namespace Android.Content
 					case VibratorService: service = new Vibrator(); break;
 					case WindowService: service = new Android.Views.WindowManagerImpl(); break;
 					case AccountService: service = new Android.Accounts.AccountManager(); break;
+					case AudioService: service = new Android.Media.AudioManager(); break;
 					default: return null;
 				}
 				_systemServices[name] = service;

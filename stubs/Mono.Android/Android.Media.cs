@@ -1,6 +1,7 @@
 // Stand-in of Android.Media: the audio manager and media player the app's AudioHelper calls. There is
-// no sound device here, so click effects and players are accepted and play nothing.
+// no sound device here: a click effect is printed ("[sound] click"), players are accepted and play nothing.
 using Android.Content;
+using Android.Runtime;
 
 namespace Android.Media
 {
@@ -26,6 +27,7 @@ namespace Android.Media
 
 		public void PlaySoundEffect(SoundEffect effectType, float volume)
 		{
+			StandInHost.Print("[sound] " + effectType.ToString().ToLowerInvariant());
 		}
 	}
 

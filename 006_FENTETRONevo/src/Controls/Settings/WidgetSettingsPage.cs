@@ -174,7 +174,6 @@ namespace FENTETRO.Nevo.Controls.Settings
                 {
                     AppSettings.Instance.StatusBarOn = StatusBarCheckBox.IsOn;
                     AppSettings.Instance.HomeScreenWidget = DeviceRegionstrationNumber;
-                    NevoSmartActivity.Instance.UpdateStatusBarService();
                 }
 
                 CommitChanges();
