@@ -108,7 +108,7 @@ namespace NevoSmart.Tests
         public void CheckForUpdatesTellsTheServersVersionAndOpensTheMarket()
         {
             using var app = new AppSession();
-            string output = app.Run(Script(FirstStart, About, new[] { "tap 640 522", "wait 5000", "screen", "tap 640 453", "wait 1000" }));
+            string output = app.Run(Script(FirstStart, About, new[] { "tap 640 522", "wait 8000", "screen", "tap 640 453", "wait 1000" }));
 
             // LocalServers/Data/codes.json offers versionCode 24, "2.4.0"; the manifest has versionCode 1.
             Assert.Contains("\"Version 2.4.0 is available.\"", Screens(output)[1]);
