@@ -105,6 +105,8 @@ namespace Host
 					break;
 				case "dialog": PressDialogButton(line.Substring(7).Trim()); break;
 				case "broadcast": StandInHost.SendBroadcast(new Intent(words[1])); break;
+				case "widget" when words[1] == "add": StandInHost.AddAppWidget(WidgetProvider()); break;
+				case "widget": case "notification": PressRemoteView(words[0], n[1], words[3]); break;
 				case "screen": Screen(); break;
 				case "wait": Thread.Sleep(n[0]); break;
 				case "quit": return false;
@@ -126,6 +128,31 @@ namespace Host
 					StandInHost.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Move, x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps, 0));
 			}
 			StandInHost.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Up, x2, y2, 0));
+		}
+
+		// The manifest's receiver that carries the android.appwidget.provider meta-data.
+		static Type WidgetProvider()
+		{
+			var manifest = XDocument.Load(Path.Combine(StandInHost.AppDirectory, "Properties", "AndroidManifest.xml"));
+			var receiver = manifest.Root.Element("application").Elements("receiver").First(r => r.Elements("meta-data")
+				.Any(m => (string)m.Attribute(AndroidNs + "name") == "android.appwidget.provider"));
+			return StandInHost.FindType((string)receiver.Attribute(AndroidNs + "name"));
+		}
+
+		// A tap on a view (by id name) of a home-screen widget or a status-bar notification: "widget tap 1 <view>".
+		static void PressRemoteView(string where, int id, string view)
+		{
+			StandInHost.RunOnMain(() =>
+			{
+				Android.Widget.RemoteViews views;
+				if (where == "widget")
+					StandInHost.AppWidgets.TryGetValue(id, out views);
+				else
+					views = StandInHost.Notifications.TryGetValue(":" + id, out Notification note) ? note.ContentView : null;
+				int viewId = StandInHost.Application.Resources.GetIdentifier(view, "id", StandInHost.PackageName);
+				if (views == null || !views.PerformClick(viewId))
+					Console.WriteLine("! no button " + view + " on " + where + " " + id);
+			});
 		}
 
 		static void PressDialogButton(string text)
