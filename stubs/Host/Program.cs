@@ -103,6 +103,7 @@ namespace Host
 					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Back));
 					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Back));
 					break;
+				case "home": StandInHost.PauseTop(); break;
 				case "dialog": PressDialogButton(line.Substring(7).Trim()); break;
 				case "broadcast": StandInHost.SendBroadcast(new Intent(words[1])); break;
 				case "widget" when words[1] == "add": StandInHost.AddAppWidget(WidgetProvider()); break;

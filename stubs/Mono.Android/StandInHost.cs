@@ -356,6 +356,8 @@ namespace Android.Runtime
 					else
 					{
 						existing.PerformNewIntent(intent);
+						existing.PerformRestartIfStopped();
+						existing.PerformResume();
 					}
 					return;
 				}
@@ -695,18 +697,20 @@ namespace Android.Runtime
 				DispatchKeyEvent(new KeyEvent(SystemClock.UptimeMillis(), text, 0, KeyEventFlags.None));
 		}
 
-		/// <summary>What the Android side shows: the top activity's views, dialogs, notifications and widgets.</summary>
+		/// <summary>What the Android side shows: the top activity's views, dialogs, notifications, running services and widgets.</summary>
 		public static IList<string> DescribeScreen()
 		{
 			var lines = new List<string>();
 			var top = TopActivity;
-			lines.Add("activity: " + (top == null ? "(none)" : top.GetType().FullName + (IsPortrait ? " portrait " : " landscape ") + ScreenWidth + "x" + ScreenHeight));
+			lines.Add("activity: " + (top == null ? "(none)" : top.GetType().FullName + (IsPortrait ? " portrait " : " landscape ") + ScreenWidth + "x" + ScreenHeight + (top.IsResumed ? "" : " (in the background)")));
 			if (top != null && top.Window.ContentView != null)
 				Describe(top.Window.ContentView, "  ", lines);
 			foreach (var d in Dialogs)
 				lines.Add("dialog: " + d.Describe());
 			foreach (var n in Notifications)
 				lines.Add("notification " + n.Key.TrimStart(':') + ": " + n.Value.Describe());
+			foreach (var s in Services)
+				lines.Add("service: " + s.GetType().FullName);
 			foreach (var w in AppWidgets)
 				lines.Add("widget " + w.Key + ": " + (w.Value == null ? "(empty)" : w.Value.Describe()));
 			return lines;

@@ -107,7 +107,7 @@ namespace FENTETRO.Nevo.Services
         public override void OnDestroy()
         {
             // Make sure our notification is gone.
-            stopForegroundCompat(0);
+            stopForegroundCompat(Resource.String.NevoNotification_Notification);
             base.OnDestroy();
         }
 
