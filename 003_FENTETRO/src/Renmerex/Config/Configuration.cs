@@ -58,7 +58,6 @@ namespace FENTETRO.Nevo.Config
             // of a ghosted device on Reload: the selection of a room's device.
             Reload = Selection,
             Set = Selection,
-            Inserted = Selection,
         }
 
         /// <summary>
