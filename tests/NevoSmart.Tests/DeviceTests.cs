@@ -1,6 +1,13 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using FENTETRO.Nevo.Config;
+using FENTETRO.Nevo.Flow.Implementation.DeviceFlow;
+using FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Add;
+using FENTETRO.NevoCommon;
+using FENTETRO.NevoCommon.DataType;
+using FENTETRO.NevoCommon.Interfaces;
 using Xunit;
 
 namespace NevoSmart.Tests
@@ -150,6 +157,158 @@ namespace NevoSmart.Tests
             Assert.Contains("ControlPanelButton [267,424 192x60] \"Menu\"", samsung);
             Assert.Contains("DeviceDrawerView [561,0 157x456]\n", samsung);
             Assert.DoesNotContain("SetupDeviceWizardOverlay [0,490 1280x588]\n", samsung);
+        }
+    }
+    // The code-search rules the add flow rests on, through its states on a DeviceContext, with a
+    // tablet whose code database and blaster are kept in memory.
+    public class DeviceCodeSearchTests
+    {
+        // Two TV brands of the companion's code database: LG (no setup map) and Samsung.
+        class Tablet : ISetup, IControl, IDeviceManager
+        {
+            public readonly Dictionary<string, string[]> Brands = new Dictionary<string, string[]> { { "LG", new[] { "T0178", "T1423" } }, { "Samsung", new[] { "T0054", "T0812" } } };
+            public readonly List<string> Blaster = new List<string>();
+            public readonly List<string> Removed = new List<string>();
+            public readonly List<Device> Added = new List<Device>();
+            bool Known(string c) { return Brands.Values.Any(b => b.Contains(c)); }
+
+            public RegionCode DatabaseRegionCode { get; set; }
+            public string Language { get; set; }
+            public string OEMId { get; set; }
+            public string[] GetBrands(string deviceTypes) { return Brands.Keys.ToArray(); }
+            public BlasterBinary GetCodesetData(string codeset) { return Known(codeset) ? new BlasterBinary { Codeset = codeset, Binary = new byte[] { 1, 2, 3 } } : null; }
+            public string[] GetCodesetsByBrand(string deviceTypes, string brand) { return Brands.TryGetValue(brand, out var c) ? c : null; }
+            public string GetOSMPrimaryMnemonic(string deviceType) { return "POWER"; }
+            public bool GetCodesetTestFunctions(string codeset, out List<int> primaryTestKeys, out List<int> backupTestKeys)
+            {
+                primaryTestKeys = new List<int> { 1, 8, 22, 33 };
+                backupTestKeys = new List<int> { 6, 46, 4 };
+                return true;
+            }
+            public string[] GetDetailedTopBrands(string deviceType) { return GetBrands(deviceType); }
+            public List<NevoDeviceType> GetDeviceCategories() { return null; }
+            public string GetDeviceTypeGroup(string deviceType) { return deviceType; }
+            public List<NevoDeviceType> GetDeviceTypes() { return null; }
+            public string[] GetTopBrands(string deviceTypes) { return GetBrands(deviceTypes); }
+            public bool GetUserConfigurationOnline(string email, string label, out byte[] data) { data = null; return false; }
+            public List<ModelSearchResult> GetModels(string deviceTypes, string brand, string searchModelString, int fuzzyThreshold) { return null; }
+            public string[] GetOnlineBrands(string deviceTypes) { return null; }
+            public BlasterBinary GetOnlineCodesetData(string codeset) { return null; }
+            public string[] GetOnlineCodesetsByBrand(string deviceTypes, string brand) { return null; }
+            public List<ModelSearchResult> GetOnlineModels(string deviceTypes, string brand, string searchModelString, int fuzzyThreshold) { return null; }
+            public List<PrimaryDeviceGroup> GetSubDeviceTypes() { return new List<PrimaryDeviceGroup>(); }
+            public bool StoreUserConfigurationOnline(string email, byte[] data, string label) { return false; }
+            public bool SubmitReportOnline(string reportType, int reportVersion, string reportId, string blasterId, byte[] data) { return false; }
+
+            public string CurrentBlasterVersion { get { return "25"; } }
+            public bool HasLocalIRBlaster { get { return true; } }
+            public ServiceResult Download(string codeset, byte[] codesetData) { Blaster.Add(codeset); return ServiceResult.Success; }
+            public ServiceResult DownloadCodeset(string codeset) { return Download(codeset, null); }
+            public string[] GetAllFunctionLabels(int[] functionIds) { return functionIds.Select(f => "Key " + f).ToArray(); }
+            public string GetBlasterVersion(string name) { return "25"; }
+            public int[] GetKeyMap(string codeset) { return Blaster.Contains(codeset) ? Enumerable.Range(1, 60).ToArray() : null; }
+            public bool HasCodeset(string codeset) { return Blaster.Contains(codeset); }
+            public bool IsLocked() { return false; }
+            public ServiceResult RemoveCodeset(string codeset) { Removed.Add(codeset); return Blaster.Remove(codeset) ? ServiceResult.Success : ServiceResult.ERROR; }
+            public ServiceResult RemoveUnusedCodes(List<string> codesets) { return ServiceResult.Success; }
+            public ServiceResult SendIR(string codeset, int keyId, int duration) { return ServiceResult.Success; }
+            public ServiceResult SendIRMacro(string codeset, int keyId) { return ServiceResult.Success; }
+            public ServiceResult StopIR() { return ServiceResult.Success; }
+            public event HostNotAvailable HostNotAvailableEvent { add { } remove { } }
+
+            public ServiceResult AddDevice(Device device, string blaster) { Added.Add(device); return ServiceResult.Success; }
+            public List<Device> GetConfiguration(string blaster) { return Added; }
+            public ServiceResult RemoveDevice(Device device, string blaster) { Added.Remove(device); return ServiceResult.Success; }
+            public ServiceResult SyncConfiguration(List<Device> devices, string blaster) { return ServiceResult.Success; }
+        }
+
+        readonly Tablet _tablet = new Tablet();
+        readonly List<string> _events = new List<string>();
+
+        // A TV of the brand on the default room, at the given state, handled once.
+        DeviceContext Start(string brand, FENTETRO.Nevo.Flow.Abstract.IState state, string codeSearch = null, byte[] setupMap = null)
+        {
+            Configuration config = Templates.CreateDefaultConfiguration();
+            var ctx = new DeviceContext(_tablet, _tablet, _tablet, null, config.AllLocations[0], config.DefaultUser, config.AllRooms[0], config);
+            ctx.Init();
+            ctx.TypeLetter = "T";
+            ctx.TypeName = "TV";
+            ctx.Brand = brand;
+            ctx.CodeSearch = codeSearch;
+            ctx.SetupMap = setupMap;
+            ctx.SetupMapMaxWorkedFunctions = 3;   // as the app's integers
+            ctx.SetupMapMaxTotalFunctions = 8;
+            ctx.IrFunctionAvailable += reset => _events.Add("test " + ctx.Codeset + " key " + ctx.FunctionId);
+            ctx.CodeSetupComplete += () => _events.Add("complete " + ctx.Codeset);
+            ctx.NoCodesWorked += () => _events.Add("no code worked");
+            ctx.NoCodesFound += () => _events.Add("no code found");
+            ctx.SetState(state);
+            state.Handle(ctx);
+            return ctx;
+        }
+
+        static void Answer(DeviceContext ctx, bool works)
+        {
+            ctx.IsIrWorked = works;
+            ctx.IsIrFailed = !works;
+            ctx.CurrentState.Handle(ctx);
+        }
+
+        [Fact]
+        public void BasicTestTakesACodeOnItsFourthWorkedKeyAndMovesOnAtAFailedOne()
+        {
+            DeviceContext ctx = Start("LG", new CodeTestState());
+            Answer(ctx, false);          // T0178 Power fails: the next code
+            for (int i = 0; i < 4; i++)
+                Answer(ctx, true);       // T1423: Power, Mute, Input, Menu work
+            Assert.Equal(new[] { "test T0178 key 1", "test T1423 key 1", "test T1423 key 8", "test T1423 key 22", "test T1423 key 33", "complete T1423" }, _events);
+            Assert.IsType<CodeTestCompleteState>(ctx.CurrentState);
+            Assert.Equal("T1423", ctx.CurrentDevice.CodeSet);
+            Assert.Contains(ctx.CurrentDevice, ctx.Room.Devices);
+            Assert.Equal(new[] { "T0178" }, _tablet.Removed);
+        }
+
+        [Fact]
+        public void BasicTestWithoutAWorkingCodeGoesToTheModelSearch()
+        {
+            DeviceContext ctx = Start("LG", new CodeTestState());
+            Answer(ctx, false);
+            Answer(ctx, false);
+            Assert.Equal("no code worked", _events.Last());
+            Assert.IsType<ModelNumberSearchState>(ctx.CurrentState);
+            Assert.Equal(1, ctx.CodeTestFailedCount);
+            Assert.Null(ctx.CurrentDevice);
+        }
+
+        [Fact]
+        public void CodeSearchTakesFourDigitsOfTheTypeAndNothingElse()
+        {
+            DeviceContext found = Start("LG", new CodeSearchState(), "0054");
+            Assert.Equal("complete T0054", _events.Last());
+            Assert.Equal("T0054", found.CurrentDevice.CodeSet);
+            Assert.Contains("T0054", _tablet.Blaster);
+
+            foreach (string code in new[] { "54", "00540", "9999" })
+            {
+                DeviceContext missing = Start("LG", new CodeSearchState(), code);
+                Assert.Equal("no code found", _events.Last());
+                Assert.Null(missing.CurrentDevice);
+            }
+        }
+
+        [Fact]
+        public void SmartTestFollowsTheBrandsSetupMapToAMatch()
+        {
+            string app = AppDomain.CurrentDomain.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(app, "006_FENTETRONevo")))
+                app = Path.GetDirectoryName(app.TrimEnd('/'));
+            DeviceContext ctx = Start("Samsung", new CodeTestStateSmart(), null,
+                File.ReadAllBytes(Path.Combine(app, "006_FENTETRONevo", "Assets", "SetupMap", "Samsung_T.bin")));
+            for (int i = 0; i < 8 && ctx.CurrentDevice == null; i++)
+                Answer(ctx, true);
+            Assert.StartsWith("complete T", _events.Last());
+            Assert.IsType<CodeTestCompleteState>(ctx.CurrentState);
+            Assert.Contains(ctx.CurrentDevice.CodeSet, _tablet.Brands["Samsung"]);
         }
     }
 }
