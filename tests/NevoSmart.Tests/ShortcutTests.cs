@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Android.Runtime;
 using FENTETRO.Nevo.Config;
@@ -19,6 +20,130 @@ namespace NevoSmart.Tests
                     StandInHost.AppDirectory = Path.Combine(dir.FullName, "006_FENTETRONevo");
             // The key maps (which keys break a shortcut) are templates among the app's assets.
             FENTETRO.Nevo.Config.Config.Context = new global::Android.App.Application();
+        }
+
+        // First start (welcome Start, Skip tour), then a Samsung TV through Add device: type TV, brand
+        // Samsung, Power and Menu worked, Finish.
+        static readonly string[] StartWithTv = { "wait 6000", "tap 1139 764", "wait 1500", "tap 1204 30", "wait 3000",
+            "tap 1246 30", "wait 1000", "tap 1050 104", "wait 2000", "tap 600 212", "wait 3000", "tap 600 296", "wait 5000",
+            "tap 640 306", "wait 1500", "tap 860 306", "wait 3000", "tap 640 306", "wait 1500", "tap 860 306", "wait 3000",
+            "tap 640 458", "wait 4000" };
+
+        // Shortcuts tab, menu "Add shortcut", Record.
+        static readonly string[] StartRecording = { "tap 350 30", "wait 1500", "tap 1246 30", "wait 1000", "tap 1050 104", "wait 2000",
+            "tap 640 279", "wait 2000" };
+
+        // On the TV's remote: Guide, Back, Info.
+        static readonly string[] PressGuideBackInfo = { "tap 363 582", "wait 1000", "tap 948 582", "wait 1500", "tap 363 710", "wait 1000" };
+
+        // Shortcuts tab, Stop recording.
+        static readonly string[] StopRecording = { "tap 350 30", "wait 1500", "tap 640 279", "wait 2000" };
+
+        // When done show: "A device remote", the Samsung TV.
+        static readonly string[] LandOnTheTv = { "tap 640 168", "wait 1500", "tap 640 243", "wait 1500" };
+
+        // Finish (the name as the wizard offers it); the save is done on a task.
+        static readonly string[] Finish = { "tap 640 391", "wait 4000" };
+
+        static string[] Script(params string[][] parts)
+        {
+            return parts.SelectMany(p => p).ToArray();
+        }
+
+        static string[] Screens(string output)
+        {
+            return output.Split(new[] { "> screen" }, StringSplitOptions.None).Skip(1).ToArray();
+        }
+
+        // The names under the shortcut list's items (the device list's are lower, at y 464).
+        static string[] ShortcutNames(string screen)
+        {
+            return Regex.Matches(screen, @"Toggle \[\d+,440 160x32\] ""([^""]*)""").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+        }
+
+        static Configuration SavedConfiguration(AppSession app)
+        {
+            using (var file = File.OpenRead(Path.Combine(app.DataDirectory, "files", "Config", "NevoConfig.xml")))
+                return Configuration.Load(file);
+        }
+
+        static string[] Keys(Shortcut shortcut)
+        {
+            return shortcut.RawEvents.Where(e => e.EventType == KeyLogEventType.KeyDown).Select(e => e.Outron).ToArray();
+        }
+
+        // The companion's IR log: time, key and duration of each key sent.
+        static Match[] IrSends(AppSession app)
+        {
+            return Regex.Matches(app.IrLog, @"^(\S+)\tSendIR\t.*codeset=T0054\tkey=(\d+)\tduration=(\d+)", RegexOptions.Multiline).Cast<Match>().ToArray();
+        }
+
+        [Fact]
+        public void RecordedShortcutIsSavedWithTheKeysPressed()
+        {
+            using var app = new AppSession();
+            string[] screens = Screens(app.Run(Script(StartWithTv,
+                StartRecording, StopRecording, new[] { "screen", "tap 630 485", "wait 1500" },   // no key pressed
+                StartRecording, new[] { "wait 62000", "screen", "tap 640 470", "wait 2000" },     // a minute without a key
+                StartRecording, PressGuideBackInfo, StopRecording, LandOnTheTv,
+                new[] { "tap 640 206", "wait 500", "del 12", "tap 640 391", "wait 500", "tap 640 391", "wait 1000", "screen",
+                        "tap 640 206", "wait 500", "text Movie night", "tap 640 391", "wait 500" }, Finish, new[] { "screen" })));
+
+            Assert.Contains("\"No key presses were recorded for this shortcut.\"", screens[0]);
+            Assert.Contains("\"The shortcut could not be recorded. Please try again.\"", screens[1]);
+            Assert.Contains("\"Customize shortcut\"", screens[2]);                        // an empty name does not finish
+            Assert.Matches(@"InputText \[[^\]]*\]\r?\n", screens[2]);
+            Assert.Equal(new[] { "All off", "Play a game", "Watch TV", "Watch a movie", "Movie night" }, ShortcutNames(screens[3]));
+            Assert.Equal(new[] { "34", "37", "35" }, IrSends(app).Skip(2).Select(m => m.Groups[2].Value).ToArray());  // after the code test's two
+
+            Configuration config = SavedConfiguration(app);
+            Assert.Equal(5, config.AllRooms[0].Shortcuts.Count);
+            Shortcut shortcut = Assert.Single(config.AllRooms[0].Shortcuts, s => s.Label == "Movie night");
+            Assert.Equal(new[] { "GDE", "BCK", "INF" }, Keys(shortcut));
+            Assert.Equal(EndStateType.Device, shortcut.EndState.Target);
+            Assert.Equal("Samsung TV", config.FindDevice(shortcut.EndState.TargetDeviceRN).Label);
+            Assert.True(shortcut.Optimized);
+        }
+
+        [Fact]
+        public void TappedShortcutSendsItsKeysInOrderWhileItsDialogShowsThem()
+        {
+            using var app = new AppSession();
+            string[] screens = Screens(app.Run(Script(StartWithTv, StartRecording, PressGuideBackInfo, StopRecording, LandOnTheTv, Finish,
+                new[] { "tap 1000 390", "wait 200", "screen", "wait 3000", "screen" })));
+
+            Assert.Contains("RunShortcutDialog [", screens[0]);
+            Assert.Contains("\"Running New shortcut\"", screens[0]);
+            Assert.Contains("\"Samsung TV\"", screens[0].Substring(screens[0].IndexOf("RunShortcutDialog [")));
+            Assert.Matches(@"Text \[[^\]]*\] ""(Guide|Back|Info)""\r?\n\s+Button \[[^\]]*\] ""Stop""", screens[0]);
+            Assert.DoesNotContain("RunShortcutDialog [", screens[1]);
+
+            // The optimized shortcut: each key held 350 ms, 250 ms between them.
+            Match[] run = IrSends(app).Skip(5).ToArray();
+            Assert.Equal(new[] { "34", "37", "35" }, run.Select(m => m.Groups[2].Value).ToArray());
+            Assert.All(run, m => Assert.Equal("350", m.Groups[3].Value));
+            DateTime[] at = run.Select(m => DateTime.Parse(m.Groups[1].Value)).ToArray();
+            Assert.InRange((at[1] - at[0]).TotalMilliseconds, 240, 1000);
+            Assert.InRange((at[2] - at[1]).TotalMilliseconds, 240, 1000);
+        }
+
+        [Fact]
+        public void EditedShortcutIsRecordedAgainAndADeletedOneIsGone()
+        {
+            using var app = new AppSession();
+            app.Run(Script(StartWithTv, StartRecording, PressGuideBackInfo, StopRecording, LandOnTheTv, Finish));
+            Assert.Equal(new[] { "GDE", "BCK", "INF" }, Keys(SavedConfiguration(app).AllRooms[0].Shortcuts.Single(s => s.Label == "New shortcut")));
+
+            // Edit: Record again (Info, Guide), Stop, the TV still chosen, Finish.
+            app.Run(Script(new[] { "wait 6000", "tap 350 30", "wait 1500", "drag 1000 390 880 324 1000", "wait 1500", "tap 640 279", "wait 2000",
+                "tap 363 710", "wait 1000", "tap 363 582", "wait 1000" }, StopRecording, new[] { "tap 640 243", "wait 1500" }, Finish));
+            Assert.Equal(new[] { "INF", "GDE" }, Keys(SavedConfiguration(app).AllRooms[0].Shortcuts.Single(s => s.Label == "New shortcut")));
+
+            string[] screens = Screens(app.Run("wait 6000", "tap 350 30", "wait 1500", "drag 1000 390 1120 324 1000", "wait 1500", "screen",
+                "tap 798 505", "wait 4000", "screen"));
+            Assert.Contains("\"Delete the shortcut New shortcut?\"", screens[0]);
+            Assert.Equal(new[] { "All off", "Play a game", "Watch TV", "Watch a movie" }, ShortcutNames(screens[1]));
+            Assert.DoesNotContain(SavedConfiguration(app).AllRooms[0].Shortcuts, s => s.Label == "New shortcut");
         }
 
         static Device NewDevice(Configuration config, string type, string codeset)
