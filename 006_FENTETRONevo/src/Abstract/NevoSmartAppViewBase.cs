@@ -124,8 +124,10 @@ namespace FENTETRO.Nevo.Abstract
         {
             if (_room != null)
             {
+                // The peripheral's address comes back from Name (BLEPeripheral's getters are
+                // swapped), so that is what the room's blaster address is compared with.
                 if (_room.Blaster == null ||
-                    string.Compare(_room.Blaster.Address, peripheral.UUIDText, true) == 0)
+                    string.Compare(_room.Blaster.Address, peripheral.Name, true) == 0)
                 {
                     Debug.DebugWriteLine("Added BLE blaster to room");
                     BlasterManager.Singleton.AddBLEBlaster(peripheral);
@@ -1592,6 +1594,9 @@ namespace FENTETRO.Nevo.Abstract
             NevoSmart.Instance.IRBridgeErrorStatusEvent -= IRBridgeErrorStatusEvent;
             NevoSmart.Instance.IRBridgeErrorStatusEvent += IRBridgeErrorStatusEvent;
 
+            UCEActivityImportManager.Instance.HomeActivitiesAvailable -= HomeActivitiesAvailable;
+            UCEActivityImportManager.Instance.HomeActivitiesAvailable += HomeActivitiesAvailable;
+
             _runShortcutDialog = RunShortcutDialog.Singleton;
         }  
         /// <summary>
@@ -1895,6 +1900,7 @@ namespace FENTETRO.Nevo.Abstract
             AddSetupDeviceView(_themes);
             AddSetupShortcutView();
             AddIRAccessoryWizardView();
+            AddProgramGuideSetupView();
             _warningDialog = new WarningPopupDialog(_themes.AppTheme);
             _helpWindow = new FENTETRO.Nevo.Controls.Help.HelpWindow(_themes);
             _aboutWindow = new AboutWindow(_themes);
@@ -2098,10 +2104,9 @@ namespace FENTETRO.Nevo.Abstract
                     break;
 
                 case MainMenu.MenuOption.Help:
-                    // The fallback help address is used unless the first settings entry's region
-                    // is CA.
+                    // The help address is the HelpURL string; the region CA reads the same string.
                     ConfigSettings[] settings = MasterControl.Instance.Configuration.AllSettings;
-                    String HelpUrl = "http://help.example/nevo";
+                    String HelpUrl = NevoStringManager.GetResourceString("HelpURL");
                     if (settings != null && settings.Any())
                     if (settings[0].Region == Regions.CA)
                         HelpUrl = NevoStringManager.GetResourceString("HelpURL");
@@ -2322,10 +2327,6 @@ namespace FENTETRO.Nevo.Abstract
                 }
 
                 _room = rooms[i];
-                // The handler is detached before attaching so selecting the same room again does
-                // not subscribe it twice.
-                _room.DeviceChanged -= OnRoomDeviceChanged;
-                _room.DeviceChanged += OnRoomDeviceChanged;
                 _config.DefaultUser.DefaultRoom = _room;
                 _location.DefaultRoom = _room;
                 AppSettings.Instance.SetDefaultRoom(_room);
@@ -2369,6 +2370,10 @@ namespace FENTETRO.Nevo.Abstract
                 _deviceList.Room = _room;
                 _shortcutList.Room = _room;
                 _tabControl.CurrentRoom = _room;
+                // The handler is detached before attaching so selecting the same room again does
+                // not subscribe it twice. It comes after the views', so it sees their new selection.
+                _room.DeviceChanged -= OnRoomDeviceChanged;
+                _room.DeviceChanged += OnRoomDeviceChanged;
 
                 if (setDeviceSetupWizardRoom)
                 {
