@@ -1,4 +1,4 @@
-// Replacement of the companion Java service's com.fentetro.control.IBlaster binder: IR sends
+// Replacement of the companion Java service's com.fentetro.control.IBlaster binder: IR sends and master resets
 // (written to the IR log) and the selected blaster's memory of downloaded codesets.
 using System;
 using System.Collections.Generic;
@@ -104,6 +104,7 @@ namespace CompanionService
                         int result = Service.Selected == null ? Result.NoBlaster
                             : Service.Selected.Memory.Remove(codeset ?? string.Empty) ? Result.Ok : Result.UnknownCodeset;
                         Service.LastResult = result;
+                        Service.LogIR("RemoveCodeset", codeset, 0, 0, result);
                         reply.WriteInt(result);
                         return true;
                     }
@@ -161,6 +162,7 @@ namespace CompanionService
                             }
                             result = Result.Ok;
                         }
+                        Service.LogIR("MasterReset", null, level, 0, result);
                         reply.WriteInt(result);
                         return true;
                     }
@@ -318,6 +320,7 @@ namespace CompanionService
                 result = Result.Ok;
             }
             Service.LastResult = result;
+            Service.LogIR("Download", codeset, 0, 0, result);
             return result;
         }
 
