@@ -1,12 +1,18 @@
-// Tests of the TV guide's listings client (002 EPG: RoviEpgRestManager, JsonNetJsonHandler and the guide
-// model) against the LocalServers listings server, started in-process on a free port with the line-up of
-// stubs/LocalServers/Data/lineup.json. The guide's own classes (006 EPG: RoviDataManager, ProgramManager,
-// ChannelGuide) are not in the build yet, so the tests go through the client they call.
-// The line-up's times are Pacific (UTC-8) for the Los Angeles services.
+// Tests of the TV guide's data (issue 5) as the app uses it, against the LocalServers listings server,
+// started in-process on a free port with the line-up of stubs/LocalServers/Data/lineup.json:
+// RoviDataManager (services, line-ups, logos, celebrities), and the guide's ChannelGuide and ProgramManager
+// fed with a window of listings as RoviDataManager's loader feeds them. Program details go through the
+// listings client RoviEpgRestManager: RoviDataManager asks them for the service the running app selected
+// (GuideTests shows them in the app). The line-up's times are Pacific (UTC-8) for the Los Angeles services.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.IO;
 using System.Net;
+using System.Threading;
+using FENTETRO.Nevo;
+using FENTETRO.Nevo.Controls.EPG.TitleData;
+using FENTETRO.Nevo.EPG;
 using FENTETRO.Services;
 using FENTETRO.Services.EPG;
 using FENTETRO.Services.EPG.Model;
@@ -20,13 +26,13 @@ namespace NevoSmart.Tests
         private const int Satellite = 889053;
         private const int Knvo = 10001, News24 = 10003, MovieMax = 10006, Jazz = 10007, Ppv = 10008;
 
-        private readonly RoviEpgRestManager _rovi;
+        private readonly RoviEpgRestManager _rovi = RoviEpgRestManager.Instance;
+        private readonly RoviDataManager _data = RoviDataManager.Instance;
 
         public EpgTests(Server server)
         {
             RoviEpgRestManager.BaseUrl = server.Listings.Address;
-            _rovi = RoviEpgRestManager.Instance;
-            _rovi.SetCountryLocale("US");
+            _data.SetCountryLocale("US");
         }
 
         // Wednesday 6 March 2024, 18:00 in Los Angeles.
@@ -35,23 +41,23 @@ namespace NevoSmart.Tests
         [Fact]
         public void ServicesOfAPostalCodeComeGroupedByType()
         {
-            var services = _rovi.GetServices("US", "90210");
+            var services = _data.GetServices("US", "90210");
 
             Assert.Equal(new[] {"Broadcast", "Cable", "Satellite"}, services.Keys.OrderBy(k => k));
             Assert.Equal(Satellite, Assert.Single(services["Satellite"]).ServiceId);
             Assert.Equal("Metro Cable - Beverly Hills", Assert.Single(services["Cable"]).Name);
 
-            var toronto = _rovi.GetServices("CA", "M5V 3L9");
+            var toronto = _data.GetServices("CA", "M5V 3L9");
             Assert.Equal(500100, Assert.Single(Assert.Single(toronto).Value).ServiceId);
 
-            Assert.Empty(_rovi.GetServices("US", "10001"));
-            Assert.Empty(_rovi.GetServices("CA", "90210"));
+            Assert.Empty(_data.GetServices("US", "10001"));
+            Assert.Empty(_data.GetServices("CA", "90210"));
         }
 
         [Fact]
         public void TheLineUpOfAServiceHasItsChannelsAndLogos()
         {
-            List<TvChannel> channels = _rovi.GetServiceDetails(Satellite, true);
+            List<TvChannel> channels = _data.GetChannels(Satellite);
 
             Assert.Equal(new[] {"7", "4", "202", "206", "250", "501", "850", "999"}, channels.Select(c => c.Channel));
             TvChannel knvo = channels[0];
@@ -66,61 +72,62 @@ namespace NevoSmart.Tests
             byte[] logo = new WebClient().DownloadData(knvo.ImageUrl);
             Assert.Equal(new byte[] {0x89, (byte)'P', (byte)'N', (byte)'G'}, logo.Take(4));
 
-            // Without images the channels come without them.
-            Assert.All(_rovi.GetServiceDetails(Satellite, false), c => Assert.False(c.HasImages));
-        }
-
-        [Fact]
-        public void AScheduleWindowGivesTheAiringsOfAChannelInTimeOrder()
-        {
-            TvSchedule schedule = _rovi.GetLinearSchedule(Satellite, WednesdayEvening, 180, true, null, null);
-            Assert.Equal(Satellite, schedule.ServiceId);
-
-            // As the guide keeps them: all channels' airings in one list, sorted by time and channel.
-            var all = new TvAirings();
-            foreach (TvAiringEx airing in schedule.Airings)
-            {
-                Assert.True(all.Add(airing));
-            }
-            List<TvAiring> sorted = all.Sorted();
-            Assert.Equal(schedule.Airings.Length, sorted.Count);
-
-            var knvo = sorted.Where(a => a.SourceId == Knvo).Cast<TvAiringEx>().ToList();
-            Assert.Equal(new[] {"Channel 7 News at Five", "World Tonight", "Spin to Win", "Apartment 4B", "Harbor Precinct"},
-                knvo.Select(a => a.Program.Title));
-            // The news started at 17:00 and is still on at the window's start.
-            Assert.Equal(WednesdayEvening.AddHours(-1), knvo[0].AiringTime.ToUniversalTime());
-            Assert.Equal(90, knvo[0].Duration);
-            for (int i = 1; i < knvo.Count; i++)
-            {
-                Assert.Equal(knvo[i - 1].AiringEndTime, knvo[i].AiringTime);
-            }
-            Assert.Equal("7", knvo[0].Channel);
-            Assert.Equal("10001-7", knvo[0].ChannelKey);
-            Assert.Equal(ProgramCategory.News, knvo[0].Program.ProgramCategory);
-            Assert.Equal("Low Tide", knvo[4].Program.EpisodeTitle);
-            Assert.Equal(WednesdayEvening.AddHours(2), knvo[4].AiringTime.ToUniversalTime());
-
-            // Without airings in progress the window starts with the first airing that begins in it.
-            TvSchedule fromStart = _rovi.GetLinearSchedule(Satellite, WednesdayEvening, 180, false, new[] {Knvo}, null);
-            Assert.Equal("7100007", fromStart.Airings[0].ProgramId);
-        }
-
-        [Fact]
-        public void AGridWindowHasOnlyTheChannelsAsked()
-        {
-            TvSchedule grid = _rovi.GetGridSchedule(Satellite, WednesdayEvening, 60, new[] {News24, MovieMax}, null);
-
-            Assert.Equal(new[] {News24, MovieMax}, grid.Airings.Select(a => a.SourceId).Distinct());
-            Assert.Equal("202", grid.Airings.First(a => a.SourceId == News24).Channel);
-            TvAiringEx movie = grid.Airings.Single(a => a.SourceId == MovieMax);
-            Assert.Equal("Orbit Seven", movie.Program.Title);
-            Assert.Equal(ProgramCategory.Movies, movie.Program.ProgramCategory);
-            Assert.True(movie.Program.HD);
-
-            List<ChannelImages> images = _rovi.GetGridChannelImages(Satellite, WednesdayEvening, 30);
+            List<ChannelImages> images = _data.GetGridChannelImages(Satellite, WednesdayEvening, 30);
             Assert.Equal(8, images.Count);
             Assert.All(images, i => Assert.StartsWith("http://127.0.0.1:", i.ImageUrls[0]));
+        }
+
+        [Fact]
+        public void AGuideWindowHasEachChannelsAiringsInTimeOrderAndNoneForAChannelWithoutListings()
+        {
+            // The line-up and the programmes of the service, as RoviDataManager sets them up.
+            List<TvChannel> channels = _data.GetChannels(Satellite);
+            ChannelManager.Instance.Init(Satellite, channels.Count);
+            for (int i = 0; i < channels.Count; i++)
+            {
+                ChannelManager.Instance[i] = channels[i];
+            }
+            ProgramManager.Instance.Init(Satellite, DateTime.Now, channels.Count);
+            Assert.True(SpinWait.SpinUntil(Lists, 10000));
+
+            // The guide opened now and moved to next Wednesday, 18:00 in Los Angeles; the window loaded there.
+            DateTime evening = DateTime.Today.AddDays(1);
+            while (evening.DayOfWeek != DayOfWeek.Thursday) evening = evening.AddDays(1);
+            evening = DateTime.SpecifyKind(evening.Date.AddHours(2), DateTimeKind.Utc).ToLocalTime();
+            using (var guide = new ChannelGuide(DateTime.Now, channels.Count))
+            {
+                guide.SlideToWindow(evening);
+                Assert.Equal(evening, guide[0]);
+                TvSchedule schedule = _rovi.GetGridSchedule(Satellite, guide[0].ToUniversalTime(), Timeline.DefaultVisibleWindowMinutes, null, null);
+                foreach (TvAiringEx airing in Enumerable.Reverse(schedule.Airings))
+                {
+                    ProgramManager.Instance[airing.ProgramId] = airing.Program;
+                    guide.Add(airing);
+                }
+
+                var rows = guide.GetCurrentWindow(ChannelFilter.All);
+                Assert.Equal(channels.Select(c => c.Channel), rows.Select(r => r.Channel.Channel));
+                IList<TvAiring> knvo = rows[0].Airings;
+                Assert.Equal(new[] {"Channel 7 News at Five", "World Tonight", "Spin to Win", "Apartment 4B"}, knvo.Select(a => ProgramManager.Instance[a.ProgramId].Title));
+                Assert.Equal(evening.AddMinutes(-60), knvo[0].AiringTime);   // on since 17:00
+                for (int i = 1; i < knvo.Count; i++)
+                {
+                    Assert.Same(knvo[i], knvo[i - 1].Next);
+                    Assert.Equal(knvo[i - 1].AiringEndTime, knvo[i].AiringTime);
+                }
+                Assert.Equal(ProgramCategory.News, ProgramManager.Instance[knvo[0].ProgramId].ProgramCategory);
+                Assert.Empty(rows.Single(r => r.Channel.SourceId == Ppv).Airings);
+
+                // The kinds of channel the guide filters by.
+                Assert.Equal(new[] {"7", "202", "206", "501"}, guide.GetCurrentWindow(ChannelFilter.HD).Select(r => r.Channel.Channel));
+                Assert.Equal(new[] {"850"}, guide.GetCurrentWindow(ChannelFilter.Music).Select(r => r.Channel.Channel));
+                Assert.Equal(new[] {"999"}, guide.GetCurrentWindow(ChannelFilter.PPV).Select(r => r.Channel.Channel));
+            }
+        }
+
+        private static bool Lists()
+        {
+            try { return ProgramManager.Instance.AiringsByTime != null; } catch (KeyNotFoundException) { return false; }
         }
 
         [Fact]
@@ -156,7 +163,7 @@ namespace NevoSmart.Tests
             Assert.True(lead.HasImages);
             Assert.StartsWith("http://", lead.ImageURL);
 
-            CelebrityInfo celebrity = _rovi.GetCelebrityDetails(lead.CreditId);
+            CelebrityInfo celebrity = _data.GetCelebrityDetails(lead.CreditId);
             Assert.Equal("Priya Natarajan", celebrity.CreditName);
             Assert.Equal("1985-02-17", celebrity.DateOfBirth);
             Assert.Equal("Aquarius", celebrity.Zodiac);
@@ -167,19 +174,6 @@ namespace NevoSmart.Tests
             Assert.Null(film.SeriesId);
             Assert.Equal(1954, film.ReleaseYear);
             Assert.Equal("Movie", film.ProgramType);
-        }
-
-        [Fact]
-        public void AWindowWithNoAiringsGivesAnEmptyGuide()
-        {
-            // The pay-per-view channel has no listings.
-            TvSchedule linear = _rovi.GetLinearSchedule(Satellite, WednesdayEvening, 120, true, new[] {Ppv}, null);
-            Assert.NotNull(linear);
-            Assert.Empty(linear.Airings);
-
-            TvSchedule grid = _rovi.GetGridSchedule(Satellite, WednesdayEvening, 120, new[] {Ppv}, null);
-            Assert.NotNull(grid);
-            Assert.Empty(grid.Airings);
         }
 
         [Fact]
@@ -195,6 +189,8 @@ namespace NevoSmart.Tests
         {
             public Server()
             {
+                // RoviDataManager reads the app's settings (demo mode off).
+                AppSettings.InitAppSettings(Path.Combine(Path.GetTempPath(), "nevo-epg-" + Guid.NewGuid().ToString("N") + ".xml"));
                 Listings = new ListingsServer(0);
                 Listings.Start();
             }
