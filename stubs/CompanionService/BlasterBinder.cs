@@ -1,8 +1,9 @@
-// Replacement of the companion Java service's com.fentetro.control.IBlaster binder: IR sends
+// Replacement of the companion Java service's com.fentetro.control.IBlaster binder: IR sends and master resets
 // (written to the IR log) and the selected blaster's memory of downloaded codesets.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Android.OS;
 
 namespace CompanionService
@@ -14,6 +15,16 @@ namespace CompanionService
         private const int TRANSACTION_BatteryStatusUpdate = 1;
 
         private readonly List<IBinder> _batteryCallbacks = new List<IBinder>();
+
+        /// <summary>
+        /// How long the blaster takes to flash a firmware image.
+        /// </summary>
+        private const int OTAFlashMilliseconds = 2000;
+
+        /// <summary>
+        /// How long the blaster takes to report its battery state.
+        /// </summary>
+        private const int BatteryReadMilliseconds = 500;
 
         public BlasterBinder(Companion service) : base(service)
         {
@@ -93,6 +104,7 @@ namespace CompanionService
                         int result = Service.Selected == null ? Result.NoBlaster
                             : Service.Selected.Memory.Remove(codeset ?? string.Empty) ? Result.Ok : Result.UnknownCodeset;
                         Service.LastResult = result;
+                        Service.LogIR("RemoveCodeset", codeset, 0, 0, result);
                         reply.WriteInt(result);
                         return true;
                     }
@@ -150,6 +162,7 @@ namespace CompanionService
                             }
                             result = Result.Ok;
                         }
+                        Service.LogIR("MasterReset", null, level, 0, result);
                         reply.WriteInt(result);
                         return true;
                     }
@@ -207,27 +220,40 @@ namespace CompanionService
                 case 21: // GetReleaseVersion()
                     reply.WriteString(Service.Selected == null ? null : Service.Selected.Release);
                     return true;
-                case 22: // OTAUpdate(image)
+                case 22: // OTAUpdate(image): flashing takes OTAFlashMilliseconds; logged
                     {
                         byte[] image = data.CreateByteArray();
                         bool updated = Service.Selected != null && image != null && image.Length > 0;
-                        if (updated && !string.IsNullOrEmpty(Service.Database.UpdatedRelease))
+                        string release = Service.Selected == null ? null : Service.Selected.Release;
+                        if (updated)
                         {
-                            Service.Selected.Release = Service.Database.UpdatedRelease;
+                            Thread.Sleep(OTAFlashMilliseconds);
+                            if (!string.IsNullOrEmpty(Service.Database.UpdatedRelease))
+                            {
+                                Service.Selected.Release = Service.Database.UpdatedRelease;
+                            }
                         }
+                        Service.Log("OTAUpdate", string.Format("bytes={0}\trelease={1}->{2}\tresult={3}",
+                            image == null ? 0 : image.Length, release ?? "-", Service.Selected == null ? "-" : Service.Selected.Release, updated ? Result.Ok : Result.Failed));
                         WriteBool(reply, updated);
                         return true;
                     }
                 case 23: // GetBatteryStatus()
                     reply.WriteInt(BatteryStatus());
                     return true;
-                case 24: // RegisterBatteryStatusCallback(binder): told the current state at once
+                case 24: // RegisterBatteryStatusCallback(binder): told the state once the blaster
+                         // has reported it (BatteryReadMilliseconds later, from a thread of the service)
                     {
                         IBinder callback = data.ReadStrongBinder();
                         if (callback != null && !_batteryCallbacks.Contains(callback))
                         {
                             _batteryCallbacks.Add(callback);
-                            NotifyBattery(callback, BatteryStatus());
+                            int status = BatteryStatus();
+                            new Thread(() =>
+                            {
+                                Thread.Sleep(BatteryReadMilliseconds);
+                                NotifyBattery(callback, status);
+                            }) { IsBackground = true, Name = "CompanionService battery" }.Start();
                         }
                         return true;
                     }
@@ -294,6 +320,7 @@ namespace CompanionService
                 result = Result.Ok;
             }
             Service.LastResult = result;
+            Service.LogIR("Download", codeset, 0, 0, result);
             return result;
         }
 

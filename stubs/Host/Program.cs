@@ -32,6 +32,8 @@ namespace Host
 			System.Reflection.Assembly.Load("NevoSmart");
 			var manifest = XDocument.Load(Path.Combine(appDir, "Properties", "AndroidManifest.xml"));
 			StandInHost.PackageName = (string)manifest.Root.Attribute("package");
+			StandInHost.VersionCode = (int?)manifest.Root.Attribute(AndroidNs + "versionCode") ?? StandInHost.VersionCode;
+			StandInHost.VersionName = (string)manifest.Root.Attribute(AndroidNs + "versionName") ?? StandInHost.VersionName;
 			var application = manifest.Root.Element("application");
 			var launcher = application.Elements("activity").First(a => a.Descendants("action").Any(x => (string)x.Attribute(AndroidNs + "name") == "android.intent.action.MAIN")
 				&& a.Descendants("category").Any(x => (string)x.Attribute(AndroidNs + "name") == "android.intent.category.LAUNCHER"));
@@ -39,7 +41,7 @@ namespace Host
 			Type launcherType = StandInHost.FindType((string)launcher.Attribute(AndroidNs + "name"));
 
 			// The companion service is installed beside the app, as on the tablet.
-			CompanionService.CompanionHost.Start(Environment.GetEnvironmentVariable("NEVO_COMPANION") ?? "com.fentetro.companion");
+			CompanionService.CompanionHost.Start(Environment.GetEnvironmentVariable("NEVO_COMPANION") ?? "com.fentetro.companion", Environment.GetEnvironmentVariable("NEVO_COMPANION_CODES"));
 
 			int exitCode = 0;
 			StandInHost.Exiting += code => { exitCode = code; Looper.MainLooper.Quit(); };
@@ -97,8 +99,15 @@ namespace Host
 			{
 				case "tap": Touch(n[0], n[1], n[0], n[1], 80); break;
 				case "longpress": Touch(n[0], n[1], n[0], n[1], 1500); break;
-				case "drag": Touch(n[0], n[1], n[2], n[3], 600); break;
+				case "drag": Touch(n[0], n[1], n[2], n[3], 600, n.Length > 4 ? n[4] : 0); break;   // optional: hold MS first
 				case "text": StandInHost.TypeText(line.Substring(5)); break;
+				case "del":   // the keyboard's delete key, N times (default once)
+					for (int i = 0; i < Math.Max(1, n.FirstOrDefault()); i++)
+					{
+						StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Del));
+						StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Del));
+					}
+					break;
 				case "back":
 					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Back));
 					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Back));
@@ -109,6 +118,10 @@ namespace Host
 					break;
 				case "dialog": PressDialogButton(line.Substring(7).Trim()); break;
 				case "broadcast": StandInHost.SendBroadcast(new Intent(words[1])); break;
+				case "wifi": StandInHost.WifiEnabled = words.Length < 2 || words[1] != "off"; break;
+				case "home": StandInHost.PauseTop(); break;
+				case "widget" when words[1] == "add": StandInHost.AddAppWidget(WidgetProvider()); break;
+				case "widget": case "notification": PressRemoteView(words[0], n[1], words[3]); break;
 				case "screen": Screen(); break;
 				case "wait": Thread.Sleep(n[0]); break;
 				case "quit": return false;
@@ -118,10 +131,11 @@ namespace Host
 			return true;
 		}
 
-		static void Touch(int x1, int y1, int x2, int y2, int ms)
+		static void Touch(int x1, int y1, int x2, int y2, int ms, int hold = 0)
 		{
 			long down = SystemClock.UptimeMillis();
 			StandInHost.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, x1, y1, 0));
+			Thread.Sleep(hold);   // press and hold before moving (a list's drag to reorder)
 			const int steps = 5;
 			for (int i = 1; i <= steps; i++)
 			{
@@ -130,6 +144,31 @@ namespace Host
 					StandInHost.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Move, x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps, 0));
 			}
 			StandInHost.DispatchTouchEvent(MotionEvent.Obtain(down, SystemClock.UptimeMillis(), MotionEventActions.Up, x2, y2, 0));
+		}
+
+		// The manifest's receiver that carries the android.appwidget.provider meta-data.
+		static Type WidgetProvider()
+		{
+			var manifest = XDocument.Load(Path.Combine(StandInHost.AppDirectory, "Properties", "AndroidManifest.xml"));
+			var receiver = manifest.Root.Element("application").Elements("receiver").First(r => r.Elements("meta-data")
+				.Any(m => (string)m.Attribute(AndroidNs + "name") == "android.appwidget.provider"));
+			return StandInHost.FindType((string)receiver.Attribute(AndroidNs + "name"));
+		}
+
+		// A tap on a view (by id name) of a home-screen widget or a status-bar notification: "widget tap 1 <view>".
+		static void PressRemoteView(string where, int id, string view)
+		{
+			StandInHost.RunOnMain(() =>
+			{
+				Android.Widget.RemoteViews views;
+				if (where == "widget")
+					StandInHost.AppWidgets.TryGetValue(id, out views);
+				else
+					views = StandInHost.Notifications.TryGetValue(":" + id, out Notification note) ? note.ContentView : null;
+				int viewId = StandInHost.Application.Resources.GetIdentifier(view, "id", StandInHost.PackageName);
+				if (views == null || !views.PerformClick(viewId))
+					Console.WriteLine("! no button " + view + " on " + where + " " + id);
+			});
 		}
 
 		static void PressDialogButton(string text)
@@ -175,6 +214,16 @@ namespace Host
 				for (int i = 0; i < panel.Count; i++)
 					if (panel[i] != null)
 						Describe(panel[i], x, y, indent + "  ", lines);
+			// A drop-down list's context menu (edit, delete) is drawn by its popup, not one of its controls.
+			var menu = d is FENTETRO.Nevo.Controls.DropDownButton.ListPopup && d.Visible
+				? typeof(FENTETRO.Nevo.Controls.DropDownButton.ListPopup).GetField("_contextMenu", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(d) as Drawable : null;
+			if (menu != null && menu.Visible)
+				Describe(menu, x, y, indent + "  ", lines);
+			// The device list's context menu (edit, replace, delete) is drawn by the list, not one of its controls.
+			var deviceMenu = d is FENTETRO.Nevo.Views.DeviceListHorizontalView && d.Visible
+				? typeof(FENTETRO.Nevo.Views.DeviceListHorizontalView).GetField("_contextMenu", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(d) as Drawable : null;
+			if (deviceMenu != null && deviceMenu.Visible)
+				Describe(deviceMenu, x, y, indent + "  ", lines);
 		}
 	}
 }

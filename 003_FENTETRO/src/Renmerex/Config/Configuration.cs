@@ -36,14 +36,13 @@ namespace FENTETRO.Nevo.Config
             Remove = 1,
             Modify = 2,
             Selection = 3,
-            Reload = 4,
             Reorder = 5,
 
             // Other spellings, as the views write them. ConfigSettings reports a settings change
-            // as Modify, so UserSettings is Modify.
+            // as Modify, so UserSettings is Modify. The control panel's Inserted is a device or
+            // page put in it: the selection the room and the device report.
             Create = Add,
             Added = Add,
-            Inserted = Add,
             Delete = Remove,
             Deleted = Remove,
             Removed = Remove,
@@ -52,6 +51,12 @@ namespace FENTETRO.Nevo.Config
             Updated = Modify,
             UserSettings = Modify,
             ChangeSelection = Selection,
+            // The control panel binds the selected device and shows a selected page on Inserted:
+            // the only change Room.DefaultDevice and Device.DefaultPage raise, Selection.
+            Inserted = Selection,
+            // The main view closes the device wizard, shows the remote and offers the set-up button
+            // of a ghosted device on Reload: the selection of a room's device.
+            Reload = Selection,
             Set = Selection,
         }
 
@@ -550,6 +555,11 @@ namespace FENTETRO.Nevo.Config
         {
             Configuration config = ((ConfigXmlBag)new XmlSerializer(typeof(ConfigXmlBag)).Deserialize(InputStream)).UnBag();
             config.RemoveUCEActivities();
+            // Saved pages come back without their device (ParentDevice is not serialized).
+            foreach (Device device in config.AllDevices)
+                if (device.TemplatePages != null)
+                    foreach (Page page in device.TemplatePages)
+                        page.SetParents(device);
             return config;
         }
 
