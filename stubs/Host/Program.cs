@@ -32,6 +32,8 @@ namespace Host
 			System.Reflection.Assembly.Load("NevoSmart");
 			var manifest = XDocument.Load(Path.Combine(appDir, "Properties", "AndroidManifest.xml"));
 			StandInHost.PackageName = (string)manifest.Root.Attribute("package");
+			StandInHost.VersionCode = (int?)manifest.Root.Attribute(AndroidNs + "versionCode") ?? StandInHost.VersionCode;
+			StandInHost.VersionName = (string)manifest.Root.Attribute(AndroidNs + "versionName") ?? StandInHost.VersionName;
 			var application = manifest.Root.Element("application");
 			var launcher = application.Elements("activity").First(a => a.Descendants("action").Any(x => (string)x.Attribute(AndroidNs + "name") == "android.intent.action.MAIN")
 				&& a.Descendants("category").Any(x => (string)x.Attribute(AndroidNs + "name") == "android.intent.category.LAUNCHER"));
@@ -39,7 +41,7 @@ namespace Host
 			Type launcherType = StandInHost.FindType((string)launcher.Attribute(AndroidNs + "name"));
 
 			// The companion service is installed beside the app, as on the tablet.
-			CompanionService.CompanionHost.Start(Environment.GetEnvironmentVariable("NEVO_COMPANION") ?? "com.fentetro.companion");
+			CompanionService.CompanionHost.Start(Environment.GetEnvironmentVariable("NEVO_COMPANION") ?? "com.fentetro.companion", Environment.GetEnvironmentVariable("NEVO_COMPANION_CODES"));
 
 			int exitCode = 0;
 			StandInHost.Exiting += code => { exitCode = code; Looper.MainLooper.Quit(); };
@@ -110,9 +112,14 @@ namespace Host
 					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Back));
 					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Back));
 					break;
-				case "home": StandInHost.PauseTop(); break;
+				case "enter":   // the keyboard's Enter key
+					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Down, Keycode.Enter));
+					StandInHost.DispatchKeyEvent(new KeyEvent(KeyEventActions.Up, Keycode.Enter));
+					break;
 				case "dialog": PressDialogButton(line.Substring(7).Trim()); break;
 				case "broadcast": StandInHost.SendBroadcast(new Intent(words[1])); break;
+				case "wifi": StandInHost.WifiEnabled = words.Length < 2 || words[1] != "off"; break;
+				case "home": StandInHost.PauseTop(); break;
 				case "widget" when words[1] == "add": StandInHost.AddAppWidget(WidgetProvider()); break;
 				case "widget": case "notification": PressRemoteView(words[0], n[1], words[3]); break;
 				case "screen": Screen(); break;
@@ -207,6 +214,16 @@ namespace Host
 				for (int i = 0; i < panel.Count; i++)
 					if (panel[i] != null)
 						Describe(panel[i], x, y, indent + "  ", lines);
+			// A drop-down list's context menu (edit, delete) is drawn by its popup, not one of its controls.
+			var menu = d is FENTETRO.Nevo.Controls.DropDownButton.ListPopup && d.Visible
+				? typeof(FENTETRO.Nevo.Controls.DropDownButton.ListPopup).GetField("_contextMenu", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(d) as Drawable : null;
+			if (menu != null && menu.Visible)
+				Describe(menu, x, y, indent + "  ", lines);
+			// The device list's context menu (edit, replace, delete) is drawn by the list, not one of its controls.
+			var deviceMenu = d is FENTETRO.Nevo.Views.DeviceListHorizontalView && d.Visible
+				? typeof(FENTETRO.Nevo.Views.DeviceListHorizontalView).GetField("_contextMenu", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(d) as Drawable : null;
+			if (deviceMenu != null && deviceMenu.Visible)
+				Describe(deviceMenu, x, y, indent + "  ", lines);
 		}
 	}
 }

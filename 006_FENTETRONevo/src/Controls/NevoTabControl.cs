@@ -512,8 +512,12 @@ namespace FENTETRO.Nevo.Controls
                     
                     // The list is rebuilt from scratch each time, so item indices can shift and
                     // _curSelectedIndex may point past the end or at a different tab.
+                    var selectedItem = _list.SelectedIndex >= 0 && _list.SelectedIndex < _list.Count ? _list[_list.SelectedIndex] : null;
                     _list.Clear();
                     _list.AddRange(itemToBeShown);
+                    // Clear drops the list's selection: the selected tab, if still shown, stays selected.
+                    if (itemToBeShown.IndexOf(selectedItem) >= 0)
+                        _list.SelectedIndex = itemToBeShown.IndexOf(selectedItem);
                 }
                 catch (Exception)
                 {
@@ -625,6 +629,20 @@ namespace FENTETRO.Nevo.Controls
                                 Arrow = new Image(_theme[NevoTheme.ImageResource.dropdown_arrow])
                             };
             _list.Add(_roomItem);
+
+            // Channel guide Tab (shown by UpdateTabStates), its filter drop-down under it
+            icon = new Image(_theme[NevoTheme.Icons.guide]);
+            hiliteIcon = new Image(_theme[NevoTheme.Icons.guide]);
+            hiliteIcon.Tint = NevoTheme.ItemSelectedBackgroundColor;
+            _chanViewItem = new TabItem(icon, _theme, _tabItemSize.Width, _tabItemSize.Height, TabIndex.ChannelGuide)
+                                {
+                                    HighlightedIcon = hiliteIcon,
+                                    Arrow = new Image(_theme[NevoTheme.ImageResource.dropdown_arrow])
+                                };
+            _chanGuideMenu = new FENTETRO.Nevo.Controls.Menu.ChanGuideMenuOptions(_theme) { ShowProxy = false, Visible = false };
+            _chanGuideMenu.SelectedIndex = 0;
+            _chanGuideMenu.IndexSelected += _chanGuideMenu_IndexSelected;
+            Insert(0, Height, _chanGuideMenu, 0);
 
             // Shortcuts Tab
             icon = new Image(_theme[NevoTheme.Icons.shortcuts]);
