@@ -51,6 +51,9 @@ namespace FENTETRO.Nevo.Config
             Updated = Modify,
             UserSettings = Modify,
             ChangeSelection = Selection,
+            // The control panel binds the selected device and shows a selected page on Inserted:
+            // the only change Room.DefaultDevice and Device.DefaultPage raise, Selection.
+            Inserted = Selection,
             // The main view closes the device wizard, shows the remote and offers the set-up button
             // of a ghosted device on Reload: the selection of a room's device.
             Reload = Selection,
