@@ -22,12 +22,16 @@ namespace NevoSmart.Tests
             FENTETRO.Nevo.Config.Config.Context = new global::Android.App.Application();
         }
 
-        // First start (welcome Start, Skip tour), then a Samsung TV through Add device: type TV, brand
-        // Samsung, Power and Menu worked, Finish.
-        static readonly string[] StartWithTv = { "wait 6000", "tap 1139 764", "wait 1500", "tap 1204 30", "wait 3000",
+        // First start (welcome Start, Skip tour; the UCE box's activities imported 15 s after the start
+        // rebuild the room list), then a Samsung TV through Add device: type TV, brand Samsung, Power
+        // and Menu worked, Finish.
+        static readonly string[] StartWithTv = { "wait 6000", "tap 1139 764", "wait 1500", "tap 1204 30", "wait 3000", "wait 12000",
             "tap 1246 30", "wait 1000", "tap 1050 104", "wait 2000", "tap 600 212", "wait 3000", "tap 600 296", "wait 5000",
             "tap 640 306", "wait 1500", "tap 860 306", "wait 3000", "tap 640 306", "wait 1500", "tap 860 306", "wait 3000",
             "tap 640 458", "wait 4000" };
+
+        // The next start, once the UCE box's activities are imported again (they are not saved).
+        static readonly string[] Restart = { "wait 6000", "wait 12000" };
 
         // Shortcuts tab, menu "Add shortcut", Record.
         static readonly string[] StartRecording = { "tap 350 30", "wait 1500", "tap 1246 30", "wait 1000", "tap 1050 104", "wait 2000",
@@ -135,12 +139,12 @@ namespace NevoSmart.Tests
             Assert.Equal(new[] { "GDE", "BCK", "INF" }, Keys(SavedConfiguration(app).AllRooms[0].Shortcuts.Single(s => s.Label == "New shortcut")));
 
             // Edit: Record again (Info, Guide), Stop, the TV still chosen, Finish.
-            app.Run(Script(new[] { "wait 6000", "tap 350 30", "wait 1500", "drag 1000 390 880 324 1000", "wait 1500", "tap 640 279", "wait 2000",
+            app.Run(Script(Restart, new[] { "tap 350 30", "wait 1500", "drag 1000 390 880 324 1000", "wait 1500", "tap 640 279", "wait 2000",
                 "tap 363 710", "wait 1000", "tap 363 582", "wait 1000" }, StopRecording, new[] { "tap 640 243", "wait 1500" }, Finish));
             Assert.Equal(new[] { "INF", "GDE" }, Keys(SavedConfiguration(app).AllRooms[0].Shortcuts.Single(s => s.Label == "New shortcut")));
 
-            string[] screens = Screens(app.Run("wait 6000", "tap 350 30", "wait 1500", "drag 1000 390 1120 324 1000", "wait 1500", "screen",
-                "tap 798 505", "wait 4000", "screen"));
+            string[] screens = Screens(app.Run(Script(Restart, new[] { "tap 350 30", "wait 1500", "drag 1000 390 1120 324 1000", "wait 1500",
+                "screen", "tap 798 505", "wait 4000", "screen" })));
             Assert.Contains("\"Delete the shortcut New shortcut?\"", screens[0]);
             Assert.Equal(new[] { "All off", "Play a game", "Watch TV", "Watch a movie" }, ShortcutNames(screens[1]));
             Assert.DoesNotContain(SavedConfiguration(app).AllRooms[0].Shortcuts, s => s.Label == "New shortcut");
