@@ -8,7 +8,8 @@ namespace LocalServers
 {
     public static class Program
     {
-        public static void Main()
+        /// <summary>--uce: the UCE set-top box is on the network too (the app then imports its activities).</summary>
+        public static void Main(string[] args)
         {
             var ssdp = new SsdpResponder(SsdpResponder.DefaultDescriptionFile);
             var servers = new List<ILocalServer>
@@ -19,9 +20,10 @@ namespace LocalServers
                 new ListingsServer(),
                 ssdp,
                 new MdnsResponder(ssdp.DescriptionFile, ssdp.Port),
-                new UceSetTopBox(),
                 new IrBridge(),
             };
+            if (Array.IndexOf(args, "--uce") >= 0)
+                servers.Add(new UceSetTopBox());
             foreach (var server in servers)
             {
                 server.Start();

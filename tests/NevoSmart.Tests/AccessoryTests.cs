@@ -130,7 +130,7 @@ namespace NevoSmart.Tests
         [Fact]
         public void SetTopBoxActivitiesComeInAsARoomAndSwitchTheBox()
         {
-            using var app = new AppSession();
+            using var app = new AppSession("--uce");
             // The first check of the box comes 15 s after the start (later starts check at once).
             string output = app.Run(Script(FirstStart, CloseWizard, "wait 12000", "tap 115 30", "wait 1000", "screen", "tap 150 129", "wait 3000", "screen", "tap 440 380", "wait 2000"));
             Assert.Contains("\"Set-top box activities\"", Screen(output, 1));

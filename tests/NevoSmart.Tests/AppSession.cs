@@ -20,10 +20,11 @@ namespace NevoSmart.Tests
         /// <summary>The companion service's IR log: one line per IR send.</summary>
         public string IrLog { get { var f = Path.Combine(DataDirectory, "ir.log"); return File.Exists(f) ? File.ReadAllText(f) : ""; } }
 
-        public AppSession()
+        /// <param name="servers">Arguments of the LocalServers program (--uce: the UCE set-top box too).</param>
+        public AppSession(string servers = "")
         {
             Directory.CreateDirectory(DataDirectory);
-            _servers = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "LocalServers.exe") + "\"") { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Bin });
+            _servers = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "LocalServers.exe") + "\" " + servers) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Bin });
             _servers.StandardOutput.ReadLine();
         }
 
