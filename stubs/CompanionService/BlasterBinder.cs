@@ -1,5 +1,5 @@
-// Replacement of the companion Java service's com.fentetro.control.IBlaster binder: IR sends
-// and the selected blaster's memory of downloaded codesets (both written to the IR log).
+// Replacement of the companion Java service's com.fentetro.control.IBlaster binder: IR sends and master resets
+// (written to the IR log) and the selected blaster's memory of downloaded codesets.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -162,6 +162,7 @@ namespace CompanionService
                             }
                             result = Result.Ok;
                         }
+                        Service.LogIR("MasterReset", null, level, 0, result);
                         reply.WriteInt(result);
                         return true;
                     }
