@@ -16,9 +16,8 @@ namespace NevoSmart.Tests
     // "no code worked" and missing-brand mails, replace codes, edit label and look, delete, select.
     public class DeviceTests
     {
-        // First start: welcome screen Start, then "Skip tour"; then the wait for the UCE box's
-        // activities, which the app imports as a room some 18 s after it starts (the views are rebuilt).
-        static readonly string[] FirstStart = { "wait 6000", "tap 1139 764", "wait 1500", "tap 1204 30", "wait 13000" };
+        // First start: welcome screen Start, then "Skip tour".
+        static readonly string[] FirstStart = { "wait 6000", "tap 1139 764", "wait 1500", "tap 1204 30", "wait 3000" };
         // Main menu "Add device", type TV.
         static readonly string[] AddTv = { "tap 1165 30", "wait 1000", "tap 1000 104", "wait 2500", "tap 630 213", "wait 3000" };
         // Brand Samsung (smart test with its setup map): Power and Menu work, then Finish.
