@@ -11,14 +11,17 @@ namespace NevoSmart.Tests
     // firmware, keys), the bridge warning, demo mode and the UCE set-top box.
     public class AccessoryTests
     {
-        // Welcome screen Start, then Skip tour: the tour ends in the IR-accessory wizard (no local IR).
+        // Welcome screen Start, then Skip tour: the tour ends on the tablet's own IR emitter, or, on a
+        // tablet without one, in the IR-accessory wizard.
         static readonly string[] FirstStart = { "wait 6000", "tap 1139 764", "wait 1500", "tap 1204 30", "wait 3000" };
         const string Menu = "tap 1165 30", FindBridges = "tap 1050 250", CloseWizard = "tap 1222 30";
         const string WizardBridge = "tap 465 318", WizardPortal = "tap 815 318", WizardDemo = "tap 640 558";
-        const string BridgesOk = "tap 640 560", MessageOk = "tap 640 480";
+        const string BridgesOk = "tap 640 560", MessageOk = "tap 640 480", BuiltInIR = "tap 700 340";
+        // Menu, Find IR bridges (the wizard), an accessory, then the built-in IR blaster unticked in the dialog.
+        static readonly string[] PairPortal = { Menu, "wait 1000", FindBridges, "wait 1500", WizardPortal, "wait 3000", BuiltInIR, "wait 500", BridgesOk, "wait 2000" };
         static readonly string[] AddSamsungTV =
         {
-            Menu, "wait 1000", "tap 1050 104", "wait 2000", "tap 630 212", "wait 3000", "tap 630 296", "wait 4000",
+            Menu, "wait 1500", "tap 1050 104", "wait 2500", "tap 630 212", "wait 3000", "tap 630 296", "wait 4000",
         };
         static readonly string[] PowerYesFourTimesFinish = Enumerable.Repeat(new[] { "tap 640 306", "wait 1500", "tap 860 306", "wait 2500" }, 4)
             .SelectMany(s => s).Concat(new[] { "tap 640 458", "wait 3000" }).ToArray();
@@ -34,6 +37,25 @@ namespace NevoSmart.Tests
             return screens[n];
         }
 
+        /// <summary>
+        /// Runs the app on a tablet without its own IR emitter: the companion's code file without
+        /// its local blaster (NEVO_COMPANION_CODES).
+        /// </summary>
+        static string RunWithoutLocalIR(AppSession app, params string[] commands)
+        {
+            string codes = Path.Combine(app.DataDirectory, "codes-no-local-ir.txt");
+            File.WriteAllLines(codes, File.ReadAllLines(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "codes.txt")).Where(l => !l.Contains("|local|")));
+            System.Environment.SetEnvironmentVariable("NEVO_COMPANION_CODES", codes);
+            try
+            {
+                return app.Run(commands);
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("NEVO_COMPANION_CODES", null);
+            }
+        }
+
         static string Config(AppSession app)
         {
             return File.ReadAllText(Path.Combine(app.DataDirectory, "files", "Config", "NevoConfig.xml"));
@@ -43,7 +65,7 @@ namespace NevoSmart.Tests
         public void WizardAfterTheTourAssignsTheChosenBridgeToTheRoom()
         {
             using var app = new AppSession();
-            string output = app.Run(Script(FirstStart, "screen", WizardBridge, "wait 3000", "screen", BridgesOk, "wait 3000", "screen"));
+            string output = RunWithoutLocalIR(app, Script(FirstStart, "screen", WizardBridge, "wait 3000", "screen", BridgesOk, "wait 3000", "screen"));
             Assert.Contains("\"Select your IR accessory\"", Screen(output, 1));
             Assert.Contains("\"Nevo IR Bridge 00:e0:4c:81:96:3a\"", Screen(output, 2));
             Assert.DoesNotContain("IrBridgesFoundDialog", Screen(output, 3));
@@ -57,19 +79,20 @@ namespace NevoSmart.Tests
         public void BridgeScanAsksForWiFiThenListsTheBridge()
         {
             using var app = new AppSession();
-            string output = app.Run(Script(FirstStart, CloseWizard, "wait 1000", "wifi off", Menu, "wait 1000", FindBridges, "wait 1500", WizardBridge,
+            string output = app.Run(Script(FirstStart, "wifi off", Menu, "wait 1000", FindBridges, "wait 1500", WizardBridge,
                 "wait 2000", "screen", "tap 640 455", "wait 1000", "wifi on", Menu, "wait 1000", FindBridges, "wait 1500", WizardBridge, "wait 3000", "screen"));
             Assert.Contains("\"Wi-Fi is off. Turn on Wi-Fi to find IR bridges on your network.\"", Screen(output, 1));
             Assert.Contains("[intent] start activity android.settings.WIFI_SETTINGS", output);
             Assert.Contains("IrBridgesFoundDialog", Screen(output, 2));
             Assert.Contains("\"Nevo IR Bridge 00:e0:4c:81:96:3a\"", Screen(output, 2));
+            Assert.Contains("\"Use the built-in IR blaster\"", Screen(output, 2));
         }
 
         [Fact]
         public void PairedPortalIsConnectedAndWarnsOfItsLowBattery()
         {
             using var app = new AppSession();
-            string output = app.Run(Script(FirstStart, WizardPortal, "wait 3000", "screen", BridgesOk, "wait 2000", "screen"));
+            string output = app.Run(Script(FirstStart, Menu, "wait 1000", FindBridges, "wait 1500", WizardPortal, "wait 3000", "screen", BuiltInIR, "wait 500", BridgesOk, "wait 2000", "screen"));
             Assert.Contains("\"Portal 5c:31:3e:00:12:7f\"", Screen(output, 1));
             Assert.Contains("\"Portal connected\"", Screen(output, 2));
             Assert.Contains("\"The battery of the Portal is low. Please charge it soon.\"", Screen(output, 2));
@@ -81,7 +104,7 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             string[] placePortal = { MessageOk, "wait 1000", "tap 640 630", "wait 1500", "tap 640 655" };
-            string output = app.Run(Script(FirstStart, WizardPortal, "wait 3000", BridgesOk, "wait 2000", placePortal, "wait 700", "screen", "wait 3000", "screen",
+            string output = app.Run(Script(FirstStart, PairPortal, placePortal, "wait 700", "screen", "wait 3000", "screen",
                 MessageOk, "wait 1000", Menu, "wait 1000", FindBridges, "wait 1500", WizardPortal, "wait 3000", BridgesOk, "wait 2000", placePortal, "wait 3500", "screen"));
             Assert.Contains("\"Updating the Portal software. Please wait and keep the Portal close to the tablet.\"", Screen(output, 1));
             Assert.Contains("\"The Portal software was updated.\"", Screen(output, 2));
@@ -96,8 +119,8 @@ namespace NevoSmart.Tests
         public void PortalKeysEditedInTheDialogAreKeptByThePortal()
         {
             using var app = new AppSession();
-            string output = app.Run(Script(FirstStart, WizardPortal, "wait 3000", BridgesOk, "wait 2000", MessageOk, "wait 1000", CloseWizard, "wait 1500",
-                AddSamsungTV, PowerYesFourTimesFinish, Menu, "wait 1000", "tap 1050 349", "wait 3000", "tap 505 430", "wait 800", "screen",
+            app.Run(Script(FirstStart, PairPortal, MessageOk, "wait 1000", CloseWizard, "wait 2000"));
+            string output = app.Run(Script("wait 6000", AddSamsungTV, PowerYesFourTimesFinish, Menu, "wait 1000", "tap 1050 349", "wait 3000", "tap 505 430", "wait 800", "screen",
                 "tap 790 301", "wait 800", "tap 906 232", "wait 2000"));
             Assert.Contains("\"Select the device for the Channel keys\"", Screen(output, 1));
             Assert.Contains("\"Samsung TV\"", Screen(output, 1));
@@ -108,7 +131,8 @@ namespace NevoSmart.Tests
         public void UnansweredBlasterShowsTheBridgeWarningAndItsTab()
         {
             using var app = new AppSession();
-            string output = app.Run(Script(FirstStart, CloseWizard, "wait 1500", "screen", AddSamsungTV, "screen", "tap 529 458", "wait 500", "tap 640 530", "wait 1500", "screen"));
+            RunWithoutLocalIR(app, Script(FirstStart, CloseWizard, "wait 2000"));
+            string output = RunWithoutLocalIR(app, Script("wait 6000", "screen", AddSamsungTV, "screen", "tap 529 458", "wait 500", "tap 640 530", "wait 1500", "screen"));
             Assert.Contains("TabItem [860,0 200x60] hidden", Screen(output, 1));
             Assert.Contains("IRBridgeWarningDialog", Screen(output, 2));
             Assert.Contains("does not respond. Check that it is plugged in", Screen(output, 2));
@@ -120,11 +144,15 @@ namespace NevoSmart.Tests
         public void DemoChosenInTheWizardShowsTheDemoTabWhichScansForBridges()
         {
             using var app = new AppSession();
-            string output = app.Run(Script(FirstStart, WizardDemo, "wait 2000", "screen", "tap 1020 30", "wait 3000", "screen"));
+            string output = RunWithoutLocalIR(app, Script(FirstStart, WizardDemo, "wait 2000", "screen", "tap 1020 30", "wait 3000", "screen"));
             Assert.Contains("TabItem [980,0 80x60]\n", Screen(output, 1).Replace("\r", ""));
             Assert.Contains("IrBridgesFoundDialog", Screen(output, 2));
             string settings = File.ReadAllText(Path.Combine(app.DataDirectory, "files", "Config", "AppSettings.xml"));
             Assert.Matches("<Key>Demo</Key>\\s*<Type>Boolean</Type>\\s*<Value>T</Value>", settings);
+
+            // With the tablet's own IR emitter demo mode stays off.
+            string local = app.Run(Menu, "wait 1000", FindBridges, "wait 1500", WizardDemo, "wait 2000", "screen");
+            Assert.Contains("TabItem [980,0 80x60] hidden", local);
         }
 
         [Fact]
@@ -132,7 +160,7 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             // The first check of the box comes 15 s after the start (later starts check at once).
-            string output = app.Run(Script(FirstStart, CloseWizard, "wait 12000", "tap 115 30", "wait 1000", "screen", "tap 150 129", "wait 3000", "screen", "tap 440 380", "wait 2000"));
+            string output = app.Run(Script(FirstStart, "wait 12000", "tap 115 30", "wait 1000", "screen", "tap 150 129", "wait 3000", "screen", "tap 440 380", "wait 2000"));
             Assert.Contains("\"Set-top box activities\"", Screen(output, 1));
             string room = Screen(output, 2);
             foreach (string activity in new[] { "Watch TV", "Watch a Movie", "Recordings", "Play a Game", "Listen to Music" })
