@@ -162,7 +162,7 @@ namespace CompanionService
                             }
                             result = Result.Ok;
                         }
-                        Service.LogIR("MasterReset", null, level, 0, result);
+                        Service.Log("MasterReset", string.Format("level={0}\tresult={1}", level, result));
                         reply.WriteInt(result);
                         return true;
                     }
