@@ -220,7 +220,7 @@ namespace NevoSmart.Tests
         static string[] Channels(string screen) => Regex.Matches(screen, "Button \\[59,\\d+ 106x54\\] \"([0-9.]+)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
 
         // The keys sent with the set-top box's code set, as the companion's IR log has them.
-        static int[] Keys(AppSession app) => Regex.Matches(app.IrLog, "codeset=C0476\tkey=(\\d+)\tduration=\\d+\tresult=0").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).ToArray();
+        static int[] Keys(AppSession app) => Regex.Matches(app.IrLog, "\tSendIRMacro\tblaster=[^\t]*\tcodeset=C0476\tkey=(\\d+)\tduration=\\d+\tresult=0").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).ToArray();
 
         // The configuration of the first start (welcome screen, Start, Skip tour), made once.
         public sealed class FirstStart
