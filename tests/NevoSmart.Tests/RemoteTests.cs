@@ -13,14 +13,16 @@ using Xunit;
 namespace NevoSmart.Tests
 {
     // The remote (issue 11): keys, volume, power and input, key editing and the mini remote, each from
-    // the start: the first start adds a Samsung TV through the app's Add device wizard (on the
-    // tablet's own IR, LOCALIR), the next start runs the job. Then the rules those jobs rest on.
+    // the first start: a Samsung TV is added through the app's Add device wizard (on the tablet's own
+    // IR, LOCALIR), then the job. Then the rules those jobs rest on.
     public class RemoteTests
     {
-        // Welcome, Skip tour, menu, Add device, TV, Samsung, Power worked, Menu worked, Finish.
+        // Welcome, Skip tour, menu, Add device, TV, Samsung, Power worked, Menu worked, Finish. The
+        // first wait lets the start's UCE import (15 s on, from the LocalServers UCE box) reset the
+        // room list before the wizard opens, as it would close it.
         static readonly string[] AddSamsungTv =
         {
-            "wait 6000", "tap 1139 764", "wait 1500", "tap 1204 30", "wait 3000",
+            "wait 20000", "tap 1139 764", "wait 1500", "tap 1204 30", "wait 3000",
             "tap 1160 30", "wait 1000", "tap 1050 104", "wait 2000", "tap 630 212", "wait 3000", "tap 630 296", "wait 5000",
             "tap 640 306", "wait 1500", "tap 860 306", "wait 3000", "tap 640 306", "wait 1500", "tap 860 306", "wait 3000",
             "tap 640 458", "wait 4000",
@@ -28,8 +30,7 @@ namespace NevoSmart.Tests
 
         static string RunWithDevice(AppSession app, params string[] job)
         {
-            app.Run(AddSamsungTv);
-            return app.Run(new[] { "wait 6000" }.Concat(job).Concat(new[] { "screen" }).ToArray());
+            return app.Run(AddSamsungTv.Concat(job).Concat(new[] { "screen" }).ToArray());
         }
 
         static string LastScreen(string output)
@@ -37,10 +38,10 @@ namespace NevoSmart.Tests
             return output.Substring(output.LastIndexOf("> screen", StringComparison.Ordinal));
         }
 
-        // The companion's IR log lines of the job run: call, codeset, key (the setup's code test sent T0054 1 and 33).
+        // The companion's IR log lines: time, call, blaster, codeset, key (the code test sends T0054 keys 1 and 33).
         static List<string[]> Sends(AppSession app)
         {
-            return app.IrLog.Split('\n').Where(l => l.Contains("\t")).Select(l => l.TrimEnd('\r').Split('\t')).Skip(4).ToList();
+            return app.IrLog.Split('\n').Where(l => l.Contains("\t")).Select(l => l.TrimEnd('\r').Split('\t')).ToList();
         }
 
         static bool Sent(AppSession app, string call, int key)
@@ -69,7 +70,7 @@ namespace NevoSmart.Tests
             Assert.Contains("ControlPanelButton [255,552 192x60] \"Guide\"", screen);
             Assert.True(Sent(app, "SendIR", 34) && Sent(app, "SendIR", 42) && Sent(app, "SendIR", 6), app.IrLog);
             List<string[]> sends = Sends(app);
-            int held = sends.FindIndex(f => f[4] == "key=6");
+            int held = sends.FindIndex(f => f[1] == "SendIR" && f[4] == "key=6");
             Assert.Equal("StopIR", sends[held + 1][1]);
             Func<string[], DateTime> time = f => DateTime.ParseExact(f[0], "yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.InvariantCulture);
             Assert.True(time(sends[held + 1]) - time(sends[held]) >= TimeSpan.FromSeconds(1), "the held key stops when released");
