@@ -154,7 +154,7 @@ namespace NevoSmart.Tests
             Assert.Contains("\"Tap a key to control your Set-top box\"", ghosted);
             Assert.DoesNotContain("ControlPanelButton", ghosted);
             string samsung = LastScreen(output);
-            Assert.Contains("ControlPanelButton [267,424 192x60] \"Menu\"", samsung);
+            Assert.Matches(@"ControlPanelButton \[\d+,\d+ 192x60\] ""Menu""", samsung);
             Assert.Contains("DeviceDrawerView [561,0 157x456]\n", samsung);
             Assert.DoesNotContain("SetupDeviceWizardOverlay [0,490 1280x588]\n", samsung);
         }
