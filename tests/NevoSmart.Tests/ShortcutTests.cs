@@ -22,15 +22,16 @@ namespace NevoSmart.Tests
             FENTETRO.Nevo.Config.Config.Context = new global::Android.App.Application();
         }
 
-        // First start (welcome Start, Skip tour; the UCE box's activities imported 15 s after the start
-        // rebuild the room list), then a Samsung TV through Add device: type TV, brand Samsung, Power
-        // and Menu worked, Finish.
+        // First start (welcome Start, Skip tour), then a Samsung TV through Add device: type TV, brand
+        // Samsung, Power and Menu worked, Finish. Before the wizards, 15 s after each start: with a UCE
+        // box on the network (another session's LocalServers --uce), its activities are imported then,
+        // the room list rebuilt and open wizards closed.
         static readonly string[] StartWithTv = { "wait 6000", "tap 1139 764", "wait 1500", "tap 1204 30", "wait 3000", "wait 12000",
             "tap 1246 30", "wait 1000", "tap 1050 104", "wait 2000", "tap 600 212", "wait 3000", "tap 600 296", "wait 5000",
             "tap 640 306", "wait 1500", "tap 860 306", "wait 3000", "tap 640 306", "wait 1500", "tap 860 306", "wait 3000",
             "tap 640 458", "wait 4000" };
 
-        // The next start, once the UCE box's activities are imported again (they are not saved).
+        // The next start, past the UCE box's import (its activities are not saved, so imported again).
         static readonly string[] Restart = { "wait 6000", "wait 12000" };
 
         // Shortcuts tab, menu "Add shortcut", Record.
