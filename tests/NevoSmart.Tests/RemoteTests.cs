@@ -17,15 +17,13 @@ namespace NevoSmart.Tests
     // IR, LOCALIR), then the job. Then the rules those jobs rest on.
     public class RemoteTests
     {
-        // Welcome, Skip tour, menu, Add device, TV, Samsung, Power worked, Menu worked, Finish. The
-        // first wait lets the start's UCE import (15 s on, from the LocalServers UCE box) reset the
-        // room list before the wizard opens, as it would close it.
+        // Welcome, Skip tour, menu, Add device, TV, Samsung, Power worked, Menu worked, Finish.
         static readonly string[] AddSamsungTv =
         {
-            "wait 20000", "tap 1139 764", "wait 1500", "tap 1204 30", "wait 3000",
+            "wait 6000", "tap 1139 764", "wait 1500", "tap 1204 30", "wait 3000",
             "tap 1160 30", "wait 1000", "tap 1050 104", "wait 2000", "tap 630 212", "wait 3000", "tap 630 296", "wait 5000",
             "tap 640 306", "wait 1500", "tap 860 306", "wait 3000", "tap 640 306", "wait 1500", "tap 860 306", "wait 3000",
-            "tap 640 458", "wait 4000",
+            "tap 640 458", "wait 6000",
         };
 
         static string RunWithDevice(AppSession app, params string[] job)
