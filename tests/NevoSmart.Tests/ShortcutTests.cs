@@ -111,11 +111,12 @@ namespace NevoSmart.Tests
         }
 
         [Fact]
-        public void TappedShortcutSendsItsKeysInOrderWhileItsDialogShowsThem()
+        public void TappedShortcutSendsItsKeysInOrderWithTheirDelaysWhileItsDialogShowsThem()
         {
             using var app = new AppSession();
-            string[] screens = Screens(app.Run(Script(StartWithTv, StartRecording, PressGuideBackInfo, StopRecording, LandOnTheTv, Finish,
-                new[] { "tap 1000 390", "wait 200", "screen", "wait 3000", "screen" })));
+            // Recorded as pressed ("Optimize shortcut" switched off: its left half), so it runs with the delays recorded.
+            string[] screens = Screens(app.Run(Script(StartWithTv, StartRecording, PressGuideBackInfo, StopRecording, LandOnTheTv,
+                new[] { "tap 765 274", "wait 500" }, Finish, new[] { "tap 1000 390", "wait 500", "screen", "wait 5000", "screen" })));
 
             Assert.Contains("RunShortcutDialog [", screens[0]);
             Assert.Contains("\"Running New shortcut\"", screens[0]);
@@ -123,13 +124,15 @@ namespace NevoSmart.Tests
             Assert.Matches(@"Text \[[^\]]*\] ""(Guide|Back|Info)""\r?\n\s+Button \[[^\]]*\] ""Stop""", screens[0]);
             Assert.DoesNotContain("RunShortcutDialog [", screens[1]);
 
-            // The optimized shortcut: each key held 350 ms, 250 ms between them.
-            Match[] run = IrSends(app).Skip(5).ToArray();
+            // The keys pressed while recording, then the same keys again from the shortcut, as long and
+            // as far apart as they were pressed (a key's delay runs from its release to the next key).
+            Match[] recorded = IrSends(app).Skip(2).Take(3).ToArray(), run = IrSends(app).Skip(5).ToArray();
             Assert.Equal(new[] { "34", "37", "35" }, run.Select(m => m.Groups[2].Value).ToArray());
-            Assert.All(run, m => Assert.Equal("350", m.Groups[3].Value));
-            DateTime[] at = run.Select(m => DateTime.Parse(m.Groups[1].Value)).ToArray();
-            Assert.InRange((at[1] - at[0]).TotalMilliseconds, 240, 1000);
-            Assert.InRange((at[2] - at[1]).TotalMilliseconds, 240, 1000);
+            Assert.False(Assert.Single(SavedConfiguration(app).AllRooms[0].Shortcuts, s => s.Label == "New shortcut").Optimized);
+            DateTime[] pressed = recorded.Select(m => DateTime.Parse(m.Groups[1].Value)).ToArray(), sent = run.Select(m => DateTime.Parse(m.Groups[1].Value)).ToArray();
+            for (int k = 1; k < 3; k++)
+                Assert.InRange((sent[k] - sent[k - 1]).TotalMilliseconds, (pressed[k] - pressed[k - 1]).TotalMilliseconds - 400, (pressed[k] - pressed[k - 1]).TotalMilliseconds + 400);
+            Assert.All(run, m => Assert.InRange(int.Parse(m.Groups[3].Value), 1, 349));
         }
 
         [Fact]

@@ -12,8 +12,8 @@ using Xunit;
 namespace NevoSmart.Tests
 {
     /// <summary>
-    /// The local UCE set-top box on a free port of 127.0.0.1, and the app's UCEBlaster pointed at it
-    /// before BlasterManager creates its one (as the app does, under the name UCESetopBox).
+    /// The local UCE set-top box where the app's UCEBlaster looks by default (127.0.0.1:2307), whenever
+    /// BlasterManager creates its one (as the app does, under the name UCESetopBox).
     /// </summary>
     public class UceBoxFixture : IDisposable
     {
@@ -21,10 +21,9 @@ namespace NevoSmart.Tests
 
         public UceBoxFixture()
         {
-            Box = new UceSetTopBox(0, null, Path.GetTempFileName());
+            Box = new UceSetTopBox(keyLogFile: Path.GetTempFileName());
             Box.Start();
-            UCEBlaster.UCEAddress = "127.0.0.1";
-            UCEBlaster.UCEPort = Box.Port;
+            BlasterManager.Singleton.UCEResetCachedData();
         }
 
         public void Dispose()
@@ -57,7 +56,7 @@ namespace NevoSmart.Tests
             _fixture = fixture;
         }
 
-        [Fact(Skip = "Depends on BlasterManager not yet created by another test class (next session)")]
+        [Fact]
         public void KeySentThroughTheUceBlasterIsInTheBoxLog()
         {
             FENTETROBlaster blaster = BlasterManager.Singleton.GetBlaster("UCESetopBox");
@@ -69,7 +68,7 @@ namespace NevoSmart.Tests
             Assert.Contains(File.ReadAllLines(_fixture.Box.KeyLogFile), l => l.Contains("\tkey=23\t"));
         }
 
-        [Fact(Skip = "Depends on BlasterManager not yet created by another test class (next session)")]
+        [Fact]
         public void SwitchModeKeyChangesTheBoxMode()
         {
             Assert.True(BlasterManager.Singleton.UCESwitchMode(UCEConstants.GetActivityModeKey("Movie"), "Movie"));
