@@ -398,6 +398,7 @@ namespace FENTETRO.Nevo.Controls
 
             //save the tab-index into app.settings. This will be used at the start-up.
             AppSettings.Instance.CurrentSelectedTab = SelectedTabIndex;
+            AppSettings.Instance.Save();
         }
 
         #endregion

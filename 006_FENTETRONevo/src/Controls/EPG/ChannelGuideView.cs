@@ -1389,6 +1389,7 @@ namespace FENTETRO.Nevo.Controls.EPG
             {
                 _filter = filter;
                 AppSettings.Instance.CurrentSelectedChanFilter = _filter;
+                AppSettings.Instance.Save();
                 _title.Value = GetTitle();
                 RefreshGuide(date);
             }
