@@ -2373,6 +2373,12 @@ namespace FENTETRO.Nevo {
 			// aapt resource value: 0x7f050276
 			public const int settings_CanadaRegion = 2131034742;
 			
+			// aapt resource value: 0x7f050277
+			public const int ChanGuideFilter_MyChannels = 2131034743;
+			
+			// aapt resource value: 0x7f050278
+			public const int ChanGuideFilter_Favorites = 2131034744;
+			
 			static String() {
 				global::Android.Runtime.ResourceIdManager.UpdateIdValues();
 			}

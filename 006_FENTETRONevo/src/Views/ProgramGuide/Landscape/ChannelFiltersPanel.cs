@@ -66,6 +66,12 @@ namespace FENTETRO.Nevo.Views.ProgramGuide.Landscape
                 case ChannelFilterTypes.ALL:
                     caption = NevoResourceManager.GetString("ChanGuideFilter_SelectAll");
                     break;
+                case ChannelFilterTypes.MyChannels:
+                    caption = NevoResourceManager.GetString("ChanGuideFilter_MyChannels");
+                    break;
+                case ChannelFilterTypes.Favorites:
+                    caption = NevoResourceManager.GetString("ChanGuideFilter_Favorites");
+                    break;
             }
             Text t = new Text(_theme.GetFont(14), caption);
             LabelSwitch swch = new LabelSwitch(_theme, t, isOn, Width - RowGapHeight);
