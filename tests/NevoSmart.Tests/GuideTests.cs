@@ -35,15 +35,17 @@ namespace NevoSmart.Tests
         {
             using var app = Session(false);
             string output = app.Run(Start, GuideTab, "wait 1000", "tap 640 200", "wait 2000", "tap 645 243", "text 90210", "enter", "wait 3000", "screen",
-                "tap 640 356", "wait 4000", "tap 1199 142", "wait 1000", "tap 785 265", "tap 490 330", "tap 490 460", "tap 780 525", "wait 1000",
+                "tap 640 356", "wait 4000", "screen", "tap 1199 142", "wait 1000", "tap 785 265", "tap 490 330", "tap 490 460", "tap 780 525", "wait 1000",
                 "tap 221 352", "wait 1000", "tap 140 728", "wait 3000", "screen", "tap 640 294", "wait 3000", "tap 850 294", "wait 1000", "tap 640 730", "wait 6000", "screen");
 
             string[] screens = Screens(output);
             Assert.Contains("InitialEPGView [", screens[0]);
             Assert.Contains("\"Metro Cable - Beverly Hills\"", screens[0]);
-            Assert.Contains("\"CH 17\"", screens[1]);   // KNVO's number changed to 17 in the line-up
+            Assert.Contains("\"My channels\"", screens[1]);   // the line-up's filter switches, labelled
+            Assert.Contains("\"Favorites\"", screens[1]);
+            Assert.Contains("\"CH 17\"", screens[2]);   // KNVO's number changed to 17 in the line-up
             Assert.Equal(new[] { 10, 16, 19 }, Keys(app));  // the test key: 1 7 ENT
-            Assert.Equal("17", Channels(screens[2]).First());
+            Assert.Equal("17", Channels(screens[3]).First());
 
             XElement room = Config(app).Root.Element("Rooms").Element("Room"), guide = room.Element("Guide");
             Assert.Equal("889053", guide.Element("ServiceId").Value);
@@ -113,6 +115,11 @@ namespace NevoSmart.Tests
             Assert.Equal(new[] { "7", "202", "206", "501" }, Channels(screens[1]));
             Assert.Contains("\"TV guide: Favorite channels\"", screens[2]);
             Assert.Equal(new[] { "7" }, Channels(screens[2]));
+
+            // The guide tab and its filter are kept: after a restart the guide opens on them.
+            string restarted = Screens(app.Run(Start, "wait 3000", "screen"))[0];
+            Assert.Contains("\"TV guide: Favorite channels\"", restarted);
+            Assert.Equal(new[] { "7" }, Channels(restarted));
         }
 
         [Fact]
