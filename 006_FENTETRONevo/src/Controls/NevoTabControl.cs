@@ -398,7 +398,6 @@ namespace FENTETRO.Nevo.Controls
 
             //save the tab-index into app.settings. This will be used at the start-up.
             AppSettings.Instance.CurrentSelectedTab = SelectedTabIndex;
-            AppSettings.Instance.Save();
         }
 
         #endregion
