@@ -87,7 +87,7 @@ namespace NevoSmart.Tests
                 "tap 592 290", "wait 3000", "screen", "tap 330 505", "wait 3000", "screen", "tap 380 365", "wait 3000"));
 
             Assert.Contains("\"Up next on Movie Max\"", screens[0]);
-            Assert.True(Regex.Matches(screens[1], "CelebrityItem \\[").Count >= 2);
+            Assert.NotEmpty(Regex.Matches(screens[1], "CelebrityItem \\["));   // the film of the hour: each has an actor, some only one
             Assert.Contains("\"Born: ", screens[2]);
             Assert.Contains("PictureItem [", screens[3]);
             Assert.Equal(new[] { 14, 9, 10, 19 }, Keys(app));   // Watch: 5 0 1 ENT
