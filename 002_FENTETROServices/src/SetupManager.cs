@@ -740,7 +740,11 @@ namespace FENTETRO.Services
             BlasterManager blasterManager = BlasterManager;
             if (blasterManager != null)
             {
-                blasterBinary.Variant = blasterManager.CurrentBlasterVariant;
+                // The variant the configuration gives the blaster in use (a Wi-Fi bridge's is its
+                // platform, e.g. Hashi, where the database variant is QSMini), as lookups use it.
+                FENTETRO.Nevo.Config.Blaster inUse = MasterControl.Instance.Configuration == null || string.IsNullOrEmpty(blasterManager.CurrentBlasterName) ? null
+                    : MasterControl.Instance.Configuration.FindBlaster(blasterManager.CurrentBlasterName);
+                blasterBinary.Variant = inUse != null ? inUse.Variant : blasterManager.CurrentBlasterVariant;
                 blasterBinary.Blaster = blasterManager.CurrentBlasterName;
             }
             return blasterBinary;
