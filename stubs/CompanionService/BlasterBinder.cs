@@ -56,7 +56,7 @@ namespace CompanionService
                     }
                 case 3: // StopIR()
                     {
-                        int result = Service.Selected == null ? Result.NoBlaster : Result.Ok;
+                        int result = Service.Selected == null || LinkLost() ? Result.NoBlaster : Result.Ok;
                         Service.LastResult = result;
                         Service.LogIR("StopIR", null, 0, 0, result);
                         reply.WriteInt(result);
@@ -272,13 +272,13 @@ namespace CompanionService
 
         /// <summary>
         /// Sends a key of a codeset the blaster holds and writes it to the IR log; NoBlaster with
-        /// no blaster selected, UnknownCodeset or UnknownKey when the blaster cannot send it.
+        /// no blaster selected or its link lost, UnknownCodeset or UnknownKey when the blaster cannot send it.
         /// </summary>
         private int SendIR(string call, string codeset, int key, int duration)
         {
             int result;
             int[] keys = null;
-            if (Service.Selected == null)
+            if (Service.Selected == null || LinkLost())
             {
                 result = Result.NoBlaster;
             }
@@ -297,6 +297,16 @@ namespace CompanionService
             Service.LastResult = result;
             Service.LogIR(call, codeset, key, duration, result);
             return result;
+        }
+
+        /// <summary>
+        /// The IR goes out through the selected Wi-Fi bridge: the link is lost when it no longer
+        /// takes a connection on its address and port (it was unplugged or left the network).
+        /// </summary>
+        private bool LinkLost()
+        {
+            BlasterInfo blaster = Service.Selected.Info;
+            return blaster.Kind == "bridge" && !SetupBinder.Answers(blaster);
         }
 
         /// <summary>

@@ -251,7 +251,7 @@ namespace CompanionService
         /// A Wi-Fi bridge is found when it is on the network: it takes a connection on its address
         /// and port within BridgeConnectMilliseconds.
         /// </summary>
-        private static bool Answers(BlasterInfo bridge)
+        internal static bool Answers(BlasterInfo bridge)
         {
             try
             {
