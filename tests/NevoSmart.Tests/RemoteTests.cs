@@ -3,11 +3,14 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Xml.Linq;
 using FENTETRO.Nevo.Actions;
 using FENTETRO.Nevo.Config;
 using FENTETRO.NevoCommon.Actions;
+using FENTETRO.Services;
+using LocalServers;
 using Xunit;
 
 namespace NevoSmart.Tests
@@ -175,6 +178,61 @@ namespace NevoSmart.Tests
             finally
             {
                 NevoActionManager.Singleton.NevoActionStatusEvent -= handler;
+            }
+        }
+
+        [Fact]
+        public void FiveKeysTheBridgeCannotSendRaiseTheBridgeErrorAndTheNextKeySentClearsIt()
+        {
+            // The companion bound as the app binds it (CompanionTests' start; once per process).
+            RuntimeHelpers.RunClassConstructor(typeof(CompanionTests).TypeHandle);
+            FENTETRO.Nevo.NevoSmart app = FENTETRO.Nevo.NevoSmart.Instance ?? new FENTETRO.Nevo.NevoSmart(Templates.CreateDefaultConfiguration());
+            var raised = new List<bool>();
+            com.fentetro.nevo.render.BoolDelegate handler = error => { lock (raised) raised.Add(error); };
+            var tv = new Device();
+            tv.CodeSet = "T0054";
+            Action press = () =>
+            {
+                NevoActionManager.Singleton.SendIR(tv, 34);
+                Thread.Sleep(100);
+                NevoActionManager.Singleton.StopIR(tv);
+                Thread.Sleep(400);
+            };
+            Func<Func<bool>, bool> within10s = done => SpinWait.SpinUntil(() => { lock (raised) return done(); }, 10000);
+            NevoActionManager.Singleton.Start();
+            app.IRBridgeErrorStatusEvent += handler;
+            try
+            {
+                // The room's Wi-Fi bridge (codes.txt: 127.0.0.2:4000), not on the network.
+                Assert.True(BlasterManager.Singleton.SelectBlaster("00:e0:4c:81:96:3a", true));
+                BlasterManager.Singleton.DownloadCodeset("T0054");
+                if (app.HasIRBridgeError)
+                {
+                    app.HasIRBridgeError = false;
+                }
+                for (int i = 0; i < 4; i++)
+                {
+                    press();
+                }
+                Thread.Sleep(1000);
+                lock (raised) Assert.DoesNotContain(true, raised);
+                press();
+                Assert.True(within10s(() => raised.Contains(true)), "the fifth failed key raises the bridge error");
+                Assert.True(app.HasIRBridgeError);
+
+                // The bridge back on the network: the next key that goes out clears the error.
+                using (var bridge = new IrBridge("127.0.0.2", 0, 4000, irLogFile: Path.GetTempFileName()))
+                {
+                    bridge.Start();
+                    press();
+                    Assert.True(within10s(() => raised.Last() == false), "a key sent clears the bridge error");
+                    File.Delete(bridge.IRLogFile);
+                }
+            }
+            finally
+            {
+                app.IRBridgeErrorStatusEvent -= handler;
+                BlasterManager.Singleton.SelectBlaster("LOCALIR", true);
             }
         }
 
