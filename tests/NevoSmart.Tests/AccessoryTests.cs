@@ -61,7 +61,7 @@ namespace NevoSmart.Tests
             return File.ReadAllText(Path.Combine(app.DataDirectory, "files", "Config", "NevoConfig.xml"));
         }
 
-        [Fact(Skip = "Accessory jobs: not yet green together with the tablet's own IR blaster (next session)")]
+        [Fact]
         public void WizardAfterTheTourAssignsTheChosenBridgeToTheRoom()
         {
             using var app = new AppSession();
@@ -75,7 +75,7 @@ namespace NevoSmart.Tests
             Assert.Contains("<Blaster>Hashi</Blaster>", blaster);
         }
 
-        [Fact(Skip = "Accessory jobs: not yet green together with the tablet's own IR blaster (next session)")]
+        [Fact]
         public void BridgeScanAsksForWiFiThenListsTheBridge()
         {
             using var app = new AppSession();
@@ -88,7 +88,7 @@ namespace NevoSmart.Tests
             Assert.Contains("\"Use the built-in IR blaster\"", Screen(output, 2));
         }
 
-        [Fact(Skip = "Accessory jobs: not yet green together with the tablet's own IR blaster (next session)")]
+        [Fact]
         public void PairedPortalIsConnectedAndWarnsOfItsLowBattery()
         {
             using var app = new AppSession();
@@ -99,7 +99,7 @@ namespace NevoSmart.Tests
             Assert.Contains("<Blaster>Portal</Blaster>", Config(app));
         }
 
-        [Fact(Skip = "Accessory jobs: not yet green together with the tablet's own IR blaster (next session)")]
+        [Fact]
         public void PlacingThePortalUpdatesItsFirmwareOnce()
         {
             using var app = new AppSession();
@@ -115,7 +115,7 @@ namespace NevoSmart.Tests
             Assert.DoesNotContain("SearchingDialog", Screen(output, 3));
         }
 
-        [Fact(Skip = "Accessory jobs: not yet green together with the tablet's own IR blaster (next session)")]
+        [Fact]
         public void PortalKeysEditedInTheDialogAreKeptByThePortal()
         {
             using var app = new AppSession();
@@ -127,7 +127,7 @@ namespace NevoSmart.Tests
             Assert.Contains("\tSetupTopKeyDevices\tblaster=5c:31:3e:00:12:7f\tvolume=\tchannel=T0054\ttransport=\ttoggles=", app.IrLog);
         }
 
-        [Fact(Skip = "Accessory jobs: not yet green together with the tablet's own IR blaster (next session)")]
+        [Fact]
         public void UnansweredBlasterShowsTheBridgeWarningAndItsTab()
         {
             using var app = new AppSession();
@@ -140,7 +140,7 @@ namespace NevoSmart.Tests
             Assert.Contains("TabItem [860,0 200x60]\n", Screen(output, 3).Replace("\r", ""));
         }
 
-        [Fact(Skip = "Accessory jobs: not yet green together with the tablet's own IR blaster (next session)")]
+        [Fact]
         public void DemoChosenInTheWizardShowsTheDemoTabWhichScansForBridges()
         {
             using var app = new AppSession();
@@ -155,7 +155,7 @@ namespace NevoSmart.Tests
             Assert.Contains("TabItem [980,0 80x60] hidden", local);
         }
 
-        [Fact(Skip = "Accessory jobs: not yet green together with the tablet's own IR blaster (next session)")]
+        [Fact]
         public void SetTopBoxActivitiesComeInAsARoomAndSwitchTheBox()
         {
             using var app = new AppSession("--uce");
@@ -178,7 +178,7 @@ namespace NevoSmart.Tests
     // The rules the bridge jobs rest on, through the app's own classes.
     public class AccessoryRuleTests
     {
-        [Fact(Skip = "Accessory jobs: not yet green together with the tablet's own IR blaster (next session)")]
+        [Fact]
         public void BridgeAtTheTabletsOwnAddressIsRefused()
         {
             BlasterManager manager = BlasterManager.Singleton;
