@@ -129,19 +129,31 @@ namespace NevoSmart.Tests
             _fixture = fixture;
         }
 
-        [Fact(Skip = "Depends on no companion bound in this process (next session)")]
+        [Fact]
         public void DiscoveryFindsTheBridge()
         {
-            // Without the companion's setup service the app searches itself (NCDiscovery).
-            Assert.Null(JavaServicesManager.Singleton.SetupService);
+            // Without the companion's setup service the app searches itself (NCDiscovery). CompanionTests
+            // binds the companion in this process: its binding is dropped for the search and made again after.
+            bool bound = JavaServicesManager.Singleton.SetupService != null;
+            if (bound)
+                JavaServicesManager.Singleton.Dispose();
+            try
+            {
+                Assert.Null(JavaServicesManager.Singleton.SetupService);
 
-            BlasterInfo found = Assert.Single(new BlasterDiscovery(string.Empty).DiscoveryIRBridges(2000));
+                BlasterInfo found = Assert.Single(new BlasterDiscovery(string.Empty).DiscoveryIRBridges(2000));
 
-            Assert.Equal("127.0.0.2", found.Address);
-            Assert.Equal(_fixture.Bridge.Mac, found.MACAddress);
-            Assert.Equal(_fixture.Bridge.Port, found.Port);
-            Assert.Equal(IRBridgePlatform.HashiIRBridge, found.Platform);
-            Assert.True(found.IRKeepAlive);
+                Assert.Equal("127.0.0.2", found.Address);
+                Assert.Equal(_fixture.Bridge.Mac, found.MACAddress);
+                Assert.Equal(_fixture.Bridge.Port, found.Port);
+                Assert.Equal(IRBridgePlatform.HashiIRBridge, found.Platform);
+                Assert.True(found.IRKeepAlive);
+            }
+            finally
+            {
+                if (bound)
+                    JavaServicesManager.InitJavaServicesManager(new global::Android.App.Application());   // as CompanionTests binds it
+            }
         }
 
         [Fact]
