@@ -104,7 +104,7 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             string[] placePortal = { MessageOk, "wait 1000", "tap 640 630", "wait 1500", "tap 640 655" };
-            string output = app.Run(Script(FirstStart, PairPortal, placePortal, "wait 700", "screen", "wait 3000", "screen",
+            string output = app.Run(Script(FirstStart, PairPortal, placePortal, "wait 1000", "screen", "wait 3000", "screen",
                 MessageOk, "wait 1000", Menu, "wait 1000", FindBridges, "wait 1500", WizardPortal, "wait 3000", BridgesOk, "wait 2000", placePortal, "wait 3500", "screen"));
             Assert.Contains("\"Updating the Portal software. Please wait and keep the Portal close to the tablet.\"", Screen(output, 1));
             Assert.Contains("\"The Portal software was updated.\"", Screen(output, 2));
@@ -120,7 +120,7 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             app.Run(Script(FirstStart, PairPortal, MessageOk, "wait 1000", CloseWizard, "wait 2000"));
-            string output = app.Run(Script("wait 6000", AddSamsungTV, PowerYesFourTimesFinish, Menu, "wait 1000", "tap 1050 349", "wait 3000", "tap 505 430", "wait 800", "screen",
+            string output = app.Run(Script("wait 6000", AddSamsungTV, PowerYesFourTimesFinish, Menu, "wait 1000", "tap 1050 349", "wait 3000", "tap 505 430", "wait 1500", "screen",
                 "tap 790 301", "wait 800", "tap 906 232", "wait 2000"));
             Assert.Contains("\"Select the device for the Channel keys\"", Screen(output, 1));
             Assert.Contains("\"Samsung TV\"", Screen(output, 1));
