@@ -17,9 +17,8 @@ namespace NevoSmart.Tests
         const string Notification = "notification tap 2131034739 "; // Resource.String.NevoNotification_Notification
 
         // First start (welcome, skip the tour), then the Living Room's TV gets LG code T0178.
-        // The Add device wizard does not get past its code test yet (its key taps send nothing); until
-        // it runs through, the device is set up with the app's configuration classes, as the wizard
-        // stores it.
+        // The device is set up with the app's configuration classes, as the Add device wizard stores it
+        // (DeviceTests runs the wizard itself).
         static void StartWithTv(AppSession app)
         {
             app.Run("wait 6000", "tap 1139 764", "wait 1500", "tap 1204 30", "wait 3000");
