@@ -47,10 +47,14 @@ namespace NevoSmart.Tests
             start.EnvironmentVariables["NEVO_DATA"] = DataDirectory;
             using (var host = Process.Start(start))
             {
-                host.ErrorDataReceived += (s, e) => { };
+                var log = new System.Text.StringBuilder();
+                host.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
                 host.BeginErrorReadLine();
                 string output = host.StandardOutput.ReadToEnd();
                 Assert.True(host.WaitForExit(180000), "the Host did not quit");
+                // What the Host printed and the app's log, kept beside the data for a failed test's reader.
+                File.AppendAllText(Path.Combine(DataDirectory, "host-out.txt"), output);
+                lock (log) File.AppendAllText(Path.Combine(DataDirectory, "host-log.txt"), log.ToString());
                 return output;
             }
         }

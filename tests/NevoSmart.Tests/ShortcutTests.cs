@@ -47,8 +47,8 @@ namespace NevoSmart.Tests
         // When done show: "A device remote", the Samsung TV.
         static readonly string[] LandOnTheTv = { "tap 640 168", "wait 1500", "tap 640 243", "wait 1500" };
 
-        // Finish (the name as the wizard offers it); the save is done on a task.
-        static readonly string[] Finish = { "tap 640 391", "wait 4000" };
+        // Finish (the name as the wizard offers it); the save is done on a task, then the list rebuilt.
+        static readonly string[] Finish = { "tap 640 391", "wait 8000" };
 
         static string[] Script(params string[][] parts)
         {
@@ -116,7 +116,7 @@ namespace NevoSmart.Tests
             using var app = new AppSession();
             // Recorded as pressed ("Optimize shortcut" switched off: its left half), so it runs with the delays recorded.
             string[] screens = Screens(app.Run(Script(StartWithTv, StartRecording, PressGuideBackInfo, StopRecording, LandOnTheTv,
-                new[] { "tap 765 274", "wait 500" }, Finish, new[] { "tap 1000 390", "wait 500", "screen", "wait 5000", "screen" })));
+                new[] { "tap 765 274", "wait 500" }, Finish, new[] { "tap 1000 390", "wait 1000", "screen", "wait 5000", "screen" })));
 
             Assert.Contains("RunShortcutDialog [", screens[0]);
             Assert.Contains("\"Running New shortcut\"", screens[0]);
