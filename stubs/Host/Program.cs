@@ -136,7 +136,8 @@ namespace Host
 			// A person waits for the loading screen to go (GLView drops touches while it loads textures).
 			var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Instance;
 			var view = typeof(GLView).GetField("_instance", flags).GetValue(null);
-			for (int i = 0; i < 300 && view != null && typeof(GLView).GetField("_textures", flags).GetValue(view) != null; i++)
+			var textures = typeof(GLView).GetField("_textures", flags);
+			for (int i = 0; i < 300 && view != null && textures.GetValue(view) != null; i++)
 				Thread.Sleep(50);
 			long down = SystemClock.UptimeMillis();
 			StandInHost.DispatchTouchEvent(MotionEvent.Obtain(down, down, MotionEventActions.Down, x1, y1, 0));
