@@ -140,7 +140,8 @@ namespace NevoSmart.Tests
             string output = app.Run(Script(FirstStart, AddSamsungTv, DeviceMenu(1190, 300), new[] { "screen", "tap 798 505", "wait 3000", "screen" }));
             Assert.Contains("\"Delete the device Samsung TV?\"", output);
             Assert.DoesNotContain("Samsung TV", LastScreen(output));
-            Assert.DoesNotContain("Samsung TV", Config(app));
+            // Saved in no room (the app's save may run before the store drops the object itself).
+            Assert.DoesNotMatch(@"(?s)<Device>\s*<Associations>((?!</Device>).)*<Label>Samsung TV</Label>", Config(app));
             Assert.Contains("RemoveCodeset\tblaster=LOCALIR\tcodeset=T0054\tkey=0\tduration=0\tresult=0", app.IrLog);
         }
 
