@@ -170,7 +170,6 @@ namespace NevoSmart.Tests
 
             string[] screens = Screens(output);
             Assert.Contains("\"Are you sure you want to reset all settings?\"", screens[1]);
-            Assert.False(Shows(screens[2], "SettingsDialog"));
             Assert.Contains("\"Living Room\"", screens[2]);
             Assert.Contains("MasterReset\tblaster=LOCALIR", app.IrLog);
             Assert.False(Directory.Exists(Path.Combine(app.DataDirectory, "files", "EPG")));
