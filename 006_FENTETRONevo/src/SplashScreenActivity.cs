@@ -135,7 +135,7 @@ namespace FENTETRO.Nevo
                             
                             Finish();
                             NevoSmartApplication.Singleton.Shutdown();
-                            NevoSmartActivity.Instance.Finish();
+                            NevoSmartActivity.Instance?.Finish();
                             JavaSystem.Exit(0);
                             return;
                         });
@@ -300,11 +300,11 @@ namespace FENTETRO.Nevo
                     // MarketURL is a format string that takes the package name as {0}.
                     string url = string.Format(NevoResourceManager.GetString("MarketURL"), NevoResourceManager.GetString("JavaServicePackageName"));
                     Intent myIntent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(url));
-                    NevoSmartActivity.Instance.LaunchIntent(myIntent);
+                    StartActivity(myIntent);
 
                     Finish();
                     NevoSmartApplication.Singleton.Shutdown();
-                    NevoSmartActivity.Instance.Finish();
+                    NevoSmartActivity.Instance?.Finish();
                     JavaSystem.Exit(0);
                 }
             }

@@ -21,5 +21,23 @@ namespace NevoSmart.Tests
             Assert.DoesNotContain("FirstTimeLaunchScreen [", next);
             Assert.Contains("\"Living Room\"", next);
         }
+
+        [Fact]
+        public void WithoutTheCompanionServiceOkOpensItsMarketPageAndEndsTheApp()
+        {
+            using var app = new AppSession();
+            System.Environment.SetEnvironmentVariable("NEVO_COMPANION", "com.other.companion");
+            try
+            {
+                string run = app.Run("wait 6000", "dialog OK", "wait 1000");
+                Assert.Contains("Tap OK to install it.", run);
+                Assert.Contains("[intent] start activity android.intent.action.VIEW data=market://details?id=com.fentetro.companion", run);
+                Assert.Contains("[system] exit 0", run);
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("NEVO_COMPANION", null);
+            }
+        }
     }
 }
