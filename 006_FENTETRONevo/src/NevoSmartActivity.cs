@@ -146,7 +146,11 @@ namespace FENTETRO.Nevo
         {
             base.OnPause();
             _view.Pause();
-            // Leaving the app: the status-bar remote shows the current room and device.
+            // Leaving the app: the settings and the configuration changes still pending are saved.
+            AppSettings.Instance.Save();
+            if (NevoSmart.IsConfigDirty)
+                NevoSmartApplication.Singleton.Nevo.SaveConfigurationInBackground();
+            // The status-bar remote shows the current room and device.
             UpdateStatusBarService();
         }
 

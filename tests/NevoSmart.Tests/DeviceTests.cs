@@ -137,11 +137,11 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             // "Delete", then OK in "Delete the device Samsung TV?" (DeleteItemDialog, DeleteDeviceController).
-            string output = app.Run(Script(FirstStart, AddSamsungTv, DeviceMenu(1190, 300), new[] { "screen", "tap 798 505", "wait 3000", "screen" }));
+            string output = app.Run(Script(FirstStart, AddSamsungTv, DeviceMenu(1190, 300), new[] { "screen", "tap 798 505", "wait 3000", "screen", "home", "wait 1000" }));
             Assert.Contains("\"Delete the device Samsung TV?\"", output);
             Assert.DoesNotContain("Samsung TV", LastScreen(output));
-            // Saved in no room (the app's save may run before the store drops the object itself).
-            Assert.DoesNotMatch(@"(?s)<Device>\s*<Associations>((?!</Device>).)*<Label>Samsung TV</Label>", Config(app));
+            Assert.DoesNotContain("Samsung TV", Config(app));
+            Assert.DoesNotContain("Samsung TV", app.Run("wait 6000", "screen"));
             Assert.Contains("RemoveCodeset\tblaster=LOCALIR\tcodeset=T0054\tkey=0\tduration=0\tresult=0", app.IrLog);
         }
 

@@ -77,18 +77,38 @@ namespace NevoSmart.Tests
             Assert.True(time(sends[held + 1]) - time(sends[held]) >= TimeSpan.FromSeconds(1), "the held key stops when released");
         }
 
+        // Menu, Add device, Audio receiver, Yamaha, Power, Volume Up, Mute and Home worked, Finish.
+        static readonly string[] AddYamahaReceiver =
+        {
+            "tap 1160 30", "wait 1000", "tap 1050 104", "wait 2000", "tap 630 525", "wait 3000", "tap 630 349", "wait 5000",
+            "tap 640 306", "wait 1500", "tap 860 306", "wait 3000", "tap 640 306", "wait 1500", "tap 860 306", "wait 3000",
+            "tap 640 306", "wait 1500", "tap 860 306", "wait 3000", "tap 640 306", "wait 1500", "tap 860 306", "wait 3000",
+            "tap 640 458", "wait 6000",
+        };
+
+        // Menu, Volume lock (opens the drawer).
+        static readonly string[] VolumeDrawer = { "tap 1160 30", "wait 1000", "tap 1050 153", "wait 1500" };
+
+        static bool SentToReceiver(string irLog, int key)
+        {
+            return irLog.Split('\n').Any(l => l.Contains("SendIR\tblaster=LOCALIR\tcodeset=R1058\tkey=" + key + "\t"));
+        }
+
         [Fact]
         public void VolumeLockIsSavedAndTheDialAndMuteSendToIt()
         {
             using var app = new AppSession();
-            // Menu, Volume lock (opens the drawer), the Samsung TV row, the dial's upper half, Mute.
-            string screen = LastScreen(RunWithDevice(app, "tap 1160 30", "wait 1000", "tap 1050 153", "wait 1500",
-                "tap 1251 491", "wait 1000", "tap 1072 470", "wait 1000", "tap 1072 748", "wait 1000"));
+            // The receiver's row (not the room's first TV), the dial's upper half, Mute; Home, then a new start and the dial.
+            string screen = LastScreen(app.Run(AddSamsungTv.Concat(AddYamahaReceiver).Concat(VolumeDrawer).Concat(new[] {
+                "tap 1251 550", "wait 1000", "tap 1072 470", "wait 1000", "tap 1072 748", "wait 1000", "screen", "home", "wait 1000" }).ToArray()));
             Assert.Contains("VolumeDrawerLandscapeView [984,360", screen);
-            Assert.True(Sent(app, "SendIR", 6) && Sent(app, "SendIR", 8), app.IrLog);
-            XElement tv = SamsungTv(app);
-            var room = tv.Document.Descendants("Room").Single(r => (string)r.Element("Label") == "Living Room");
-            Assert.Equal((string)tv.Element("RN"), (string)room.Element("VLRN"));
+            Assert.True(SentToReceiver(app.IrLog, 6) && SentToReceiver(app.IrLog, 8), app.IrLog);
+            int before = app.IrLog.Length;
+            app.Run(new[] { "wait 6000" }.Concat(VolumeDrawer).Concat(new[] { "tap 1072 470", "wait 1000" }).ToArray());
+            Assert.True(SentToReceiver(app.IrLog.Substring(before), 6), app.IrLog);
+            var config = XDocument.Load(Path.Combine(app.DataDirectory, "files", "Config", "NevoConfig.xml"));
+            XElement receiver = config.Descendants("Device").Single(d => (string)d.Element("CodeSet") == "R1058");
+            Assert.Equal((string)receiver.Element("RN"), (string)config.Descendants("Room").Single(r => (string)r.Element("Label") == "Living Room").Element("VLRN"));
         }
 
         [Fact]

@@ -60,9 +60,11 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             string[] screens = Screens(app.Run(Script(FirstStart, AddKitchen, CloseWizard,
-                new[] { "screen", "tap 150 30", "wait 1000", "tap 140 96", "wait 2000", "screen", "tap 150 30", "wait 1000", "tap 140 129", "wait 2000", "screen" })));
+                new[] { "screen", "tap 150 30", "wait 1000", "tap 140 96", "wait 2000", "screen", "tap 150 30", "wait 1000", "tap 140 129", "wait 2000", "screen", "home" })));
 
             Assert.Equal(new[] { "Kitchen", "Living Room", "Kitchen" }, screens.Select(CurrentRoom).ToArray());
+            // The room chosen last is the one the next start opens on.
+            Assert.Equal("Kitchen", CurrentRoom(Screens(app.Run("wait 6000", "screen")).Single()));
         }
 
         [Fact]

@@ -92,7 +92,7 @@ namespace NevoSmart.Tests
                 StartRecording, new[] { "wait 62000", "screen", "tap 640 470", "wait 2000" },     // a minute without a key
                 StartRecording, PressGuideBackInfo, StopRecording, LandOnTheTv,
                 new[] { "tap 640 206", "wait 500", "del 12", "tap 640 391", "wait 500", "tap 640 391", "wait 1000", "screen",
-                        "tap 640 206", "wait 500", "text Movie night", "tap 640 391", "wait 500" }, Finish)))
+                        "tap 640 206", "wait 500", "text Movie night", "tap 640 391", "wait 500" }, Finish, new[] { "home" })))
                 // The list as the next start builds it from the saved configuration.
                 .Concat(Screens(app.Run(Script(Restart, new[] { "tap 350 30", "wait 1500", "screen" })))).ToArray();
 

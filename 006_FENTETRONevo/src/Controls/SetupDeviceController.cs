@@ -720,6 +720,8 @@ namespace FENTETRO.Nevo.Controls
             InitDeleteDeviceController();
             UpdateWidgetSettingsAfterDeleteDevice();
             SelectDeviceAfterDelete();
+            // The store has dropped the device only now, after the saves its removal started.
+            NevoSmart.Instance.SaveConfigurationInBackground();
         }
 
         private void OnDeviceConfigured()

@@ -189,6 +189,10 @@ namespace FENTETRO.Nevo.Views
         {
             // The list is rebuilt from scratch on any change, which clears the visual selection.
             SetShortcuts(_room.Shortcuts);
+            // The shortcut wizard's last step tells of a finished shortcut (as Modify) once it is in the
+            // room; its finish's own save runs before that step.
+            if (change == Configuration.ChangeType.Modify)
+                NevoSmart.Instance.SaveConfigurationInBackground();
 
             try
             {

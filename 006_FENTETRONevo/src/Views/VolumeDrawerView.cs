@@ -288,6 +288,7 @@ namespace FENTETRO.Nevo.Views
                         //Active Device
                         _room.VolumeLockDevice = null;
                     }
+                    NevoSmart.IsConfigDirty = true;
                 }
             }
         }
