@@ -1,8 +1,11 @@
 // Replacement of the companion Java service's com.fentetro.control.IBlaster binder: IR sends and master resets
-// (written to the IR log) and the selected blaster's memory of downloaded codesets.
+// (written to the IR log) and the selected blaster's memory of downloaded codesets. For a selected Wi-Fi
+// bridge, sends, stops and codeset downloads go to the bridge in its command protocol (the LocalServers
+// IR bridge: UAPI packets, Blaster 0x41 commands) and their result is the bridge's answer.
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Sockets;
 using System.Threading;
 using Android.OS;
 
@@ -25,6 +28,26 @@ namespace CompanionService
         /// How long the blaster takes to report its battery state.
         /// </summary>
         private const int BatteryReadMilliseconds = 500;
+
+        /// <summary>
+        /// How long the bridge has to take a connection, and to answer a command.
+        /// </summary>
+        private const int BridgeConnectMilliseconds = 1000;
+        private const int BridgeAnswerMilliseconds = 2000;
+
+        /// <summary>
+        /// The bridge's commands and status codes (Blaster 0x41): send key (macro flag 0x80: once,
+        /// answered), download codeset; the single byte 0 stops a held key.
+        /// </summary>
+        private const byte BridgeSendKey = 1, BridgeDownload = 34, BridgeMacroFlag = 0x80;
+        private const byte BridgeOk = 0, BridgeInvalidCode = 1, BridgeInvalidKey = 3, BridgeBadData = 4, BridgeAlreadyExists = 8;
+
+        /// <summary>
+        /// The connection a held key goes out on until StopIR: the bridge holds a key on the
+        /// connection that sent it and ends it when that connection closes.
+        /// </summary>
+        private TcpClient _bridgeLink;
+        private byte _bridgeSequence;
 
         public BlasterBinder(Companion service) : base(service)
         {
@@ -56,7 +79,8 @@ namespace CompanionService
                     }
                 case 3: // StopIR()
                     {
-                        int result = Service.Selected == null || LinkLost() ? Result.NoBlaster : Result.Ok;
+                        int result = Service.Selected == null ? Result.NoBlaster
+                            : Service.Selected.Info.Kind == "bridge" ? Bridge(new byte[] { 0 }, false) : Result.Ok;
                         Service.LastResult = result;
                         Service.LogIR("StopIR", null, 0, 0, result);
                         reply.WriteInt(result);
@@ -272,13 +296,14 @@ namespace CompanionService
 
         /// <summary>
         /// Sends a key of a codeset the blaster holds and writes it to the IR log; NoBlaster with
-        /// no blaster selected or its link lost, UnknownCodeset or UnknownKey when the blaster cannot send it.
+        /// no blaster selected or a bridge that does not answer, UnknownCodeset or UnknownKey when the
+        /// blaster cannot send it. A bridge gets the key (held until StopIR unless a macro) and answers.
         /// </summary>
         private int SendIR(string call, string codeset, int key, int duration)
         {
             int result;
             int[] keys = null;
-            if (Service.Selected == null || LinkLost())
+            if (Service.Selected == null)
             {
                 result = Result.NoBlaster;
             }
@@ -290,6 +315,12 @@ namespace CompanionService
             {
                 result = Result.UnknownKey;
             }
+            else if (Service.Selected.Info.Kind == "bridge")
+            {
+                bool macro = call == "SendIRMacro";
+                int code = Service.Database.ToBlasterCode(codeset);
+                result = Bridge(new byte[] { BridgeSendKey, (byte)(code >> 8), (byte)code, (byte)key, macro ? BridgeMacroFlag : (byte)0 }, !macro);
+            }
             else
             {
                 result = Result.Ok;
@@ -300,17 +331,81 @@ namespace CompanionService
         }
 
         /// <summary>
-        /// The IR goes out through the selected Wi-Fi bridge: the link is lost when it no longer
-        /// takes a connection on its address and port (it was unplugged or left the network).
+        /// Sends one command to the selected Wi-Fi bridge at its address and port and returns its
+        /// answer as a result; NoBlaster when it takes no connection or does not answer (it was
+        /// unplugged or left the network). A held key is not answered: it stays on its connection
+        /// until the stop (the single byte 0), which goes on that connection and is answered.
         /// </summary>
-        private bool LinkLost()
+        private int Bridge(byte[] command, bool held)
         {
-            BlasterInfo blaster = Service.Selected.Info;
-            return blaster.Kind == "bridge" && !SetupBinder.Answers(blaster);
+            BlasterInfo bridge = Service.Selected.Info;
+            TcpClient link = _bridgeLink;
+            _bridgeLink = null;
+            if (link != null && command.Length > 1)
+            {
+                link.Close();
+                link = null;
+            }
+            try
+            {
+                if (link == null)
+                {
+                    link = new TcpClient();
+                    if (!link.ConnectAsync(bridge.Address, bridge.Port).Wait(BridgeConnectMilliseconds))
+                    {
+                        return Result.NoBlaster;
+                    }
+                }
+                // [options, sequence, application Blaster 0x10, opcode 0x41, length hi, length lo, command...]
+                List<byte> packet = new List<byte> { 0, ++_bridgeSequence, 0x10, 0x41 };
+                if (command.Length > 1)
+                {
+                    packet.AddRange(new[] { (byte)(command.Length >> 8), (byte)command.Length });
+                }
+                packet.AddRange(command);
+                NetworkStream stream = link.GetStream();
+                stream.Write(packet.ToArray(), 0, packet.Count);
+                if (held)
+                {
+                    _bridgeLink = link;
+                    return Result.Ok;
+                }
+                // The answer: [options, sequence, 0x10, 0x41, length, status, data].
+                stream.ReadTimeout = BridgeAnswerMilliseconds;
+                byte[] answer = new byte[6];
+                for (int read = 0, n; read < answer.Length; read += n)
+                {
+                    if ((n = stream.Read(answer, read, answer.Length - read)) == 0)
+                    {
+                        return Result.NoBlaster;
+                    }
+                }
+                switch (answer[5])
+                {
+                    case BridgeOk: return Result.Ok;
+                    case BridgeAlreadyExists: return command[0] == BridgeDownload ? Result.Ok : Result.Failed;
+                    case BridgeInvalidCode: return Result.UnknownCodeset;
+                    case BridgeInvalidKey: return Result.UnknownKey;
+                    case BridgeBadData: return Result.BadData;
+                    default: return Result.Failed;
+                }
+            }
+            catch (Exception)
+            {
+                return Result.NoBlaster;
+            }
+            finally
+            {
+                if (link != _bridgeLink)
+                {
+                    link.Close();
+                }
+            }
         }
 
         /// <summary>
-        /// Stores a codeset binary in the selected blaster's memory (replacing an older copy).
+        /// Stores a codeset binary in the selected blaster's memory (replacing an older copy); a
+        /// Wi-Fi bridge gets it first, and keeps it when it already has it.
         /// </summary>
         private int Download(string codeset, byte[] binary)
         {
@@ -326,8 +421,16 @@ namespace CompanionService
             }
             else
             {
-                Service.Selected.Memory[codeset.ToUpperInvariant()] = keys;
                 result = Result.Ok;
+                if (Service.Selected.Info.Kind == "bridge")
+                {
+                    int code = Service.Database.ToBlasterCode(codeset);
+                    result = Bridge(new byte[] { BridgeDownload, (byte)(code >> 8), (byte)code }.Concat(binary).ToArray(), false);
+                }
+                if (result == Result.Ok)
+                {
+                    Service.Selected.Memory[codeset.ToUpperInvariant()] = keys;
+                }
             }
             Service.LastResult = result;
             Service.LogIR("Download", codeset, 0, 0, result);
