@@ -62,10 +62,12 @@ namespace NevoSmart.Tests
         }
 
         [Fact]
-        public void WizardAfterTheTourAssignsTheChosenBridgeToTheRoom()
+        public void WizardAfterTheTourAssignsTheChosenBridgeToTheRoomAndItsKeysReachTheBridge()
         {
             using var app = new AppSession();
-            string output = RunWithoutLocalIR(app, Script(FirstStart, "screen", WizardBridge, "wait 3000", "screen", BridgesOk, "wait 3000", "screen"));
+            // Then a Samsung TV added in the room (its test keys go out through the bridge) and its Guide key tapped.
+            string output = RunWithoutLocalIR(app, Script(FirstStart, "screen", WizardBridge, "wait 3000", "screen", BridgesOk, "wait 3000", "screen",
+                AddSamsungTV, PowerYesFourTimesFinish, "wait 3000", "tap 351 582", "wait 1000"));
             Assert.Contains("\"Select your IR accessory\"", Screen(output, 1));
             Assert.Contains("\"Nevo IR Bridge 00:e0:4c:81:96:3a\"", Screen(output, 2));
             Assert.DoesNotContain("IrBridgesFoundDialog", Screen(output, 3));
@@ -73,6 +75,9 @@ namespace NevoSmart.Tests
             string blaster = config.Substring(config.IndexOf("<Name>Nevo IR Bridge</Name>") - 300, 700);
             Assert.Contains("<int>3</int>", blaster);
             Assert.Contains("<Blaster>Hashi</Blaster>", blaster);
+            // The companion sent the key to the bridge, which sent it with the codeset downloaded to it.
+            Assert.Contains("\tSendIR\tblaster=00:e0:4c:81:96:3a\tcodeset=T0054\tkey=34\tduration=0\tresult=0", app.IrLog);
+            Assert.Matches("\tSendKey\tblaster=00:e0:4c:81:96:3a\tcodeset=T0054\tkey=34\tduration=\\d+\tresult=0", app.BridgeIrLog);
         }
 
         [Fact]

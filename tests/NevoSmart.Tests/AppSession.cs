@@ -12,7 +12,9 @@ namespace NevoSmart.Tests
     public sealed class AppSession : IDisposable
     {
         static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
+        static readonly string BridgeIrLogFile = Path.Combine(Bin, "bridge-ir.log");
         readonly Process _servers;
+        readonly long _bridgeIrLogStart;
 
         /// <summary>The app's data folder (configuration, settings), kept between the runs of one session.</summary>
         public readonly string DataDirectory = Path.Combine(Path.GetTempPath(), "nevo-test-" + Guid.NewGuid().ToString("N"));
@@ -20,10 +22,14 @@ namespace NevoSmart.Tests
         /// <summary>The companion service's IR log: one line per IR send.</summary>
         public string IrLog { get { var f = Path.Combine(DataDirectory, "ir.log"); return File.Exists(f) ? File.ReadAllText(f) : ""; } }
 
+        /// <summary>The LocalServers IR bridge's log (bridge-ir.log in its working folder, the bin folder): the lines of this session.</summary>
+        public string BridgeIrLog { get { return File.Exists(BridgeIrLogFile) ? File.ReadAllText(BridgeIrLogFile).Substring((int)_bridgeIrLogStart) : ""; } }
+
         /// <param name="servers">Arguments of the LocalServers program (--uce: the UCE set-top box too).</param>
         public AppSession(string servers = "")
         {
             Directory.CreateDirectory(DataDirectory);
+            _bridgeIrLogStart = File.Exists(BridgeIrLogFile) ? new FileInfo(BridgeIrLogFile).Length : 0;
             _servers = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "LocalServers.exe") + "\" " + servers) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Bin });
             _servers.StandardOutput.ReadLine();
         }
