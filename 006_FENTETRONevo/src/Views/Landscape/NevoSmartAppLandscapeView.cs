@@ -68,7 +68,7 @@ namespace FENTETRO.Nevo.Views.Landscape
 				return;
 			}
 			// Places the list one pixel up so it overlaps the tab bar's bottom edge.
-			base.AddControl(this._deviceList as DeviceListHorizontalView, Alignment.CENTER, Alignment.TOP, 0, texture.Height - 1, 0);
+			base.AddControl(this._deviceList as DeviceListHorizontalView, Alignment.Custom, Alignment.Center, 0, texture.Height - 1, 0);
 		}
 
 		/// <summary>
@@ -102,7 +102,7 @@ namespace FENTETRO.Nevo.Views.Landscape
 				}
 			}
 			Texture texture = this._themes.AppTheme[NevoTheme.Setup.tabbar];
-			base.AddControl(this._shortcutList as ShortcutListHorizontalView, Alignment.CENTER, Alignment.TOP, 0, texture.Height - 1, 0);
+			base.AddControl(this._shortcutList as ShortcutListHorizontalView, Alignment.Custom, Alignment.Center, 0, texture.Height - 1, 0);
 		}
 
 		protected override void AddVolumeDrawer(ThemeManager themes)
