@@ -207,19 +207,25 @@ namespace Host
 				Console.WriteLine(l);
 		}
 
-		// The toolkit's drawable tree: type, screen bounds, visible, and label or text.
+		// The toolkit's drawable tree as drawn: type, screen bounds, visible, and label or text (a proxy's
+		// those of the control it draws in its place); a panel's own controls, not the items its indexer
+		// may hand out (a drop-down's list).
 		static void Describe(Drawable d, int x, int y, string indent, List<string> lines)
 		{
 			x += d.X;
 			y += d.Y;
-			string text = (d as com.fentetro.nevo.render.Button)?.Label ?? (d as Text)?.Value;
+			Drawable shown = (d as Proxy)?.Target ?? d;
+			string text = (shown as com.fentetro.nevo.render.Button)?.Label ?? (shown as Text)?.Value;
 			lines.Add(string.Format("{0}{1} [{2},{3} {4}x{5}]{6}{7}", indent, d.GetType().Name, x, y, d.Width, d.Height,
 				d.Visible ? "" : " hidden", string.IsNullOrEmpty(text) ? "" : " \"" + text + "\""));
 			var panel = d as Panel;
 			if (panel != null && d.Visible)
-				for (int i = 0; i < panel.Count; i++)
-					if (panel[i] != null)
-						Describe(panel[i], x, y, indent + "  ", lines);
+			{
+				var controls = (IDrawableList)typeof(Panel).GetField("_controls", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
+				for (int i = 0; i < controls.Count; i++)
+					if (controls[i] != null)
+						Describe(controls[i], x, y, indent + "  ", lines);
+			}
 			// A drop-down list's context menu (edit, delete) is drawn by its popup, not one of its controls.
 			var menu = d is FENTETRO.Nevo.Controls.DropDownButton.ListPopup && d.Visible
 				? typeof(FENTETRO.Nevo.Controls.DropDownButton.ListPopup).GetField("_contextMenu", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(d) as Drawable : null;

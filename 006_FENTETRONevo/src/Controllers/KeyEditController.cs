@@ -293,18 +293,19 @@ namespace FENTETRO.Nevo.Controllers
 		protected void OnNavigationChanged(Popup dialog)
 		{
 			// All five directions are written whenever the dialog is confirmed, including Center
-			// for the select function.
+			// for the select function. Up and down are the pad's Left and Right anchors, left and
+			// right its Top and Bottom ones, as ButtonGroup.NavDirectionPressed sends them.
 			if (dialog.DialogResult == PopupResult.YES)
 			{
 				FENTETRO.Nevo.Config.BlasterVariant currentBlaster = NevoSmart.Instance.BlasterVariant;
 				string outronByFuncId = MasterControl.Instance.GetOutronByFuncId(currentBlaster, this._navigationDialog.UpFunction);
-				this.UpdatePick(outronByFuncId, FENTETRO.Nevo.Config.Anchor.Up);
-				outronByFuncId = MasterControl.Instance.GetOutronByFuncId(currentBlaster, this._navigationDialog.DownFunction);
-				this.UpdatePick(outronByFuncId, FENTETRO.Nevo.Config.Anchor.Down);
-				outronByFuncId = MasterControl.Instance.GetOutronByFuncId(currentBlaster, this._navigationDialog.LeftFunction);
 				this.UpdatePick(outronByFuncId, FENTETRO.Nevo.Config.Anchor.Left);
-				outronByFuncId = MasterControl.Instance.GetOutronByFuncId(currentBlaster, this._navigationDialog.RightFunction);
+				outronByFuncId = MasterControl.Instance.GetOutronByFuncId(currentBlaster, this._navigationDialog.DownFunction);
 				this.UpdatePick(outronByFuncId, FENTETRO.Nevo.Config.Anchor.Right);
+				outronByFuncId = MasterControl.Instance.GetOutronByFuncId(currentBlaster, this._navigationDialog.LeftFunction);
+				this.UpdatePick(outronByFuncId, FENTETRO.Nevo.Config.Anchor.Top);
+				outronByFuncId = MasterControl.Instance.GetOutronByFuncId(currentBlaster, this._navigationDialog.RightFunction);
+				this.UpdatePick(outronByFuncId, FENTETRO.Nevo.Config.Anchor.Bottom);
 				outronByFuncId = MasterControl.Instance.GetOutronByFuncId(currentBlaster, this._navigationDialog.SelectFunction);
 				this.UpdatePick(outronByFuncId, FENTETRO.Nevo.Config.Anchor.Center);
 			}
@@ -320,22 +321,22 @@ namespace FENTETRO.Nevo.Controllers
 			FENTETRO.Nevo.Config.BlasterVariant currentBlaster = NevoSmart.Instance.BlasterVariant;
 			// Only directions that already have an event are preloaded; the dialog keeps its
 			// earlier values for the rest.
-			FENTETRO.Nevo.Config.Event v = this.PageButton.Events.FirstOrDefault((FENTETRO.Nevo.Config.Event t) => t.Anchor == FENTETRO.Nevo.Config.Anchor.Up);
+			FENTETRO.Nevo.Config.Event v = this.PageButton.Events.FirstOrDefault((FENTETRO.Nevo.Config.Event t) => t.Anchor == FENTETRO.Nevo.Config.Anchor.Left);
 			if (v != null)
 			{
 				this._navigationDialog.UpFunction = MasterControl.Instance.GetFuncIdByOutron(currentBlaster, v.Pick);
 			}
-			v = this.PageButton.Events.FirstOrDefault((FENTETRO.Nevo.Config.Event t) => t.Anchor == FENTETRO.Nevo.Config.Anchor.Down);
+			v = this.PageButton.Events.FirstOrDefault((FENTETRO.Nevo.Config.Event t) => t.Anchor == FENTETRO.Nevo.Config.Anchor.Right);
 			if (v != null)
 			{
 				this._navigationDialog.DownFunction = MasterControl.Instance.GetFuncIdByOutron(currentBlaster, v.Pick);
 			}
-			v = this.PageButton.Events.FirstOrDefault((FENTETRO.Nevo.Config.Event t) => t.Anchor == FENTETRO.Nevo.Config.Anchor.Left);
+			v = this.PageButton.Events.FirstOrDefault((FENTETRO.Nevo.Config.Event t) => t.Anchor == FENTETRO.Nevo.Config.Anchor.Top);
 			if (v != null)
 			{
 				this._navigationDialog.LeftFunction = MasterControl.Instance.GetFuncIdByOutron(currentBlaster, v.Pick);
 			}
-			v = this.PageButton.Events.FirstOrDefault((FENTETRO.Nevo.Config.Event t) => t.Anchor == FENTETRO.Nevo.Config.Anchor.Right);
+			v = this.PageButton.Events.FirstOrDefault((FENTETRO.Nevo.Config.Event t) => t.Anchor == FENTETRO.Nevo.Config.Anchor.Bottom);
 			if (v != null)
 			{
 				this._navigationDialog.RightFunction = MasterControl.Instance.GetFuncIdByOutron(currentBlaster, v.Pick);

@@ -336,7 +336,8 @@ namespace FENTETRO.Nevo.Controls
 
 		public override bool HandleUp(int x, int y)
 		{
-			if (_selected.Contains(x, y) || Contains (x, y)) {
+			// x and y are the button's own; Contains takes the parent's.
+			if (_selected.Contains(x, y) || Contains (X + x, Y + y)) {
 				ShowDropDown(true);
 			}
 
