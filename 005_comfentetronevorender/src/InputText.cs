@@ -170,15 +170,16 @@ namespace com.fentetro.nevo.render
 
         public override bool HandleDown(int x, int y)
         {
-            // The first tap opens the keyboard and puts the cursor at the end of the last line.
-            // Later taps move the cursor to the tapped character.
+            // The first tap puts the cursor at the end of the last line and opens the keyboard;
+            // the cursor is drawn from then on, so it is placed first (the text may have been
+            // replaced since the last edit). Later taps move the cursor to the tapped character.
             if (!_keyboardShowing)
             {
                 _hint.Visible = false;
                 _cursorTime = 0;
-                if (!_disableKeyboard) ShowHideKeyboard(true);
                 _cursorRow = _lines.Count - 1;
                 _cursorPosition = _lines[_cursorRow].Length;
+                if (!_disableKeyboard) ShowHideKeyboard(true);
             }
             else
             {
