@@ -1524,7 +1524,7 @@ namespace FENTETRO.Nevo.Abstract
             _deviceDrawer = new DeviceDrawerView(themes, BlasterManager.Singleton);
 
             // Align in the center of the screen vertically
-            AddControl(_deviceDrawer, Alignment.Left, Alignment.Center, 0, 0, 0);
+            AddControl(_deviceDrawer, Alignment.Center, Alignment.Left, 0, 0, 0);
             if (Height >= 1200) _deviceDrawer.Y -= 30;
             if (_isDeviceDrawerOpen)
             {
