@@ -160,7 +160,7 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession("--uce");
             // The first check of the box comes 15 s after the start (later starts check at once).
-            string output = app.Run(Script(FirstStart, "wait 12000", "tap 115 30", "wait 1000", "screen", "tap 150 129", "wait 3000", "screen", "tap 440 380", "wait 2000"));
+            string output = app.Run(Script(FirstStart, "wait 12000", "tap 115 30", "wait 1000", "screen", "tap 150 129", "wait 3000", "screen", "tap 440 129", "wait 2000"));
             Assert.Contains("\"Set-top box activities\"", Screen(output, 1));
             string room = Screen(output, 2);
             foreach (string activity in new[] { "Watch TV", "Watch a Movie", "Recordings", "Play a Game", "Listen to Music" })

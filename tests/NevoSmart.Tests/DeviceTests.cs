@@ -33,7 +33,7 @@ namespace NevoSmart.Tests
         // Long press on the new device (fifth in the list), then slide onto a bubble of its menu.
         static string[] DeviceMenu(int x, int y)
         {
-            return new[] { "drag 1040 400 " + x + " " + y + " 1500", "wait 2000" };
+            return new[] { "drag 1040 149 " + x + " " + y + " 1500", "wait 2000" };
         }
 
         static string[] Script(params string[][] parts)
@@ -104,7 +104,7 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             // "Replace", TV, LG (no setup map: the basic test), four keys work.
-            app.Run(Script(FirstStart, AddSamsungTv, DeviceMenu(1000, 320), new[] { "tap 630 213", "wait 3000", "tap 630 193", "wait 4000" },
+            app.Run(Script(FirstStart, AddSamsungTv, DeviceMenu(1000, 69), new[] { "tap 630 213", "wait 3000", "tap 630 193", "wait 4000" },
                 Answer(true, 4), new[] { "tap 640 458", "wait 3000" }));
             string config = Config(app);
             Assert.Contains("<Label>Samsung TV</Label>", config);
@@ -119,7 +119,7 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             // "Edit": the second icon, label "Den TV", the look drawer: light remote, light keys, fourth shape.
-            string output = app.Run(Script(FirstStart, AddSamsungTv, DeviceMenu(750, 320), new[] {
+            string output = app.Run(Script(FirstStart, AddSamsungTv, DeviceMenu(750, 69), new[] {
                 "tap 640 240", "wait 1000", "tap 705 350", "wait 800", "tap 640 364", "wait 300", "del 12", "text Den TV", "wait 300", "tap 1000 700", "wait 300",
                 "tap 49 105", "wait 1500", "tap 334 160", "wait 300", "tap 74 160", "wait 300", "tap 273 380", "wait 500", "tap 625 99", "wait 1000",
                 "tap 640 458", "wait 2000", "screen" }));
@@ -137,7 +137,7 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             // "Delete", then OK in "Delete the device Samsung TV?" (DeleteItemDialog, DeleteDeviceController).
-            string output = app.Run(Script(FirstStart, AddSamsungTv, DeviceMenu(1190, 300), new[] { "screen", "tap 798 505", "wait 3000", "screen" }));
+            string output = app.Run(Script(FirstStart, AddSamsungTv, DeviceMenu(1190, 49), new[] { "screen", "tap 798 505", "wait 3000", "screen" }));
             Assert.Contains("\"Delete the device Samsung TV?\"", output);
             Assert.DoesNotContain("Samsung TV", LastScreen(output));
             // Saved in no room (the app's save may run before the store drops the object itself).
@@ -150,14 +150,14 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             // The ghosted set-top box (no codes: its set-up button), then the Samsung TV (its remote and drawer).
-            string output = app.Run(Script(FirstStart, AddSamsungTv, new[] { "tap 440 400", "wait 2000", "screen", "tap 1040 400", "wait 2000", "screen" }));
+            string output = app.Run(Script(FirstStart, AddSamsungTv, new[] { "tap 440 149", "wait 2000", "screen", "tap 1040 149", "wait 2000", "screen" }));
             string ghosted = output.Substring(output.IndexOf("> screen"), output.LastIndexOf("> screen") - output.IndexOf("> screen"));
             Assert.Contains("\"Tap a key to control your Set-top box\"", ghosted);
             Assert.DoesNotContain("ControlPanelButton", ghosted);
             string samsung = LastScreen(output);
             Assert.Matches(@"ControlPanelButton \[\d+,\d+ 192x60\] ""Menu""", samsung);
-            Assert.Contains("DeviceDrawerView [561,0 157x456]\n", samsung);
-            Assert.DoesNotContain("SetupDeviceWizardOverlay [0,490 1280x588]\n", samsung);
+            Assert.Contains("DeviceDrawerView [0,172 157x456]\n", samsung);
+            Assert.DoesNotContain("SetupDeviceWizardOverlay [0,239 1280x588]\n", samsung);
         }
     }
     // The code-search rules the add flow rests on, through its states on a DeviceContext, with a

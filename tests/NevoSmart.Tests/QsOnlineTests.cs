@@ -113,8 +113,8 @@ namespace NevoSmart.Tests
             Assert.Equal(0, QsOnlineManager.Instance.GetCodeData("T", "T0812", out data));
             Assert.Equal("QSCB", Encoding.ASCII.GetString(data, 0, 4));
             Assert.Equal("T0812", Encoding.ASCII.GetString(data, 5, 5));
-            Assert.Equal(59, data[10]);
-            Assert.Equal(11 + 59, data.Length);
+            Assert.Equal(66, data[10]);
+            Assert.Equal(11 + 66, data.Length);
 
             Assert.NotEqual(0, QsOnlineManager.Instance.GetCodeData("T", "T9999", out data));
             Assert.Null(data);

@@ -96,7 +96,7 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             // The device list's power and input button, the power options, On; the input options, HDMI 1.
-            string output = RunWithDevice(app, "tap 92 420", "wait 2000", "tap 837 413", "wait 1500", "tap 832 483", "wait 1500",
+            string output = RunWithDevice(app, "tap 92 169", "wait 2000", "tap 837 413", "wait 1500", "tap 832 483", "wait 1500",
                 "tap 978 413", "wait 500", "tap 978 413", "wait 1500", "screen", "tap 463 495", "wait 1500");
             Assert.Contains("DiscreetPowerButtonOptions", output);
             Assert.Contains("Toggle [363,474 200x43] \"HDMI 1\"", output);
@@ -109,7 +109,7 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             // Input options, hold HDMI 1 and slide onto Edit, the new name, OK (the first tap closes the keyboard).
-            string screen = LastScreen(RunWithDevice(app, "tap 92 420", "wait 2000", "tap 978 413", "wait 1500",
+            string screen = LastScreen(RunWithDevice(app, "tap 92 169", "wait 2000", "tap 978 413", "wait 1500",
                 "drag 463 495 444 400 1500", "wait 1500", "tap 679 298", "wait 500", "del 12", "text Roof aerial", "wait 500",
                 "tap 770 550", "wait 500", "tap 770 550", "wait 2000"));
             Assert.Contains("\"Roof aerial\"", screen);
@@ -136,12 +136,12 @@ namespace NevoSmart.Tests
             using var app = new AppSession();
             // The mini remote's digits page, hold it and slide onto Edit keys, hold 7 onto its function
             // bubble, search Mute, pick it, Finish, tap the key.
-            string output = RunWithDevice(app, "tap 626 223", "wait 2000", "drag 626 223 690 30 1500", "wait 2000", "screen",
+            string output = RunWithDevice(app, "tap 65 395", "wait 2000", "drag 65 395 129 202 1500", "wait 2000", "screen",
                 "drag 382 624 382 554 1500", "wait 2000", "tap 637 250", "wait 300", "text Mute", "wait 1000",
                 "tap 637 331", "wait 500", "tap 637 331", "wait 1500", "tap 1256 24", "wait 2000", "tap 382 624", "wait 1000");
             Assert.Contains("\n  KeyEditOverlay [0,0 1280x800]", output);
             string screen = LastScreen(output);
-            Assert.Contains("MiniRemote [577,92", screen);
+            Assert.Contains("MiniRemote [16,264", screen);
             Assert.Contains("ControlPanelButton [286,594 192x60]\n", screen);   // Mute shows its icon, no label
             Assert.Equal("MUT", SavedPick(app, "d7"));
             Assert.True(Sent(app, "SendIR", 8), app.IrLog);

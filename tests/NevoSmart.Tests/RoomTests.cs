@@ -109,7 +109,7 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             string screen = Screens(app.Run(Script(FirstStart, AddKitchen, CloseWizard, new[] { "tap 150 30", "wait 1000",
-                "drag 140 129 140 90 1000", "wait 1500", "screen", "back", "wait 500", "drag 340 420 940 420 1000", "wait 2000" }))).Single();
+                "drag 140 129 140 90 1000", "wait 1500", "screen", "back", "wait 500", "drag 340 169 940 169 1000", "wait 2000" }))).Single();
 
             var rows = Regex.Matches(screen.Substring(screen.IndexOf("ListPopup")), @"Button \[70,\d+ \d+x32\] ""([^""]*)""");
             Assert.Equal(new[] { "Kitchen", "Living Room", "Add room" }, rows.Cast<Match>().Select(m => m.Groups[1].Value).ToArray());

@@ -63,7 +63,7 @@ namespace NevoSmart.Tests
         // The names under the shortcut list's items (the device list's are lower, at y 464).
         static string[] ShortcutNames(string screen)
         {
-            return Regex.Matches(screen, @"Toggle \[\d+,440 160x32\] ""([^""]*)""").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+            return Regex.Matches(screen, @"Toggle \[\d+,189 160x32\] ""([^""]*)""").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
         }
 
         static Configuration SavedConfiguration(AppSession app)
@@ -118,7 +118,7 @@ namespace NevoSmart.Tests
             using var app = new AppSession();
             // Recorded as pressed ("Optimize shortcut" switched off: its left half), so it runs with the delays recorded.
             string[] screens = Screens(app.Run(Script(StartWithTv, StartRecording, PressGuideBackInfo, StopRecording, LandOnTheTv,
-                new[] { "tap 765 274", "wait 500" }, Finish, new[] { "tap 1000 390", "wait 1000", "screen", "wait 5000", "screen" })));
+                new[] { "tap 765 274", "wait 500" }, Finish, new[] { "tap 1000 139", "wait 1000", "screen", "wait 5000", "screen" })));
 
             Assert.Contains("RunShortcutDialog [", screens[0]);
             Assert.Contains("\"Running New shortcut\"", screens[0]);
@@ -145,11 +145,11 @@ namespace NevoSmart.Tests
             Assert.Equal(new[] { "GDE", "BCK", "INF" }, Keys(SavedConfiguration(app).AllRooms[0].Shortcuts.Single(s => s.Label == "New shortcut")));
 
             // Edit: Record again (Info, Guide), Stop, the TV still chosen, Finish.
-            app.Run(Script(Restart, new[] { "tap 350 30", "wait 1500", "drag 1000 390 880 324 1000", "wait 1500", "tap 640 279", "wait 2000",
+            app.Run(Script(Restart, new[] { "tap 350 30", "wait 1500", "drag 1000 139 880 73 1000", "wait 1500", "tap 640 279", "wait 2000",
                 "tap 363 710", "wait 1000", "tap 363 582", "wait 1000" }, StopRecording, new[] { "tap 640 243", "wait 1500" }, Finish));
             Assert.Equal(new[] { "INF", "GDE" }, Keys(SavedConfiguration(app).AllRooms[0].Shortcuts.Single(s => s.Label == "New shortcut")));
 
-            string[] screens = Screens(app.Run(Script(Restart, new[] { "tap 350 30", "wait 1500", "drag 1000 390 1120 324 1000", "wait 1500",
+            string[] screens = Screens(app.Run(Script(Restart, new[] { "tap 350 30", "wait 1500", "drag 1000 139 1120 73 1000", "wait 1500",
                 "screen", "tap 798 505", "wait 4000", "screen" })));
             Assert.Contains("\"Delete the shortcut New shortcut?\"", screens[0]);
             Assert.Equal(new[] { "All off", "Play a game", "Watch TV", "Watch a movie" }, ShortcutNames(screens[1]));
