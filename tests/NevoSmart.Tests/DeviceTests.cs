@@ -97,6 +97,8 @@ namespace NevoSmart.Tests
             Assert.Contains("Brand: LG\nModel: 55LA6200", mails[0]);
             Assert.Contains("Brand: Hisense", mails[1]);
             Assert.Contains("My brand is not listed: Hisense", mails[1]);
+            // The search box tapped again after its text was cleared: no cursor past the end of its line.
+            Assert.DoesNotContain("ArgumentOutOfRangeException", File.ReadAllText(Path.Combine(app.DataDirectory, "host-log.txt")));
         }
 
         [Fact]

@@ -78,6 +78,16 @@ namespace NevoSmart.Tests
         }
 
         [Fact]
+        public void TopRowKeyOfThePageSendsFromTheMainView()
+        {
+            using var app = new AppSession();
+            // Exit, in the page's top row just below the device list.
+            string screen = LastScreen(RunWithDevice(app, "tap 882 454", "wait 1000"));
+            Assert.Contains("ControlPanelButton [786,424 192x60] \"Exit\"", screen);
+            Assert.True(Sent(app, "SendIR", 36), app.IrLog);
+        }
+
+        [Fact]
         public void VolumeLockIsSavedAndTheDialAndMuteSendToIt()
         {
             using var app = new AppSession();
@@ -128,6 +138,22 @@ namespace NevoSmart.Tests
             Assert.Contains("ControlPanelButton [255,552 192x60] \"Sleep\"", screen);
             Assert.Equal("SLP", SavedPick(app, "guide"));
             Assert.True(Sent(app, "SendIR", 47), app.IrLog);
+        }
+
+        [Fact]
+        public void NavigationKeyGivenANewFunctionSendsItAfterARestart()
+        {
+            using var app = new AppSession();
+            // Menu, Edit remote, hold the jog and slide onto its function bubble, open the Up drop-down,
+            // Channel Up, OK, Finish; the next start, the jog's up.
+            string output = RunWithDevice(app, "tap 1160 30", "wait 1000", "tap 1050 300", "wait 2000",
+                "drag 617 582 617 422 1500", "wait 2000", "tap 640 332", "wait 1500", "screen",
+                "tap 600 427", "wait 1000", "tap 823 575", "wait 1500", "tap 1256 24", "wait 2000");
+            Assert.Matches(@"DropDownButton \[568,323 143x18\]\r?\n\s+Proxy \[[^\]]*\] ""Up""", output);
+            Assert.Contains("\n  ListPopup [", output);
+            Assert.Equal("CH+", SavedPick(app, "nav"));
+            app.Run("wait 6000", "tap 617 492", "wait 1000");
+            Assert.Equal("key=4", Sends(app).Last(f => f[1] == "SendIR")[4]);
         }
 
         [Fact]
