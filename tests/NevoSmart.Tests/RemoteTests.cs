@@ -95,6 +95,16 @@ namespace NevoSmart.Tests
         }
 
         [Fact]
+        public void TopRowKeyOfThePageSendsFromTheMainView()
+        {
+            using var app = new AppSession();
+            // Exit, in the page's top row just below the device list.
+            string screen = LastScreen(RunWithDevice(app, "tap 882 454", "wait 1000"));
+            Assert.Contains("ControlPanelButton [786,424 192x60] \"Exit\"", screen);
+            Assert.True(Sent(app, "SendIR", 36), app.IrLog);
+        }
+
+        [Fact]
         public void VolumeLockIsSavedAndTheDialAndMuteSendToIt()
         {
             using var app = new AppSession();
@@ -116,7 +126,7 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             // The device list's power and input button, the power options, On; the input options, HDMI 1.
-            string output = RunWithDevice(app, "tap 92 420", "wait 2000", "tap 837 413", "wait 1500", "tap 832 483", "wait 1500",
+            string output = RunWithDevice(app, "tap 92 169", "wait 2000", "tap 837 413", "wait 1500", "tap 832 483", "wait 1500",
                 "tap 978 413", "wait 500", "tap 978 413", "wait 1500", "screen", "tap 463 495", "wait 1500");
             Assert.Contains("DiscreetPowerButtonOptions", output);
             Assert.Contains("Toggle [363,474 200x43] \"HDMI 1\"", output);
@@ -129,7 +139,7 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             // Input options, hold HDMI 1 and slide onto Edit, the new name, OK (the first tap closes the keyboard).
-            string screen = LastScreen(RunWithDevice(app, "tap 92 420", "wait 2000", "tap 978 413", "wait 1500",
+            string screen = LastScreen(RunWithDevice(app, "tap 92 169", "wait 2000", "tap 978 413", "wait 1500",
                 "drag 463 495 444 400 1500", "wait 1500", "tap 679 298", "wait 500", "del 12", "text Roof aerial", "wait 500",
                 "tap 770 550", "wait 500", "tap 770 550", "wait 2000"));
             Assert.Contains("\"Roof aerial\"", screen);
@@ -151,17 +161,33 @@ namespace NevoSmart.Tests
         }
 
         [Fact]
+        public void NavigationKeyGivenANewFunctionSendsItAfterARestart()
+        {
+            using var app = new AppSession();
+            // Menu, Edit remote, hold the jog and slide onto its function bubble, open the Up drop-down,
+            // Channel Up, OK, Finish; the next start, the jog's up.
+            string output = RunWithDevice(app, "tap 1160 30", "wait 1000", "tap 1050 300", "wait 2000",
+                "drag 617 582 617 422 1500", "wait 2000", "tap 640 332", "wait 1500", "screen",
+                "tap 600 427", "wait 1000", "tap 823 575", "wait 1500", "tap 1256 24", "wait 2000");
+            Assert.Matches(@"DropDownButton \[568,323 143x18\]\r?\n\s+Proxy \[[^\]]*\] ""Up""", output);
+            Assert.Contains("\n  ListPopup [", output);
+            Assert.Equal("CH+", SavedPick(app, "nav"));
+            app.Run("wait 6000", "tap 617 492", "wait 1000");
+            Assert.Equal("key=4", Sends(app).Last(f => f[1] == "SendIR")[4]);
+        }
+
+        [Fact]
         public void MiniRemoteEditKeysChangesAKeyOfItsPage()
         {
             using var app = new AppSession();
             // The mini remote's digits page, hold it and slide onto Edit keys, hold 7 onto its function
             // bubble, search Mute, pick it, Finish, tap the key.
-            string output = RunWithDevice(app, "tap 626 223", "wait 2000", "drag 626 223 690 30 1500", "wait 2000", "screen",
+            string output = RunWithDevice(app, "tap 65 395", "wait 2000", "drag 65 395 129 202 1500", "wait 2000", "screen",
                 "drag 382 624 382 554 1500", "wait 2000", "tap 637 250", "wait 300", "text Mute", "wait 1000",
                 "tap 637 331", "wait 500", "tap 637 331", "wait 1500", "tap 1256 24", "wait 2000", "tap 382 624", "wait 1000");
             Assert.Contains("\n  KeyEditOverlay [0,0 1280x800]", output);
             string screen = LastScreen(output);
-            Assert.Contains("MiniRemote [577,92", screen);
+            Assert.Contains("MiniRemote [16,264", screen);
             Assert.Contains("ControlPanelButton [286,594 192x60]\n", screen);   // Mute shows its icon, no label
             Assert.Equal("MUT", SavedPick(app, "d7"));
             Assert.True(Sent(app, "SendIR", 8), app.IrLog);
