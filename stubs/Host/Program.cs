@@ -207,6 +207,9 @@ namespace Host
 				Console.WriteLine(l);
 		}
 
+		// A panel's own controls (its indexer may hand out others).
+		static readonly System.Reflection.FieldInfo PanelControls = typeof(Panel).GetField("_controls", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
 		// The toolkit's drawable tree as drawn: type, screen bounds, visible, and label or text (a proxy's
 		// those of the control it draws in its place); a panel's own controls, not the items its indexer
 		// may hand out (a drop-down's list).
@@ -221,7 +224,7 @@ namespace Host
 			var panel = d as Panel;
 			if (panel != null && d.Visible)
 			{
-				var controls = (IDrawableList)typeof(Panel).GetField("_controls", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(panel);
+				var controls = (IDrawableList)PanelControls.GetValue(panel);
 				for (int i = 0; i < controls.Count; i++)
 					if (controls[i] != null)
 						Describe(controls[i], x, y, indent + "  ", lines);

@@ -45,9 +45,10 @@ namespace NevoSmart.Tests
             return app.IrLog.Split('\n').Where(l => l.Contains("\t")).Select(l => l.TrimEnd('\r').Split('\t')).ToList();
         }
 
-        static bool Sent(AppSession app, string call, int key)
+        // A send of the key in the codeset (by default the Samsung TV's), among the log's lines after the first `after`.
+        static bool Sent(AppSession app, string call, int key, string codeset = "T0054", int after = 0)
         {
-            return Sends(app).Any(f => f[1] == call && f[2] == "blaster=LOCALIR" && f[3] == "codeset=T0054" && f[4] == "key=" + key);
+            return Sends(app).Skip(after).Any(f => f[1] == call && f[2] == "blaster=LOCALIR" && f[3] == "codeset=" + codeset && f[4] == "key=" + key);
         }
 
         static XElement SamsungTv(AppSession app)
@@ -89,11 +90,6 @@ namespace NevoSmart.Tests
         // Menu, Volume lock (opens the drawer).
         static readonly string[] VolumeDrawer = { "tap 1160 30", "wait 1000", "tap 1050 153", "wait 1500" };
 
-        static bool SentToReceiver(string irLog, int key)
-        {
-            return irLog.Split('\n').Any(l => l.Contains("SendIR\tblaster=LOCALIR\tcodeset=R1058\tkey=" + key + "\t"));
-        }
-
         [Fact]
         public void TopRowKeyOfThePageSendsFromTheMainView()
         {
@@ -112,10 +108,10 @@ namespace NevoSmart.Tests
             string screen = LastScreen(app.Run(AddSamsungTv.Concat(AddYamahaReceiver).Concat(VolumeDrawer).Concat(new[] {
                 "tap 1251 550", "wait 1000", "tap 1072 470", "wait 1000", "tap 1072 748", "wait 1000", "screen", "home", "wait 1000" }).ToArray()));
             Assert.Contains("VolumeDrawerLandscapeView [984,360", screen);
-            Assert.True(SentToReceiver(app.IrLog, 6) && SentToReceiver(app.IrLog, 8), app.IrLog);
-            int before = app.IrLog.Length;
+            Assert.True(Sent(app, "SendIR", 6, "R1058") && Sent(app, "SendIR", 8, "R1058"), app.IrLog);
+            int before = Sends(app).Count;
             app.Run(new[] { "wait 6000" }.Concat(VolumeDrawer).Concat(new[] { "tap 1072 470", "wait 1000" }).ToArray());
-            Assert.True(SentToReceiver(app.IrLog.Substring(before), 6), app.IrLog);
+            Assert.True(Sent(app, "SendIR", 6, "R1058", before), app.IrLog);
             var config = XDocument.Load(Path.Combine(app.DataDirectory, "files", "Config", "NevoConfig.xml"));
             XElement receiver = config.Descendants("Device").Single(d => (string)d.Element("CodeSet") == "R1058");
             Assert.Equal((string)receiver.Element("RN"), (string)config.Descendants("Room").Single(r => (string)r.Element("Label") == "Living Room").Element("VLRN"));
