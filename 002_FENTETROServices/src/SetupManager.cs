@@ -422,6 +422,10 @@ namespace FENTETRO.Services
             return results.OrderByDescending(r => r.MatchedValue).ToList();
         }
 
+        /// <summary>
+        /// The companion's binary of the codeset; without binary when it holds none (the code test then
+        /// downloads the codeset online).
+        /// </summary>
         public BlasterBinary GetCodesetData(string codeset)
         {
             if (string.IsNullOrEmpty(codeset))
@@ -728,10 +732,6 @@ namespace FENTETRO.Services
 
         private BlasterBinary CreateBlasterBinary(string codeset, byte[] binary)
         {
-            if (binary == null)
-            {
-                return null;
-            }
             BlasterBinary blasterBinary = new BlasterBinary();
             blasterBinary.Binary = binary;
             blasterBinary.Codeset = codeset;

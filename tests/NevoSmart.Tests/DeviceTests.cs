@@ -102,6 +102,18 @@ namespace NevoSmart.Tests
         }
 
         [Fact]
+        public void ModelSearchForAModelOnlyQuickSetOnlineKnowsTestsAndSavesItsOnlineCodeset()
+        {
+            using var app = new AppSession();
+            // Samsung, "Search by model" UN65KS8000 (only the online database holds it: T2051, T0812), four keys work, Finish.
+            app.Run(Script(FirstStart, AddTv, new[] { "tap 630 297", "wait 4000", "tap 640 634", "wait 1500", "tap 540 404", "wait 500",
+                "text UN65KS8000", "wait 500", "tap 752 458", "wait 500", "tap 752 458", "wait 5000" }, Answer(true, 4), new[] { "tap 640 458", "wait 3000" }));
+            Assert.Contains("Download\tblaster=LOCALIR\tcodeset=T2051\tkey=0\tduration=0\tresult=0", app.IrLog);
+            Assert.Contains("SendIR\tblaster=LOCALIR\tcodeset=T2051\tkey=33", app.IrLog);
+            Assert.Contains("<CodeSet>T2051</CodeSet>", Config(app));
+        }
+
+        [Fact]
         public void ReplacedCodesAreInTheConfigurationAndOnTheBlaster()
         {
             using var app = new AppSession();
