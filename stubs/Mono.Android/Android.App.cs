@@ -19,32 +19,25 @@ namespace Android.App
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
 	public sealed class ActivityAttribute : Attribute
 	{
-		public bool AlwaysRetainTaskState { get; set; }
 		public ConfigChanges ConfigurationChanges { get; set; }
 		public bool Enabled { get; set; }
-		public bool Exported { get; set; }
 		public bool ExcludeFromRecents { get; set; }
 		public bool HardwareAccelerated { get; set; }
 		public string Icon { get; set; }
 		public string Label { get; set; }
 		public LaunchMode LaunchMode { get; set; }
-		public bool MainLauncher { get; set; }
 		public string Name { get; set; }
 		public bool NoHistory { get; set; }
 		public string Process { get; set; }
 		public ScreenOrientation ScreenOrientation { get; set; }
-		public string TaskAffinity { get; set; }
 		public string Theme { get; set; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
 	public sealed class ApplicationAttribute : Attribute
 	{
-		public bool AllowBackup { get; set; }
-		public bool Debuggable { get; set; }
 		public string Icon { get; set; }
 		public string Label { get; set; }
-		public bool LargeHeap { get; set; }
 		public string Name { get; set; }
 		public string Theme { get; set; }
 	}
@@ -53,11 +46,9 @@ namespace Android.App
 	public sealed class ServiceAttribute : Attribute
 	{
 		public bool Enabled { get; set; }
-		public bool Exported { get; set; }
 		public string Icon { get; set; }
 		public string Label { get; set; }
 		public string Name { get; set; }
-		public string Permission { get; set; }
 		public string Process { get; set; }
 	}
 
@@ -68,12 +59,6 @@ namespace Android.App
 
 		public string[] Actions { get; private set; }
 		public string[] Categories { get; set; }
-		public string DataHost { get; set; }
-		public string DataMimeType { get; set; }
-		public string DataPath { get; set; }
-		public string DataPathPattern { get; set; }
-		public string DataPathPrefix { get; set; }
-		public string DataPort { get; set; }
 		public string DataScheme { get; set; }
 		public string DataSchemeSpecificPart { get; set; }
 		public string Icon { get; set; }
@@ -102,20 +87,7 @@ namespace Android.App
 
 		public virtual void OnCreate() { }
 		public virtual void OnLowMemory() { }
-		public virtual void OnTerminate() { }
-		public virtual void OnTrimMemory([GeneratedEnum] TrimMemory level) { }
 		public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig) { }
-	}
-
-	public enum TrimMemory
-	{
-		Complete = 80,
-		Moderate = 60,
-		Background = 40,
-		UiHidden = 20,
-		RunningCritical = 15,
-		RunningLow = 10,
-		RunningModerate = 5,
 	}
 
 	public class Activity : ContextWrapper
@@ -128,7 +100,6 @@ namespace Android.App
 		bool _started;
 		bool _created;
 		ScreenOrientation _orientation = ScreenOrientation.Unspecified;
-		Handler _handler;
 
 		public Activity() : base((Context)null) { }
 
@@ -237,12 +208,6 @@ namespace Android.App
 			StandInHost.FinishActivity(this);
 		}
 
-		public bool MoveTaskToBack(bool nonRoot)
-		{
-			StandInHost.PauseTop();
-			return true;
-		}
-
 		protected virtual void OnCreate(Bundle savedInstanceState) { }
 		protected virtual void OnStart() { }
 		protected virtual void OnRestart() { }
@@ -293,20 +258,9 @@ namespace Android.App
 
 		public virtual void OnDestroy() { }
 
-		public virtual bool OnUnbind(Intent intent) { return false; }
-
 		public virtual void OnLowMemory() { }
 
 		public virtual IBinder OnBind(Intent intent) { return null; }
-
-		public void StopSelf() { StandInHost.StopService(GetType()); }
-
-		public void StartForeground(int id, Notification notification)
-		{
-			StandInHost.Notify(null, id, notification);
-		}
-
-		public void StopForeground(bool removeNotification) { }
 	}
 
 	[Flags]
@@ -333,8 +287,6 @@ namespace Android.App
 		public Dialog(Context context) { _context = context; Cancelable = true; }
 
 		public Context Context { get { return _context; } }
-
-		public bool IsShowing { get { return _showing; } }
 
 		internal bool Cancelable;
 		public bool IsCancelable { get { return Cancelable; } }
@@ -470,16 +422,6 @@ namespace Android.App
 				return Add((int)DialogButtonType.Negative, text, handler == null ? null : (Action<IDialogInterface, int>)((d, w) => handler(d, new DialogClickEventArgs(w))));
 			}
 
-			public Builder SetNeutralButton(string text, IDialogInterfaceOnClickListener listener)
-			{
-				return Add((int)DialogButtonType.Neutral, text, listener == null ? null : (Action<IDialogInterface, int>)listener.OnClick);
-			}
-
-			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler)
-			{
-				return Add((int)DialogButtonType.Neutral, text, handler == null ? null : (Action<IDialogInterface, int>)((d, w) => handler(d, new DialogClickEventArgs(w))));
-			}
-
 			public AlertDialog Create()
 			{
 				var d = new AlertDialog(_context);
@@ -557,7 +499,6 @@ namespace Android.App
 		public void Notify(string tag, int id, Notification notification) { StandInHost.Notify(tag, id, notification); }
 		public void Cancel(int id) { StandInHost.CancelNotification(null, id); }
 		public void Cancel(string tag, int id) { StandInHost.CancelNotification(tag, id); }
-		public void CancelAll() { StandInHost.CancelAllNotifications(); }
 	}
 	#endregion
 
@@ -592,8 +533,6 @@ namespace Android.App
 		/// <summary>The intent the pending intent will send.</summary>
 		public Intent Intent { get; private set; }
 
-		public string CreatorPackage { get { return StandInHost.PackageName; } }
-
 		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, [GeneratedEnum] PendingIntentFlags flags)
 		{
 			return new PendingIntent(Kind.Activity, context, requestCode, intent);
@@ -602,11 +541,6 @@ namespace Android.App
 		public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, [GeneratedEnum] PendingIntentFlags flags)
 		{
 			return new PendingIntent(Kind.Broadcast, context, requestCode, intent);
-		}
-
-		public static PendingIntent GetService(Context context, int requestCode, Intent intent, [GeneratedEnum] PendingIntentFlags flags)
-		{
-			return new PendingIntent(Kind.Service, context, requestCode, intent);
 		}
 
 		/// <summary>Performs the operation as the app that created it.</summary>
@@ -670,11 +604,6 @@ namespace Android.App
 		public void SetRepeating([GeneratedEnum] AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation)
 		{
 			Schedule(operation, Delay(type, triggerAtMillis), intervalMillis);
-		}
-
-		public void SetInexactRepeating([GeneratedEnum] AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation)
-		{
-			SetRepeating(type, triggerAtMillis, intervalMillis, operation);
 		}
 
 		public void Cancel(PendingIntent operation)

@@ -230,8 +230,6 @@ namespace Android.Content.Res
 			});
 		}
 
-		public string GetText(int id) { return GetString(id); }
-
 		public string[] GetStringArray(int id)
 		{
 			var r = Lookup(id);
@@ -275,8 +273,6 @@ namespace Android.Content.Res
 		}
 
 		public string GetResourceEntryName(int resid) { return Lookup(resid).Value; }
-		public string GetResourceTypeName(int resid) { return Lookup(resid).Key; }
-		public string GetResourceName(int resid) { var r = Lookup(resid); return StandInHost.PackageName + ":" + r.Key + "/" + r.Value; }
 
 		/// <summary>Path of a file resource (layout, drawable, xml, raw) by id, or null.</summary>
 		public string GetFilePath(int id)
@@ -290,13 +286,6 @@ namespace Android.Content.Res
 					if (Path.GetFileNameWithoutExtension(f) == r.Value || Path.GetFileName(f) == r.Value + ".9.png")
 						return f;
 			return null;
-		}
-
-		public Stream OpenRawResource(int id)
-		{
-			var path = GetFilePath(id);
-			if (path == null) throw new NotFoundException("File resource ID #0x" + id.ToString("x"));
-			return System.IO.File.OpenRead(path);
 		}
 
 		public Android.Util.DisplayMetrics DisplayMetrics

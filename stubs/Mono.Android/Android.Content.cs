@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 using Android.Content.PM;
 using Android.Content.Res;
@@ -65,18 +64,14 @@ namespace Android.Content
 	public class Context : Java.Lang.Object
 	{
 		public const string AccountService = "account";
-		public const string ActivityService = "activity";
 		public const string AlarmService = "alarm";
 		public const string AudioService = "audio";
-		public const string ConnectivityService = "connectivity";
 		public const string InputMethodService = "input_method";
-		public const string LayoutInflaterService = "layout_inflater";
 		public const string NotificationService = "notification";
 		public const string PowerService = "power";
 		public const string VibratorService = "vibrator";
 		public const string WifiService = "wifi";
 		public const string WindowService = "window";
-		public const string TelephonyService = "phone";
 
 		static readonly Dictionary<string, Java.Lang.Object> _systemServices = new Dictionary<string, Java.Lang.Object>();
 
@@ -117,22 +112,6 @@ namespace Android.Content
 		public virtual Java.IO.File GetDir(string name, [GeneratedEnum] FileCreationMode mode)
 		{
 			return Dir("app_" + name);
-		}
-
-		public virtual Java.IO.File GetFileStreamPath(string name)
-		{
-			return new Java.IO.File(FilesDir, name);
-		}
-
-		public virtual Stream OpenFileInput(string name)
-		{
-			return System.IO.File.OpenRead(GetFileStreamPath(name).AbsolutePath);
-		}
-
-		public virtual Stream OpenFileOutput(string name, [GeneratedEnum] FileCreationMode mode)
-		{
-			var path = GetFileStreamPath(name).AbsolutePath;
-			return new FileStream(path, (mode & FileCreationMode.Append) != 0 ? FileMode.Append : FileMode.Create, FileAccess.Write);
 		}
 
 		public string GetString(int resId) { return Resources.GetString(resId); }
@@ -200,15 +179,9 @@ namespace Android.Content
 
 	public class ContextWrapper : Context
 	{
-		Context _base;
-
-		public ContextWrapper(Context @base) { _base = @base; }
+		public ContextWrapper(Context @base) { }
 
 		protected ContextWrapper(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-		public Context BaseContext { get { return _base; } }
-
-		protected void AttachBaseContext(Context @base) { _base = @base; }
 	}
 
 	public class ContentResolver : Java.Lang.Object
@@ -251,19 +224,10 @@ namespace Android.Content
 
 	public class Intent : Java.Lang.Object
 	{
-		public const string ActionMain = "android.intent.action.MAIN";
 		public const string ActionView = "android.intent.action.VIEW";
 		public const string ActionSend = "android.intent.action.SEND";
-		public const string ActionSendto = "android.intent.action.SENDTO";
 		public const string ActionChooser = "android.intent.action.CHOOSER";
-		public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
 		public const string ActionPackageReplaced = "android.intent.action.PACKAGE_REPLACED";
-		public const string ActionPackageAdded = "android.intent.action.PACKAGE_ADDED";
-		public const string ActionPackageRemoved = "android.intent.action.PACKAGE_REMOVED";
-		public const string ActionScreenOn = "android.intent.action.SCREEN_ON";
-		public const string ActionScreenOff = "android.intent.action.SCREEN_OFF";
-		public const string CategoryLauncher = "android.intent.category.LAUNCHER";
-		public const string CategoryDefault = "android.intent.category.DEFAULT";
 		public const string ExtraEmail = "android.intent.extra.EMAIL";
 		public const string ExtraSubject = "android.intent.extra.SUBJECT";
 		public const string ExtraText = "android.intent.extra.TEXT";
@@ -303,7 +267,6 @@ namespace Android.Content
 		public string Package { get; set; }
 		public ComponentName Component { get; set; }
 		public ActivityFlags Flags { get; set; }
-		public Bundle Extras { get { return _extras.IsEmpty ? null : _extras; } }
 		public ICollection<string> Categories { get { return _categories; } }
 
 		/// <summary>The .NET class of the component the intent names, if it is in this process.</summary>
@@ -321,9 +284,6 @@ namespace Android.Content
 		public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
 		public Intent SetType(string type) { Type = type; return this; }
 		public Intent SetPackage(string packageName) { Package = packageName; return this; }
-		public Intent SetComponent(ComponentName component) { Component = component; return this; }
-		public Intent SetClassName(string packageName, string className) { Component = new ComponentName(packageName, className); return this; }
-		public Intent SetClassName(Context packageContext, string className) { Component = new ComponentName(packageContext, className); return this; }
 		public Intent SetFlags([GeneratedEnum] ActivityFlags flags) { Flags = flags; return this; }
 		public Intent AddFlags([GeneratedEnum] ActivityFlags flags) { Flags |= flags; return this; }
 		public Intent AddCategory(string category) { _categories.Add(category); return this; }
@@ -335,16 +295,8 @@ namespace Android.Content
 		public Intent PutExtra(string name, long value) { _extras.Put(name, value); return this; }
 		public Intent PutExtra(string name, bool value) { _extras.Put(name, value); return this; }
 		public Intent PutExtra(string name, Intent value) { _extras.Put(name, value); return this; }
-		public Intent PutExtras(Bundle extras) { foreach (var k in extras.KeySet()) _extras.Put(k, extras.Get(k)); return this; }
 
-		public bool HasExtra(string name) { return _extras.ContainsKey(name); }
-		public string GetStringExtra(string name) { return _extras.GetString(name); }
-		public string[] GetStringArrayExtra(string name) { return _extras.GetStringArray(name); }
-		public int GetIntExtra(string name, int defaultValue) { return _extras.GetInt(name, defaultValue); }
 		public int[] GetIntArrayExtra(string name) { return _extras.GetIntArray(name); }
-		public long GetLongExtra(string name, long defaultValue) { return _extras.GetLong(name, defaultValue); }
-		public bool GetBooleanExtra(string name, bool defaultValue) { return _extras.GetBoolean(name, defaultValue); }
-		public Java.Lang.Object GetParcelableExtra(string name) { return _extras.Get(name) as Java.Lang.Object; }
 
 		public static Intent CreateChooser(Intent target, string title)
 		{
@@ -400,11 +352,9 @@ namespace Android.Content
 	public sealed class BroadcastReceiverAttribute : Attribute
 	{
 		public bool Enabled { get; set; }
-		public bool Exported { get; set; }
 		public string Icon { get; set; }
 		public string Label { get; set; }
 		public string Name { get; set; }
-		public string Permission { get; set; }
 		public string Process { get; set; }
 	}
 

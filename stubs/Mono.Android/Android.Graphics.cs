@@ -33,10 +33,6 @@ namespace Android.Graphics
 
 		public int Width { get { return Image.Width; } }
 		public int Height { get { return Image.Height; } }
-		public bool IsRecycled { get { return _image == null; } }
-		public bool HasAlpha { get { return _config != Config.Rgb565; } }
-		public int RowBytes { get { return Width * 4; } }
-		public int ByteCount { get { return RowBytes * Height; } }
 
 		public Config GetConfig() { return _config; }
 
@@ -44,9 +40,6 @@ namespace Android.Graphics
 		{
 			readonly string _name;
 			Config(string name) { _name = name; }
-			public static readonly Config Alpha8 = new Config("ALPHA_8");
-			public static readonly Config Rgb565 = new Config("RGB_565");
-			public static readonly Config Argb4444 = new Config("ARGB_4444");
 			public static readonly Config Argb8888 = new Config("ARGB_8888");
 			public override string ToString() { return _name; }
 		}
@@ -57,7 +50,6 @@ namespace Android.Graphics
 			CompressFormat(string name) { _name = name; }
 			public static readonly CompressFormat Jpeg = new CompressFormat("JPEG");
 			public static readonly CompressFormat Png = new CompressFormat("PNG");
-			public static readonly CompressFormat Webp = new CompressFormat("WEBP");
 			public override string ToString() { return _name; }
 		}
 
@@ -87,17 +79,6 @@ namespace Android.Graphics
 		public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height)
 		{
 			return new Bitmap(source.Image.Clone(new SD.Rectangle(x, y, width, height), PixelFormat.Format32bppArgb), source._config);
-		}
-
-		public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
-		{
-			var b = CreateBitmap(dstWidth, dstHeight, src._config);
-			using (var g = SD.Graphics.FromImage(b.Image))
-			{
-				g.InterpolationMode = filter ? SD.Drawing2D.InterpolationMode.HighQualityBilinear : SD.Drawing2D.InterpolationMode.NearestNeighbor;
-				g.DrawImage(src.Image, new SD.Rectangle(0, 0, dstWidth, dstHeight));
-			}
-			return b;
 		}
 
 		/// <summary>The ARGB colour at (x, y).</summary>
@@ -152,13 +133,7 @@ namespace Android.Graphics
 			}
 		}
 
-		public void EraseColor(int color)
-		{
-			using (var g = SD.Graphics.FromImage(Image))
-				g.Clear(SD.Color.FromArgb(color));
-		}
-
-		/// <summary>Writes the image as PNG or JPEG (WEBP is written as PNG).</summary>
+		/// <summary>Writes the image as PNG or JPEG.</summary>
 		public bool Compress(CompressFormat format, int quality, Stream stream)
 		{
 			if (format == CompressFormat.Jpeg)
@@ -197,10 +172,8 @@ namespace Android.Graphics
 		public class Options : Java.Lang.Object
 		{
 			public bool InJustDecodeBounds { get; set; }
-			public int InSampleSize { get; set; }
 			public int OutWidth { get; set; }
 			public int OutHeight { get; set; }
-			public Bitmap.Config InPreferredConfig { get; set; }
 		}
 
 		/// <summary>Decodes a PNG, JPEG, GIF or BMP stream; null when the data is no image.</summary>
@@ -260,20 +233,6 @@ namespace Android.Graphics
 				return null;
 			return DecodeStream(new MemoryStream(data, offset, length), null, opts);
 		}
-
-		public static Bitmap DecodeFile(string pathName)
-		{
-			if (!File.Exists(pathName))
-				return null;
-			using (var s = File.OpenRead(pathName))
-				return DecodeStream(s);
-		}
-
-		public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id)
-		{
-			var path = res.GetFilePath(id);
-			return path == null ? null : DecodeFile(path);
-		}
 	}
 
 	[Flags]
@@ -295,7 +254,6 @@ namespace Android.Graphics
 		public Paint([GeneratedEnum] PaintFlags flags) { Flags = flags; }
 		public PaintFlags Flags { get; set; }
 		public bool FilterBitmap { get { return (Flags & PaintFlags.FilterBitmap) != 0; } set { Flags = value ? Flags | PaintFlags.FilterBitmap : Flags & ~PaintFlags.FilterBitmap; } }
-		public int Alpha { get; set; } = 255;
 	}
 
 	public sealed class Rect : Java.Lang.Object
@@ -366,11 +324,6 @@ namespace Android.Graphics
 			Filter(G, paint);
 			var s = src == null ? new SD.Rectangle(0, 0, bitmap.Width, bitmap.Height) : new SD.Rectangle(src.Left, src.Top, src.Width(), src.Height());
 			G.DrawImage(bitmap.Image, new SD.Rectangle(dst.Left, dst.Top, dst.Width(), dst.Height()), s, SD.GraphicsUnit.Pixel);
-		}
-
-		public void DrawColor(int color)
-		{
-			G.Clear(SD.Color.FromArgb(color));
 		}
 
 		protected override void Dispose(bool disposing)

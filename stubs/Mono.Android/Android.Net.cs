@@ -23,7 +23,6 @@ namespace Android.Net
 		}
 
 		public string Scheme { get { var i = _s.IndexOf(':'); return i > 0 ? _s.Substring(0, i) : null; } }
-		public string SchemeSpecificPart { get { var i = _s.IndexOf(':'); return i > 0 ? _s.Substring(i + 1) : _s; } }
 		public string Host { get { System.Uri u; return System.Uri.TryCreate(_s, UriKind.Absolute, out u) ? u.Host : null; } }
 		public string Path { get { System.Uri u; return System.Uri.TryCreate(_s, UriKind.Absolute, out u) ? u.AbsolutePath : null; } }
 		public string Query { get { System.Uri u; return System.Uri.TryCreate(_s, UriKind.Absolute, out u) && u.Query.Length > 0 ? u.Query.Substring(1) : null; } }
@@ -71,7 +70,6 @@ namespace Android.Net.Wifi
 		public Java.Util.BitSet AllowedKeyManagement { get; } = new Java.Util.BitSet();
 		public Java.Util.BitSet AllowedPairwiseCiphers { get; } = new Java.Util.BitSet();
 		public Java.Util.BitSet AllowedProtocols { get; } = new Java.Util.BitSet();
-		public Java.Util.BitSet AllowedAuthAlgorithms { get; } = new Java.Util.BitSet();
 	}
 
 	public class WifiInfo : Java.Lang.Object
@@ -95,10 +93,6 @@ namespace Android.Net.Wifi
 		public string SSID { get { return StandInHost.WifiEnabled ? "\"" + StandInHost.WifiSsid + "\"" : "<unknown ssid>"; } }
 
 		public string BSSID { get { return StandInHost.WifiEnabled ? StandInHost.WifiBssid : null; } }
-
-		public int Rssi { get { return -45; } }
-
-		public int LinkSpeed { get { return 72; } }
 
 		public int NetworkId { get { return 0; } }
 	}
@@ -160,11 +154,6 @@ namespace Android.Net.Wifi
 			return config.NetworkId;
 		}
 
-		public bool RemoveNetwork(int netId)
-		{
-			lock (_configured) return _configured.RemoveAll(c => c.NetworkId == netId) > 0;
-		}
-
 		/// <summary>Connecting to a configured network makes it the current one (same address).</summary>
 		public bool EnableNetwork(int netId, bool disableOthers)
 		{
@@ -192,10 +181,6 @@ namespace Android.Net.Wifi
 
 			internal MulticastLock(string tag) { _tag = tag; }
 
-			public bool IsHeld { get { return _count > 0; } }
-
-			public void SetReferenceCounted(bool refCounted) { }
-
 			public void Acquire() { System.Threading.Interlocked.Increment(ref _count); }
 
 			public void Release()
@@ -215,8 +200,6 @@ namespace Android.Provider
 	public sealed class Settings : Java.Lang.Object
 	{
 		public const string ActionWifiSettings = "android.settings.WIFI_SETTINGS";
-		public const string ActionWirelessSettings = "android.settings.WIRELESS_SETTINGS";
-		public const string ActionSettings = "android.settings.SETTINGS";
 
 		public sealed class Secure : Java.Lang.Object
 		{
@@ -269,7 +252,6 @@ namespace Android.Appwidget
 		public const string ActionAppwidgetDisabled = "android.appwidget.action.APPWIDGET_DISABLED";
 		public const string ActionAppwidgetDeleted = "android.appwidget.action.APPWIDGET_DELETED";
 		public const string ExtraAppwidgetIds = "appWidgetIds";
-		public const string ExtraAppwidgetId = "appWidgetId";
 
 		static readonly AppWidgetManager _instance = new AppWidgetManager();
 

@@ -3,32 +3,11 @@
 // int length, -1 for null; a byte takes an int slot), so reads must follow the writes exactly as
 // on the device. Binders travel as an index into a side table of the parcel.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using Android.Runtime;
 
 namespace Android.OS
 {
-	public interface IParcelable : IJavaObject, IDisposable
-	{
-		int DescribeContents();
-		void WriteToParcel(Parcel dest, [GeneratedEnum] ParcelableWriteFlags flags);
-	}
-
-	public interface IParcelableCreator : IJavaObject, IDisposable
-	{
-		Java.Lang.Object CreateFromParcel(Parcel source);
-		Java.Lang.Object[] NewArray(int size);
-	}
-
-	[Flags]
-	public enum ParcelableWriteFlags
-	{
-		None = 0,
-		ReturnValue = 1,
-	}
-
 	public sealed class Parcel : Java.Lang.Object
 	{
 		// Exception codes of the reply header (as android.os.Parcel).
@@ -38,7 +17,6 @@ namespace Android.OS
 		const int EX_NULL_POINTER = -4;
 		const int EX_ILLEGAL_STATE = -5;
 		const int EX_UNSUPPORTED_OPERATION = -7;
-		const int EX_REMOTE = -9;	// any other exception (stand-in code)
 
 		static readonly Stack<Parcel> _pool = new Stack<Parcel>();
 
@@ -74,8 +52,6 @@ namespace Android.OS
 		#region Position
 		public int DataSize() { return _size; }
 		public int DataAvail() { return _size - _pos; }
-		public int DataPosition() { return _pos; }
-		public int DataCapacity() { return _data.Length; }
 
 		public void SetDataPosition(int pos)
 		{
@@ -84,33 +60,6 @@ namespace Android.OS
 			_pos = pos;
 		}
 
-		public void SetDataSize(int size)
-		{
-			Ensure(size);
-			_size = size;
-			if (_pos > size)
-				_pos = size;
-		}
-
-		public byte[] Marshall()
-		{
-			var copy = new byte[_size];
-			Buffer.BlockCopy(_data, 0, copy, 0, _size);
-			return copy;
-		}
-
-		public void Unmarshall(byte[] data, int offset, int length)
-		{
-			Ensure(length);
-			Buffer.BlockCopy(data, offset, _data, 0, length);
-			_size = length;
-			_pos = length;
-		}
-
-		public void AppendFrom(Parcel parcel, int offset, int length)
-		{
-			WriteRaw(parcel._data, offset, length);
-		}
 		#endregion
 
 		#region Raw
@@ -152,17 +101,11 @@ namespace Android.OS
 
 		#region Primitives
 		public void WriteInt(int val) { WriteRaw(BitConverter.GetBytes(val), 0, 4); }
-		public void WriteLong(long val) { WriteRaw(BitConverter.GetBytes(val), 0, 8); }
-		public void WriteFloat(float val) { WriteRaw(BitConverter.GetBytes(val), 0, 4); }
-		public void WriteDouble(double val) { WriteRaw(BitConverter.GetBytes(val), 0, 8); }
 		/// <summary>A byte takes a whole int slot, as on the device.</summary>
 		public void WriteByte(sbyte val) { WriteInt(val); }
 
 		/// <summary>Reads past the end give 0, as on the device.</summary>
 		public int ReadInt() { return _pos + 4 <= _size ? BitConverter.ToInt32(ReadRaw(4), 0) : 0; }
-		public long ReadLong() { return _pos + 8 <= _size ? BitConverter.ToInt64(ReadRaw(8), 0) : 0; }
-		public float ReadFloat() { return _pos + 4 <= _size ? BitConverter.ToSingle(ReadRaw(4), 0) : 0; }
-		public double ReadDouble() { return _pos + 8 <= _size ? BitConverter.ToDouble(ReadRaw(8), 0) : 0; }
 		public sbyte ReadByte() { return (sbyte)ReadInt(); }
 
 		public void WriteString(string val)
@@ -235,46 +178,6 @@ namespace Android.OS
 			return r;
 		}
 
-		public void ReadIntArray(int[] val)
-		{
-			int n = ReadInt();
-			if (val == null || n != val.Length)
-				throw new Java.Lang.RuntimeException("bad array lengths");
-			for (int i = 0; i < n; i++) val[i] = ReadInt();
-		}
-
-		public void WriteLongArray(long[] val)
-		{
-			if (val == null) { WriteInt(-1); return; }
-			WriteInt(val.Length);
-			foreach (var v in val) WriteLong(v);
-		}
-
-		public long[] CreateLongArray()
-		{
-			int n = ReadInt();
-			if (n < 0 || n > DataAvail()) return null;
-			var r = new long[n];
-			for (int i = 0; i < n; i++) r[i] = ReadLong();
-			return r;
-		}
-
-		public void WriteBooleanArray(bool[] val)
-		{
-			if (val == null) { WriteInt(-1); return; }
-			WriteInt(val.Length);
-			foreach (var v in val) WriteInt(v ? 1 : 0);
-		}
-
-		public bool[] CreateBooleanArray()
-		{
-			int n = ReadInt();
-			if (n < 0 || n > DataAvail()) return null;
-			var r = new bool[n];
-			for (int i = 0; i < n; i++) r[i] = ReadInt() != 0;
-			return r;
-		}
-
 		public void WriteStringArray(string[] val)
 		{
 			if (val == null) { WriteInt(-1); return; }
@@ -289,14 +192,6 @@ namespace Android.OS
 			var r = new string[n];
 			for (int i = 0; i < n; i++) r[i] = ReadString();
 			return r;
-		}
-
-		public void ReadStringArray(string[] val)
-		{
-			int n = ReadInt();
-			if (val == null || n != val.Length)
-				throw new Java.Lang.RuntimeException("bad array lengths");
-			for (int i = 0; i < n; i++) val[i] = ReadString();
 		}
 
 		public void WriteStringList(IList<string> val)
@@ -315,53 +210,6 @@ namespace Android.OS
 			return r;
 		}
 
-		public void ReadStringList(IList<string> list)
-		{
-			int n = ReadInt();
-			list.Clear();
-			for (int i = 0; i < n; i++) list.Add(ReadString());
-		}
-
-		/// <summary>Count, then per item 0 for null or 1 and the item's own writes.</summary>
-		public void WriteTypedList(IList val)
-		{
-			if (val == null) { WriteInt(-1); return; }
-			WriteInt(val.Count);
-			foreach (var v in val)
-			{
-				var p = v as IParcelable;
-				if (p == null) { WriteInt(0); continue; }
-				WriteInt(1);
-				p.WriteToParcel(this, ParcelableWriteFlags.None);
-			}
-		}
-
-		public void WriteTypedArray(IParcelable[] val, [GeneratedEnum] ParcelableWriteFlags parcelableFlags)
-		{
-			WriteTypedList(val);
-		}
-
-		public IList CreateTypedArrayList(IParcelableCreator c)
-		{
-			int n = ReadInt();
-			if (n < 0) return null;
-			var r = new List<Java.Lang.Object>(n);
-			for (int i = 0; i < n; i++)
-				r.Add(ReadInt() != 0 ? c.CreateFromParcel(this) : null);
-			return r;
-		}
-
-		public void WriteTypedObject(IParcelable val, [GeneratedEnum] ParcelableWriteFlags parcelableFlags)
-		{
-			if (val == null) { WriteInt(0); return; }
-			WriteInt(1);
-			val.WriteToParcel(this, parcelableFlags);
-		}
-
-		public Java.Lang.Object ReadTypedObject(IParcelableCreator c)
-		{
-			return ReadInt() != 0 ? c.CreateFromParcel(this) : null;
-		}
 		#endregion
 
 		#region Binders and interface tokens
@@ -370,11 +218,6 @@ namespace Android.OS
 			if (val == null) { WriteInt(-1); return; }
 			WriteInt(_objects.Count);
 			_objects.Add(val);
-		}
-
-		public void WriteStrongInterface(IInterface val)
-		{
-			WriteStrongBinder(val == null ? null : val.AsBinder());
 		}
 
 		/// <summary>Binders stay valid only while this parcel is not recycled (as on the device).</summary>
@@ -404,19 +247,6 @@ namespace Android.OS
 		public void WriteNoException()
 		{
 			WriteInt(0);
-		}
-
-		public void WriteException(System.Exception e)
-		{
-			int code = e is Java.Lang.SecurityException ? EX_SECURITY
-				: e is BadParcelableException ? EX_BAD_PARCELABLE
-				: e is Java.Lang.IllegalArgumentException || e is ArgumentException ? EX_ILLEGAL_ARGUMENT
-				: e is Java.Lang.NullPointerException || e is NullReferenceException ? EX_NULL_POINTER
-				: e is Java.Lang.IllegalStateException || e is InvalidOperationException ? EX_ILLEGAL_STATE
-				: e is Java.Lang.UnsupportedOperationException || e is NotSupportedException ? EX_UNSUPPORTED_OPERATION
-				: EX_REMOTE;
-			WriteInt(code);
-			WriteString(e.Message);
 		}
 
 		/// <summary>Reads the reply header; a nonzero code rethrows the service's exception here.</summary>

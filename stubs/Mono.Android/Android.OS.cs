@@ -35,35 +35,21 @@ namespace Android.OS
 	public class Binder : Java.Lang.Object, IBinder
 	{
 		public const int InterfaceTransaction = 1598968902;	// '_NTF'
-		public const int FirstCallTransaction = 1;
-		public const int LastCallTransaction = 16777215;
-
-		IInterface _owner;
-		string _descriptor;
 
 		public Binder() { }
 
 		public Binder(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-		public virtual string InterfaceDescriptor { get { return _descriptor; } }
+		public virtual string InterfaceDescriptor { get { return null; } }
 
 		public virtual bool IsBinderAlive { get { return true; } }
 
 		public virtual bool PingBinder() { return true; }
 
-		public void AttachInterface(IInterface owner, string descriptor)
-		{
-			_owner = owner;
-			_descriptor = descriptor;
-		}
-
 		public virtual IInterface QueryLocalInterface(string descriptor)
 		{
-			return _descriptor != null && _descriptor == descriptor ? _owner : null;
+			return null;
 		}
-
-		public static int CallingPid { get { return System.Diagnostics.Process.GetCurrentProcess().Id; } }
-		public static int CallingUid { get { return StandInHost.Uid; } }
 
 		public bool Transact(int code, Parcel data, Parcel reply, [GeneratedEnum] TransactionFlags flags)
 		{
@@ -102,13 +88,6 @@ namespace Android.OS
 		public void Remove(string key) { _values.Remove(key); }
 		public object Get(string key) { object v; return _values.TryGetValue(key, out v) ? v : null; }
 
-		public void PutString(string key, string value) { _values[key] = value; }
-		public void PutInt(string key, int value) { _values[key] = value; }
-		public void PutLong(string key, long value) { _values[key] = value; }
-		public void PutBoolean(string key, bool value) { _values[key] = value; }
-		public void PutStringArray(string key, string[] value) { _values[key] = value; }
-		public void PutIntArray(string key, int[] value) { _values[key] = value; }
-
 		public string GetString(string key) { return Get(key) as string; }
 		public string GetString(string key, string defaultValue) { return Get(key) as string ?? defaultValue; }
 		public int GetInt(string key) { return GetInt(key, 0); }
@@ -135,7 +114,6 @@ namespace Android.OS
 		{
 			public static string Release { get { return StandInHost.OSRelease; } }
 			public static int SdkInt { get { return StandInHost.SdkInt; } }
-			public static string Incremental { get { return "standin"; } }
 		}
 	}
 
@@ -145,7 +123,6 @@ namespace Android.OS
 		public static long NativeHeapAllocatedSize { get { return GC.GetTotalMemory(false); } }
 		public static long NativeHeapSize { get { return System.Diagnostics.Process.GetCurrentProcess().WorkingSet64; } }
 		public static long NativeHeapFreeSize { get { return Math.Max(0, NativeHeapSize - NativeHeapAllocatedSize); } }
-		public static bool IsDebuggerConnected { get { return System.Diagnostics.Debugger.IsAttached; } }
 	}
 
 	[Flags]
@@ -166,8 +143,6 @@ namespace Android.OS
 			return new WakeLock(tag);
 		}
 
-		public bool IsScreenOn { get { return true; } }
-
 		/// <summary>Counts acquisitions; a wake lock changes nothing on this host.</summary>
 		public sealed class WakeLock : Java.Lang.Object
 		{
@@ -175,8 +150,6 @@ namespace Android.OS
 			int _count;
 
 			internal WakeLock(string tag) { _tag = tag; }
-
-			public bool IsHeld { get { return _count > 0; } }
 
 			public void Acquire() { Interlocked.Increment(ref _count); }
 
@@ -198,21 +171,12 @@ namespace Android.OS
 	{
 		public virtual bool HasVibrator { get { return StandInHost.HasVibrator; } }
 
-		public virtual void Vibrate(long milliseconds)
-		{
-			if (HasVibrator)
-				StandInHost.Print("[vibrate] " + milliseconds + " ms");
-		}
-
 		public virtual void Cancel() { }
 	}
 
 	public class Message : Java.Lang.Object
 	{
 		public int What;
-		public int Arg1;
-		public int Arg2;
-		public Java.Lang.Object Obj;
 		internal Action Callback;
 		internal Handler Target;
 		internal long When;
@@ -267,19 +231,6 @@ namespace Android.OS
 			}
 		}
 
-		/// <summary>Runs the messages due now (host helper: lets a test or a command pump the queue).</summary>
-		public bool RunPending()
-		{
-			bool any = false;
-			Message m;
-			while ((m = Next(0)) != null)
-			{
-				Dispatch(m);
-				any = true;
-			}
-			return any;
-		}
-
 		public void Quit()
 		{
 			lock (_queue)
@@ -307,12 +258,6 @@ namespace Android.OS
 		{
 			lock (_queue)
 				_queue.RemoveAll(m => m.Target == h && (callback == null || m.Callback == callback) && (what == null || (m.Callback == null && m.What == what.Value)));
-		}
-
-		internal bool Has(Handler h, int what)
-		{
-			lock (_queue)
-				return _queue.Exists(m => m.Target == h && m.Callback == null && m.What == what);
 		}
 
 		Message Next(int waitMs)
@@ -386,34 +331,5 @@ namespace Android.OS
 			_looper.Enqueue(new Message { Callback = action, Target = this, When = Now + Math.Max(0, delayMillis) });
 			return true;
 		}
-
-		public void RemoveCallbacks(Action action) { if (_looper != null) _looper.Remove(this, action, null); }
-
-		public Message ObtainMessage(int what) { return new Message { What = what, Target = this }; }
-
-		public Message ObtainMessage(int what, Java.Lang.Object obj) { return new Message { What = what, Obj = obj, Target = this }; }
-
-		public bool SendMessage(Message msg) { return SendMessageDelayed(msg, 0); }
-
-		public bool SendEmptyMessage(int what) { return SendMessageDelayed(ObtainMessage(what), 0); }
-
-		public bool SendEmptyMessageDelayed(int what, long delayMillis) { return SendMessageDelayed(ObtainMessage(what), delayMillis); }
-
-		public bool SendMessageDelayed(Message msg, long delayMillis)
-		{
-			msg.Target = this;
-			if (_looper == null)
-			{
-				HandleMessage(msg);
-				return true;
-			}
-			msg.When = Now + Math.Max(0, delayMillis);
-			_looper.Enqueue(msg);
-			return true;
-		}
-
-		public bool HasMessages(int what) { return _looper != null && _looper.Has(this, what); }
-
-		public void RemoveMessages(int what) { if (_looper != null) _looper.Remove(this, null, what); }
 	}
 }

@@ -36,7 +36,6 @@ namespace Android.Runtime
 	{
 		public ResourceDesignerAttribute(string fullName) { FullName = fullName; }
 		public string FullName { get; private set; }
-		public bool IsApplication { get; set; }
 	}
 
 	/// <summary>Library resource ids are already final here, so there is nothing to update.</summary>

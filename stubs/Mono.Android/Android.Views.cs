@@ -189,13 +189,9 @@ namespace Android.Views
 		}
 
 		public MotionEventActions Action { get; private set; }
-		public MotionEventActions ActionMasked { get { return Action & MotionEventActions.Mask; } }
 		public long DownTime { get; private set; }
 		public long EventTime { get; private set; }
 		public MetaKeyStates MetaState { get; private set; }
-		public int PointerCount { get { return 1; } }
-		public float RawX { get { return _x; } }
-		public float RawY { get { return _y; } }
 
 		public float GetX() { return _x; }
 		public float GetY() { return _y; }
@@ -242,7 +238,6 @@ namespace Android.Views
 		public MetaKeyStates MetaState { get; private set; }
 		public long DownTime { get; private set; }
 		public long EventTime { get; private set; }
-		public bool IsShiftPressed { get { return (MetaState & MetaKeyStates.ShiftOn) != 0; } }
 
 		/// <summary>The character of a US keyboard for the key and shift state; 0 for keys without one.</summary>
 		public int UnicodeChar { get { return GetUnicodeChar(MetaState); } }
@@ -300,11 +295,6 @@ namespace Android.Views
 
 		public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener victim) { lock (_listeners) _listeners.Add(victim); }
 
-		public void RemoveOnGlobalLayoutListener(IOnGlobalLayoutListener victim) { lock (_listeners) _listeners.Remove(victim); }
-
-		[Obsolete("deprecated")]
-		public void RemoveGlobalOnLayoutListener(IOnGlobalLayoutListener victim) { RemoveOnGlobalLayoutListener(victim); }
-
 		public event EventHandler GlobalLayout;
 
 		public void DispatchOnGlobalLayout()
@@ -351,8 +341,6 @@ namespace Android.Views
 		public bool FocusableInTouchMode { get; set; }
 		public bool SoundEffectsEnabled { get; set; } = true;
 		public bool KeepScreenOn { get; set; }
-		public bool IsFocused { get { return StandInHost.FocusedView == this; } }
-		public bool HasFocus { get { return IsFocused; } }
 
 		public int Left { get { return _left; } }
 		public int Top { get { return _top; } }
@@ -412,20 +400,10 @@ namespace Android.Views
 			return true;
 		}
 
-		public void ClearFocus() { if (IsFocused) StandInHost.FocusedView = null; }
-
-		public void Invalidate() { }
-
-		public void RequestLayout() { }
-
-		public void ForceLayout() { }
-
 		public void GetWindowVisibleDisplayFrame(Rect outRect)
 		{
 			outRect.Set(0, 0, StandInHost.ScreenWidth, StandInHost.ScreenHeight);
 		}
-
-		public View RootView { get { var r = this; while (r.Parent != null) r = r.Parent; return r; } }
 
 		public View FindViewById(int id) { return FindViewTraversal(id); }
 
@@ -505,8 +483,6 @@ namespace Android.Views
 			}
 		}
 
-		public virtual bool OnCheckIsTextEditor() { return false; }
-
 		public virtual Android.Views.InputMethods.IInputConnection OnCreateInputConnection(Android.Views.InputMethods.EditorInfo outAttrs) { return null; }
 
 		/// <summary>One line for the screen: type, id name, bounds, visibility and text.</summary>
@@ -524,10 +500,8 @@ namespace Android.Views
 		{
 			public const int Unspecified = 0;
 			public const int Exactly = 1073741824;
-			public const int AtMost = -2147483648;
 			public static int MakeMeasureSpec(int size, int mode) { return (size & 0x3FFFFFFF) | mode; }
 			public static int GetSize(int measureSpec) { return measureSpec & 0x3FFFFFFF; }
-			public static int GetMode(int measureSpec) { return measureSpec & ~0x3FFFFFFF; }
 		}
 	}
 
@@ -559,12 +533,6 @@ namespace Android.Views
 		{
 			if (_children.Remove(view))
 				view.Parent = null;
-		}
-
-		public virtual void RemoveAllViews()
-		{
-			foreach (var c in _children) c.Parent = null;
-			_children.Clear();
 		}
 
 		internal override View FindViewTraversal(int id)
@@ -651,8 +619,6 @@ namespace Android.Views
 
 		public void AddFlags([GeneratedEnum] WindowManagerFlags flags) { Flags |= flags; }
 
-		public void ClearFlags([GeneratedEnum] WindowManagerFlags flags) { Flags &= ~flags; }
-
 		/// <summary>Features must be asked for before the content is set.</summary>
 		public bool RequestFeature([GeneratedEnum] WindowFeatures featureId)
 		{
@@ -712,8 +678,6 @@ namespace Android.Views
 	public class Display : Java.Lang.Object
 	{
 		internal static readonly Display Default = new Display();
-
-		public int DisplayId { get { return 0; } }
 
 		[Obsolete("deprecated")]
 		public int Width { get { return StandInHost.ScreenWidth; } }

@@ -47,12 +47,6 @@ namespace Android.Widget
 			ImageBitmap = null;
 		}
 
-		public void SetImageBitmap(Android.Graphics.Bitmap bm)
-		{
-			ImageResource = 0;
-			ImageBitmap = bm;
-		}
-
 		public override string Describe()
 		{
 			string img = null;
@@ -133,7 +127,6 @@ namespace Android.Widget
 		public string Package { get; private set; }
 		public int LayoutId { get; private set; }
 
-		public IDictionary<int, string> Texts { get { return _texts; } }
 		public IDictionary<int, int> Images { get { return _images; } }
 		public IDictionary<int, ViewStates> Visibilities { get { return _visibility; } }
 		public IDictionary<int, PendingIntent> ClickIntents { get { return _clicks; } }
@@ -184,9 +177,6 @@ namespace Android.Util
 {
 	public interface IAttributeSet : IJavaObject
 	{
-		int AttributeCount { get; }
-		string GetAttributeName(int index);
-		string GetAttributeValue(int index);
 	}
 
 	public class DisplayMetrics : Java.Lang.Object
@@ -210,16 +200,6 @@ namespace Android.Util
 		}
 	}
 
-	public enum LogPriority
-	{
-		Verbose = 2,
-		Debug = 3,
-		Info = 4,
-		Warn = 5,
-		Error = 6,
-		Assert = 7,
-	}
-
 	/// <summary>logcat: "P/tag: message" lines on StandInHost.LogOut.</summary>
 	public sealed class Log : Java.Lang.Object
 	{
@@ -231,18 +211,12 @@ namespace Android.Util
 
 		static string F(string format, object[] args) { return args == null || args.Length == 0 ? format : string.Format(format, args); }
 
-		public static int Verbose(string tag, string msg) { return Write("V", tag, msg); }
-		public static int Verbose(string tag, string format, params object[] args) { return Write("V", tag, F(format, args)); }
 		public static int Debug(string tag, string msg) { return Write("D", tag, msg); }
 		public static int Debug(string tag, string format, params object[] args) { return Write("D", tag, F(format, args)); }
 		public static int Info(string tag, string msg) { return Write("I", tag, msg); }
 		public static int Info(string tag, string format, params object[] args) { return Write("I", tag, F(format, args)); }
-		public static int Warn(string tag, string msg) { return Write("W", tag, msg); }
-		public static int Warn(string tag, string format, params object[] args) { return Write("W", tag, F(format, args)); }
 		public static int Error(string tag, string msg) { return Write("E", tag, msg); }
 		public static int Error(string tag, string format, params object[] args) { return Write("E", tag, F(format, args)); }
-		public static int Wtf(string tag, string msg) { return Write("A", tag, msg); }
-		public static bool IsLoggable(string tag, [GeneratedEnum] LogPriority level) { return true; }
 	}
 }
 
@@ -287,18 +261,6 @@ namespace Android.Views.InputMethods
 		NotAlways = 2,
 	}
 
-	[Flags]
-	public enum ImeAction
-	{
-		Unspecified = 0,
-		None = 1,
-		Go = 2,
-		Search = 3,
-		Send = 4,
-		Next = 5,
-		Done = 6,
-	}
-
 	public interface IInputConnection : IJavaObject
 	{
 		bool CommitText(string text, int newCursorPosition);
@@ -310,8 +272,6 @@ namespace Android.Views.InputMethods
 	{
 		public Android.Text.InputTypes InputType { get; set; }
 		public string ActionLabel { get; set; }
-		public int ActionId { get; set; }
-		public ImeAction ImeOptions { get; set; }
 	}
 
 	/// <summary>
@@ -323,8 +283,6 @@ namespace Android.Views.InputMethods
 		readonly View _target;
 
 		public BaseInputConnection(View targetView, bool fullEditor) { _target = targetView; }
-
-		public View TargetView { get { return _target; } }
 
 		public virtual bool SendKeyEvent(KeyEvent e)
 		{
@@ -357,14 +315,10 @@ namespace Android.Views.InputMethods
 		IInputConnection _connection;
 		View _served;
 
-		public bool IsKeyboardShown { get { return _shown; } }
-
 		/// <summary>The connection typed text goes to while the keyboard is shown (Host: CommitText).</summary>
 		public IInputConnection CurrentConnection { get { return _shown ? _connection : null; } }
 
 		public EditorInfo CurrentEditorInfo { get; private set; }
-
-		public bool IsActive() { return _served != null; }
 
 		void Connect(View view)
 		{
@@ -375,19 +329,6 @@ namespace Android.Views.InputMethods
 		}
 
 		public void RestartInput(View view) { Connect(view); }
-
-		public bool ShowSoftInput(View view, [GeneratedEnum] ShowFlags flags)
-		{
-			Connect(view);
-			SetShown(true);
-			return true;
-		}
-
-		public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, [GeneratedEnum] HideSoftInputFlags flags)
-		{
-			SetShown(false);
-			return true;
-		}
 
 		public void ToggleSoftInput([GeneratedEnum] ShowFlags showFlags, [GeneratedEnum] HideSoftInputFlags hideFlags)
 		{

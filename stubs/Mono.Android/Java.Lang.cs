@@ -2,7 +2,6 @@
 // and IRunnable, as far as the app calls them. Peers live in process; a "handle" is a number.
 using System;
 using System.Collections.Generic;
-using System.Threading;
 using Android.Runtime;
 
 namespace Java.Lang
@@ -78,8 +77,6 @@ namespace Java.Lang
 
 		/// <summary>The .NET type behind the class (null for classes known only by name).</summary>
 		public Type Type { get; private set; }
-
-		public string SimpleName { get { var i = Name.LastIndexOf('.'); return i < 0 ? Name : Name.Substring(i + 1); } }
 
 		public static Class FromType(Type type)
 		{

@@ -16,17 +16,13 @@ namespace Java.IO
 
 		public string Path { get { return _path; } }
 		public string AbsolutePath { get { return System.IO.Path.GetFullPath(_path); } }
-		public string CanonicalPath { get { return AbsolutePath; } }
 		public string Name { get { return System.IO.Path.GetFileName(_path); } }
 		public string Parent { get { return System.IO.Path.GetDirectoryName(_path); } }
-		public File ParentFile { get { var p = Parent; return p == null ? null : new File(p); } }
 		public bool IsDirectory { get { return System.IO.Directory.Exists(_path); } }
 		public bool IsFile { get { return System.IO.File.Exists(_path); } }
 
 		public bool Exists() { return IsFile || IsDirectory; }
 		public long Length() { return IsFile ? new System.IO.FileInfo(_path).Length : 0; }
-		public bool Mkdir() { if (Exists()) return false; System.IO.Directory.CreateDirectory(_path); return true; }
-		public bool Mkdirs() { return Mkdir(); }
 
 		public bool Delete()
 		{
@@ -38,11 +34,6 @@ namespace Java.IO
 		public string[] List()
 		{
 			return IsDirectory ? Array.ConvertAll(System.IO.Directory.GetFileSystemEntries(_path), System.IO.Path.GetFileName) : null;
-		}
-
-		public File[] ListFiles()
-		{
-			return IsDirectory ? Array.ConvertAll(System.IO.Directory.GetFileSystemEntries(_path), p => new File(p)) : null;
 		}
 
 		public override string ToString() { return _path; }
@@ -92,8 +83,6 @@ namespace Java.Util
 			}
 		}
 
-		public string DisplayLanguage { get { return _culture.EnglishName; } }
-
 		public override string ToString() { return Country.Length > 0 ? Language + "_" + Country : Language; }
 
 		public override bool Equals(object obj) { var o = obj as Locale; return o != null && o.ToString() == ToString(); }
@@ -112,7 +101,6 @@ namespace Java.Util
 		public void Clear(int index) { if (index < _bits.Length) _bits[index] = false; }
 		public void Clear() { _bits.SetAll(false); }
 		public bool Get(int index) { return index < _bits.Length && _bits[index]; }
-		public int Cardinality() { int n = 0; foreach (bool b in _bits) if (b) n++; return n; }
 	}
 }
 
@@ -125,8 +113,6 @@ namespace Java.Nio
 		ByteBuffer(byte[] array) { _array = array; }
 
 		public static ByteBuffer Allocate(int capacity) { return new ByteBuffer(new byte[capacity]); }
-		public static ByteBuffer AllocateDirect(int capacity) { return Allocate(capacity); }
-		public static ByteBuffer Wrap(byte[] array) { return new ByteBuffer(array); }
 
 		public int Capacity() { return _array.Length; }
 		public byte[] ToArray() { return _array; }
@@ -135,9 +121,8 @@ namespace Java.Nio
 
 namespace Android.Opengl
 {
-	/// <summary>GL helpers of the platform; the renderer (stubs/OpenTK) draws nothing, so only error strings exist here.</summary>
+	/// <summary>GL helpers of the platform: none is called; GLView names the namespace (using Android.Opengl).</summary>
 	public sealed class GLUtils : Java.Lang.Object
 	{
-		public static string GetEGLErrorString(int error) { return "EGL error 0x" + error.ToString("x"); }
 	}
 }

@@ -38,7 +38,6 @@ namespace Android.Runtime
 		public static string AppDirectory = Directory.GetCurrentDirectory();
 		/// <summary>The app's private data folder (GetDir, FilesDir, CacheDir live below it).</summary>
 		public static string DataDirectory = Path.Combine(Path.GetTempPath(), "standin-android", "data");
-		public static int Uid = 10001;
 
 		public static string Manufacturer = "StandIn";
 		public static string Model = "NevoSmart Host";
@@ -166,13 +165,6 @@ namespace Android.Runtime
 
 		static readonly List<Registration> _services = new List<Registration>();
 		static readonly Dictionary<string, PackageInfo> _packages = new Dictionary<string, PackageInfo>();
-
-		/// <summary>Marks a package as installed (PackageManager.GetPackageInfo finds it).</summary>
-		public static void InstallPackage(string packageName, int versionCode, string versionName)
-		{
-			lock (_packages)
-				_packages[packageName] = new PackageInfo(packageName, versionCode, versionName);
-		}
 
 		/// <summary>
 		/// Registers a bound service's binder. name may be null (any bind to the package), an
@@ -470,11 +462,6 @@ namespace Android.Runtime
 			lock (_notifications) removed = _notifications.Remove((tag ?? "") + ":" + id);
 			if (removed)
 				Print("[notification " + id + "] removed");
-		}
-
-		internal static void CancelAllNotifications()
-		{
-			lock (_notifications) _notifications.Clear();
 		}
 		#endregion
 

@@ -43,14 +43,6 @@ namespace OpenTK.Platform.Android
         /// </summary>
         public GLContextVersion GLContextVersion { get; set; }
 
-        /// <summary>
-        /// Whether frames are being run (Run was called, and neither Stop nor Pause since).
-        /// </summary>
-        public bool IsRunning
-        {
-            get { lock (_lock) return _running && !_paused; }
-        }
-
         protected virtual void CreateFrameBuffer()
         {
         }
