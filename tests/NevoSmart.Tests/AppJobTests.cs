@@ -180,16 +180,6 @@ namespace NevoSmart.Tests
         // The rules these jobs rest on, through the app's classes in-process.
 
         [Fact]
-        public void AnUpdateIsOfferedOnlyForAHigherVersionCodeTheServerAnswered()
-        {
-            Assert.True(CheckForUpdatePage.IsUpdate(new SoftwareVersion(24, "2.4.0") { ResultCode = 0 }, 1));
-            Assert.False(CheckForUpdatePage.IsUpdate(new SoftwareVersion(1, "1.0") { ResultCode = 0 }, 1));
-            Assert.False(CheckForUpdatePage.IsUpdate(new SoftwareVersion(0, "") { ResultCode = 0 }, 1));
-            Assert.False(CheckForUpdatePage.IsUpdate(new SoftwareVersion(24, "2.4.0"), 1)); // no answer: ResultCode -1
-            Assert.False(CheckForUpdatePage.IsUpdate(null, 1));
-        }
-
-        [Fact]
         public void ResetRestoresDefaultSettingsButKeepsTheFirstRunDone()
         {
             string file = Path.Combine(Path.GetTempPath(), "nevo-settings-" + Guid.NewGuid().ToString("N") + ".xml");

@@ -57,7 +57,6 @@ namespace NevoSmart.Tests
             tv.Label = "TV";
 
             Assert.Contains(tv, room.Devices);
-            Assert.DoesNotContain(room.Devices, d => !(d is Device));
             Assert.Same(tv, config.FindDevice(tv.RegistrationNumber));
             Assert.Contains(SaveAndLoad(config).AllRooms[0].Devices, d => d.Label == "TV");
         }

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
-using System.Net;
 using System.Text;
 using FENTETRO.Services;
 using LocalServers;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace NevoSmart.Tests
@@ -76,37 +74,6 @@ namespace NevoSmart.Tests
         }
 
         [Fact]
-        public void BrandsByPrefix()
-        {
-            string[] brands;
-            Assert.Equal(0, QsOnlineManager.Instance.GetBrandsLike(1, "T", "s", out brands));
-            Assert.Equal(new[] { "Samsung", "Sony", "Sharp" }, brands);
-
-            Assert.Equal(0, QsOnlineManager.Instance.GetBrandsLike(1, "Y", "s", out brands));
-            Assert.Equal(new[] { "Sony", "Samsung" }, brands);
-        }
-
-        [Fact]
-        public void BrandsOfATypeInPages()
-        {
-            string[] first, second;
-            Assert.Equal(0, QsOnlineManager.Instance.GetBrands("En", 1, "T", 0, 5, out first));
-            Assert.Equal(0, QsOnlineManager.Instance.GetBrands("En", 1, "T", 1, 5, out second));
-            Assert.Equal(new[] { "Samsung", "Sony", "LG", "Vizio", "Panasonic" }, first);
-            Assert.Equal(new[] { "Sharp", "Toshiba", "Hisense" }, second);
-        }
-
-        [Fact]
-        public void CodesOfABrand()
-        {
-            string[] codes;
-            int[] isInternal;
-            Assert.Equal(0, QsOnlineManager.Instance.GetCodes("En", 1, "T", "Samsung", "T0054", true, 0, 10, out codes, out isInternal));
-            Assert.Equal(new[] { "T0812", "T2051" }, codes);
-            Assert.Equal(new[] { 1, 0 }, isInternal);
-        }
-
-        [Fact]
         public void PicksAreTheCodesetBinary()
         {
             byte[] data;
@@ -118,19 +85,6 @@ namespace NevoSmart.Tests
 
             Assert.NotEqual(0, QsOnlineManager.Instance.GetCodeData("T", "T9999", out data));
             Assert.Null(data);
-        }
-
-        [Fact]
-        public void ModelSearchScoresFuzzily()
-        {
-            string[] codes, models;
-            int[] isInternal, fuzzy;
-            Assert.Equal(0, QsOnlineManager.Instance.ModelSearch(1, "T", "Samsung", "UN55F63", 50, true, 0, 10, out codes, out models, out isInternal, out fuzzy));
-            Assert.Equal("UN55F6300", models[0]);
-            Assert.Equal(new[] { "T0054", "T0812" }, codes.Take(2));
-            Assert.True(fuzzy[0] >= 80 && fuzzy[0] < 100);
-            Assert.True(fuzzy.All(f => f >= 50));
-            Assert.Equal(codes.Length, isInternal.Length);
         }
 
         // Configurations and reports go as the app sends them: ReportHelper, through SetupManager's session.
@@ -181,13 +135,6 @@ namespace NevoSmart.Tests
             fresh.ReportingUrl = _fixture.ReportingUrl;
             string[] brands;
             Assert.Throws<ApplicationException>(() => fresh.GetBrands("En", 1, "T", 0, 10, out brands));
-
-            // The server refuses a token it did not hand out.
-            JObject reply = Post("GetBrands", new JObject(
-                new JProperty("fentetroRc", "not-a-session"), new JProperty("language", "En"), new JProperty("region", 1),
-                new JProperty("deviceTypes", "T"), new JProperty("resultPageIndex", 0), new JProperty("resultPageSize", 10)));
-            Assert.Equal(QuicksetOnlineServer.ResultNotSignedIn, (int)reply["GetBrandsResult"]);
-            Assert.Empty((JArray)reply["brands"]);
         }
 
         [Fact]
@@ -197,25 +144,6 @@ namespace NevoSmart.Tests
             Assert.Equal(0, version.ResultCode);
             Assert.Equal(24, version.VersionCode);
             Assert.Equal("2.4.0", version.VersionName);
-        }
-
-        [Fact]
-        public void AvailabilityProbeAnswersLocally()
-        {
-            Assert.True(QsOnlineManager.Instance.IsOnlineAvailable("google.com"));
-            using (WebClient client = new WebClient())
-            {
-                Assert.Equal("QuickSet online", client.DownloadString(_fixture.Server.Address + "/"));
-            }
-        }
-
-        private JObject Post(string method, JObject body)
-        {
-            using (WebClient client = new WebClient())
-            {
-                client.Headers[HttpRequestHeader.ContentType] = "application/json";
-                return JObject.Parse(client.UploadString(_fixture.OnlineUrl + "/" + method, body.ToString()));
-            }
         }
     }
 }

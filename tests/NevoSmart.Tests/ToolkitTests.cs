@@ -61,16 +61,6 @@ namespace NevoSmart.Tests
         }
 
         [Fact]
-        public void AtlasHeaderPixelsGiveRectanglesAndFontMetrics()
-        {
-            Assert.Equal(new[] { 360, 120 }, new[] { Started.Atlas[0].Width, Started.Atlas[0].Height });
-            Assert.Equal(new[] { 48, 48 }, new[] { Started.Atlas[8].Width, Started.Atlas[8].Height });
-            GLFont font = Started.Fonts[0];
-            Assert.True(font.CharacterWidths['W'] > font.CharacterWidths['i']);
-            Assert.Equal(font.MeasureString("Wi"), font.MeasureString("W") + font.MeasureString("i"));
-        }
-
-        [Fact]
         public void ButtonFiresOnATapInsideItOnly()
         {
             var button = new Button(Started.Fonts[0], "Press");

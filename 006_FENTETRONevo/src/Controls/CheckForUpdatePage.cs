@@ -39,14 +39,6 @@ namespace FENTETRO.Nevo.Controls
 
         #endregion
         #region Private Methods
-        /// <summary>
-        /// True when the server answered (ResultCode 0) with a version code above the installed one.
-        /// </summary>
-        internal static bool IsUpdate(SoftwareVersion offered, int installedVersionCode)
-        {
-            return offered != null && offered.ResultCode == 0 && offered.VersionCode > installedVersionCode;
-        }
-
         private void CheckForUpdates()
         {
             DoBusyAnimation(true);
@@ -87,7 +79,7 @@ namespace FENTETRO.Nevo.Controls
                 // The result is applied no sooner than three seconds after the query returns.
                 System.Threading.Thread.Sleep(3000);
 
-                if (IsUpdate(swVersion, currVersionCode))
+                if (swVersion != null && swVersion.ResultCode == 0 && swVersion.VersionCode > currVersionCode)
                 {
                     _newVersion = swVersion.VersionName;
                     _txtMessage.Value = string.Format(NevoResourceManager.GetString("HasUpdates"), _newVersion);
