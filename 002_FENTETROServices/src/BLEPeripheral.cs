@@ -6,8 +6,8 @@ using Android.Widget;
 /// </summary>
 public class BLEPeripheral
 {
-   public string UUIDText { get { return _name; } }
-   public string Name { get { return _uuid; } }
+   public string UUIDText { get { return _uuid; } }
+   public string Name { get { return _name; } }
    string _name = string.Empty;
    string _uuid = string.Empty;
     public BLEPeripheral(string name, string uuid)

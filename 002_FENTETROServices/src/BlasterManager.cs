@@ -553,9 +553,9 @@ namespace FENTETRO.Services
             }
 
             // connect the blaster
-            JavaServicesManager.Singleton.SetupService.SelectBlaster(JavaServicesManager.Singleton.Session, JavaServicesManager.Singleton.AuthenticationKey, Peripheral.Name);
+            JavaServicesManager.Singleton.SetupService.SelectBlaster(JavaServicesManager.Singleton.Session, JavaServicesManager.Singleton.AuthenticationKey, Peripheral.UUIDText);
 
-            blaster = new UEISDKBlaster(Peripheral.Name, BlasterType.Portal);
+            blaster = new UEISDKBlaster(Peripheral.UUIDText, BlasterType.Portal);
             blaster.IRKeepAlive = true;
 
             // Remove before Add prevents a duplicate-key exception when RemoveIPBlaster skipped a

@@ -124,10 +124,8 @@ namespace FENTETRO.Nevo.Abstract
         {
             if (_room != null)
             {
-                // The peripheral's address comes back from Name (BLEPeripheral's getters are
-                // swapped), so that is what the room's blaster address is compared with.
                 if (_room.Blaster == null ||
-                    string.Compare(_room.Blaster.Address, peripheral.Name, true) == 0)
+                    string.Compare(_room.Blaster.Address, peripheral.UUIDText, true) == 0)
                 {
                     Debug.DebugWriteLine("Added BLE blaster to room");
                     BlasterManager.Singleton.AddBLEBlaster(peripheral);
