@@ -2102,9 +2102,10 @@ namespace FENTETRO.Nevo.Abstract
                     break;
 
                 case MainMenu.MenuOption.Help:
-                    // The help address is the HelpURL string; the region CA reads the same string.
+                    // The fallback help address is used unless the first settings entry's region
+                    // is CA.
                     ConfigSettings[] settings = MasterControl.Instance.Configuration.AllSettings;
-                    String HelpUrl = NevoStringManager.GetResourceString("HelpURL");
+                    String HelpUrl = "http://help.example/nevo";
                     if (settings != null && settings.Any())
                     if (settings[0].Region == Regions.CA)
                         HelpUrl = NevoStringManager.GetResourceString("HelpURL");
