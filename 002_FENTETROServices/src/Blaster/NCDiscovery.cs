@@ -484,8 +484,8 @@ namespace FENTETRO.Services.Blaster
             catch (Exception exc)
             {
             }
-            // The receive socket always binds the fixed port 58888 on the local address, whatever
-            // port was passed to the constructor.
+            // The receive socket binds the DiscoveryPort setting (58888 by default) on the local
+            // address, whatever port was passed to the constructor.
             _epRecvNC = new IPEndPoint(ipAddr, DiscoveryPort);
             try
             {
