@@ -94,7 +94,7 @@ namespace CompanionService
                         if (Service.IsAuthorized(authKey) && brandIndex >= 0 && brandIndex < _brands.Length)
                         {
                             var scored = Service.Database.ModelsOf(_brandType, _brands[brandIndex])
-                                .Select(m => new { Model = m, Score = CodeDatabase.FuzzyScore(search, m.Name) })
+                                .Select(m => new { Model = m, Score = ModelMatch.FuzzyScore(search, m.Name) })
                                 .Where(s => s.Score >= _fuzzyThreshold)
                                 .OrderByDescending(s => s.Score)
                                 .ToArray();
