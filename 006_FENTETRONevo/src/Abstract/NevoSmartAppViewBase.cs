@@ -124,10 +124,8 @@ namespace FENTETRO.Nevo.Abstract
         {
             if (_room != null)
             {
-                // The peripheral's address comes back from Name (BLEPeripheral's getters are
-                // swapped), so that is what the room's blaster address is compared with.
                 if (_room.Blaster == null ||
-                    string.Compare(_room.Blaster.Address, peripheral.Name, true) == 0)
+                    string.Compare(_room.Blaster.Address, peripheral.UUIDText, true) == 0)
                 {
                     Debug.DebugWriteLine("Added BLE blaster to room");
                     BlasterManager.Singleton.AddBLEBlaster(peripheral);
@@ -2104,9 +2102,10 @@ namespace FENTETRO.Nevo.Abstract
                     break;
 
                 case MainMenu.MenuOption.Help:
-                    // The help address is the HelpURL string; the region CA reads the same string.
+                    // The fallback help address is used unless the first settings entry's region
+                    // is CA.
                     ConfigSettings[] settings = MasterControl.Instance.Configuration.AllSettings;
-                    String HelpUrl = NevoStringManager.GetResourceString("HelpURL");
+                    String HelpUrl = "http://help.example/nevo";
                     if (settings != null && settings.Any())
                     if (settings[0].Region == Regions.CA)
                         HelpUrl = NevoStringManager.GetResourceString("HelpURL");
