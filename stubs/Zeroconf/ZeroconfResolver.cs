@@ -1,11 +1,10 @@
 // Replacement of the Zeroconf library's ZeroconfResolver: only the calls DeviceLocator makes (browse the
-// service types on the network, then resolve the hosts offering one). The mDNS work is handed on to
-// Makaretu.Dns.Multicast.
+// service types on the network, then resolve the hosts offering one). The queries go out on a socket of
+// its own; the mDNS messages are Makaretu.Dns's.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Makaretu.Dns;
@@ -22,12 +21,8 @@ namespace Zeroconf
 
         // DNS-SD service type enumeration (RFC 6763 section 9).
         private const string ServicesName = "_services._dns-sd._udp.local";
+        private static readonly IPEndPoint Group = new IPEndPoint(IPAddress.Parse("224.0.0.251"), 5353);
         private static readonly TimeSpan ResolveTime = TimeSpan.FromSeconds(2);
-
-        static ZeroconfResolver()
-        {
-            IPNetworkBinding.Install();
-        }
 
         /// <summary>
         /// Asks for the service types on the network and collects the answers for scanTime. Keyed by
@@ -76,26 +71,33 @@ namespace Zeroconf
         }
 
         /// <summary>
-        /// Sends one PTR query on the interface of InterfaceAddress and gathers the answers that arrive
-        /// within the wait.
+        /// Sends one PTR query to the mDNS group on the interface of InterfaceAddress, from a port of its own
+        /// (a one-shot query, answered to that port), and gathers the answers that arrive within the wait.
         /// </summary>
         private static async Task<List<MessageEventArgs>> QueryAsync(string name, TimeSpan wait)
         {
             var answers = new List<MessageEventArgs>();
-            var local = InterfaceAddress;
-            // The interface list is chosen here, not from the ones Makaretu offers (it leaves out loopback).
-            using (var mdns = new MulticastService(nics => NetworkInterface.GetAllNetworkInterfaces().Where(n => n.GetIPProperties().UnicastAddresses.Any(u => u.Address.Equals(local)))))
+            // The socket is this one's own: Makaretu's MulticastService opens none unless an interface other
+            // than loopback is up (Mono reports loopback's state as unknown).
+            using (var udp = new UdpClient(new IPEndPoint(InterfaceAddress, 0)))
             {
-                mdns.UseIpv4 = local.AddressFamily == AddressFamily.InterNetwork;
-                mdns.UseIpv6 = local.AddressFamily == AddressFamily.InterNetworkV6;
-                mdns.AnswerReceived += (s, e) => { lock (answers) answers.Add(e); };
-                mdns.Start();
-                mdns.SendQuery(name, DnsClass.IN, DnsType.PTR);
-                await Task.Delay(wait);
-                mdns.Stop();
+                udp.Client.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.MulticastInterface, InterfaceAddress.GetAddressBytes());
+                var query = new Message();
+                query.Questions.Add(new Question { Name = name, Class = DnsClass.IN, Type = DnsType.PTR });
+                var bytes = query.ToByteArray();
+                await udp.SendAsync(bytes, bytes.Length, Group);
+                var end = DateTime.UtcNow + wait;
+                while (DateTime.UtcNow < end)
+                {
+                    var receive = udp.ReceiveAsync();
+                    if (await Task.WhenAny(receive, Task.Delay(end - DateTime.UtcNow)) != receive)
+                        break;
+                    var answer = new Message();
+                    answer.Read(receive.Result.Buffer, 0, receive.Result.Buffer.Length);
+                    answers.Add(new MessageEventArgs { Message = answer, RemoteEndPoint = receive.Result.RemoteEndPoint });
+                }
             }
-            lock (answers)
-                return answers.ToList();
+            return answers;
         }
     }
 
