@@ -1,7 +1,8 @@
 // Stand-in of the Azure Event Hub that IP discovery posts its device reports to
 // ({hub}/messages?timeout=60&api-version=2014-01): it checks each post's SharedAccessSignature (key name,
 // expiry, resource, HMAC-SHA256 of the url-encoded resource, a newline and the expiry) and keeps the
-// bodies it accepts, answering 201 Created as the Event Hub does, else 401.
+// bodies it accepts, answering 201 Created as the Event Hub does, else 401. It prints each accepted device
+// report: the device's name (mDNS: its services) and MAC address.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -9,6 +10,9 @@ using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using System.Xml.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace LocalServers
 {
@@ -44,7 +48,14 @@ namespace LocalServers
                 Reply(context.Response, 401, "text/plain", why);
                 return;
             }
-            _bodies.Enqueue(ReadBody(request));
+            var body = ReadBody(request);
+            _bodies.Enqueue(body);
+            // The app's device report: the MAC, and the device's SSDP description (its name printed) or mDNS services.
+            var post = JObject.Parse(body);
+            var report = JObject.Parse((string)post["CommandOutput"]);
+            var device = report["ssdp"] == null ? report["mDNSNames"].ToString(Formatting.None)
+                : XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String((string)report["ssdp"]))).Descendants().First(e => e.Name.LocalName == "friendlyName").Value;
+            Console.WriteLine("EventHub\taccepted {0} of {1}, MAC {2}", post["CommandName"], device, report["macAddresses"][0]["mac"]);
             Reply(context.Response, 201, "text/plain", string.Empty);
         }
 

@@ -8,10 +8,14 @@ namespace LocalServers
 {
     public static class Program
     {
-        /// <summary>--uce: the UCE set-top box is on the network too (the app then imports its activities).</summary>
+        /// <summary>
+        /// --uce: the UCE set-top box is on the network too (the app then imports its activities).
+        /// --device FILE: the SSDP and mDNS device is the one this UPnP description file describes.
+        /// </summary>
         public static void Main(string[] args)
         {
-            var ssdp = new SsdpResponder(SsdpResponder.DefaultDescriptionFile);
+            var device = Array.IndexOf(args, "--device");
+            var ssdp = new SsdpResponder(device >= 0 ? args[device + 1] : SsdpResponder.DefaultDescriptionFile);
             var servers = new List<ILocalServer>
             {
                 new QuickSetLiteServer(),

@@ -1,6 +1,7 @@
 // Stand-in of the QuickSetLite setup service (QuickSetLite.svc) that IP discovery reaches: AuthenticateUser
 // signs a known OEM user in and gives a session token; PredictiveDiscovery takes the token and the base64
-// device list, reads each device's mDNS or SSDP signature and answers with what it identified.
+// device list, reads each device's mDNS or SSDP signature and answers with what it identified, which it
+// prints too.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -114,7 +115,10 @@ namespace LocalServers
                 return new JObject { ["PredictiveDiscoveryResult"] = BadInput, ["outputJson"] = null };
             }
             foreach (JObject device in output)
+            {
                 _identified.Enqueue(device);
+                Console.WriteLine("QuickSetLite\tidentified device {0} by {1}: {2}", device["DeviceID"], device["Signature"], device["DefiniteAttributes"].ToString(Formatting.None));
+            }
             var outputJson = new JObject { ["FormatVersion"] = 1, ["Devices"] = output }.ToString(Formatting.None);
             return new JObject { ["PredictiveDiscoveryResult"] = Ok, ["outputJson"] = Convert.ToBase64String(Encoding.UTF8.GetBytes(outputJson)) };
         }

@@ -1,6 +1,7 @@
 // Stand-in of a UPnP device on the network: answers SSDP searches (M-SEARCH to the multicast group, on
 // the loopback interface) for the device its description file describes, and serves that file over HTTP
-// at the LOCATION it gives.
+// at the LOCATION it gives. Started, it gives the device (127.0.0.1, Mac) a row in the machine's ARP
+// table as the app reads it (IpToMacResolver.ArpTableFile), as joining a LAN does.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +19,8 @@ namespace LocalServers
         public static readonly string DefaultDescriptionFile = Path.Combine(Path.GetDirectoryName(new Uri(typeof(SsdpResponder).Assembly.CodeBase).LocalPath), "Data", "LivingRoomTV.xml");
         private static readonly IPEndPoint Group = new IPEndPoint(IPAddress.Parse("239.255.255.250"), 1900);
         private const string DescriptionPath = "/description.xml";
+        public static readonly string ArpTableFile = Path.Combine(Path.GetTempPath(), "arp");
+        public const string Mac = "02:4c:53:00:00:01";
 
         private readonly byte[] _description;
         private readonly string _udn;
@@ -36,7 +39,7 @@ namespace LocalServers
 
         public string DescriptionFile { get; private set; }
         public string Location { get { return base.Address + DescriptionPath; } }
-        public override string Address { get { return string.Format("{0}:{1} on 127.0.0.1, {2}", Group.Address, Group.Port, Location); } }
+        public override string Address { get { return string.Format("{0}:{1} on 127.0.0.1, {2}, MAC {3} in {4}", Group.Address, Group.Port, Location, Mac, ArpTableFile); } }
         /// <summary>How many searches it has answered.</summary>
         public int SearchesAnswered { get; private set; }
 
@@ -48,6 +51,8 @@ namespace LocalServers
             _udp.Client.Bind(new IPEndPoint(IPAddress.Any, Group.Port));
             _udp.JoinMulticastGroup(Group.Address, IPAddress.Loopback);
             Task.Run(Listen);
+            File.WriteAllText(ArpTableFile, "IP address       HW type     Flags       HW address            Mask     Device\n" +
+                "127.0.0.1        0x1         0x2         " + Mac + "     *        lo\n");
         }
 
         public override void Dispose()

@@ -8,6 +8,12 @@ namespace NevoSmart.Android.Utils
 {
     public class IpToMacResolver : IpToMacResolverBase
     {
+        /// <summary>
+        /// Setting: the kernel's ARP table, /proc/net/arp on the tablet. It points at this machine's file
+        /// that stubs/LocalServers gives its device a row in.
+        /// </summary>
+        public static string ArpTableFile { get; set; } = Path.Combine(Path.GetTempPath(), "arp");
+
         public IpToMacResolver() : base(new DnsService())
         {
 
@@ -19,7 +25,7 @@ namespace NevoSmart.Android.Utils
         /// </summary>
         protected override Dictionary<string, string> GetArpTable()
         {
-            List<string> arpEntries = File.ReadLines("/proc/net/arp").Skip(1).ToList();
+            List<string> arpEntries = File.ReadLines(ArpTableFile).Skip(1).ToList();
             Dictionary<string, string> arpDict = new Dictionary<string, string>();
 
             if (arpEntries != null && arpEntries.Count() > 0)
