@@ -3,6 +3,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -15,6 +16,7 @@ namespace NevoSmart.Tests
         static readonly string BridgeIrLogFile = Path.Combine(Bin, "bridge-ir.log");
         readonly Process _servers;
         readonly long _bridgeIrLogStart;
+        readonly System.Text.StringBuilder _serversOutput = new System.Text.StringBuilder();
 
         /// <summary>The app's data folder (configuration, settings), kept between the runs of one session.</summary>
         public readonly string DataDirectory = Path.Combine(Path.GetTempPath(), "nevo-test-" + Guid.NewGuid().ToString("N"));
@@ -25,13 +27,20 @@ namespace NevoSmart.Tests
         /// <summary>The LocalServers IR bridge's log (bridge-ir.log in its working folder, the bin folder): the lines of this session.</summary>
         public string BridgeIrLog { get { return File.Exists(BridgeIrLogFile) ? File.ReadAllText(BridgeIrLogFile).Substring((int)_bridgeIrLogStart) : ""; } }
 
+        /// <summary>What the LocalServers program has printed: each server and its address, then what they report.</summary>
+        public string ServersOutput { get { lock (_serversOutput) return _serversOutput.ToString(); } }
+
         /// <param name="servers">Arguments of the LocalServers program (--uce: the UCE set-top box too).</param>
         public AppSession(string servers = "")
         {
             Directory.CreateDirectory(DataDirectory);
             _bridgeIrLogStart = File.Exists(BridgeIrLogFile) ? new FileInfo(BridgeIrLogFile).Length : 0;
             _servers = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "LocalServers.exe") + "\" " + servers) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Bin });
-            _servers.StandardOutput.ReadLine();
+            // All of it is read (a full pipe would stop the servers); the first line says they have begun.
+            var begun = new ManualResetEventSlim();
+            _servers.OutputDataReceived += (s, e) => { lock (_serversOutput) _serversOutput.AppendLine(e.Data); begun.Set(); };
+            _servers.BeginOutputReadLine();
+            begun.Wait();
         }
 
         public void Dispose()

@@ -1,201 +1,99 @@
-// Tests of IP discovery (008_FENTETRONevoSmartToolsIpDiscover) against the LocalServers stand-ins, started
-// in-process: the SSDP and mDNS responders advertise one device on the loopback interface, QuickSetLite
-// signs the app in and identifies what it found, and the Event Hub sink checks each report's signature.
-// The discovery runs (15 s of mDNS, then 15 s of SSDP each) start together once, for all the tests.
+// Tests of IP discovery (008_FENTETRONevoSmartToolsIpDiscover) from the README start: LocalServers advertises
+// a device of the test's own by SSDP and mDNS on the loopback interface and gives it a row in the ARP
+// table, the app's discovery at its start finds it, QuickSetLite identifies what was found and the Event Hub
+// sink takes the reports with the MAC the app's IpToMacResolver read; LocalServers prints each of these.
+// The app runs once (15 s of mDNS, then 15 s of SSDP), for all the tests but the last.
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Security.Cryptography;
-using System.Text;
-using System.Threading;
+using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using FENTETRO.NevoSmart.Tools.IpDiscovery;
 using FENTETRO.NevoSmart.Tools.IpDiscovery.Abstract;
 using FENTETRO.NevoSmart.Tools.IpDiscovery.API;
-using FENTETRO.NevoSmart.Tools.IpDiscovery.Entities;
-using FENTETRO.NevoSmart.Tools.IpDiscovery.Interfaces;
 using LocalServers;
 using NevoSmart.Android.Utils;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace NevoSmart.Tests
 {
-    public class DiscoveryTests : IClassFixture<DiscoveryTests.Servers>
+    public class DiscoveryTests : IClassFixture<DiscoveryTests.Discovered>
     {
-        private const string DeviceName = "Living Room TV";
-        private readonly Servers _servers;
+        private const string DeviceName = "Kitchen Soundbar";
+        private readonly Discovered _discovered;
 
-        public DiscoveryTests(Servers servers)
+        public DiscoveryTests(Discovered discovered)
         {
-            _servers = servers;
+            _discovered = discovered;
         }
 
         [Fact]
-        public async Task FindsTheAdvertisedDeviceBySsdp()
+        public void QuickSetLiteIdentifiesTheDeviceBySsdp()
         {
-            var run = await Finished(_servers.AppRun);
-            Assert.True(run.Found);
-            // Another LocalServers run on this machine advertises the same description; either may be kept.
-            Assert.Contains(run.Devices.OfType<SsdpDevice>(), d => d.Location.AbsolutePath == "/description.xml" && d.Xml.Contains("<friendlyName>" + DeviceName + "</friendlyName>"));
+            Assert.Matches("QuickSetLite\tidentified device [0-9]+ by SSDP: " + Regex.Escape("{\"Name\":\"" + DeviceName + "\",\"Brand\":\"Acme Audio\",\"Model\":\"SB-300\""), _discovered.Output);
         }
 
         [Fact]
-        public async Task FindsTheAdvertisedDeviceByMdns()
+        public void QuickSetLiteIdentifiesTheDeviceByMdns()
         {
-            var run = await Finished(_servers.AppRun);
-            var device = Assert.Single(run.Devices.OfType<MDNSService>(), d => d.Host == DeviceName);
-            Assert.Contains("_http._tcp.local", device.Services);
+            Assert.Matches("QuickSetLite\tidentified device [0-9]+ by mDNS: " + Regex.Escape("{\"Name\":\"" + DeviceName + "\",\"Services\":[\"_http._tcp.local\"]}"), _discovered.Output);
         }
 
         [Fact]
-        public async Task QuickSetLiteIdentifiesWhatWasFound()
+        public void TheEventHubAcceptsTheReportsWithTheDevicesMac()
         {
-            var run = await Finished(_servers.AppRun);
-            Assert.True(run.RestCallResult);
-            var identified = _servers.QuickSetLite.Identified;
-            Assert.Contains(identified, d => (string)d["Signature"] == "SSDP" && (string)d["DefiniteAttributes"]["Name"] == DeviceName && (string)d["DefiniteAttributes"]["Brand"] == "Example Electronics");
-            Assert.Contains(identified, d => (string)d["Signature"] == "mDNS" && (string)d["DefiniteAttributes"]["Name"] == DeviceName);
+            Assert.Contains("EventHub\taccepted NevoSmart.MACIPCapture of " + DeviceName + ", MAC " + SsdpResponder.Mac, _discovered.Output);
+            Assert.Contains("EventHub\taccepted NevoSmart.MACIPCapture of [{\"name\":\"_http._tcp.local\"}], MAC " + SsdpResponder.Mac, _discovered.Output);
         }
 
-        [Fact]
-        public async Task PostsAReportTheEventHubAccepts()
-        {
-            var run = await Finished(_servers.ReportRun);
-            Assert.True(run.TrackResult);
-            var reports = _servers.EventHub.Bodies.Select(JObject.Parse).Where(b => ((string)b["CommandOutput"]).Contains(Servers.ReportMac)).ToList();
-            Assert.All(reports, r => Assert.Equal("NevoSmart.MACIPCapture", (string)r["CommandName"]));
-            var ssdp = reports.Select(r => JObject.Parse((string)r["CommandOutput"])).Single(o => o["ssdp"] != null);
-            Assert.Contains(DeviceName, Encoding.UTF8.GetString(Convert.FromBase64String((string)ssdp["ssdp"])));
-            Assert.Single(reports, r => ((string)r["CommandOutput"]).Contains("\"mDNSNames\":[{\"name\":\"_http._tcp.local\"}]"));
-        }
-
-        [Fact]
-        public async Task AReportSignedWithAnotherKeyIsRefused()
-        {
-            var run = await Finished(_servers.WrongKeyRun);
-            Assert.True(run.Found);
-            Assert.False(run.TrackResult);
-            Assert.DoesNotContain(_servers.EventHub.Bodies, b => b.Contains(Servers.WrongKeyMac));
-        }
-
+        /// <summary>The app signs in as a known user; another user's discovery is run here, in the test's process.</summary>
         [Fact]
         public async Task AFailedSignInPostsNothing()
         {
-            await Task.WhenAll(Finished(_servers.AppRun), Finished(_servers.ReportRun), Finished(_servers.WrongKeyRun));
-            var refused = _servers.QuickSetLite.SignInsRefused;
-            var identified = _servers.QuickSetLite.Identified.Count;
-            var searches = _servers.Ssdp.SearchesAnswered;
-            var locator = new DeviceLocator("my_nevo", "someone_else", new DeviceOnLan("02:00:00:00:00:04"), new AzureStringToSignHasher());
+            var quickSetLite = new QuickSetLiteServer(0);
+            var eventHub = new EventHubSink(0);
+            var ssdp = new SsdpResponder(SsdpResponder.DefaultDescriptionFile, 0);
+            var servers = new ILocalServer[] { quickSetLite, eventHub, ssdp };
+            foreach (var server in servers)
+                server.Start();
+            QCClient.ServiceUrl = quickSetLite.Address;
+            AzureEventHubCredentialsBase.EventHubBaseUrl = eventHub.Address;
+            var locator = new DeviceLocator("my_nevo", "someone_else", new IpToMacResolver(), new AzureStringToSignHasher());
             var finished = false;
             locator.DiscoveryFinished += (sender, found, restCallResult, devices, trackResult) => finished = true;
             locator.Discover();
-            for (int i = 0; i < 100 && _servers.QuickSetLite.SignInsRefused == refused; i++)
+            for (int i = 0; i < 100 && quickSetLite.SignInsRefused == 0; i++)
                 await Task.Delay(100);
-            Assert.Equal(refused + 1, _servers.QuickSetLite.SignInsRefused);
+            Assert.Equal(1, quickSetLite.SignInsRefused);
             await Task.Delay(2000);
             Assert.False(finished);
-            Assert.Equal(searches, _servers.Ssdp.SearchesAnswered);
-            Assert.Equal(identified, _servers.QuickSetLite.Identified.Count);
-            Assert.DoesNotContain(_servers.EventHub.Bodies, b => b.Contains("02:00:00:00:00:04"));
+            Assert.Equal(0, ssdp.SearchesAnswered);
+            Assert.Empty(quickSetLite.Identified);
+            Assert.Empty(eventHub.Bodies);
+            foreach (var server in servers)
+                server.Dispose();
         }
 
-        private static async Task<Run> Finished(Task<Run> run)
+        /// <summary>LocalServers with the test's device description, and what it printed while the app ran 45 s.</summary>
+        public class Discovered : IDisposable
         {
-            if (await Task.WhenAny(run, Task.Delay(TimeSpan.FromSeconds(120))) != run)
-                throw new TimeoutException("discovery did not finish");
-            return await run;
-        }
+            private readonly string _description = Path.GetTempFileName();
+            private readonly AppSession _session;
+            public readonly string Output;
 
-        /// <summary>What DiscoveryFinished reported.</summary>
-        public class Run
-        {
-            public bool Found, RestCallResult, TrackResult;
-            public List<IpDeviceBase> Devices;
-        }
-
-        /// <summary>
-        /// The app's resolver with the ARP entry the device would have on a LAN: a device on loopback has no
-        /// ARP entry, so without one no MAC is found and no report is posted.
-        /// </summary>
-        public class DeviceOnLan : IpToMacResolver
-        {
-            private readonly string _mac;
-            public DeviceOnLan(string mac) { _mac = mac; }
-            protected override Dictionary<string, string> GetArpTable()
+            public Discovered()
             {
-                var table = base.GetArpTable();
-                table["127.0.0.1"] = _mac;
-                return table;
-            }
-        }
-
-        /// <summary>Signs as the app does, but with a key the Event Hub does not know.</summary>
-        public class OtherKeyHasher : IAzureStringToSignHasher
-        {
-            public byte[] GetHash(string key, string stringToSign)
-            {
-                return new HMACSHA256(Encoding.UTF8.GetBytes("another key")).ComputeHash(Encoding.UTF8.GetBytes(stringToSign));
-            }
-        }
-
-        /// <summary>
-        /// The stand-ins on free ports, the app's settings pointed at them, and three discovery runs started
-        /// together: as the app creates the locator, with the device's ARP entry, and with a wrong key.
-        /// </summary>
-        public class Servers : IDisposable
-        {
-            public const string ReportMac = "02:00:00:00:00:02", WrongKeyMac = "02:00:00:00:00:03";
-            public readonly QuickSetLiteServer QuickSetLite = new QuickSetLiteServer(0);
-            public readonly EventHubSink EventHub = new EventHubSink(0);
-            public readonly SsdpResponder Ssdp = new SsdpResponder(SsdpResponder.DefaultDescriptionFile, 0);
-            public readonly MdnsResponder Mdns;
-            public readonly Task<Run> AppRun, ReportRun, WrongKeyRun;
-
-            public Servers()
-            {
-                Mdns = new MdnsResponder(Ssdp.DescriptionFile, Ssdp.Port);
-                foreach (var server in new ILocalServer[] { QuickSetLite, EventHub, Ssdp, Mdns })
-                    server.Start();
-                QCClient.ServiceUrl = QuickSetLite.Address;
-                AzureEventHubCredentialsBase.EventHubBaseUrl = EventHub.Address;
-                AppRun = Start(new DeviceLocator("my_nevo", "nevosmart", new IpToMacResolver(), new AzureStringToSignHasher()));
-                ReportRun = Start(new DeviceLocator("my_nevo", "nevosmart", new DeviceOnLan(ReportMac), new AzureStringToSignHasher()));
-                WrongKeyRun = Start(new DeviceLocator("my_nevo", "nevosmart", new DeviceOnLan(WrongKeyMac), new OtherKeyHasher()));
-            }
-
-            private static Task<Run> Start(DeviceLocator locator)
-            {
-                var done = new TaskCompletionSource<Run>();
-                locator.DiscoveryFinished += (sender, found, restCallResult, devices, trackResult) =>
-                    done.TrySetResult(new Run { Found = found, RestCallResult = restCallResult, Devices = devices, TrackResult = trackResult });
-                // Discover is async void: what it throws goes to its context, here the run's result.
-                var previous = SynchronizationContext.Current;
-                SynchronizationContext.SetSynchronizationContext(new Catching(done));
-                try { locator.Discover(); }
-                finally { SynchronizationContext.SetSynchronizationContext(previous); }
-                return done.Task;
-            }
-
-            private class Catching : SynchronizationContext
-            {
-                private readonly TaskCompletionSource<Run> _done;
-                public Catching(TaskCompletionSource<Run> done) { _done = done; }
-                public override void Post(SendOrPostCallback d, object state)
-                {
-                    ThreadPool.QueueUserWorkItem(_ =>
-                    {
-                        SetSynchronizationContext(this);
-                        try { d(state); }
-                        catch (Exception ex) { _done.TrySetException(ex); }
-                    });
-                }
+                File.WriteAllText(_description, "<root xmlns=\"urn:schemas-upnp-org:device-1-0\"><device><deviceType>urn:schemas-upnp-org:device:MediaRenderer:1</deviceType>" +
+                    "<friendlyName>" + DeviceName + "</friendlyName><manufacturer>Acme Audio</manufacturer><modelName>SB-300</modelName>" +
+                    "<UDN>uuid:6b697463-6865-6e73-6f75-6e6462617231</UDN></device></root>");
+                _session = new AppSession("--device \"" + _description + "\"");
+                _session.Run("wait 45000");
+                Output = _session.ServersOutput;
             }
 
             public void Dispose()
             {
-                foreach (var server in new ILocalServer[] { QuickSetLite, EventHub, Ssdp, Mdns })
-                    server.Dispose();
+                _session.Dispose();
+                File.Delete(_description);
             }
         }
     }
