@@ -10,7 +10,6 @@ using System.Linq;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
-using System.Xml.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -54,7 +53,7 @@ namespace LocalServers
             var post = JObject.Parse(body);
             var report = JObject.Parse((string)post["CommandOutput"]);
             var device = report["ssdp"] == null ? report["mDNSNames"].ToString(Formatting.None)
-                : XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String((string)report["ssdp"]))).Descendants().First(e => e.Name.LocalName == "friendlyName").Value;
+                : (string)QuickSetLiteServer.Identify("SSDP", QuickSetLiteServer.FromBase64((string)report["ssdp"]))["Name"];
             Console.WriteLine("EventHub\taccepted {0} of {1}, MAC {2}", post["CommandName"], device, report["macAddresses"][0]["mac"]);
             Reply(context.Response, 201, "text/plain", string.Empty);
         }

@@ -127,7 +127,7 @@ namespace LocalServers
         /// An SSDP signature is the device's UPnP description file: name, maker, model and type come from
         /// it. An mDNS signature names the host and its services.
         /// </summary>
-        private static JObject Identify(string type, string signature)
+        internal static JObject Identify(string type, string signature)
         {
             switch (type)
             {
@@ -153,7 +153,7 @@ namespace LocalServers
             }
         }
 
-        private static string FromBase64(string value)
+        internal static string FromBase64(string value)
         {
             return Encoding.UTF8.GetString(Convert.FromBase64String(value));
         }

@@ -30,6 +30,12 @@ namespace NevoSmart.Tests
             return Enumerable.Repeat(new[] { "tap 640 306", "wait 1000", works ? "tap 860 306" : "tap 420 306", "wait 2500" }, n).SelectMany(s => s).ToArray();
         }
 
+        // The model number dialog: the model typed, OK (the first tap closes the keyboard), then the search.
+        static string[] ModelSearch(string model)
+        {
+            return new[] { "tap 540 404", "wait 500", "text " + model, "wait 500", "tap 752 458", "wait 500", "tap 752 458", "wait 5000" };
+        }
+
         // Long press on the new device (fifth in the list), then slide onto a bubble of its menu.
         static string[] DeviceMenu(int x, int y)
         {
@@ -85,7 +91,7 @@ namespace NevoSmart.Tests
             using var app = new AppSession();
             // LG: both codes fail, the model search finds the same two, they fail too: "None of the codes worked", OK.
             string[] noCode = Script(new[] { "tap 630 193", "wait 4000" }, Answer(false, 2),
-                new[] { "tap 540 404", "wait 500", "text 55LA6200", "wait 500", "tap 752 458", "wait 500", "tap 752 458", "wait 4000" },
+                ModelSearch("55LA6200"),
                 Answer(false, 2), new[] { "tap 753 434", "wait 3000" });
             // Other brands, search "Hisense": "My brand is not listed" (the first time back to the type list, TV again).
             string[] notListed = { "tap 630 557", "wait 3000", "tap 640 184", "wait 300", "text Hisense", "wait 500", "tap 270 251", "wait 500", "tap 270 251", "wait 2500" };
@@ -106,8 +112,8 @@ namespace NevoSmart.Tests
         {
             using var app = new AppSession();
             // Samsung, "Search by model" UN65KS8000 (only the online database holds it: T2051, T0812), four keys work, Finish.
-            app.Run(Script(FirstStart, AddTv, new[] { "tap 630 297", "wait 4000", "tap 640 634", "wait 1500", "tap 540 404", "wait 500",
-                "text UN65KS8000", "wait 500", "tap 752 458", "wait 500", "tap 752 458", "wait 5000" }, Answer(true, 4), new[] { "tap 640 458", "wait 3000" }));
+            app.Run(Script(FirstStart, AddTv, new[] { "tap 630 297", "wait 4000", "tap 640 634", "wait 1500" }, ModelSearch("UN65KS8000"),
+                Answer(true, 4), new[] { "tap 640 458", "wait 3000" }));
             Assert.Contains("Download\tblaster=LOCALIR\tcodeset=T2051\tkey=0\tduration=0\tresult=0", app.IrLog);
             Assert.Contains("SendIR\tblaster=LOCALIR\tcodeset=T2051\tkey=33", app.IrLog);
             Assert.Contains("<CodeSet>T2051</CodeSet>", Config(app));
