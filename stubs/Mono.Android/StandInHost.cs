@@ -563,9 +563,17 @@ namespace Android.Runtime
 				if (explicitType != null)
 					types.Add(explicitType);
 				else if (intent.Action != null)
-					types.AddRange(AppTypes().Where(t => typeof(BroadcastReceiver).IsAssignableFrom(t) && !t.IsAbstract
-						&& t.GetCustomAttributes(typeof(IntentFilterAttribute), false).Cast<IntentFilterAttribute>()
-							.Any(f => f.Actions != null && f.Actions.Contains(intent.Action))));
+					types.AddRange(AppTypes().Where(t =>
+					{
+						// A type of a loaded library whose own dependency is not beside it cannot be tested: it is no receiver.
+						try
+						{
+							return typeof(BroadcastReceiver).IsAssignableFrom(t) && !t.IsAbstract
+								&& t.GetCustomAttributes(typeof(IntentFilterAttribute), false).Cast<IntentFilterAttribute>()
+									.Any(f => f.Actions != null && f.Actions.Contains(intent.Action));
+						}
+						catch (TypeLoadException) { return false; }
+					}));
 				if (types.Count == 0)
 					Log("D/ActivityManager: broadcast " + intent.Describe() + " has no receiver");
 				foreach (var t in types)

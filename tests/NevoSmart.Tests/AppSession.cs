@@ -12,8 +12,9 @@ namespace NevoSmart.Tests
 {
     public sealed class AppSession : IDisposable
     {
-        static readonly string Bin = AppDomain.CurrentDomain.BaseDirectory;
-        static readonly string BridgeIrLogFile = Path.Combine(Bin, "bridge-ir.log");
+        // The two programs run from their own bin folders, as the README starts them: the tests' folder holds the DLLs of both.
+        static readonly string ServersBin = ProgramBin("LocalServers"), HostBin = ProgramBin("Host");
+        static readonly string BridgeIrLogFile = Path.Combine(ServersBin, "bridge-ir.log");
         readonly Process _servers;
         readonly long _bridgeIrLogStart;
         readonly System.Text.StringBuilder _serversOutput = new System.Text.StringBuilder();
@@ -35,12 +36,17 @@ namespace NevoSmart.Tests
         {
             Directory.CreateDirectory(DataDirectory);
             _bridgeIrLogStart = File.Exists(BridgeIrLogFile) ? new FileInfo(BridgeIrLogFile).Length : 0;
-            _servers = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "LocalServers.exe") + "\" " + servers) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = Bin });
+            _servers = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(ServersBin, "LocalServers.exe") + "\" " + servers) { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = ServersBin });
             // All of it is read (a full pipe would stop the servers); the first line says they have begun.
             var begun = new ManualResetEventSlim();
             _servers.OutputDataReceived += (s, e) => { lock (_serversOutput) _serversOutput.AppendLine(e.Data); begun.Set(); };
             _servers.BeginOutputReadLine();
             begun.Wait();
+        }
+
+        static string ProgramBin(string project)
+        {
+            return AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "NevoSmart.Tests"), Path.Combine("stubs", project));
         }
 
         public void Dispose()
@@ -55,7 +61,7 @@ namespace NevoSmart.Tests
             var script = Path.Combine(DataDirectory, "commands.txt");
             File.WriteAllLines(script, commands);
             File.AppendAllText(script, "quit\n");
-            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "Host.exe") + "\" \"" + script + "\"")
+            var start = new ProcessStartInfo("mono", "\"" + Path.Combine(HostBin, "Host.exe") + "\" \"" + script + "\"")
             {
                 UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = DataDirectory,
             };

@@ -52,6 +52,8 @@ namespace NevoSmart.Tests
             Assert.Contains("[toast]    Home", screens[1]);
             Assert.DoesNotContain("(in the background)", screens[2]);
             Assert.Contains("widget 1: layout miniremotewidget buttons: RemoteWidgetLayout_LinearLayout1_Button6->Home", screens[2]);
+            // The refresh broadcast, named by its action alone, reaches the widget: it is drawn again.
+            Assert.Contains("[widget 1] layout", screens[1].Substring(screens[1].IndexOf("> broadcast")));
         }
 
         [Fact]
