@@ -191,6 +191,7 @@ namespace NevoSmart.Tests
             public readonly List<string> Blaster = new List<string>();
             public readonly List<string> Removed = new List<string>();
             public readonly List<Device> Added = new List<Device>();
+            public string FailDownload;
             bool Known(string c) { return Brands.Values.Any(b => b.Contains(c)); }
 
             public RegionCode DatabaseRegionCode { get; set; }
@@ -223,7 +224,7 @@ namespace NevoSmart.Tests
 
             public string CurrentBlasterVersion { get { return "25"; } }
             public bool HasLocalIRBlaster { get { return true; } }
-            public ServiceResult Download(string codeset, byte[] codesetData) { Blaster.Add(codeset); return ServiceResult.Success; }
+            public ServiceResult Download(string codeset, byte[] codesetData) { if (codeset == FailDownload) return ServiceResult.ERROR; Blaster.Add(codeset); return ServiceResult.Success; }
             public ServiceResult DownloadCodeset(string codeset) { return Download(codeset, null); }
             public string[] GetAllFunctionLabels(int[] functionIds) { return functionIds.Select(f => "Key " + f).ToArray(); }
             public string GetBlasterVersion(string name) { return "25"; }
@@ -299,6 +300,17 @@ namespace NevoSmart.Tests
             Assert.IsType<ModelNumberSearchState>(ctx.CurrentState);
             Assert.Equal(1, ctx.CodeTestFailedCount);
             Assert.Null(ctx.CurrentDevice);
+        }
+
+        [Fact]
+        public void BasicTestStopsWhenTheBlasterCannotTakeTheNextCode()
+        {
+            DeviceContext ctx = Start("LG", new CodeTestState());
+            ctx.NoConnection += noConnection => _events.Add("no connection");
+            _tablet.FailDownload = "T1423";
+            Answer(ctx, false);
+            Assert.Equal("no connection", _events.Last());
+            Assert.Equal(0, ctx.CodeTestFailedCount);
         }
 
         [Fact]

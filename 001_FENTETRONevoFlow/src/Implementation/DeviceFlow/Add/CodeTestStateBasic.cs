@@ -24,6 +24,9 @@ namespace FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Add
         protected string[] _codes = null;
         protected int[] _functionIds = null;
         protected string[] _functionNames = null;
+        // Set when the next code failed to load; Handle has then reported no connection and cleared
+        // ctx.IsNoConnection, so MoveForward stops there.
+        private bool _isNoConnectionReported = false;
 
         #endregion Fields
 
@@ -111,6 +114,7 @@ namespace FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Add
                 }
                 else
                 {
+                    _isNoConnectionReported = true;
                     ctx.IsNoConnection = true;
                     Handle(ctx);
                     return false;
@@ -178,6 +182,12 @@ namespace FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Add
                 {
                     RetrieveFunctionsForCurrentCode(ctx);                    
                     ctx.IsNoConnection = false;
+                    if (_functionIds == null || _functionIds.Length == 0)
+                    {
+                        _functionIds = new int[0];
+                        MoveForward(ctx);
+                        return;
+                    }
                     ctx.Codeset = _codes[_codesetIx];
                     ctx.FunctionId = _functionIds[_functionIx];
                     ctx.FunctionName = _functionNames[_functionIx];
@@ -207,6 +217,11 @@ namespace FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Add
             if (IsMoveToNextCode(ctx))
             {
                 ctx.OnIrFunctionAvailable(true);
+                return;
+            }
+            if (_isNoConnectionReported)
+            {
+                _isNoConnectionReported = false;
                 return;
             }
             ctx.Codeset = FindBestMatchCode();
