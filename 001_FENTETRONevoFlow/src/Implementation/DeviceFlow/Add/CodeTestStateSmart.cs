@@ -196,6 +196,15 @@ namespace FENTETRO.Nevo.Flow.Implementation.DeviceFlow.Add
             catch (Exception ex)
             {
                 Debug.WriteLine(ex.ToString());
+                var ctx = context as DeviceFlow.DeviceContext;
+                if (ctx != null)
+                {
+                    ctx.OnWait(false);
+                    ctx.CodeTestFailedCount++;
+                    ctx.Codeset = string.Empty;
+                    ctx.SetState(new ModelNumberSearchState());
+                    ctx.OnNoCodesWorked();
+                }
             }
         }
 
