@@ -20,7 +20,7 @@ namespace FENTETRO.Nevo.Flow.Implementation.ShortcutFlow.Add
 		{
 			var ctx = (ShortcutContext)context;
 
-			if (ctx.Optimize){
+			if (ctx.Optimize && ctx.CurrentShortcut != null){
 				ctx.CurrentShortcut.Compress ();
 			}
 
