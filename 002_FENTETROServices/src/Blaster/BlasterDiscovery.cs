@@ -232,9 +232,10 @@ namespace FENTETRO.Services.Blaster
                     {
                         if (_sendClient == null)
                         {
-                            _sendClient = new UdpClient(4000);
+                            _sendClient = new UdpClient();
                             _sendClient.Client.SetSocketOption(SocketOptionLevel.Socket,
                                 SocketOptionName.ReuseAddress, true);
+                            _sendClient.Client.Bind(new IPEndPoint(IPAddress.Any, 4000));
                         }
                     }
                     catch (System.Exception ex)
@@ -314,6 +315,17 @@ namespace FENTETRO.Services.Blaster
                 catch (System.Exception ex)
                 {
                     Debug.WriteLine("RecvThreadMain: " + ex.Message);
+                    if (ex is SocketException && !_disconnectRequest && _recvClient != null)
+                    {
+                        try
+                        {
+                            _recvClient.BeginReceive(RecvCallback, ep);
+                        }
+                        catch (System.Exception ex2)
+                        {
+                            Debug.WriteLine("RecvThreadMain: " + ex2.Message);
+                        }
+                    }
                 }
             }
         }
