@@ -494,7 +494,7 @@ namespace FENTETRO.Services.Blaster
 				byte[] result = null;
 
 				// just in case of device is busy to receive the data, clear it before do request
-				ReadData();
+				lock (_lockDataWrite) ReadData();
 
 				try
 				{
