@@ -309,6 +309,7 @@ namespace FENTETRO.Services.Blaster
                     {
                         BlasterType = FENTETRO.Services.Blaster.BlasterType.IRBridge;
                         _isLocaIRlBlaster = false;
+                        _supportSendIR = false;
 
                         // Validation runs before GetVersion because it decides _supportSendIR,
                         // which picks the write mode used by every later command.
