@@ -352,8 +352,8 @@ namespace FENTETRO.Services.Blaster
                     EnqueueNCPacket(packet);
                     // Re-arm only after the data is copied out of _bufSend, since each socket
                     // reuses one buffer and one endpoint field and must have at most one receive
-                    // pending. If EndReceiveFrom throws, for example once the socket is closed,
-                    // this is skipped and listening on that socket ends.
+                    // pending. If EndReceiveFrom throws, this is skipped; a SocketException re-arms
+                    // the socket below, while a closed socket stops listening.
                     SocketListen(_sockSendNC);
                 }
                 else if (sockUnit == _sockRecvNC && _sockRecvNC != null)
@@ -366,6 +366,11 @@ namespace FENTETRO.Services.Blaster
                     EnqueueNCPacket(packet);
                     SocketListen(_sockRecvNC);
                 }
+            }
+            catch (SocketException exc)
+            {
+                // A transient receive error must not end listening on the socket.
+                SocketListen((Socket)asyn.AsyncState);
             }
             catch (Exception exc)
             {
