@@ -676,10 +676,10 @@ namespace FENTETRO.Services.Blaster
             USER_RECORD userRecord = userRecords[i];
             removeRecord.ModeKey = userRecord.RecordHeader.ModeKey;
             Array.Copy( removeRecord.GetBytes(), 0, rcr, 1, removeRecord.Size );
-            Debug.WriteLine( "Removing Mode Record: " + quicksetDevices[i].Tag );
+            Debug.WriteLine( "Removing Mode Record: " + removeRecord.ModeKey );
             if( !SendRAPIPacket( RAPI.RecordRemove( rcr ) ) )
             {
-              Debug.WriteLine( "FAILED to remove Mode Record: " + quicksetDevices[i].Tag );
+              Debug.WriteLine( "FAILED to remove Mode Record: " + removeRecord.ModeKey );
               retVal = false;
               break;
             }
