@@ -78,6 +78,9 @@ namespace FENTETRO.Services.Blaster
                                             if (Math.Abs(Environment.TickCount - lastReceivedTime) > PacketRecvInterval)
                                             {
                                                 Logger.DebugWriteLine("##### TCP RecvThreadMain: Expected UCE packet size = " + (8 + packet.PayloadSize) + " only received = " + receivedLength);
+                                                List<byte> lstPartial = new List<byte>(dataFrame);
+                                                lstPartial.AddRange(lstMissingPayload);
+                                                dataFrame = lstPartial.ToArray();
                                                 break;
                                             }
 
