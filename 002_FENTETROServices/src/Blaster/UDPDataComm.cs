@@ -226,9 +226,10 @@ namespace FENTETRO.Services.Blaster
                             // The send socket is bound to local port 4000, the same port the
                             // receive socket binds to. ReuseAddress is what lets both binds on
                             // that port succeed.
-                            _sendClient = new UdpClient(RemoteRecvSocketPort);
+                            _sendClient = new UdpClient();
                             _sendClient.Client.SetSocketOption(SocketOptionLevel.Socket,
                                         SocketOptionName.ReuseAddress, true); 
+                            _sendClient.Client.Bind(new IPEndPoint(IPAddress.Any, RemoteRecvSocketPort));
                         }
                     }
                     catch (Exception ex)
@@ -376,14 +377,25 @@ namespace FENTETRO.Services.Blaster
                             }
                         }
                         // The next receive is posted only after this one is handled, so callbacks
-                        // never overlap. If EndReceive throws, the catch skips this line and no
-                        // further receive is posted.
+                        // never overlap. If EndReceive throws a socket error, the catch posts the
+                        // next receive instead.
                         _recvClient.BeginReceive(new AsyncCallback(RecvCallback), localEP);
                     }
                 }
                 catch (Exception ex)
                 {
                     Debug.WriteLine("RecvThreadMain: " + ex.Message);
+                    if (ex is SocketException && !_disconnectRequest && _recvClient != null)
+                    {
+                        try
+                        {
+                            _recvClient.BeginReceive(new AsyncCallback(RecvCallback), ar.AsyncState);
+                        }
+                        catch (Exception ex2)
+                        {
+                            Debug.WriteLine("RecvThreadMain: " + ex2.Message);
+                        }
+                    }
                 }
             }
         }
