@@ -252,7 +252,7 @@ namespace FENTETRO.Services.Blaster
                 // the constructor can still be used.
                 if ((string.IsNullOrEmpty(_firmwareVersion)) || (string.Compare(_firmwareVersion, BlasterVersion_Unknown, true) == 0))
                 {
-                    _firmwareVersion = JavaServicesManager.Singleton.SetupService.GetBlasterVersion();
+                    _firmwareVersion = GetVersion();
 
                     if ((string.IsNullOrEmpty(_firmwareVersion)) || (string.Compare(_firmwareVersion, BlasterVersion_Unknown, true) == 0))
                     {
