@@ -237,8 +237,8 @@ namespace FENTETRO.Services
             return s;
         }
         /// <summary>
-        /// Converts to the setup-service shape, with the code set carried in Tag. The code set must
-        /// be non-empty, because its first letter gives the type name.
+        /// Converts to the setup-service shape, with the code set carried in Tag. The type name is
+        /// taken from the code set's first letter, and is left unset when the code set is empty.
         /// </summary>
         public QuicksetDevice ConvertDevice(Device device)
 		{
@@ -246,7 +246,8 @@ namespace FENTETRO.Services
 			if (device != null)
 			{
 				qsDevice = new QuicksetDevice();
-				qsDevice.DeviceTypeName = DeviceTypeHelper.GetDeviceTypeName(device.CodeSet.Substring(0, 1));
+				if (!string.IsNullOrEmpty(device.CodeSet))
+					qsDevice.DeviceTypeName = DeviceTypeHelper.GetDeviceTypeName(device.CodeSet.Substring(0, 1));
 				qsDevice.Brand = device.Brand;
 				qsDevice.Tag = device.CodeSet;
 
@@ -336,6 +337,8 @@ namespace FENTETRO.Services
 		/// </summary>
 		private string GetDevieName(string codeset)
 		{
+			if (string.IsNullOrEmpty(codeset))
+				return null;
 			return SetupManager.Singleton.GetDeviceCategories().Where
 				(nd => nd.DeviceLetter.Contains(codeset[0])).Select
 					(nd => nd.DeviceName).FirstOrDefault();
