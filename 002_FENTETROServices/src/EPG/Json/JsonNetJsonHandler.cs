@@ -132,7 +132,7 @@ namespace FENTETRO.Services.EPG.Json
             var lineup = GetDynamicJObject(url)["LinearScheduleResult"]["Schedule"];
 
             rdt = DateTime.Now;
-            // Lazy sequence. Nothing is mapped until ToArray below, so SkipWhile and the casts all
+            // Lazy sequence. Nothing is mapped until ToArray below, so the skip filter and the casts all
             // run there.
             IEnumerable<TvAiringEx> airings = lineup["Airings"]
                 .Select(t => new TvAiringEx(
@@ -146,10 +146,9 @@ namespace FENTETRO.Services.EPG.Json
 
             if (skipIds != null)
             {
-                // SkipWhile drops airings only from the front of the sequence while their SourceId
-                // is in skipIds. It stops at the first airing whose SourceId is not listed. For
-                // example, with ids {5} and sources 5,5,7,5, only the first two are dropped.
-                airings = airings.SkipWhile(t => skipIds.Contains(t.SourceId));
+                // Drops every airing whose SourceId is in skipIds, wherever it appears in the
+                // sequence.
+                airings = airings.Where(t => !skipIds.Contains(t.SourceId));
             }
 
             result = new TvSchedule(serviceId, airings.ToArray());
@@ -178,10 +177,8 @@ namespace FENTETRO.Services.EPG.Json
 
             if (skipIds != null)
             {
-                // Same leading-only skip as in GetLinearSchedule, applied across the flattened
-                // list. A later channel with a skipped id is kept once a non-skipped airing has
-                // been seen.
-                airings = airings.SkipWhile(t => skipIds.Contains(t.SourceId));
+                // Same skip as in GetLinearSchedule, applied across the flattened list.
+                airings = airings.Where(t => !skipIds.Contains(t.SourceId));
             }
 
             airingsList = airings.ToArray();
@@ -240,8 +237,8 @@ namespace FENTETRO.Services.EPG.Json
 
         private TvProgramCredit[] DeserializeCredits(JToken o)
         {
-            // Throws if the programme has no Credits array.
-            return o["Credits"].Select(t => new TvProgramCredit(DeserializeAs<ProgramCredit>(t))).ToArray();
+            // A programme with no Credits array gives no credits.
+            return (o["Credits"] ?? new JArray()).Select(t => new TvProgramCredit(DeserializeAs<ProgramCredit>(t))).ToArray();
         }
 
         private CelebrityInfo DeserializeCelebrityInfo(JToken o)
@@ -262,7 +259,7 @@ namespace FENTETRO.Services.EPG.Json
                        (string)o["Profession"],
                        (string)o["LastName"],
                        DeserializeAs<bool>(o["IsCelebrity"]),
-                       DeserializeAs<Rovi.Image[]>(o["Images"]).Where(t=> t.ImageUrl != null && t.ImageUrl.StartsWith("http")).Select(t => t.ImageUrl).ToArray()
+                       DeserializeAs<Rovi.Image[]>(o["Images"] ?? new JArray()).Where(t=> t.ImageUrl != null && t.ImageUrl.StartsWith("http")).Select(t => t.ImageUrl).ToArray()
                        );
 
             return celeb;
