@@ -243,7 +243,7 @@ namespace FENTETRO.Services.EPG.Json
             var crList = o.ArrayObjects("Credits");
             List<TvProgramCredit> creditList = new List<TvProgramCredit>();
 
-            foreach (var cr in crList)
+            foreach (var cr in crList ?? Enumerable.Empty<JsonObject>())
             {
                 string programHandleKey = ((Dictionary<string, string>)cr).Keys.SingleOrDefault(f => f == "ProgramHandle");
                 string creditHandleKey = ((Dictionary<string, string>)cr).Keys.SingleOrDefault(f => f == "CreditHandle");
@@ -287,7 +287,7 @@ namespace FENTETRO.Services.EPG.Json
                 o["Profession"],
                 o["LastName"],
                 Convert.ToBoolean(o["IsCelebrity"]),
-                DeserializeAs<Rovi.Image[]>(o.Child("Images"), false).Where(t => t.ImageUrl != null && t.ImageUrl.StartsWith("http")).Select(t => t.ImageUrl).ToArray());
+                (DeserializeAs<Rovi.Image[]>(o.Child("Images"), false) ?? new Rovi.Image[0]).Where(t => t.ImageUrl != null && t.ImageUrl.StartsWith("http")).Select(t => t.ImageUrl).ToArray());
         }
 
 
