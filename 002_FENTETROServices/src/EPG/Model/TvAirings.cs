@@ -43,7 +43,7 @@ namespace FENTETRO.Services.EPG.Model
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 		{
-		    return _airings.GetEnumerator();
+		    return (_airings ?? new List<TvAiring>()).GetEnumerator();
 		}
 
 		public bool Add(TvAiring airing)
@@ -82,14 +82,11 @@ namespace FENTETRO.Services.EPG.Model
                 _keys = new Dictionary<string, bool>();
             }
 
-            // Unlike Add, this performs no duplicate check. A key already present makes the
-            // dictionary throw after the list has already grown, so the two stores fall out of
-            // step.
-            _airings.AddRange(airings);
-            
+            // Each airing goes through Add, so a key already present is skipped and the two
+            // stores stay in step.
             foreach (var airing in airings)
             {
-                _keys.Add(GetKey(airing), true);
+                Add(airing);
             }
         }
 
@@ -120,7 +117,7 @@ namespace FENTETRO.Services.EPG.Model
 
 		public IEnumerator<TvAiring> GetEnumerator()
 		{
-			return _airings.GetEnumerator();
+			return (_airings ?? new List<TvAiring>()).GetEnumerator();
 		}
 
 		public bool Remove(TvAiring airing)
