@@ -355,101 +355,107 @@ namespace FENTETRO.Services.Managers
 
             if (isNetworkSelectionInProcess == false)
             {
-                bool needToComplete = false;
-
-                // A call for the network already connected skips scanning and reports success
-                // without waiting.
-                if (!string.IsNullOrEmpty(name) && !name.Equals(SSID) && (AndroidWifiManager != null))
+                try
                 {
-                    List<SSIDInfo> ssidsList = GetAllSSIDInfoInRange();
-                    // Android stores configured network names wrapped in double quotes, so both
-                    // the bare name and the quoted name are compared against configured networks.
-                    string newSsidName = "\"" + name + "\"";
-                    if (ssidsList != null)
+                    bool needToComplete = false;
+
+                    // A call for the network already connected skips scanning and reports success
+                    // without waiting.
+                    if (!string.IsNullOrEmpty(name) && !name.Equals(SSID) && !("\"" + name + "\"").Equals(SSID) && (AndroidWifiManager != null))
                     {
-
-                        SSIDInfo targteInfo = ssidsList.Where(ssid => ssid.SSID == name).FirstOrDefault();
-
-                        // Search for an already configured NetWork
-                        // Usually when a TV is setup with User WiFi credentials the network named is left in " "
-                        WifiConfiguration matchingConfiguredNetwork = AndroidWifiManager.ConfiguredNetworks.Where(
-                            conf => (conf.Ssid == name) || (conf.Ssid == newSsidName)).FirstOrDefault();
-
-                        // If net we have this named already if the user profile disable it
-                        // So using this call we should enable it.
-                        if ((matchingConfiguredNetwork != null) && (targteInfo != null))
+                        List<SSIDInfo> ssidsList = GetAllSSIDInfoInRange();
+                        // Android stores configured network names wrapped in double quotes, so both
+                        // the bare name and the quoted name are compared against configured networks.
+                        string newSsidName = "\"" + name + "\"";
+                        if (ssidsList != null)
                         {
-                            result = AndroidWifiManager.EnableNetwork(matchingConfiguredNetwork.NetworkId, true);
+
+                            SSIDInfo targteInfo = ssidsList.Where(ssid => ssid.SSID == name).FirstOrDefault();
+
+                            // Search for an already configured NetWork
+                            // Usually when a TV is setup with User WiFi credentials the network named is left in " "
+                            WifiConfiguration matchingConfiguredNetwork = AndroidWifiManager.ConfiguredNetworks.Where(
+                                conf => (conf.Ssid == name) || (conf.Ssid == newSsidName)).FirstOrDefault();
+
+                            // If net we have this named already if the user profile disable it
+                            // So using this call we should enable it.
+                            if ((matchingConfiguredNetwork != null) && (targteInfo != null))
+                            {
+                                result = AndroidWifiManager.EnableNetwork(matchingConfiguredNetwork.NetworkId, true);
+                            }
+                            else if (targteInfo != null)
+                            {
+                                WifiConfiguration proxyConfiguration = new WifiConfiguration();
+                                proxyConfiguration.Ssid = "\"" + name + "\"";
+                                // The new configuration is pinned to the scanned hardware address, so
+                                // it joins that access point only.
+                                proxyConfiguration.HiddenSSID = true;
+
+                                if ((name.StartsWith(PolynesizRemoteSSIDPrefix)) || (name.StartsWith(PolynesizRemoteSSIDPrefix2)))
+                                {
+                                    proxyConfiguration.PreSharedKey = "\"REMOTE_WIFI_PASSPHRASE\"";
+                                }
+                                else if ((name.StartsWith("nevo")) || (name.StartsWith("DPG-Dlink")))
+                                {
+                                    proxyConfiguration.PreSharedKey = "\"NEVO_WIFI_PASSPHRASE\"";
+                                }
+
+                                proxyConfiguration.Bssid = targteInfo.BSSID;
+
+                                proxyConfiguration.AllowedGroupCiphers.Set((int)GroupCipherType.Tkip);
+                                proxyConfiguration.AllowedGroupCiphers.Set((int)GroupCipherType.Ccmp);
+                                proxyConfiguration.AllowedKeyManagement.Set((int)KeyManagementType.WpaPsk);
+                                proxyConfiguration.AllowedPairwiseCiphers.Set((int)PairwiseCipherType.Tkip);
+                                proxyConfiguration.AllowedPairwiseCiphers.Set((int)PairwiseCipherType.Ccmp);
+                                proxyConfiguration.AllowedProtocols.Set((int)ProtocolType.Wpa);
+
+                                int iNetworkId = AndroidWifiManager.AddNetwork(proxyConfiguration);
+
+                                if (iNetworkId != -1)
+                                {
+                                    result = AndroidWifiManager.EnableNetwork(iNetworkId, true);
+                                }
+                                else
+                                {
+                                    Debug.WriteLine("Failed to select new SSID: " + name);
+                                }
+                            }
+
+                            // Only a successful EnableNetwork call leads to the wait for an address.
+                            needToComplete = result;
                         }
-                        else if (targteInfo != null)
+                    }
+                    else if (!string.IsNullOrEmpty(name) && ((name == SSID) || (("\"" + name + "\"") == SSID)))
+                    {
+                        needToComplete = false;
+                        result = true;
+                    }
+
+                    if (needToComplete)
+                    {                    
+
+                        int now = Environment.TickCount;
+                        // Wait for new IP address to show up
+                        while (((Math.Abs(Environment.TickCount - now)) < 20000))
                         {
-                            WifiConfiguration proxyConfiguration = new WifiConfiguration();
-                            proxyConfiguration.Ssid = "\"" + name + "\"";
-                            // The new configuration is pinned to the scanned hardware address, so
-                            // it joins that access point only.
-                            proxyConfiguration.HiddenSSID = true;
-
-                            if ((name.StartsWith(PolynesizRemoteSSIDPrefix)) || (name.StartsWith(PolynesizRemoteSSIDPrefix2)))
+                            Debug.WriteLine(" ------------------- Checking local IP: " + GetLocalAddress());
+                            if ((IsIPAddressValid()) && ((name == SSID) || (("\"" + name + "\"") == SSID)))
                             {
-                                proxyConfiguration.PreSharedKey = "\"REMOTE_WIFI_PASSPHRASE\"";
+                                Debug.WriteLine(" ------------------- Has valid local IP: " + GetLocalAddress());
+                                break;
                             }
-                            else if ((name.StartsWith("nevo")) || (name.StartsWith("DPG-Dlink")))
-                            {
-                                proxyConfiguration.PreSharedKey = "\"NEVO_WIFI_PASSPHRASE\"";
-                            }
-
-                            proxyConfiguration.Bssid = targteInfo.BSSID;
-
-                            proxyConfiguration.AllowedGroupCiphers.Set((int)GroupCipherType.Tkip);
-                            proxyConfiguration.AllowedGroupCiphers.Set((int)GroupCipherType.Ccmp);
-                            proxyConfiguration.AllowedKeyManagement.Set((int)KeyManagementType.WpaPsk);
-                            proxyConfiguration.AllowedPairwiseCiphers.Set((int)PairwiseCipherType.Tkip);
-                            proxyConfiguration.AllowedPairwiseCiphers.Set((int)PairwiseCipherType.Ccmp);
-                            proxyConfiguration.AllowedProtocols.Set((int)ProtocolType.Wpa);
-
-                            int iNetworkId = AndroidWifiManager.AddNetwork(proxyConfiguration);
-
-                            if (iNetworkId != -1)
-                            {
-                                result = AndroidWifiManager.EnableNetwork(iNetworkId, true);
-                            }
-                            else
-                            {
-                                Debug.WriteLine("Failed to select new SSID: " + name);
-                            }
+                            System.Threading.Thread.Sleep(500);
                         }
-
-                        // Only a successful EnableNetwork call leads to the wait for an address.
-                        needToComplete = result;
                     }
                 }
-                else if (!string.IsNullOrEmpty(name) && name == SSID)
+                finally
                 {
-                    needToComplete = false;
-                    result = true;
-                }
-
-                if (needToComplete)
-                {                    
-
-                    int now = Environment.TickCount;
-                    // Wait for new IP address to show up
-                    while (((Math.Abs(Environment.TickCount - now)) < 20000))
+                    // The flag is cleared on every path that set it, exceptions included, so a
+                    // later call can select again.
+                    lock (_lockObject)
                     {
-                        Debug.WriteLine(" ------------------- Checking local IP: " + GetLocalAddress());
-                        if ((IsIPAddressValid()) && (name == SSID))
-                        {
-                            Debug.WriteLine(" ------------------- Has valid local IP: " + GetLocalAddress());
-                            break;
-                        }
-                        System.Threading.Thread.Sleep(500);
+                        _working = false;
                     }
-                }
-                // The flag is cleared on every path that set it, so a later call can select again;
-                // an exception thrown before this point would leave it set.
-                lock (_lockObject)
-                {
-                    _working = false;
                 }
             }
 
@@ -528,8 +534,8 @@ namespace FENTETRO.Services.Managers
                     try
                     {
                         // Android returns the name in double quotes when it can be decoded as
-                        // UTF-8. SelectSSID compares the bare name with this value, so a quoted
-                        // result will not match.
+                        // UTF-8. SelectSSID compares both the bare and the quoted name with this
+                        // value.
                         ConnectedSSID = AndroidWifiManager.ConnectionInfo.SSID;
                     }
                     catch (Exception)
