@@ -144,7 +144,7 @@ namespace FENTETRO.Services.Protocol
 
 				//checksum
 				var csData = new byte[byteArray.Length - 1];
-				if (len > 0)
+				if (csData.Length > 0)
 				{
 					Array.Copy(byteArray, 0, csData, 0, byteArray.Length - 1);
 					_checksum = byteArray[byteArray.Length - 1] = GetChecksum(csData);
