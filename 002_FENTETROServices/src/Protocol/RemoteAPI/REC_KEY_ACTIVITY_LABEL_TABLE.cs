@@ -132,9 +132,8 @@ namespace FENTETRO.Services.Protocol.RemoteAPI
                     }
                 }
 
-                // This line always sets success, which overrides any macro or label failure above,
-                // so only an exception makes Load return false.
-                isLoaded = true;
+                // An empty table counts as loaded; otherwise the macro and label results above stand.
+                isLoaded = NumberOfActivies == 0 || isLoaded;
             }
             catch (Exception)
             {
