@@ -55,13 +55,11 @@ namespace FENTETRO.Services.Protocol.RemoteAPI
                 if (Macro.Load(data, ref index))
                 {
                    
-                    // When the macro fails to load, no delays are read and Load still returns
-                    // true.
                     Delays = new byte[Macro.SequenceLength];
                     Array.Copy(data, index, Delays, 0, Macro.SequenceLength);
                     index += Delays.Length;
+                    isLoaded = true;
                 }
-                isLoaded = true;
             }
             catch (Exception)
             {

@@ -76,12 +76,11 @@ namespace FENTETRO.Services.Protocol.RemoteAPI
                     if (!Macros[i].Load(data, ref index))
                     {
                         isLoaded = false;
-                        break;
+                        return isLoaded;
                     }
                 }
 
-                // Resets success after the loop, so a macro that fails to load does not make Load
-                // return false.
+                // Reached only when every macro loaded, so success is set after the loop.
                 isLoaded = true;
             }
             catch (Exception)
