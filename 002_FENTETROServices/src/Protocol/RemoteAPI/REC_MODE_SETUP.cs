@@ -173,11 +173,10 @@ namespace FENTETRO.Services.Protocol.RemoteAPI
                         if (!Labels[i].Load(data, ref index))
                         {
                             isLoaded = false;
-                            break;
+                            return isLoaded;
                         }
                     }
-                    // Always ends in success unless an exception is thrown, even if a label failed
-                    // to load.
+                    // Ends in success unless an exception is thrown or a label fails to load.
                     isLoaded = true;
                 }
                 catch (Exception)
