@@ -49,10 +49,10 @@ namespace FENTETRO.Services.Protocol.RemoteAPI
                 {
                     int size = 0;
                     // The value 0xFFFF marks a record that runs to the end of the buffer. Here
-                    // size is the number of bytes after the header, not the total.
+                    // size is the total, header included, like NextRecord.
                     if (RecordHeader.NextRecord == 0xFFFF)
                     {
-                        size = data.Length - index;
+                        size = data.Length - index + RecordHeader.Size;
                     }
                     else
                     {
@@ -61,8 +61,8 @@ namespace FENTETRO.Services.Protocol.RemoteAPI
 
                     if (size - index - 1 <= data.Length)
                     {
-                        // The payload is taken as the size minus 6. In the 0xFFFF case that leaves
-                        // 6 trailing bytes unread.
+                        // The payload is taken as the size minus 6. In the 0xFFFF case that reads
+                        // up to the end of the buffer.
                         int dataLenght = size - RecordHeader.Size;
                         this.Data = new byte[dataLenght];
                         Array.Copy(data, index, Data, 0, dataLenght);
