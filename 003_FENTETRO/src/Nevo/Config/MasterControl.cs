@@ -265,7 +265,7 @@ namespace FENTETRO.Nevo.Config
         public string GetOutronByFuncId(BlasterVariant blaster, int funcrionId)
         {
 
-            var res = LoadKeyMapFor(blaster).Keys.FirstOrDefault(t => t.KeyId == funcrionId);
+            var res = LoadKeyMapFor(blaster)?.Keys.FirstOrDefault(t => t.KeyId == funcrionId);
 
             if (res != null)
             {
