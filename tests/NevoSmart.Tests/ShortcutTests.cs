@@ -231,6 +231,7 @@ namespace NevoSmart.Tests
             Assert.Equal(new[] { "POWER", null, "PLY", null, "GDE" }, optimized.Select(e => e.Outron).ToArray());
             Assert.Equal(new[] { 250, 350 }, optimized.Where(e => e.EventType == KeyLogEventType.Delay).Select(e => e.Duration).ToArray());
             Assert.Equal(350, optimized.Last().Duration);
+            Assert.Equal(350, optimized[0].Duration);   // the breaking key is clamped too
             Assert.Equal(5, raw.Count);
             Assert.Equal(80, raw[2].Duration);
 

@@ -173,6 +173,9 @@ namespace FENTETRO.Nevo.Config
                         // event if none moved, and ReGap turns it into a delay.
                         if (gap > 0)
                             ClampedEvents[i + cnt].DeviceDelay = gap;
+                        for (int j = i; j < i + cnt; j++)
+                            if (ClampedEvents[j].Duration < MinTX)
+                                ClampedEvents[j].Duration = MinTX;
                         // Skips past the moved events so they are not treated again as breakers.
                         i += cnt;
                     }
@@ -186,7 +189,7 @@ namespace FENTETRO.Nevo.Config
 
         /// <summary>
         /// Inserts a delay after each event but the last: the event's DeviceDelay if non-zero, else
-        /// the shared InterDelay gap. Events must be non-empty.
+        /// the shared InterDelay gap. An empty list gives an empty result.
         /// </summary>
         public static List<KeyLogEvent> ReGap(List<KeyLogEvent> Events)
         {
@@ -194,6 +197,9 @@ namespace FENTETRO.Nevo.Config
 
             if (GapEvent == null)
                 GapEvent = new KeyLogEvent() { EventType = KeyLogEventType.Delay, Duration = InterDelay };
+
+            if (Events.Count == 0)
+                return ReGapped;
 
             KeyLogEvent lastEvent = Events[Events.Count - 1];
 
