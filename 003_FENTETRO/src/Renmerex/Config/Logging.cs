@@ -57,9 +57,9 @@ namespace FENTETRO.Nevo.Config
             e.Codeset = c.ParentDevice.CodeSet;
             e.Date = DateTime.Now;
             e.EventType = KeyLogEventType.KeyDown;
-            // This overload leaves DeviceRN and KeyNumber at zero, so a later LogKeyUp treats any
-            // real device as a switch.
+            // This overload leaves KeyNumber at zero.
             e.Outron = c.GetOutronForAnchor(a);
+            e.DeviceRN = c.ParentDevice.RegistrationNumber;
 
             Events.Add(e);
         }
