@@ -21,7 +21,8 @@ namespace FENTETRO.Nevo.Config
         {
             foreach(var o in overrides)
             {
-                Imbue(o, pages);
+                try { Imbue(o, pages); }
+                catch (Exception) { /* a failed override is skipped */ }
             }
 
             return true;
