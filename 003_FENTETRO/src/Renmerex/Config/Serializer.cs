@@ -44,9 +44,8 @@ namespace FENTETRO.Nevo.Config
 			{
 				using (FileStream fileStream = new FileStream(FileName, FileMode.Create))
 				{
-					// The serializer type here is Device, not T, so this only round-trips when the
-					// instance is a Device.
-					new XmlSerializer(typeof(Device)).Serialize((Stream)fileStream, (object)this);
+					// The serializer type here is T, matching the type Load deserializes to.
+					new XmlSerializer(typeof(T)).Serialize((Stream)fileStream, (object)this);
 				}
 			}
 			catch (Exception ex)
