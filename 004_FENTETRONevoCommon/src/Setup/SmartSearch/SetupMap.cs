@@ -461,6 +461,7 @@ namespace FENTETRO.NevoCommon.Setup.SmartSearch
                     int totalCodeSetCount = reader.ReadInt32();
 
                     List<string> origCodeSetIds = new List<string>();
+                    List<string> allCodeSetIds = new List<string>();
                     List<string> origMappedFunctions = new List<string>();
 
                     int realCodeSetCount = 0;
@@ -486,6 +487,7 @@ namespace FENTETRO.NevoCommon.Setup.SmartSearch
                     {
                         string codeSetId = reader.ReadString();
                         string functionString = reader.ReadString();
+                        allCodeSetIds.Add(codeSetId);
 
                         bool includeCodeSet = true;
 
@@ -524,7 +526,8 @@ namespace FENTETRO.NevoCommon.Setup.SmartSearch
                         }
                     }
 
-                    this.PrimaryCodeSetIndex = reader.ReadInt32();
+                    int originalPrimaryIndex = reader.ReadInt32();
+                    this.PrimaryCodeSetIndex = (originalPrimaryIndex >= 0 && originalPrimaryIndex < allCodeSetIds.Count) ? this.CodeSetIds.IndexOf(allCodeSetIds[originalPrimaryIndex]) : originalPrimaryIndex;
                 }
             }
 
