@@ -18,7 +18,7 @@ namespace com.fentetro.nevo.render
 			}
 			if (frames != null)
 			{
-				// Without frames the count stays 1, so Draw would index a null frame array.
+				// Without frames the count stays 1, and Draw skips the null frame array.
 				_totalCount = frames.Length;
 				foreach (Drawable frame in frames)
 				{
@@ -46,7 +46,7 @@ namespace com.fentetro.nevo.render
 				// The frame chosen here is the only one left visible; base.Draw then draws the
 				// panel's children, including the background added in the constructor.
 				int index = (int)Math.Floor((float)_elapsed / (float)_interval) % _totalCount;
-				if (index < _totalCount)
+				if (_frames != null && index < _totalCount)
 				{
 					for (int i = 0; i < _frames.Length; i++)
 					{
