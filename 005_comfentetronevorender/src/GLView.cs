@@ -104,8 +104,8 @@ namespace com.fentetro.nevo.render
 
 		void Initialize()
 		{
-			// we are asking for OTPENTK_GLES_V2
-			this.GLContextVersion = OpenTK.Graphics.GLContextVersion.Gles2_0;
+			// we are asking for OpenTK GLES v1.1
+			this.GLContextVersion = OpenTK.Graphics.GLContextVersion.Gles1_1;
 			Focusable = true;
 			FocusableInTouchMode = true;
 
@@ -712,6 +712,8 @@ namespace com.fentetro.nevo.render
 							var buffer = new int[w * h];
 							width = w;
 							height = h;
+							contentWidth = bitmap.Width;
+							contentHeight = bitmap.Height;
 
 							// if size is power of 2 then we can get the direct array access
 							// otherwise we have to use the canvas draw method which has lower performance
@@ -741,6 +743,9 @@ namespace com.fentetro.nevo.render
 							}
 
 							t.DataBuffer = buffer;
+							bitmap.Recycle();
+							bitmap.Dispose();
+							bitmap = null;
 						}
 					}
 					else if (t.DataBuffer != null)
@@ -779,7 +784,7 @@ namespace com.fentetro.nevo.render
 						_loadedTextures[textureId[0]] = t.Texture;
 					}
 
-					t.Texture.Load(textureId[0], 0, 0, t.Size.Width, t.Size.Height, width, height);
+					t.Texture.Load(textureId[0], 0, 0, contentWidth, contentHeight, width, height);
 					if (t.TextureRects != null && t.Texture is TextureAtlas)
 					{
 						var atlas = t.Texture as TextureAtlas;
@@ -1083,7 +1088,7 @@ namespace com.fentetro.nevo.render
 
 					// Loading ends only once the app has called Initialized. Until then the splash
 					// panel stays up even when every texture is loaded.
-					if (_initialized)
+					if (_initialized && loadComplete)
 					{
 						DebugLine("Done");
 						// loading complete
