@@ -162,6 +162,11 @@ namespace com.fentetro.nevo.render {
 						GLView.Translate(incX, incY, 0);
 						x += incX;
 						y += incY;
+						if (++i >= _span)
+						{
+							WrapRow(ref x, ref y);
+							i = 0;
+						}
 					}
 
 					d.X = x;
@@ -188,6 +193,11 @@ namespace com.fentetro.nevo.render {
 					// after this item instead.
 					if (j == _insertIndex && _insertIndex > _selectedIndex)
 					{
+						if (++i >= _span)
+						{
+							WrapRow(ref x, ref y);
+							i = 0;
+						}
 						GLView.Translate(incX, incY, 0);
 						x += incX;
 						y += incY;
@@ -222,6 +232,22 @@ namespace com.fentetro.nevo.render {
 				}
 			}
 			return needsRedraw;
+		}
+
+		private void WrapRow(ref int x, ref int y) {
+			GLView.Translate(-x, -y, 0);
+			switch (_listOrientation)
+			{
+				case Orientation.Horizontal:
+					x += ItemSize.Width + Padding;
+					y = _marginTop;
+					break;
+				case Orientation.Vertical:
+					x = _marginLeft;
+					y += ItemSize.Height + Padding;
+					break;
+			}
+			GLView.Translate(x, y, 0);
 		}
 
 		protected override int GetIndexAt(int x, int y) {
