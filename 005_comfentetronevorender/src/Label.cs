@@ -58,7 +58,7 @@ namespace com.fentetro.nevo.render
         public Alignment LabelAlignnment
         {
             get { return _LabelAlignnment; }
-            set { _LabelAlignnment = value; AdjustTextPosition(); }
+            set { _LabelAlignnment = value; if (_text != null) { _text.Justification = value; } AdjustTextPosition(); }
         }
 
         public Color TextColor
