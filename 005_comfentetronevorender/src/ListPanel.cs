@@ -319,8 +319,8 @@ namespace com.fentetro.nevo.render
             if (_isMouseDown)
             {
                 // The long press has elapsed. The pressed item is released and becomes the dragged
-                // item, and _holdTime is set to 0 so this branch fires only once per press.
-                if (_holdTime <= 0)
+                // item, and _holdTime is set to 0. The branch is skipped once a drag has set _insertIndex.
+                if (_holdTime <= 0 && _insertIndex < 0)
                 {
                     _holdTime = 0;
 
