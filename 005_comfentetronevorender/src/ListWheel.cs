@@ -70,7 +70,7 @@ namespace com.fentetro.nevo.render
             if (_ptAnchor == Point.Empty)
             {
                 float targetOffset = GetTargetOffset();
-                if (targetOffset == _offsetCurrent)
+                if ((int) targetOffset == _offsetCurrent)
                 {
                     return false;
                 }
