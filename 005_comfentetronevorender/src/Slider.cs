@@ -39,7 +39,7 @@ namespace com.fentetro.nevo.render
             _knob = knob;
             // Places the knob from the initial value. Maximum must differ from Minimum here,
             // unlike in Draw, which guards against a zero range.
-            _knob.X = _value * (Width - _knob.Width) / (Maximum - Minimum);
+            _knob.X = (_value - Minimum) * (Width - _knob.Width) / (Maximum - Minimum);
         }
 
         /// <summary>
@@ -51,6 +51,7 @@ namespace com.fentetro.nevo.render
             // is indistinguishable from none, so _value is returned instead.
             get { return _finalValue != 0 ?
                 _finalValue : _value; }
+            set { base.Value = value; _finalValue = value; }
         }
 
         /// <summary>
@@ -63,7 +64,7 @@ namespace com.fentetro.nevo.render
             // The range is clamped to at least 1 so a zero range does not divide by zero. Example:
             // a value of 50, Width 200, knob width 20 and a range of 100 give posX = 50*180/100 =
             // 90.
-            int posX = _value * (Width - _knob.Width) / Math.Max(1, Maximum - Minimum);
+            int posX = (_value - Minimum) * (Width - _knob.Width) / Math.Max(1, Maximum - Minimum);
             // The translation is undone straight after the knob draws, so later drawing is not
             // offset.
             GLView.Translate(posX, 0, 0);
@@ -92,9 +93,9 @@ namespace com.fentetro.nevo.render
         public override void HandleMove(int x, int y)
         {
             // x is relative to the slider. Example: x = 100, a range of 100 and Width 200 give
-            // 100*100/200 = 50. Minimum is not added, so the result is an offset from zero that is
+            // 100*100/200 = 50. Minimum is added, so the result is a value in the range that is
             // then clamped.
-            _value = x * (Maximum - Minimum) / Width;
+            _value = Minimum + x * (Maximum - Minimum) / Width;
             if (_value < Minimum)
                 _value = Minimum;
             else if (_value > Maximum)
