@@ -456,7 +456,7 @@ namespace com.fentetro.nevo.render
                 Color c = Enabled ? Tint : DisabledTint;
                 width = Font.Draw(line, c);
                 if (ShowLink)
-                    GLView.DrawLines(new int[] { posX, yOffset - 1, width, yOffset - 1 }, 2, c, 1);
+                    GLView.DrawLines(new int[] { 0, yOffset - 1, width, yOffset - 1 }, 2, c, 1);
                 // Undoes the horizontal offset and moves down one line. posY accumulates the total
                 // so that it can be undone after the loop.
                 GLView.Translate(-posX, yOffset, 0);
