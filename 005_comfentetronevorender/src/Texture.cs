@@ -132,7 +132,7 @@ namespace com.fentetro.nevo.render
         /// </summary>
         public virtual bool Loaded
         {
-            get { return _resource.Width > 0; }
+            get { return _resource.TextureId > 0 && _resource.Width > 0; }
             protected set {}
         }
 
@@ -247,7 +247,7 @@ namespace com.fentetro.nevo.render
             _imageCoordinates[5] = y / _resource.Height;
             _imageCoordinates[6] = (x + w) / _resource.Width;
             _imageCoordinates[7] = y / _resource.Height;
-            // The base setter is empty, so loaded state is derived from the resource width
+            // The base setter is empty, so loaded state is derived from the resource id and width
             // instead.
             Loaded = true;
         }
