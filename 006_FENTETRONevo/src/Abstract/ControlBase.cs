@@ -42,7 +42,7 @@ namespace FENTETRO.Nevo.Abstract
                 }
                 catch (Exception e)
                 {
-                    Debug.WriteLine(string.Format("Switching view from {0} to {1} exception:\r\n{2}", CurrentView.GetType(), value.GetType(), e));
+                    Debug.WriteLine(string.Format("Switching view from {0} to {1} exception:\r\n{2}", CurrentView == null ? null : CurrentView.GetType(), value == null ? null : value.GetType(), e));
                 }
                 _orientationMode = OrientationMode.Landscape;
                 _landscapeView = value;
@@ -67,7 +67,7 @@ namespace FENTETRO.Nevo.Abstract
                 }
                 catch (Exception e)
                 {
-                    Debug.WriteLine(string.Format("Switching view from {0} to {1} exception:\r\n{2}", CurrentView.GetType(), value.GetType(), e));
+                    Debug.WriteLine(string.Format("Switching view from {0} to {1} exception:\r\n{2}", CurrentView == null ? null : CurrentView.GetType(), value == null ? null : value.GetType(), e));
                 }
                 _orientationMode = OrientationMode.Portrait;
                 _portraitView = value;
