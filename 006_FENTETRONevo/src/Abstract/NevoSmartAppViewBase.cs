@@ -483,7 +483,7 @@ namespace FENTETRO.Nevo.Abstract
                 {
                     // SingleOrDefault throws when more than one room matches. The try/catch then
                     // drops all connected rows but still lets new and missed rows through.
-                    var connectedBridges = connectedBlasters.Select(f => new IrBridgeModel(IrBridgeStatus.Connected, f, _config.AllRooms.Where(k => k.Blaster != null && !string.IsNullOrEmpty(k.Blaster.Address)).SingleOrDefault(k => k.Blaster.Address.Equals(k))));
+                    var connectedBridges = connectedBlasters.Select(f => new IrBridgeModel(IrBridgeStatus.Connected, f, _config.AllRooms.Where(k => k.Blaster != null && !string.IsNullOrEmpty(k.Blaster.Address)).SingleOrDefault(k => k.Blaster.Address.Equals(f.Address))));
                     if (connectedBridges != null) irBridges.AddRange(connectedBridges.ToList());
                 }
                 catch (Exception e)
@@ -501,7 +501,7 @@ namespace FENTETRO.Nevo.Abstract
             {
                 try
                 {
-                    var missedBridges = missedBlasters.Select(f => new IrBridgeModel(IrBridgeStatus.Missed, f, _config.AllRooms.Where(k => k.Blaster != null && !string.IsNullOrEmpty(k.Blaster.Address)).SingleOrDefault(k => k.Blaster.Address.Equals(k))));
+                    var missedBridges = missedBlasters.Select(f => new IrBridgeModel(IrBridgeStatus.Missed, f, _config.AllRooms.Where(k => k.Blaster != null && !string.IsNullOrEmpty(k.Blaster.Address)).SingleOrDefault(k => k.Blaster.Address.Equals(f.Address))));
                     if (missedBridges != null) irBridges.AddRange(missedBridges);
                 }
                 catch (Exception e)
@@ -719,10 +719,10 @@ namespace FENTETRO.Nevo.Abstract
                                                                                  }).ToList(), null);
             }
             // When nothing was found but the device has built-in IR, the room's bridge is dropped
-            // and the local blaster is selected. _room must be non-null when this is reached.
+            // and the local blaster is selected.
             if (BlasterManager.Singleton.HasLocalIRBlaster)
             {
-                _room.Blaster = null;
+                if (_room != null) _room.Blaster = null;
                 NevoSmart.Instance.SaveConfigurationInBackground();
                 SelectIRBlaster();
             }
@@ -2018,7 +2018,6 @@ namespace FENTETRO.Nevo.Abstract
         {
             if (_powerInputPopup.Devices != null && _powerInputPopup.Devices.Count() > 0)
             {
-                _powerInputPopup.Closed += OnPopupClosed;
                 CurrentVisibleView = _powerInputPopup;
 
                 ShowPopup(_powerInputPopup, null);
@@ -2314,7 +2313,7 @@ namespace FENTETRO.Nevo.Abstract
 
             var rooms = _location.Rooms.ToList();
             // Indexes refer to rooms sorted by Order, which can differ from _location.Rooms order.
-            // SelectRoom looks up the index in unsorted order.
+            // SelectRoom looks up the index in the same sorted order.
             rooms.Sort((r1, r2) => r1.Order.CompareTo(r2.Order));
 
             if (i < rooms.Count)
@@ -2468,7 +2467,7 @@ namespace FENTETRO.Nevo.Abstract
         }
 
         /// <summary>
-        /// Matches the room by reference in unsorted Rooms order and fires selection as if the user
+        /// Matches the room by reference in Order-sorted Rooms order and fires selection as if the user
         /// tapped it.
         /// </summary>
         public void SelectRoom(Room room)
@@ -2477,7 +2476,7 @@ namespace FENTETRO.Nevo.Abstract
 
             if (room != null && rooms.Any())
             {
-                var index = rooms.ToList().FindIndex(w => w == room);
+                var index = rooms.OrderBy(r => r.Order).ToList().FindIndex(w => w == room);
 
                 if (index >= 0 && index < rooms.Length)
                 {
@@ -2505,7 +2504,6 @@ namespace FENTETRO.Nevo.Abstract
         public void ShowAboutDialog()
         {
             ShowPopup(_aboutWindow, null);
-            _aboutWindow.Closed += OnPopupClosed;
             _aboutWindow.Visible = true;
             if (SubControlVisibilityChanged != null)
             {
