@@ -221,7 +221,7 @@ namespace FENTETRO.Nevo.Abstract
     protected Panel CreateBodyDropDownRow(string caption, IEnumerable<string> options, string selectedOption)
     {
       return UiHelper.CreateBodyDropDownRow(caption, options, selectedOption, true, Width, SettingsPageBase.BodyRowHeight,
-        SettingsPageBase.BodyRowHeight, CaptionToInputTextMargin, _themes, this, SettingsPageBase.MaxDropdownItems, true);
+        CaptionToInputTextMargin, SettingsPageBase.BodyRowHeight, _themes, this, SettingsPageBase.MaxDropdownItems, true);
     }
 
     protected Panel CreateBodyDropDownRow(string caption, IEnumerable<string> options, string selectedOption, bool isDropDownAllowSorting)
@@ -255,9 +255,9 @@ namespace FENTETRO.Nevo.Abstract
     {
       Text text1 = CreateCaptionText(caption);
       Text text2 = new Text(_themes.AppTheme.GetFont(14), text, Width - 10);
-      Panel panel = new Panel(Width, text1.Height);
+      Panel panel = new Panel(Width, text1.Height + SettingsPageBase.VERTICAL_SPACE + text2.Height);
       panel.Add<Text>(panel.CenterX - text1.CenterX, 0, text1);
-      panel.Add<Text>(panel.CenterX + text2.CenterX, text1.Bottom + SettingsPageBase.VERTICAL_SPACE, text2);
+      panel.Add<Text>(panel.CenterX - text2.CenterX, text1.Bottom + SettingsPageBase.VERTICAL_SPACE, text2);
       return panel;
     }
 
