@@ -441,9 +441,9 @@ namespace FENTETRO.Nevo.Abstract.View
                     new CodeTestWorkedButton(_themes.AppTheme.CreateTestedIrButton(functionId,
                         new Text(_themes.AppTheme.GetFontFor(NevoTheme.Elements.SetupIrButton), functionName)), _themes));
 
-                // The test ends only when the count goes past MaxWorkedButtons. For example, with
-                // a limit of 3, it finishes when the fourth distinct function is added.
-                if (_testRemote.WorkedButtons.Count() <= MaxWorkedButtons)
+                // The test ends when the count reaches MaxWorkedButtons. For example, with
+                // a limit of 3, it finishes when the third distinct function is added.
+                if (_testRemote.WorkedButtons.Count() < MaxWorkedButtons)
                 {
                     return;
                 }
@@ -503,8 +503,7 @@ namespace FENTETRO.Nevo.Abstract.View
             _testRemote.Visible = true;
 
             _testRemote.SetCurrentFunction(functionId, functionName);
-            // These handlers are added again on every call without being removed first, so each
-            // call adds one more subscription to the test button.
+            // SetCurrentFunction above builds a new test button, so the handlers are added to it here.
             _testRemote.TestIrButton.Pressed += OnTestIrPressed;
             _testRemote.TestIrButton.Released += OnTestIrReleased;
             _testRemote.TestIrButton.AnimationIsFinished += TestIrButton_AnimationIsFinished;
