@@ -138,7 +138,10 @@ namespace FENTETRO.Nevo.Abstract.View.Wizard
             }
             else
             {
-                VisibleView.Visible = false;
+                if (VisibleView != null)
+                {
+                    VisibleView.Visible = false;
+                }
                 WizardSteps[newIndex].Visible = true;
             }
             UpdateWizardButtonsState();
