@@ -123,6 +123,10 @@ namespace FENTETRO.Nevo
             else if (_holdTime > 0)
             {
                 _holdTime -= deltaMs;
+                if (_holdTime == 0)
+                {
+                    _holdTime = -1;
+                }
             }
             return base.Draw(deltaMs);
         }

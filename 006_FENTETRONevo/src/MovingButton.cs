@@ -19,8 +19,7 @@ namespace FENTETRO.Nevo
         }
 
         /// <summary>
-        /// The countdown only fires once it has gone below zero. Landing exactly on 0 stops it
-        /// without firing.
+        /// The countdown fires once it has run out; landing exactly on 0 counts as run out.
         /// </summary>
         public override bool Draw(int deltaMs)
         {
@@ -36,6 +35,10 @@ namespace FENTETRO.Nevo
             else if (_holdTime > 0)
             {
                 _holdTime -= deltaMs;
+                if (_holdTime == 0)
+                {
+                    _holdTime = -1;
+                }
             }
 
             return base.Draw(deltaMs);

@@ -46,7 +46,7 @@ namespace FENTETRO.Nevo.Controls
 		}
 
 		/// <summary>
-		/// _holdTime counts down from the long-press time. Once it drops below zero the long press
+		/// _holdTime counts down from the long-press time. Once it reaches zero or below the long press
 		/// fires once and the countdown resets to 0, which stops it. Zero means idle.
 		/// </summary>
 		private void DetectIsLongPressed(int deltaMs)
@@ -73,6 +73,10 @@ namespace FENTETRO.Nevo.Controls
 				else if (this._holdTime != 0)
 				{
 					this._holdTime -= deltaMs;
+					if (this._holdTime == 0)
+					{
+						this._holdTime = -1;
+					}
 				}
 			}
 		}
