@@ -19,7 +19,7 @@ namespace FENTETRO.Nevo.Controllers
                 new Text(font, labelText));
             _label.DisplayOrientation = Orientation.horizontal;
             _label.HorizontalAlignment = Alignment.innerCenter;
-            Add(width, height, _label);
+            Add(0, height, _label);
 
             // Runs again here because the chained constructor already called it before the label
             // existed.
