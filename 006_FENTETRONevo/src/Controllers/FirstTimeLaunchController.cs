@@ -131,7 +131,7 @@ namespace FENTETRO.Nevo.Controllers
             {
                 _currentView.Visible = false;
                 if (OnSubControlVisibilityChanged != null)
-                    OnSubControlVisibilityChanged(_currentScreen, false);
+                    OnSubControlVisibilityChanged(_currentView == _eulaView ? FirstTimeScreens.Eula : (_currentView == _splash ? FirstTimeScreens.Splash : _currentScreen), false);
             }
 
             // A null view hides the previous one but leaves _currentView pointing at it.
