@@ -159,6 +159,11 @@ namespace FENTETRO.Nevo.Controllers
                 // last edited room.
                 var roomEditDialog = sender as RoomEditDialog;
                 _roomDialogRoom = roomEditDialog.Room;
+                if (!visible)
+                {
+                    _roomNameWasChanged = false;
+                    _roomImageWasSelected = false;
+                }
             }
 
             if (sender is SettingsDialog)
@@ -319,9 +324,9 @@ namespace FENTETRO.Nevo.Controllers
 
             if (_programguideWizardVisible)
             {          
-                // This uses CurrentView, which still refers to the old view because
-                // base.SwitchView has not run yet.
-                CurrentView.ResumeProgramSetupGuide();
+                // This uses newView, because CurrentView still refers to the old view until
+                // the view setter assigns the new view after SwitchView returns.
+                newView.ResumeProgramSetupGuide();
             }
        
 
