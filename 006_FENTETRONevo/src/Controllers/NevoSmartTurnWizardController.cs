@@ -192,6 +192,12 @@ namespace FENTETRO.Nevo.Controllers
                 // A wizard that already exists gets the rebuilt pages instead of being created
                 // again.
                 _turnWizard.ReloadImages(_tourLocalBlasterImage, _defaultTourImages);
+                if (_turnWizard.Parent != _parent)
+                {
+                    if (_turnWizard.Parent != null)
+                        _turnWizard.Parent.Remove(_turnWizard);
+                    _parent.Add(0, 0, _turnWizard);
+                }
                
             }
 
