@@ -215,7 +215,7 @@ namespace FENTETRO.Nevo.Controllers
             // request reads it to decide how to go on.
             this._addController.Context.Connected = connected;
             this._addController.ProcessRequest();
-            CurrentView.GoToStep(connected ? IRAccessoryWizardStep.Information : IRAccessoryWizardStep.Failed);
+            CurrentView.GoToStep(connected ? IRAccessoryWizardStep.Connected : IRAccessoryWizardStep.Failed);
         }
 
         private void OnStartConnecting(object sender, EventArgs e)
