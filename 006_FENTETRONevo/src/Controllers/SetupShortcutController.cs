@@ -220,6 +220,7 @@ namespace FENTETRO.Nevo.Controllers
             }
             InitAddShortcutController();
             this._addController.ProcessRequest();
+            eventsCount = 0;
             // The idle check runs once a minute after start, comparing key log counts between
             // ticks.
             _timeoutTimer.Start();
@@ -246,7 +247,7 @@ namespace FENTETRO.Nevo.Controllers
         /// <summary>
         /// Runs on a timer thread. The recording is cancelled only if no new key events were logged
         /// since the previous tick, for example 5 events then 5 again. The first tick compares
-        /// against the count left from the last recording, which starts at 0.
+        /// against 0, as the count is reset when a recording starts.
         /// </summary>
         private void ShowTimeoutDialog(object sincObject, ElapsedEventArgs args)
         {
@@ -395,6 +396,7 @@ namespace FENTETRO.Nevo.Controllers
                     CurrentView.FinishEvent();
                     if (_deleteShortcutDialog.Visible)
                     {
+                        _deleteShortcutDialog.Tag = null;
                         _deleteShortcutDialog.Close(PopupResult.Ok);
                     }
                 }
