@@ -435,9 +435,10 @@ namespace FENTETRO.Nevo.Controls.BridgeLocation
             if (_selectedBridge != null)
             {
                 _selectedBridge.Status = IrBridgeStatus.Associated;
-                // The bounds check keeps extra items such as setup later or remove, whose indices
-                // lie past the rooms, from being used as room indices.
-                if ((sender.SelectedIndex >= 0) && (sender.SelectedIndex < _rooms.Count))
+                // The bounds check and the selected room check keep extra items such as setup
+                // later or remove, whose indices lie past the row's own rooms, from being used as
+                // room indices.
+                if ((sender.SelectedIndex >= 0) && (sender.SelectedIndex < _rooms.Count) && (sender.SelectedRoom != null))
                 {
                     var room = _rooms[sender.SelectedIndex];
                     _selectedBridge.AssociattedRoom = room;
