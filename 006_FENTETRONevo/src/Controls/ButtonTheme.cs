@@ -253,7 +253,7 @@ namespace FENTETRO.Nevo.Controls
 				}
 				if (enumType.FullName == typeof (Icons).FullName)
 				{
-					return this[index + IconsIndexOffset];
+					return this[index - _offset + IconsIndexOffset];
 				}
 				return base[enumListType];
 			}
@@ -282,7 +282,10 @@ namespace FENTETRO.Nevo.Controls
 			// replaces the icon.
 			if (icon != null && control.ShowMode == ShowMode.IconOnly)
 			{
-				label.Value = string.Empty;
+				if (label != null)
+				{
+					label.Value = string.Empty;
+				}
 			}
 			else if (label != null)
 			{
