@@ -96,6 +96,8 @@ namespace FENTETRO.Nevo.Controls
             catch (System.Exception e)
             {
                 Debug.WriteLine(e.ToString());
+                _txtMessage.Value = NevoResourceManager.GetString("CheckForUpdatedFailed");
+                DoBusyAnimation(false);
             }
             finally
             {
