@@ -148,9 +148,8 @@ namespace FENTETRO.Nevo.Controls
 			get { return _showArrow; }
 			set {
 				_showArrow = value;
-				// Hides the arrow whatever value is assigned; ShowProxy is what makes it visible
-				// again.
-				_arrow.Visible = false;
+				// Shows or hides the arrow; ShowProxy also sets its visibility.
+				_arrow.Visible = value;
 			}
 		}
 
