@@ -16,7 +16,7 @@ namespace FENTETRO.Nevo.Controls.EPG.About
         public event CelebritySelected CelebritySelected;
         /// <summary>
         /// Matched by substring, so any credit type contained in this string is listed, including
-        /// parts of words. An empty credit type matches at index 0, and a null one throws.
+        /// parts of words. An empty credit type matches at index 0, and a null one is skipped.
         /// </summary>
         private const string CreditTypes = "Actor Analyst Anchor Appearing Announcer Author Casting Host Reporter Speaker Voice";
         private object _lockObj = new object();
@@ -70,7 +70,7 @@ namespace FENTETRO.Nevo.Controls.EPG.About
                     foreach (var credit in _programDetails.Credits)
                     {
                         Debug.DebugWriteLine("----------- Celebrity : " + credit.Name + ", " + credit.CreditType);
-                        if (CreditTypes.IndexOf(credit.CreditType) >= 0)
+                        if (credit.CreditType != null && CreditTypes.IndexOf(credit.CreditType) >= 0)
                         {
                             _listPanel.Add(new CelebrityItem(_theme, credit));
                             Debug.DebugWriteLine("----------- Credit: " + credit.Name + " " + credit.CreditType + " " + credit.ImageURL);
