@@ -72,9 +72,9 @@ namespace FENTETRO.Nevo.Controls.EPG.About
 		{
 			if (programDetails != null)
 			{
-				// Photos are listed only when Credits is present, even though the loop walks
-				// ImageUrls.
-				if (programDetails.Credits != null)
+				// Photos are listed whenever ImageUrls is present, which is the list the loop
+				// walks.
+				if (programDetails.ImageUrls != null)
 				{
 					foreach (string url in programDetails.ImageUrls)
 					{
