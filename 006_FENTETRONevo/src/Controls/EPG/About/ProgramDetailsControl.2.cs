@@ -261,6 +261,8 @@ namespace FENTETRO.Nevo.Controls.EPG.About
             catch (Exception ex)
             {
                 NevoCommon.Diagnostic.Debug.WriteLine(ex.ToString());
+                if (!_disposed && _nextControl != null)
+                    _nextControl.LoadProgramDetail();
             }
             finally
             {
@@ -294,8 +296,8 @@ namespace FENTETRO.Nevo.Controls.EPG.About
             {
                 NevoCommon.Diagnostic.Debug.DebugWriteLine("-----------  LOADING NEXT PROGRAM CONTROL...");
                 // A program that already has an image URL, or no program at all, is marked loaded
-                // without a thread. The next control in the chain is then started only through the
-                // NextControl setter, not from here.
+                // without a thread. The next control in the chain, if already linked, is then
+                // started from here.
                 if (_program != null && String.IsNullOrEmpty(_program.ImageURL))
                 {
                     _threadLoading = new System.Threading.Thread(ThreadLoad);
@@ -304,6 +306,8 @@ namespace FENTETRO.Nevo.Controls.EPG.About
                 else 
                 {
                     _loaded = true;
+                    if (_nextControl != null)
+                        _nextControl.LoadProgramDetail();
                     NevoCommon.Diagnostic.Debug.DebugWriteLine("-----------  LOADING NEXT PROGRAM CONTROL: LOADED!!!!");
                 }
             }
