@@ -171,7 +171,7 @@ namespace FENTETRO.Nevo.Controls.EPG
             }
             else
             {
-                if (PreviousAiring != null && PreviousAiring.Next != null && Airing != PreviousAiring.Next)
+                if (PreviousAiring != null && PreviousAiring.Next != null && Airing != PreviousAiring.Next && PreviousAiring.Next.AiringTime < PreviousAiring.AiringEndTime.AddMinutes(5))
                 {
                     Airing = PreviousAiring.Next;
                     UpdateDisplay();
