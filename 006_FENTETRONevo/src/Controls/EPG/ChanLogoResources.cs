@@ -165,13 +165,16 @@ namespace FENTETRO.Nevo.Controls.EPG
         }
 
         /// <summary>
-        /// Returns a copy so callers can iterate without the lock; the copy is taken without
-        /// locking.
+        /// Returns a copy so callers can iterate without the lock; the copy is taken under the
+        /// lock.
         /// </summary>
         public List<ChanLogoResource> GetResources()
         {
             List<ChanLogoResource> resources = new List<ChanLogoResource>();
-            resources.AddRange(_resources.Values);
+            lock (_lockObj)
+            {
+                resources.AddRange(_resources.Values);
+            }
             return resources;
         }
 
@@ -220,7 +223,10 @@ namespace FENTETRO.Nevo.Controls.EPG
                                     {
                                         // Add throws on a duplicate source id, which ends loading
                                         // at that point.
-                                        _resources.Add(resource.SourceId, resource);
+                                        lock (_lockObj)
+                                        {
+                                            _resources.Add(resource.SourceId, resource);
+                                        }
                                     }
                                 }
                             }
@@ -249,11 +255,14 @@ namespace FENTETRO.Nevo.Controls.EPG
                     writer.WriteAttributeString(XmlTag_Timestamp, _timestamp.Ticks.ToString());
                     writer.WriteAttributeString(XmlTag_BaseFolder, _baseFolder);
 
-                    foreach (KeyValuePair<int, ChanLogoResource> pair in _resources)
+                    lock (_lockObj)
                     {
-                        if (!pair.Value.Write(writer))
+                        foreach (KeyValuePair<int, ChanLogoResource> pair in _resources)
                         {
-                            break;
+                            if (!pair.Value.Write(writer))
+                            {
+                                break;
+                            }
                         }
                     }
                     writer.WriteEndElement();
