@@ -55,6 +55,7 @@ namespace FENTETRO.Nevo.Controls.EPG
 
         private Task _taskLoading;
         private object _objLoading = new object();
+        private object _objItems = new object();
         private ManualResetEvent _eventLoading = new ManualResetEvent(false);
         private bool _loading = false;
         private bool _abort = false;
@@ -104,9 +105,9 @@ namespace FENTETRO.Nevo.Controls.EPG
             Add(_list.Right, _list.Y, _chanScrollbar);
             _chanScrollbar.ChannelSelected += _chanScrollbar_ChannelSelected;
 
-            // TimePicked is unhooked in Deactivated.
+            // TimePicked and InternetIsOut are unhooked in Deactivated.
             RoviDataManager.Instance.TimePicked += RoviData_TimePicked;
-            RoviEpgRestManager.Instance.InternetIsOut += InternetIsOut();
+            RoviEpgRestManager.Instance.InternetIsOut += InternetIsOut;
 
             Init();
             _topMask.Width = _bottomMask.Width = titleWidth;
@@ -125,11 +126,10 @@ namespace FENTETRO.Nevo.Controls.EPG
         /// Shows the wifi dialog if there is an active view. Otherwise the outage is stored in
         /// _internetIsOut for the internet timer to report later.
         /// </summary>
-        Action InternetIsOut()
+        void InternetIsOut()
         {
             if (NevoSmart.Instance.ActiveView != null) NevoSmart.Instance.ActiveView.ShowWifiDialog();
             else _internetIsOut = true;
-            return null;
         }
 
         #endregion Constructors
@@ -233,6 +233,7 @@ namespace FENTETRO.Nevo.Controls.EPG
 
         private void HandleFavoriteChannelsChanged()
         {
+            lock (_objItems)
             foreach (var cell in _currentItems)
             {
                 (cell as ChanGuideItem).IsFavoriteChannel = _currentRoom.ChannelGuideSettings.Favorites.Contains((cell as ChanGuideItem).TVChannel.ChannelFavoriteName);
@@ -274,6 +275,7 @@ namespace FENTETRO.Nevo.Controls.EPG
                     _channelIndexList.Clear();
                     if (_currentItems.Count > 0)
                     {
+                        lock (_objItems)
                         foreach (ChanGuideItem chan in _currentItems)
                         {
                             bool add = false;
@@ -337,9 +339,8 @@ namespace FENTETRO.Nevo.Controls.EPG
 
         /// <summary>
         /// Reordering by drag is allowed only in the Favourites filter. The list is then rebuilt in
-        /// the order of the saved Favorites list. favs is indexed by position in Favorites but is
-        /// sized by the list count, so every favourite's position must be less than the number of
-        /// shown items.
+        /// the order of the saved Favorites list. favs is indexed by position in Favorites and is
+        /// sized by the Favorites count.
         /// </summary>
         private void EnableSorting()
         {
@@ -348,7 +349,7 @@ namespace FENTETRO.Nevo.Controls.EPG
                 _list.AllowSorting = true;
                 if (_currentRoom.ChannelGuideSettings.Favorites != null)
                 {
-                    Drawable[] favs = new Drawable[_list.Count];
+                    Drawable[] favs = new Drawable[_currentRoom.ChannelGuideSettings.Favorites.Count];
                     foreach (Drawable item in _list)
                     {
                         var chan = item as ChanGuideItem;
@@ -546,6 +547,7 @@ namespace FENTETRO.Nevo.Controls.EPG
                 _timerCheckDateTimePicked.Stop();
             }
             NevoSmart.ShowWaitingDialog(false);
+            CheckLoadingTask();
             SetChannels(_guideResources, airings, block, false);
         }
 
@@ -560,6 +562,7 @@ namespace FENTETRO.Nevo.Controls.EPG
             {
                 bool isFavoriteChannel = _currentRoom.ChannelGuideSettings.Favorites.Contains(tvAirings.Channel.ChannelFavoriteName);
                 chanItem = new ChanGuideItem(_NevoTheme, _guideResources, tvAirings, _list.ItemSize.Width, _list.ItemSize.Height, startTimeSlot, isFavoriteChannel);
+                lock (_objItems)
                 _currentItems.Add(chanItem);
                 _countLoaded = _countLoaded + 1;
                 chanItem.Visible = false;
@@ -1323,6 +1326,7 @@ namespace FENTETRO.Nevo.Controls.EPG
         public override void Deactivated()
         {
             RoviDataManager.Instance.TimePicked -= RoviData_TimePicked;
+            RoviEpgRestManager.Instance.InternetIsOut -= InternetIsOut;
             _executingChanMacroButton = null;
             base.Deactivated();
         }
