@@ -84,18 +84,16 @@ namespace FENTETRO.Nevo.Controls.EPG
                     ChanItem c = null;
                     foreach (ChanItem item in _channelPositions)
                     {
-                        if (_ptMouse.Y > (int) item.Position)
+                        if (_ptMouse.Y < (int) item.Position)
                         {
-                            if (c != null)
-                            {
-                                _channel = c.Number;
-                                ChannelSelected(_channel);
-                            }
-
-
                             break;
                         }
                         c = item;
+                    }
+                    if (c != null)
+                    {
+                        _channel = c.Number;
+                        ChannelSelected(_channel);
                     }
                 }
             }
@@ -205,19 +203,19 @@ namespace FENTETRO.Nevo.Controls.EPG
             _scrollHandle.Visible = false;
 
             // Fewer than or equal to ChannelSections channels leaves the bar empty with the handle
-            // hidden; section would also be zero and the modulo below would throw.
+            // hidden.
             if (channels != null && channels.Count > 0 && channels.Count > ChannelSections)
             {
                 _scrollHandle.Visible = true;
                 Add(CenterX - _scrollHandle.CenterX + 2, 0, _scrollHandle);
                 _total = channels.Count;
                 // Worked example: Height 200, 90 channels gives count = 20 pixels between labels,
-                // section = 10 channels per label, jump = 0.5 channel per pixel.
+                // section = 10 channels per label, jump = 2 pixels per channel.
                 int count = (Height - LabelHeight)/ChannelSections;
-                int section = _total/ChannelSections;
-                // jump is channels per pixel, yet it is added to a pixel position below, so stored
-                // positions only reach the label spacing when the ratio is near one.
-                float jump = (float) (_total/(float) (Height - LabelHeight));
+                int section = (_total + ChannelSections - 1)/ChannelSections;
+                // jump is pixels per channel, so the positions within a section spread across the
+                // spacing between two labels.
+                float jump = (float) count/section;
 
                 float yScroll = 0;
                 int y = 0;
