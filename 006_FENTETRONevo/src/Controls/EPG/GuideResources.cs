@@ -42,6 +42,7 @@ namespace FENTETRO.Nevo.Controls.EPG
         private Thread _threadLoadingChanIcons;
         private bool _loadingChanIcons;
         private ManualResetEvent _eventLoadingChanIcons;
+        private readonly object _resourcesLock = new object();
 
         public event com.fentetro.nevo.render.EmptyDelegate ChannelLogosLoaded;
 
@@ -161,7 +162,14 @@ namespace FENTETRO.Nevo.Controls.EPG
                     {
                         try
                         {
-                            _chanLogoResources.Load(logoFile);
+                            lock (_resourcesLock)
+                            {
+                                if (_threadLoadingChanIcons != null)
+                                {
+                                    return;
+                                }
+                                _chanLogoResources.Load(logoFile);
+                            }
                             var resources = _chanLogoResources.GetResources();
                             var items = new System.Collections.Generic.List<Rectangle>();
                             // A single source rectangle covering the whole 92x36 icon.
@@ -258,11 +266,15 @@ namespace FENTETRO.Nevo.Controls.EPG
         /// </summary>
         public void SetChannels(int serviceId, TvChannel[] lineUp)
         {
+            _serviceId = serviceId;
             _channels = lineUp;
-            if (_chanLogoResources.Count == 0)
+            lock (_resourcesLock)
             {
-                _chanLogoResources.FreeResources();
-                LoadChannelIcons();
+                if (_chanLogoResources.Count == 0)
+                {
+                    _chanLogoResources.FreeResources();
+                    LoadChannelIcons();
+                }
             }
         }
 
@@ -274,6 +286,7 @@ namespace FENTETRO.Nevo.Controls.EPG
         {
             if (_serviceId != serviceId)
             {
+                StopLoadChanIcons();
                 Reset();
             }
             _serviceId = serviceId;
@@ -418,8 +431,8 @@ namespace FENTETRO.Nevo.Controls.EPG
             {
                 // Wakes StopLoadChanIcons and clears the thread reference so a later
                 // StartLoadChanIcons can start a new thread.
+                Interlocked.CompareExchange(ref _threadLoadingChanIcons, null, Thread.CurrentThread);
                 _eventLoadingChanIcons.Set();
-                _threadLoadingChanIcons = null;                
             }
         }
     }
