@@ -44,11 +44,13 @@ namespace FENTETRO.Nevo.Controls
             {
                 try
                 {
-                    GuideResources resources = null;
-                    if (_EPGResources.TryGetValue(room.RegistrationNumber, out resources))
+                    foreach (KeyValuePair<int, List<int>> pair in _RoomServiceMapping.ToList())
                     {
-                        resources.DeleteResources();
-                        _EPGResources.Remove(room.RegistrationNumber);
+                        if (pair.Value.Remove(room.RegistrationNumber) && pair.Value.Count == 0)
+                        {
+                            _RoomServiceMapping.Remove(pair.Key);
+                            RemoveGuideResource(pair.Key);
+                        }
                     }
                 }
                 catch (Exception ex)
