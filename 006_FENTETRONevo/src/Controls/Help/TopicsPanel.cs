@@ -29,7 +29,7 @@ namespace FENTETRO.Nevo.Controls.Help
 
             // The visible list is exactly five items with four gaps between them; more topics have
             // to scroll.
-            _lpTopics = new ListPanel(width, (itemHeight * 5) + (_verticalSpacing * 4), Orientation.Horizontal);
+            _lpTopics = new ListPanel(width, (itemHeight * 5) + (_verticalSpacing * 4), Orientation.Vertical);
             _lpTopics.ItemSize = new Size(width, _itemHeight);
             _lpTopics.Padding = _verticalSpacing;
             _lpTopics.IndexSelected += TopicsIndexSelected;
