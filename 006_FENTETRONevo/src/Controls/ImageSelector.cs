@@ -186,7 +186,12 @@ namespace FENTETRO.Nevo.Controls
 
 		public void ReinitImages(T[] icons)
 		{
+			T defaultIcon = _icons[_defaultImgIndex];
 			_icons = icons;
+			int defaultIndex = Array.IndexOf(_icons, defaultIcon);
+			_defaultImgIndex = defaultIndex >= 0 ? defaultIndex : 0;
+			int currentIndex = Array.IndexOf(_icons, _selectedIcon);
+			_currentImgIndex = currentIndex >= 0 ? currentIndex : -1;
 			// Caps columns at 4; fewer icons use one row of exactly that many.
 			_itemsPerRow = _icons.Count() > ItemsPerRow ? ItemsPerRow : _icons.Count();
 
