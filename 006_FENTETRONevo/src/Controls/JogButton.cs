@@ -195,6 +195,8 @@ namespace FENTETRO.Nevo.Controls {
 						if (num3 >= ( this.Width / 4)) {
 							direction = (num < 0) ? Direction.Left : Direction.Right;
 						}
+					} else {
+						direction = this._dir;
 					}
 				} else if (num4 < ( this.Height / 2) && ( num4 != 0)) {
 					this._knobDn.X = this._knobUp.X;
