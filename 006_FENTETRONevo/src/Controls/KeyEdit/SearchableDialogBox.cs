@@ -142,6 +142,7 @@ namespace FENTETRO.Nevo.Controls.KeyEdit
 					if(item!=null)
 					{
 						item.IsPressed = true;
+						this._isNotList = false;
 
 						Object obj = item.Tag;
 						if(obj != null)
@@ -236,6 +237,7 @@ namespace FENTETRO.Nevo.Controls.KeyEdit
 		{
 			// _items is replaced so that later searches run over the new set.
 			_items = options.ToList();
+			_currentPressedIndex = -1;
 			base.SetOptions(options);
 			_isNotList = false;
 		}
