@@ -228,6 +228,7 @@ namespace FENTETRO.Nevo.Controls
                 // is requested instead of drawing.
                 if (_resource == null || _resource.TextureId <= 0)
                 {
+                    _loaded = false;
                     LoadResource();
                 }
                 else
