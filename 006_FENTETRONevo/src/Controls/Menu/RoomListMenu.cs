@@ -335,7 +335,7 @@ namespace FENTETRO.Nevo.Controls.Menu
 				if (i >= 0 && i < this._list.Count)
 				{
 					// Opening the context menu on a room that is not editable is skipped entirely.
-					room = this._menuItems[this._list[i]];
+					this._menuItems.TryGetValue(this._list[i], out room);
 					if (room != null)
 					{
 						if (!room.IsEditable)
