@@ -98,9 +98,8 @@ namespace FENTETRO.Nevo.Controls
 			base.Add<Image>((base.Width - (image).Width) / 2, 20, image);
 			base.Add<Image>(0, 80, this._remoteImage);
 			base.Add<com.fentetro.nevo.render.Toggle>(0, 110, this._keys);
-			// The label's vertical position comes from the remote and toggle positions in the
-			// order they were laid out above.
-			base.Add<Text>((base.Width - (text3).Width) / 2, remote.Y + (((text3.Height - this._keys.X) + remote.X) / 2), text3);
+			// The label is centred vertically in the space below the remote.
+			base.Add<Text>((base.Width - (text3).Width) / 2, remote.Y + remote.Height + ((base.Height - remote.Y - remote.Height - text3.Height) / 2), text3);
 		}
 
 		private void AddKeyGroup(ButtonTheme buttonTheme, string groupName)
