@@ -15,7 +15,10 @@ namespace FENTETRO.Nevo.Controls
 			{
 				this.Margin = 20;
 				this.Padding = 5;
-				l.Truncate = false;
+				if (l != null)
+				{
+					l.Truncate = false;
+				}
 			}
 			base.HorizontalAlignment = (this._icon == null) ? Alignment.Lo : Alignment.Hi;
 		}
