@@ -90,6 +90,7 @@ namespace FENTETRO.Nevo.Controls
         public void StartPairing()
         {
             NevoSmart.Instance.ActiveView.ScanPortalIRBridges();
+            _scan_timer.Start();
             
             // Starts the busy animation. The meaning of its arguments (5 and 20 s) is defined by
             // BusyAnimation.
