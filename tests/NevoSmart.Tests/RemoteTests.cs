@@ -123,9 +123,9 @@ namespace NevoSmart.Tests
             using var app = new AppSession();
             // The device list's power and input button, the power options, On; the input options, HDMI 1.
             string output = RunWithDevice(app, "tap 92 169", "wait 2000", "tap 837 413", "wait 1500", "tap 832 483", "wait 1500",
-                "tap 978 413", "wait 500", "tap 978 413", "wait 1500", "screen", "tap 463 495", "wait 1500");
+                "tap 978 413", "wait 500", "tap 978 413", "wait 1500", "screen", "tap 849 495", "wait 1500");
             Assert.Contains("DiscreetPowerButtonOptions", output);
-            Assert.Contains("Toggle [363,474 200x43] \"HDMI 1\"", output);
+            Assert.Contains("Toggle [749,474 200x43] \"HDMI 1\"", output);   // the input list opens by its drop-down button
             Assert.True(Sent(app, "SendIR", 2), app.IrLog);
             Assert.True(Sent(app, "SendIRMacro", 63), app.IrLog);
         }
@@ -136,7 +136,7 @@ namespace NevoSmart.Tests
             using var app = new AppSession();
             // Input options, hold HDMI 1 and slide onto Edit, the new name, OK (the first tap closes the keyboard).
             string screen = LastScreen(RunWithDevice(app, "tap 92 169", "wait 2000", "tap 978 413", "wait 1500",
-                "drag 463 495 444 400 1500", "wait 1500", "tap 679 298", "wait 500", "del 12", "text Roof aerial", "wait 500",
+                "drag 849 495 830 400 1500", "wait 1500", "tap 679 298", "wait 500", "del 12", "text Roof aerial", "wait 500",
                 "tap 770 550", "wait 500", "tap 770 550", "wait 2000"));
             Assert.Contains("\"Roof aerial\"", screen);
             XElement input = SamsungTv(app).Descendants("PowerInputDescriptor").Single(p => (string)p.Element("KeyID") == "63");

@@ -53,7 +53,7 @@ namespace FENTETRO.Nevo.Controls.PowerInputPanel
 			Add(_inputButton.Right, _inputButton.Y, InputDropDownButton);
 
 			// The picker is null when the code set has no valid navigation key or its construction
-			// threw; the dropdown button is then left without a picker to open.
+			// threw; the dropdown button is then disabled.
 			if (inputFunctionPanel != null)
 			{
 				inputFunctionPanel.Visible = false;
@@ -149,6 +149,8 @@ namespace FENTETRO.Nevo.Controls.PowerInputPanel
 			catch (Exception ex)
 			{
 				Debug.WriteLine(ex.ToString());
+				inputFunctionPanel = null;
+				InputDropDownButton.Enabled = false;
 			}
 
 			return inputFunctionPanel;
@@ -167,7 +169,7 @@ namespace FENTETRO.Nevo.Controls.PowerInputPanel
 			sender.IsPressed = true;
 			// The rectangle is converted to screen coordinates so the picker, parented at the top
 			// level, opens directly below this panel.
-			System.Drawing.Rectangle absPt = new System.Drawing.Rectangle(sender.X, sender.Y, Width, Height);
+			System.Drawing.Rectangle absPt = new System.Drawing.Rectangle(X + sender.X, Y + sender.Y, Width, Height);
 			Parent.ClientToScreen(ref absPt);
 			NavigationFunctionPicker.X = absPt.X;
 			NavigationFunctionPicker.Y = absPt.Bottom;
