@@ -110,8 +110,8 @@ namespace FENTETRO.Nevo.Controls.Settings
 
                 // The group index X counts the header group at 0, so subtracting 1 gives the
                 // position in _rooms. This assumes _rooms and the shown groups are in the same
-                // order with nothing skipped; rooms with empty labels are left out of the groups
-                // but kept in _rooms.
+                // order with nothing skipped; rooms with empty labels are left out of both the
+                // groups and _rooms.
                 int roomIndex = _groupedDropDownButton.SelectedGroupAndItemIndex.X - 1; // -1 is due to the active device group
                 var neededRoom = rr[roomIndex];
                 int deviceIndex = _groupedDropDownButton.SelectedGroupAndItemIndex.Y;
@@ -358,14 +358,13 @@ namespace FENTETRO.Nevo.Controls.Settings
         #region Public Methods
 
         /// <summary>
-        /// _rooms keeps every room with at least one device that has a code set, including
-        /// unlabelled rooms, while the list is built from the unfiltered rooms. Room indexes
-        /// therefore line up only when no filtered room has an empty label. The Where is lazy, so
+        /// _rooms keeps every labelled room with at least one device that has a code set, the
+        /// same rooms the list shows as groups, so room indexes line up. The Where is lazy, so
         /// it is evaluated again each time _rooms is used.
         /// </summary>
         public void Bind(IEnumerable<Room> rooms)
         {
-            _rooms = rooms.Where(f => f.Devices.Any(k => string.IsNullOrEmpty(k.CodeSet) == false));
+            _rooms = rooms.Where(f => string.IsNullOrEmpty(f.Label) == false && f.Devices.Any(k => string.IsNullOrEmpty(k.CodeSet) == false));
 
             var dataSource = GetRoomDevicesPairs(rooms).ToList();
             if (dataSource.Count > 0)
