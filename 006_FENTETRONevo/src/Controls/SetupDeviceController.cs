@@ -1351,7 +1351,7 @@ namespace FENTETRO.Nevo.Controls
         {
             DeviceContext controllerContext = _aController.Context;
 
-            bool isOpenDrawer = false;
+            bool isOpenDrawer = CurrentViewState.IsOpenCustomizationRemoteDrawer;
             bool isAdd = _aController.GetType() == typeof(AddDeviceController);
 
             if (!string.IsNullOrEmpty(controllerContext.Codeset))
