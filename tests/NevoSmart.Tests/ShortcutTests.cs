@@ -144,8 +144,8 @@ namespace NevoSmart.Tests
             app.Run(Script(StartWithTv, StartRecording, PressGuideBackInfo, StopRecording, LandOnTheTv, Finish));
             Assert.Equal(new[] { "GDE", "BCK", "INF" }, Keys(SavedConfiguration(app).AllRooms[0].Shortcuts.Single(s => s.Label == "New shortcut")));
 
-            // Edit: Record again (Info, Guide), Stop, the TV still chosen, Finish.
-            app.Run(Script(Restart, new[] { "tap 350 30", "wait 1500", "drag 1000 139 880 73 1000", "wait 1500", "tap 640 279", "wait 2000",
+            // Edit: Record again (beside Remove: Info, Guide), Stop, the TV still chosen, Finish.
+            app.Run(Script(Restart, new[] { "tap 350 30", "wait 1500", "drag 1000 139 880 73 1000", "wait 1500", "tap 840 279", "wait 2000",
                 "tap 363 710", "wait 1000", "tap 363 582", "wait 1000" }, StopRecording, new[] { "tap 640 243", "wait 1500" }, Finish));
             Assert.Equal(new[] { "INF", "GDE" }, Keys(SavedConfiguration(app).AllRooms[0].Shortcuts.Single(s => s.Label == "New shortcut")));
 

@@ -82,15 +82,15 @@ namespace FENTETRO.Nevo.Controls.Shortcuts {
 
         }
         /// <summary>
-        /// Recording shows only the stop panel; Edit shows remove with the record button; any other
-        /// mode centres the record button alone.
+        /// Recording shows only the stop panel; Edit (EditRecorded is stored as Edit) shows remove
+        /// with the record button; any other mode centres the record button alone.
         /// </summary>
         public ActionMode Mode {
             get {
                 return _mode;
             }
             set {
-                _mode = value;
+                _mode = value == ActionMode.EditRecorded ? ActionMode.Edit : value;
                 _pnlRec.Visible = _mode != ActionMode.Recording;
                 _pnlStop.Visible = _mode == ActionMode.Recording;
                 if (_mode == ActionMode.Edit) {
@@ -102,11 +102,6 @@ namespace FENTETRO.Nevo.Controls.Shortcuts {
                     _btnRemove.X = _pnlRec.CenterX - ButtonGaps - _btnRemove.Width;
                 }
                 else {
-                    // EditRecorded is stored as Edit, so the getter never returns EditRecorded
-                    // after this setter runs.
-                    if ( _mode == ActionMode.EditRecorded ) {
-                        _mode = ActionMode.Edit;
-                    }
                     _btnRemove.Visible = false;
                     _lblRemove.Visible = false;
                     _btnAdd.X = _pnlRec.CenterX - _btnAdd.CenterX;
