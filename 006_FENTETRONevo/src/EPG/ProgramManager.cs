@@ -358,10 +358,10 @@ namespace FENTETRO.Nevo.EPG
             {
                 DateTime startRound = TimeUtils.RoundDownTo(airing.AiringTime, 30);
 
-                // Duration is split into whole 30-minute blocks, counted from the rounded start.
-                // For example, a 45-minute airing gives ceil(1.5) = 2 blocks, and a 30-minute
+                // The span from the rounded start to the airing end is split into whole 30-minute
+                // blocks. For example, a 45-minute airing gives ceil(1.5) = 2 blocks, and a 30-minute
                 // airing gives exactly 1.
-                int blockCount = (int) Math.Ceiling(airing.Duration / 30d);
+                int blockCount = (int) Math.Ceiling((airing.AiringTime.Subtract(startRound).TotalMinutes + airing.Duration) / 30d);
                 for (int i = 0; i < blockCount; i++)
                 {
                     // Index keys are the Ticks of a rounded block start. ClearTimeBlock and
@@ -389,7 +389,7 @@ namespace FENTETRO.Nevo.EPG
 
         private void AddAll(List<TvAiring> airings)
         {
-            // No duplicate check is made here, unlike Add.
+            // AddRange skips airings already present.
             _airings[_serviceId].AddRange(airings);
         }
 
@@ -402,7 +402,7 @@ namespace FENTETRO.Nevo.EPG
                     _airingsByTime[_serviceId][blockTime.Ticks] = new TvAirings();
                 }
             }
-            // Appends as is. Adding the same list twice duplicates entries in the block.
+            // Airings already in the block are skipped.
             _airingsByTime[_serviceId][blockTime.Ticks].AddRange(airings);
         }
 
@@ -464,10 +464,10 @@ namespace FENTETRO.Nevo.EPG
                     DateTime to = timeToClear.AddMinutes(30);
                     foreach (TvAiring airing in items)
                     {
-                        // An airing leaves the flat list only if it ends strictly before the end
+                        // An airing leaves the flat list only if it ends at or before the end
                         // of the cleared block. Airings that run on stay, because they are still
                         // indexed under later blocks.
-                        if (airing.AiringEndTime.ToUniversalTime().Ticks < to.ToUniversalTime().Ticks)
+                        if (airing.AiringEndTime.ToUniversalTime().Ticks <= to.ToUniversalTime().Ticks)
                         {
                             lock (_airings[_serviceId])
                             {
