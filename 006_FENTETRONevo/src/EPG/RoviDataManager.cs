@@ -1103,7 +1103,7 @@ namespace FENTETRO.Nevo.EPG
             {
                 // The finally block always runs, so StopProgramImageThread's timed wait on the
                 // close event returns as soon as the loop ends, whether normally or by exception.
-                _threadProgramImage = null;
+                Interlocked.CompareExchange(ref _threadProgramImage, null, Thread.CurrentThread);
                 if (_evtProgramInfoThreadClose != null)
                     _evtProgramInfoThreadClose.Set();
             }
@@ -1189,7 +1189,7 @@ namespace FENTETRO.Nevo.EPG
                 // loaded, so waiters are not left hanging when the thread ends.
                 RaiseTimePicked();
                 Debug.WriteLine("*** Guide updater thread: thread done, exiting");
-                _thread = null;
+                Interlocked.CompareExchange(ref _thread, null, Thread.CurrentThread);
                 if (_evtSchedulesThreadClose != null)
                     _evtSchedulesThreadClose.Set();
             }
