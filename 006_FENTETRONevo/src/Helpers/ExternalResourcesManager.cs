@@ -304,7 +304,7 @@ namespace FENTETRO.Nevo.Helpers
         {
             try
             {
-                while (_threadLoadmageWorking)
+                while (_threadLoadmageWorking && _threadLoadImage == Thread.CurrentThread)
                 {
                     // Also blocks while the app is paused, because the pause handler resets the
                     // event.
@@ -312,7 +312,7 @@ namespace FENTETRO.Nevo.Helpers
 
                     // StopLoaderThread sets the event to wake this thread, so the flag is checked
                     // again before taking an item.
-                    if (!_threadLoadmageWorking)
+                    if (!_threadLoadmageWorking || _threadLoadImage != Thread.CurrentThread)
                         break;
 
                     ExternalResourceInfo r = NextExternalResource();
@@ -329,7 +329,8 @@ namespace FENTETRO.Nevo.Helpers
             }
             finally
             {
-                _threadLoadImage = null;
+                if (_threadLoadImage == Thread.CurrentThread)
+                    _threadLoadImage = null;
             }
         }
 
