@@ -971,7 +971,8 @@ namespace FENTETRO.Nevo
 
         /// <summary>
         /// Layout waits for the textures. If the buttons atlas has not loaded yet, LayoutViews runs
-        /// later as the LoadTextures callback in OnInit.
+        /// later as the LoadTextures callback in OnInit. On the first app start LayoutViews runs
+        /// from the splash texture callback instead.
         /// </summary>
         protected override void OnLayout()
         {
@@ -988,6 +989,7 @@ namespace FENTETRO.Nevo
                 }
 
                 LoadFirstTimeLaunchBackgrounds();
+                return;
             }
 
             if (!_buttons.Loaded)
@@ -1072,7 +1074,7 @@ namespace FENTETRO.Nevo
         {
             if (_nevoSmartTurnWizardController.IsFirsTimeStarted && ActiveView != null)
             {
-                if (_config.AllRooms != null)
+                if (_config.AllRooms != null && _config.AllRooms.Length > 0)
                 {
                     _config.DefaultLocation.DefaultRoom = _config.AllRooms[0];
                     // A room that already has a default device also lands in the else branch, so
@@ -1211,6 +1213,7 @@ namespace FENTETRO.Nevo
 			_currentDevice = null;
             _instance = null;
             StopSaveThread();
+            StopthreadShowWaiting();
         }
 
         /// <summary>
