@@ -220,7 +220,7 @@ namespace FENTETRO.Nevo.Services
                 {
                     // Create Notification
                     Notification notification = new Notification(Resource.Drawable.logo32, "",
-                                                                Environment.TickCount);
+                                                                System.Environment.TickCount);
 
                     // Both stay null when the application singleton is not alive, which then
                     // prevents the notification from being built below.
