@@ -62,7 +62,7 @@ namespace FENTETRO.Nevo.Services
             {
                 var intent = new Intent(NevoMiniRemoteWidget.ACTION_WIDGET_RECEIVER);
                 // Kept in an instance field, but receivers are recreated per broadcast, so
-                // OnDeleted may see null here; Cancel is inside a try for that reason.
+                // OnDisabled rebuilds a matching PendingIntent before calling Cancel.
                 _alarmSender = PendingIntent.GetBroadcast(context, 0, intent, 0);
 
                 AlarmManager alarmManager = (AlarmManager)context.GetSystemService(Context.AlarmService);
@@ -74,23 +74,29 @@ namespace FENTETRO.Nevo.Services
             }
         }
 
-        // Runs whenever any widget instance is removed, so the refresh alarm stops even if other
-        // instances remain.
         public override void OnDeleted(Context context, int[] appWidgetIds)
+        {
+            base.OnDeleted(context, appWidgetIds);
+
+            Debug.WriteLine("Mini Widget.OnDeleted");
+        }
+
+        // Runs when the last widget instance is removed, the counterpart of OnEnabled, which
+        // creates the refresh alarm.
+        public override void OnDisabled(Context context)
         {
             try
             {
                 AlarmManager alarmManager = (AlarmManager)context.GetSystemService(Context.AlarmService);
+                _alarmSender = PendingIntent.GetBroadcast(context, 0, new Intent(NevoMiniRemoteWidget.ACTION_WIDGET_RECEIVER), 0);
                 alarmManager.Cancel(_alarmSender);
             }
             catch (Exception e)
             {
-                Debug.WriteLine("NevoMiniRemoteWidget.OnDeleted: " + e.ToString());
+                Debug.WriteLine("NevoMiniRemoteWidget.OnDisabled: " + e.ToString());
             }
 
-            base.OnDeleted(context, appWidgetIds);
-
-            Debug.WriteLine("Mini Widget.OnDeleted");
+            base.OnDisabled(context);
         }
         public override void OnEnabled(Context context)
         {
