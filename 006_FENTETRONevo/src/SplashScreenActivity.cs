@@ -260,8 +260,8 @@ namespace FENTETRO.Nevo
         }
 
         /// <summary>
-        /// Restarts the timer and the start tick on every resume, so the minimum display time is
-        /// measured again from this point.
+        /// Restarts the timer and the start tick on every resume unless a dialog is already showing,
+        /// so the minimum display time is measured again from this point.
         /// </summary>
         protected override void OnResume()
         {
@@ -274,8 +274,12 @@ namespace FENTETRO.Nevo
                      });
             }
 
+            if (_alertDialog != null)
+                return;
+
             // Stops any earlier timer so two never tick together.
             CloseTimer();
+            _running = true;
             Debug.DebugWriteLine(" ------------------ Splash screen ------------------------------");
             _timer = new Timer();
             _timer.Interval = SplashScreenDisplayInterval;
