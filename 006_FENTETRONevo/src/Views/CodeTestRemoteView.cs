@@ -94,9 +94,10 @@ namespace FENTETRO.Nevo.Views
                     throw new ArgumentNullException("value");
 
                 // Copied to a list first, then each button goes through AddWorkedButton, which
-                // appends it again, so every button ends up in the list twice.
-                _workedButtons = value.ToList();
-                foreach (CodeTestWorkedButton b in _workedButtons)
+                // appends it to the emptied list once.
+                List<CodeTestWorkedButton> buttons = value.ToList();
+                _workedButtons = new List<CodeTestWorkedButton>();
+                foreach (CodeTestWorkedButton b in buttons)
                     AddWorkedButton(b);
             }
         }
