@@ -83,12 +83,13 @@ namespace FENTETRO.Nevo.Views
                     {
                         _device.PageChanged -= _device_PageChanged;
                         _device.PagesSorted -= _device_PagesSorted;
-                        _buttonTheme = _themes.GetButtonTheme(_device.ButtonThemeID);
                     }
 
                     // The old page bindings are cleared before the new device's pages are
                     // attached.
                     _device = value;
+                    if (_device != null)
+                        _buttonTheme = _themes.GetButtonTheme(_device.ButtonThemeID);
 
                     ClearPages();
 
