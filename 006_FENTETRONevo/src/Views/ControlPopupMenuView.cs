@@ -41,9 +41,9 @@ namespace FENTETRO.Nevo.Views
             {
                 _menuItems.Add(menuItem);
 
-                // Placed one item width per item already present, so the first item sits one width
-                // from the left edge.
-                Add(menuItem.Width*_menuItems.Count, 0, menuItem);
+                // Placed one item width per item already present, so the first item sits at the
+                // left edge.
+                Add(menuItem.Width*(_menuItems.Count - 1), 0, menuItem);
             }
             else
                 throw new System.NullReferenceException();
