@@ -482,7 +482,7 @@ namespace FENTETRO.Nevo.Views
                 this._deviceList.EnsureItemIsVisible(i);
             }
 
-            if ((item != this._selectedItem) && (!item.IsDisabled))
+            if ((item != this._selectedItem) && (item == null || !item.IsDisabled))
             {
                 this.DeviceListIndexSelected(i);
             }
