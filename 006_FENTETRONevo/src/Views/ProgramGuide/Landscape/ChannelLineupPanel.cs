@@ -323,6 +323,7 @@ namespace FENTETRO.Nevo.Views.ProgramGuide.Landscape
                 inactive.Width = inactive.Height = active.Width = active.Height = FavoriteIconSize;
 
                 _favorite = new Toggle(inactive, active, null, null);
+                _favorite.IsPressed = favorite;
 
                 _favorite.StateChanged += new ButtonDelegate(OnFavoriteStateChanged);
 
