@@ -246,7 +246,7 @@ namespace FENTETRO.Nevo.Views.ProgramGuide.Landscape
 
 				// The context gets a clone, so cancelling leaves the room's own settings untouched
 				// until Finish assigns them.
-				_setupControllerContext.ChannelGuideSettings = activeRoom.ChannelGuideSettings.Clone();
+				_setupControllerContext.ChannelGuideSettings = activeRoom.ChannelGuideSettings != null ? activeRoom.ChannelGuideSettings.Clone() : null;
 				_currentRoom = activeRoom;
 
 				ResetWizard();
