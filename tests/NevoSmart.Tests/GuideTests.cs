@@ -35,17 +35,20 @@ namespace NevoSmart.Tests
         {
             using var app = Session(false);
             string output = app.Run(Start, GuideTab, "wait 1000", "tap 640 200", "wait 2000", "tap 645 243", "text 90210", "enter", "wait 3000", "screen",
-                "tap 640 356", "wait 4000", "screen", "tap 1199 142", "wait 1000", "tap 785 265", "tap 490 330", "tap 490 460", "tap 780 525", "wait 1000",
+                "tap 640 356", "wait 4000", "tap 36 30", "wait 3000", "screen", "tap 640 356", "wait 4000", "screen",
+                "tap 1199 142", "wait 1000", "tap 785 265", "tap 490 330", "tap 490 460", "tap 780 525", "wait 1000",
                 "tap 221 352", "wait 1000", "tap 140 728", "wait 3000", "screen", "tap 640 294", "wait 3000", "tap 850 294", "wait 1000", "tap 640 730", "wait 6000", "screen");
 
             string[] screens = Screens(output);
             Assert.Contains("InitialEPGView [", screens[0]);
             Assert.Contains("\"Metro Cable - Beverly Hills\"", screens[0]);
-            Assert.Contains("\"My channels\"", screens[1]);   // the line-up's filter switches, labelled
-            Assert.Contains("\"Favorites\"", screens[1]);
-            Assert.Contains("\"CH 17\"", screens[2]);   // KNVO's number changed to 17 in the line-up
+            // Back from the line-up lists the providers again, each once.
+            Assert.Equal(Regex.Matches(screens[0], "Toggle .* \"Metro Cable").Count, Regex.Matches(screens[1], "Toggle .* \"Metro Cable").Count);
+            Assert.Contains("\"My channels\"", screens[2]);   // the line-up's filter switches, labelled
+            Assert.Contains("\"Favorites\"", screens[2]);
+            Assert.Contains("\"CH 17\"", screens[3]);   // KNVO's number changed to 17 in the line-up
             Assert.Equal(new[] { 10, 16, 19 }, Keys(app));  // the test key: 1 7 ENT
-            Assert.Equal("17", Channels(screens[3]).First());
+            Assert.Equal("17", Channels(screens[4]).First());
 
             XElement room = Config(app).Root.Element("Rooms").Element("Room"), guide = room.Element("Guide");
             Assert.Equal("889053", guide.Element("ServiceId").Value);

@@ -578,8 +578,9 @@ namespace FENTETRO.Nevo.Views.ProgramGuide.Landscape
                                 if (!String.IsNullOrEmpty(_zipcodeInputRow.Value) && context.ChannelGuideSettings.ServiceId > 0)
                                 {
 
-                                    // Providers are appended without clearing the list first, so
-                                    // calling Reload again can list them twice.
+                                    // The list is cleared first so calling Reload again does not
+                                    // list providers twice.
+                                    _list.Clear();
                                     _list.AddRange(GetProvidersData());
                                     if (_list.Count > 0)
                                     {
