@@ -37,7 +37,8 @@ namespace NevoSmart.Tests
             string output = app.Run(Start, GuideTab, "wait 1000", "tap 640 200", "wait 2000", "tap 645 243", "text 90210", "enter", "wait 3000", "screen",
                 "tap 640 356", "wait 4000", "tap 36 30", "wait 3000", "screen", "tap 640 356", "wait 4000", "screen",
                 "tap 1199 142", "wait 1000", "tap 785 265", "tap 490 330", "tap 490 460", "tap 780 525", "wait 1000",
-                "tap 221 352", "wait 1000", "tap 140 728", "wait 3000", "screen", "tap 640 294", "wait 3000", "tap 850 294", "wait 1000", "tap 640 730", "wait 6000", "screen");
+                "tap 221 352", "wait 1000", "tap 140 728", "wait 3000", "screen", "tap 640 294", "wait 3000", "tap 850 294", "wait 1000", "tap 640 294", "wait 3000",
+                "tap 850 294", "wait 1000", "tap 640 730", "wait 6000", "screen");
 
             string[] screens = Screens(output);
             Assert.Contains("InitialEPGView [", screens[0]);
@@ -47,7 +48,7 @@ namespace NevoSmart.Tests
             Assert.Contains("\"My channels\"", screens[2]);   // the line-up's filter switches, labelled
             Assert.Contains("\"Favorites\"", screens[2]);
             Assert.Contains("\"CH 17\"", screens[3]);   // KNVO's number changed to 17 in the line-up
-            Assert.Equal(new[] { 10, 16, 19 }, Keys(app));  // the test key: 1 7 ENT
+            Assert.Equal(new[] { 10, 16, 19, 11, 9, 11, 19 }, Keys(app));  // the test key: 1 7 ENT, then the three-digit sample: 2 0 2 ENT
             Assert.Equal("17", Channels(screens[4]).First());
 
             XElement room = Config(app).Root.Element("Rooms").Element("Room"), guide = room.Element("Guide");

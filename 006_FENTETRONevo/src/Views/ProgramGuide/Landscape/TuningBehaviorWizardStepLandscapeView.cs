@@ -465,10 +465,10 @@ namespace FENTETRO.Nevo.Views.ProgramGuide.Landscape
         {
             Diagnostic.Debug.DebugWriteLine("======= Works clicked");
 
-            // _indexTestChannel is never negative here, so one confirmed channel always enables
-            // Finish. The other sample channels are not sent.
+            // Finish is enabled once every sample channel has been confirmed. Until then the next
+            // sample channel is set up for testing.
             _indexTestChannel++;
-            if (_indexTestChannel >= 0)
+            if (_indexTestChannel >= _channelsToTest.Count)
             {
                 EnableFinishButton(true);
             }
@@ -496,8 +496,7 @@ namespace FENTETRO.Nevo.Views.ProgramGuide.Landscape
             _currentTestName = ChannelMacroPrefix + channelNumber;
             _testRemote.SetCurrentFunction(_indexTestChannel, _currentTestName);
 
-            // These handlers are added again on every call, on top of the ones added in
-            // CreateBody. Each test press then runs the handlers once per subscription.
+            // SetCurrentFunction above builds a new test button, so the handlers are added to it here.
             _testRemote.TestIrButton.Pressed += OnTestIrPressed;
             _testRemote.TestIrButton.Released += OnTestIrReleased;
 
@@ -517,7 +516,7 @@ namespace FENTETRO.Nevo.Views.ProgramGuide.Landscape
 
             // _indexBehavior equals Count once every behavior has been rejected and the user
             // skips. A blank TuningBehavior is saved in that case.
-            if (_indexBehavior < _standardBehaviors.Count && _indexBehavior >= 0)
+            if (_standardBehaviors != null && _indexBehavior < _standardBehaviors.Count && _indexBehavior >= 0)
             {
                 setupContext.TuningDeviceBehavior = _standardBehaviors[_indexBehavior];
             }
@@ -618,10 +617,13 @@ namespace FENTETRO.Nevo.Views.ProgramGuide.Landscape
                     }
                 }
 
-                // This needs GetDevices above to have built _standardBehaviors for a device.
+                // This runs only when GetDevices above has built _standardBehaviors for a device.
                 // _channelsToTest always holds at least _channels[0], because the first channel's
                 // length matches its own starting value.
-                SetCurrentChannel(_standardBehaviors[_indexBehavior], _channelsToTest[_indexTestChannel]);
+                if (_standardBehaviors != null)
+                {
+                    SetCurrentChannel(_standardBehaviors[_indexBehavior], _channelsToTest[_indexTestChannel]);
+                }
             }
 
             // A step reopened for editing can finish at once without new testing. A first run
