@@ -120,11 +120,13 @@ namespace FENTETRO.Nevo.Views
             get { return _room; }
             set
             {
+                if (_room != null)
+                    _room.ShortcutChanged -= onRoomChanged;
                 _room = value;
                 if (_room != null)
                 {
-                    // The handler is added on every set and never removed. Setting the same or
-                    // another room again adds another subscription.
+                    // The handler is removed from the previous room before it is added to the
+                    // current one, so only one subscription exists.
                     _room.ShortcutChanged += onRoomChanged;
                     SetShortcuts(_room.Shortcuts);
                 }
