@@ -56,7 +56,7 @@ namespace FENTETRO.Nevo.Views
         {
             // Math.Abs keeps the delay check working if Environment.TickCount wraps past
             // int.MaxValue into negatives.
-            if(Math.Abs(Environment.TickCount - _tick) > StartShowingAnimation) 
+            if(_showing && Math.Abs(Environment.TickCount - _tick) > StartShowingAnimation) 
             {
                 //Finally animation started
                 ShowControls(true);
