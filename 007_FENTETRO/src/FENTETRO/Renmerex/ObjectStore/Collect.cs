@@ -465,6 +465,7 @@ namespace FENTETRO.Nevo.ObjectStore
       else if (child.Store == null) child.Store = Store;
 
       int rn = child.RegistrationNumber;
+      bool added = rn <= 0;
 
       if (rn <= 0)
         rn = Store.AddItem(child);
@@ -478,7 +479,8 @@ namespace FENTETRO.Nevo.ObjectStore
       if (rn != (int)StoreConstants.initRN && success == false)
       {
         // clean up in event of failure
-        Store.DeleteItem(rn);
+        if (added)
+          Store.DeleteItem(rn);
         return false;
       }
 
@@ -827,11 +829,11 @@ namespace FENTETRO.Nevo.ObjectStore
 
       List<int[]> assoc;
       // Each stored entry lacks its owner, so the owner's number is added back to rebuild the full
-      // set before dissolving it. If a member refuses, the entry stays and this loop repeats
-      // forever.
-      while ((assoc = GetAssociations(RN)) != null && assoc.Count != 0)
+      // set before dissolving it. If a member refuses, the entry stays and the loop moves on to
+      // the next entry.
+      assoc = GetAssociations(RN);
+      foreach (int[] t in (assoc == null ? new int[0][] : assoc.ToArray()))
       {
-        int[] t = assoc[0];
         int[] target = new int[t.Length + 1];
         Array.Copy(t, target, t.Length);
         target[t.Length] = RN;
@@ -934,7 +936,8 @@ namespace FENTETRO.Nevo.ObjectStore
     {
       try
       {
-        assocTree.Add(o.RegistrationNumber, o.Associations);
+        if (o.Associations != null)
+          assocTree.Add(o.RegistrationNumber, o.Associations);
         objTree.Add(o.RegistrationNumber, o);
       }
       catch (Exception) { }
