@@ -39,7 +39,7 @@ namespace FENTETRO.NevoSmart.Tools.IpDiscovery
             _reportClient = new AzureEventHubClient(new MacReportCredentials(hasher), _ipToMacResolver.DnsService);
         }
         /// <summary>
-        /// Async void: exceptions outside the SSDP try block are not observable by the caller, and
+        /// Async void: exceptions outside the mDNS and SSDP try blocks are not observable by the caller, and
         /// results arrive only through DiscoveryFinished. If authentication fails, the event is
         /// never raised.
         /// </summary>
@@ -48,9 +48,14 @@ namespace FENTETRO.NevoSmart.Tools.IpDiscovery
             var authResult = await _qcClient.Authenticate();
             if (authResult)
             {
-                // The mDNS browse is outside the try block, so its failure ends the run without
-                // raising the event.
-                await DiscoverMDNSServices(TimeSpan.FromSeconds(_scanTime));
+                // A failed mDNS browse is skipped, so the SSDP search and the event still follow.
+                try
+                {
+                    await DiscoverMDNSServices(TimeSpan.FromSeconds(_scanTime));
+                }
+                catch
+                {
+                }
                 try
                 {
                     var scanTime = TimeSpan.FromSeconds(_scanTime);
