@@ -38,12 +38,12 @@ namespace FENTETRO.NevoSmart.Tools.IpDiscovery.Entities
             get
             {
                 var ssdpString = _device is SsdpDevice ? (_device as SsdpDevice).Base64Str : null;
-                if (!string.IsNullOrWhiteSpace(ssdpString))
+                if (_device is SsdpDevice)
                 {
                     var result = string.Format("{{\"macAddresses\":[{{ \"mac\":\"{0}\"}}],\"ssdp\":\"{1}\"}}", _device.MacAddress, ssdpString);
                     return result;
                 }
-                // Any device that is not an SSDP device with content is assumed to be an
+                // Any device that is not an SSDP device is assumed to be an
                 // MDNSService; other types would throw here.
                 var services = (_device as MDNSService).Services;
                 // Produces [{"name":"x"},...]; an empty service list gives [].
