@@ -255,20 +255,20 @@ namespace FENTETRO.Services
                     codesets.Sort(new CodesetRecordComparer());
                     for (int i = 0; i < MINIMUMCODESETSTOREMOVE; i++)
                     {
-                        CodesetRecord codesetResord = codesets[i];
+                        CodesetRecord codesetRecord = codesets[i];
                         // Each delete takes the blaster lock on its own, so a failed or throwing
                         // delete does not stop the other one.
                         lock (this._lockBlaster)
                         {
                             try
                             {
-                                if (this._currentBlaster.DeleteDownloadCode(DeviceTypeHelper.ConvertCodesetToBytes(codesetResord.Codeset)))
+                                if (this._currentBlaster.DeleteDownloadCode(DeviceTypeHelper.ConvertCodesetToBytes(codesetRecord.Codeset)))
                                 {
                                     removed = true;
                                 }
                                 else
                                 {
-                                    Debug.WriteLine("DeleteDownloadCode failed: " + codesetResord.Codeset);
+                                    Debug.WriteLine("DeleteDownloadCode failed: " + codesetRecord.Codeset);
                                 }
                             }
                             catch (System.Exception e)
@@ -741,7 +741,7 @@ namespace FENTETRO.Services
             return result;
         }
 
-        public List<FENTETRO.Nevo.Config.BlasterBinary> GetALlBlasterBinaries(List<string> codesets)
+        public List<FENTETRO.Nevo.Config.BlasterBinary> GetAllBlasterBinaries(List<string> codesets)
         {
             List<FENTETRO.Nevo.Config.BlasterBinary> codesetDatas = new List<FENTETRO.Nevo.Config.BlasterBinary>();
             if (codesets != null)

@@ -443,7 +443,7 @@ namespace FENTETRO.Services
                         {
                             foreach (QuicksetDevice qsDevice2 in qsDevices)
                             {
-                                if (qsDevice2.Comapre(qsDevice))
+                                if (qsDevice2.Compare(qsDevice))
                                 {
                                     bNeedToAdd = false;
                                     break;

@@ -70,7 +70,7 @@ namespace FENTETRO.Services
         /// Same device in the Quickset sense: same type, brand and codeset. Id, name and key map
         /// are not compared, so a renamed device still matches.
         /// </summary>
-        public bool Comapre(QuicksetDevice other)
+        public bool Compare(QuicksetDevice other)
         {
             return other != null &&
                    string.Equals(DeviceTypeName, other.DeviceTypeName) &&

@@ -57,7 +57,7 @@ namespace com.fentetro.nevo.render
             get { return _keyboardShowing; }
         }
 
-        public bool IsKeyboardSHowing
+        public bool IsKeyboardShowing
         {
             get { return _keyboardShowing; }
         }

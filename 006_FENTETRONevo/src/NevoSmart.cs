@@ -45,7 +45,7 @@ namespace FENTETRO.Nevo
         private ManualResetEvent _eventSave;
         private ManualResetEvent _eventThreadShowWaiting;
         private FirstTimeLaunchController _FirstTimeLaunchController;
-        private FirstTimeLaunchTheme _firstTimeSplashThemen;
+        private FirstTimeLaunchTheme _firstTimeSplashTheme;
         private FirstTimeScreens _firstTimeViewVisible;
         private FontAtlas _fonts;
         private bool _IRBridgeError;
@@ -405,8 +405,8 @@ namespace FENTETRO.Nevo
 
             if (splashbg != null)
             {
-                _firstTimeSplashThemen = new FirstTimeLaunchTheme("Splash", splashbg);
-                _themes.Add(_firstTimeSplashThemen);
+                _firstTimeSplashTheme = new FirstTimeLaunchTheme("Splash", splashbg);
+                _themes.Add(_firstTimeSplashTheme);
             }
 
 
@@ -1124,10 +1124,10 @@ namespace FENTETRO.Nevo
 
              }
 
-            if (_firstTimeSplashThemen != null)
+            if (_firstTimeSplashTheme != null)
             {
-                _firstTimeSplashThemen.FreeTextures();
-                _firstTimeSplashThemen = null;
+                _firstTimeSplashTheme.FreeTextures();
+                _firstTimeSplashTheme = null;
                 _splashbackground = null;
 
             }

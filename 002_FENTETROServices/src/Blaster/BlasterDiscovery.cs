@@ -34,7 +34,7 @@ namespace FENTETRO.Services.Blaster
         private List<string> _blasterIPs = new List<string>();
         private ManualResetEvent _eventDiscoveryCompleted = new ManualResetEvent(false);
         private ManualResetEvent _eventFinished = new ManualResetEvent(false);
-        private List<BlasterInfo> _irBrdges = new List<BlasterInfo>();
+        private List<BlasterInfo> _irBridges = new List<BlasterInfo>();
         private int _status;
         private object _writeLockObject = new object();
 
@@ -56,7 +56,7 @@ namespace FENTETRO.Services.Blaster
         {
             // A new list is made on each call, so a list returned by an earlier call is not
             // changed by later discoveries.
-            _irBrdges = new List<BlasterInfo>();
+            _irBridges = new List<BlasterInfo>();
             var discoveryCallback = new BlasterDiscoveryCallback();
             discoveryCallback.DiscoveryIsCompleted += discoveryCallback_DiscoveryIsCompleted;
 
@@ -121,7 +121,7 @@ namespace FENTETRO.Services.Blaster
                     discovery = null;
                 }
             }
-            return _irBrdges;
+            return _irBridges;
         }
 
 
@@ -181,7 +181,7 @@ namespace FENTETRO.Services.Blaster
                 // name.
                 irBlasterInfo.Name = "Nevo IR Bridge";
 
-                _irBrdges.Add(irBlasterInfo);
+                _irBridges.Add(irBlasterInfo);
             }
         }
 

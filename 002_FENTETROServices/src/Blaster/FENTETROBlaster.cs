@@ -135,7 +135,7 @@ namespace FENTETRO.Services.Blaster
 
 		protected bool _bNeedStopIR;
 
-		protected bool _isLocaIRlBlaster;
+		protected bool _isLocalIRBlaster;
 		protected bool _isValid = false;
 
 		protected string _firmwareVersion = string.Empty;
@@ -224,7 +224,7 @@ namespace FENTETRO.Services.Blaster
 			protected set { _blasterIdleTimeout = value; }
 		}
 
-		public bool IsLocalBlaster { get { return _isLocaIRlBlaster; } }
+		public bool IsLocalBlaster { get { return _isLocalIRBlaster; } }
 
 		public bool IsValid
 		{
@@ -249,7 +249,7 @@ namespace FENTETRO.Services.Blaster
 		/// <summary>
 		/// Serial links back off for SleepInterval between retries; others use the short interval.
 		/// </summary>
-		protected int RetrySleepInterval { get { return _isLocaIRlBlaster ? (int)SleepInterval : ShortSleepInterval; } }
+		protected int RetrySleepInterval { get { return _isLocalIRBlaster ? (int)SleepInterval : ShortSleepInterval; } }
 
 		public int StopIrTimeout { get { return NEVO_BLASTER_STOPIR_TIMEOUT; } }
 
@@ -1076,7 +1076,7 @@ namespace FENTETRO.Services.Blaster
 						_dataComm.DataAvailableEvent += _dataAvailable;
 						// Serial links count as local blasters, which changes wake-up, retry count
 						// and retry sleep.
-						_isLocaIRlBlaster = dataComm.CommType == DataCommType.Serial;
+						_isLocalIRBlaster = dataComm.CommType == DataCommType.Serial;
 						GetVersion();
 						Debug.WriteLine("Blaster version = " + _firmwareVersion);
 						_currentBlasterLockStatus = BlasterLockStatus.Normal;
@@ -1098,7 +1098,7 @@ namespace FENTETRO.Services.Blaster
 				if (RequiresStopIr)
 				{
 					// Serial links always use 3 retries; other links use the configurable count.
-					int retryCount = _isLocaIRlBlaster ? StopIRRetryForLocal : _stopIRRetryCount;
+					int retryCount = _isLocalIRBlaster ? StopIRRetryForLocal : _stopIRRetryCount;
 					result = new List<byte>();
 					List<byte> command = new List<byte>();
 					command.AddRange(NEVO_CMD_WAKEUP);
@@ -1142,7 +1142,7 @@ namespace FENTETRO.Services.Blaster
 			bool b = false;
 			// Wake-up is written only for a serial (local) link. For other links nothing is sent
 			// and false is returned, but Blast ignores that result.
-			if (_dataComm != null && _isLocaIRlBlaster)
+			if (_dataComm != null && _isLocalIRBlaster)
 			{
 				b = WriteData(NEVO_CMD_WAKEUP);
 				// Any IR still being sent is cleared by the wake-up byte, so no stop is needed

@@ -308,7 +308,7 @@ namespace FENTETRO.Services.Blaster
                     if (dataComm != null)
                     {
                         BlasterType = FENTETRO.Services.Blaster.BlasterType.IRBridge;
-                        _isLocaIRlBlaster = false;
+                        _isLocalIRBlaster = false;
                         _supportSendIR = false;
 
                         // Validation runs before GetVersion because it decides _supportSendIR,

@@ -763,7 +763,7 @@ namespace FENTETRO.Services.Blaster
           if( dataComm != null )
           {
             this.BlasterType = BlasterType.PCSimulation;
-            _isLocaIRlBlaster = false;
+            _isLocalIRBlaster = false;
             // The remote is validated before the version is read, and the lock status is reset
             // only for a valid remote.
             IsValid = ValidateRemote();

@@ -21,7 +21,7 @@ namespace FENTETRO.Services.Blaster
         private List<string> _blasterIPs = new List<string>();
         private ManualResetEvent _eventDiscoveryCompleted = new ManualResetEvent(false);
         private ManualResetEvent _eventFinished = new ManualResetEvent(false);
-        private List<BlasterInfo> _irBrdges = new List<BlasterInfo>();
+        private List<BlasterInfo> _irBridges = new List<BlasterInfo>();
         private int _status = 0;
         private object _writeLockObject = new object();
 
@@ -44,7 +44,7 @@ namespace FENTETRO.Services.Blaster
         {
             // A fresh list per call, so a list returned by an earlier call is not changed by this
             // one.
-            _irBrdges = new List<BlasterInfo>();
+            _irBridges = new List<BlasterInfo>();
             _status = 0;
 
             PortalDiscoveryCallback discoveryCallback = new PortalDiscoveryCallback();
@@ -84,7 +84,7 @@ namespace FENTETRO.Services.Blaster
                                 info.Platform = "Portal";
                                 info.Name = "Portal";
                                 info.IRKeepAlive = true;
-                                _irBrdges.Add(info);
+                                _irBridges.Add(info);
                             }
                             catch (Exception ex)
                             {
@@ -95,7 +95,7 @@ namespace FENTETRO.Services.Blaster
                 }
             }
 
-            return _irBrdges;
+            return _irBridges;
         }
     }
 }

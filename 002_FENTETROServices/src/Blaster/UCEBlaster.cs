@@ -332,7 +332,7 @@ namespace FENTETRO.Services.Blaster
                         this._dataComm.DataAvailableEvent += this._dataAvailable;
                         base.BlasterType = BlasterType.UCE;
 
-                        this._isLocaIRlBlaster = false;
+                        this._isLocalIRBlaster = false;
                         IsValid = true;
                         _currentBlasterLockStatus = BlasterLockStatus.Normal;
                     }

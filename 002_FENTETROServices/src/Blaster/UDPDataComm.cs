@@ -39,7 +39,7 @@ namespace FENTETRO.Services.Blaster
         private UdpClient _sendClient;
         private IPEndPoint _sendEndPoint;
         private Thread _threadRecv;
-        private bool _useReecvThread;
+        private bool _useRecvThread;
         private string _apName = String.Empty;
         private string _localIPAddress = string.Empty;
         private int _MinPacketLength = MinPacketLength;
@@ -239,7 +239,7 @@ namespace FENTETRO.Services.Blaster
 
                     try
                     {
-                        if (_recvClient == null && !_useReecvThread)
+                        if (_recvClient == null && !_useRecvThread)
                         {
                             IPEndPoint localEP = new IPEndPoint(localIP, RemoteRecvSocketPort);
                             _recvClient = new UdpClient();
@@ -277,7 +277,7 @@ namespace FENTETRO.Services.Blaster
                     }
                 }
 
-                if (_useReecvThread)
+                if (_useRecvThread)
                     StartRecvThread();
             }
             else

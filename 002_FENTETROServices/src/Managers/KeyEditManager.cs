@@ -27,7 +27,7 @@ namespace FENTETRO.Services.Managers
         private Dictionary<int, Anchor> _anchorDictionary;
         private Dictionary<int, Anchor> _anchorUCEDictionary;
         private XmlNode _functions;
-        private Dictionary<int, string> _iconlDictionary;
+        private Dictionary<int, string> _iconDictionary;
         private Dictionary<int, string> _iconUCEDictionary;
         private Dictionary<int, string> _labelDictionary;
         private Dictionary<int, string> _labelUCEDictionary;
@@ -36,7 +36,7 @@ namespace FENTETRO.Services.Managers
         protected KeyEditManager()
         {
             _labelDictionary = new Dictionary<int, string>();
-            _iconlDictionary = new Dictionary<int, string>();
+            _iconDictionary = new Dictionary<int, string>();
             _anchorDictionary = new Dictionary<int, Anchor>();
 
             // A missing, malformed or duplicate-id entry in the main file throws out of the
@@ -64,7 +64,7 @@ namespace FENTETRO.Services.Managers
 
                 }
                 _labelDictionary.Add(id, label);
-                _iconlDictionary.Add(id, icon);
+                _iconDictionary.Add(id, icon);
                 _anchorDictionary.Add(id, anchor);
             }
 
@@ -178,7 +178,7 @@ namespace FENTETRO.Services.Managers
 
         public List<KeyFunctionItem> GetPairedFunctions(string codeset, BlasterVariant variant)
         {
-            List<KeyFunctionItem> paieredKeyItemList = new List<KeyFunctionItem>();
+            List<KeyFunctionItem> pairedKeyItemList = new List<KeyFunctionItem>();
 
             int[] keyMap = AllAvaliableFunctions(codeset, variant);
             if (keyMap != null && keyMap.Length > 0)
@@ -201,12 +201,12 @@ namespace FENTETRO.Services.Managers
                             string label = GetResourceFunctionLabel(id);
                             function.Functions.Add(id, label);
                         }
-                        paieredKeyItemList.Add(function);
+                        pairedKeyItemList.Add(function);
                     }
                 }
 
             }
-            return paieredKeyItemList;
+            return pairedKeyItemList;
         }
 
         public Anchor GetResourceFunctionAnchor( int functionId )
@@ -225,9 +225,9 @@ namespace FENTETRO.Services.Managers
         public string GetResourceFunctionIcon(int functionId)
         {
             string label = string.Empty;
-            if (_iconlDictionary.ContainsKey(functionId))
+            if (_iconDictionary.ContainsKey(functionId))
             {
-                label = _iconlDictionary[functionId];
+                label = _iconDictionary[functionId];
             }
             return label;
         }

@@ -370,7 +370,7 @@ namespace FENTETRO.Services.Managers
                         if (ssidsList != null)
                         {
 
-                            SSIDInfo targteInfo = ssidsList.Where(ssid => ssid.SSID == name).FirstOrDefault();
+                            SSIDInfo targetInfo = ssidsList.Where(ssid => ssid.SSID == name).FirstOrDefault();
 
                             // Search for an already configured NetWork
                             // Usually when a TV is setup with User WiFi credentials the network named is left in " "
@@ -379,11 +379,11 @@ namespace FENTETRO.Services.Managers
 
                             // If net we have this named already if the user profile disable it
                             // So using this call we should enable it.
-                            if ((matchingConfiguredNetwork != null) && (targteInfo != null))
+                            if ((matchingConfiguredNetwork != null) && (targetInfo != null))
                             {
                                 result = AndroidWifiManager.EnableNetwork(matchingConfiguredNetwork.NetworkId, true);
                             }
-                            else if (targteInfo != null)
+                            else if (targetInfo != null)
                             {
                                 WifiConfiguration proxyConfiguration = new WifiConfiguration();
                                 proxyConfiguration.Ssid = "\"" + name + "\"";
@@ -400,7 +400,7 @@ namespace FENTETRO.Services.Managers
                                     proxyConfiguration.PreSharedKey = "\"NEVO_WIFI_PASSPHRASE\"";
                                 }
 
-                                proxyConfiguration.Bssid = targteInfo.BSSID;
+                                proxyConfiguration.Bssid = targetInfo.BSSID;
 
                                 proxyConfiguration.AllowedGroupCiphers.Set((int)GroupCipherType.Tkip);
                                 proxyConfiguration.AllowedGroupCiphers.Set((int)GroupCipherType.Ccmp);

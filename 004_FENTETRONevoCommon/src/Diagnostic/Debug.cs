@@ -33,7 +33,7 @@ namespace FENTETRO.NevoCommon.Diagnostic
         static string _singletonLogFilePath;
         static int _staticFlushInterval;
 
-        static FENTETRO.NevoCommon.Interfaces.IDebugger _debuuger = null;	
+        static FENTETRO.NevoCommon.Interfaces.IDebugger _debugger = null;	
         static string _DebugTag = DEBUGTAG;
 
         bool _disposed;
@@ -151,7 +151,7 @@ namespace FENTETRO.NevoCommon.Diagnostic
 		{
 			set
 			{
-                _debuuger = value;
+                _debugger = value;
 			}
 		}
 		
@@ -290,9 +290,9 @@ namespace FENTETRO.NevoCommon.Diagnostic
 
                 string prefix = now.ToShortDateString() + " " + now.ToLongTimeString();
 
-				if(_debuuger != null)
+				if(_debugger != null)
 				{
-				    _debuuger.WriteLine(message);
+				    _debugger.WriteLine(message);
 				}
 				
 				

@@ -553,7 +553,7 @@ namespace FENTETRO.Nevo.Abstract
                 {
                     try
                     {
-                        newBlasterBinaries = BlasterManager.Singleton.GetALlBlasterBinaries(CodesetList);
+                        newBlasterBinaries = BlasterManager.Singleton.GetAllBlasterBinaries(CodesetList);
                         if (newBlasterBinaries != null)
                         {
                             foreach (var blasterbinary in newBlasterBinaries)
@@ -1077,7 +1077,7 @@ namespace FENTETRO.Nevo.Abstract
             }
         }
 
-        private void OnShortcutRecorStarted(object sender, EventArgs e)
+        private void OnShortcutRecordStarted(object sender, EventArgs e)
         {
             if (!MasterControl.Instance.IsShortcutRecordingInProgress)
             {
@@ -1087,7 +1087,7 @@ namespace FENTETRO.Nevo.Abstract
             DisableWorkspace(true);
         }
 
-        private void OnShortcutRecorStopped(object sender, EventArgs e)
+        private void OnShortcutRecordStopped(object sender, EventArgs e)
         {
             DisableWorkspace(false);
         }
@@ -1776,8 +1776,8 @@ namespace FENTETRO.Nevo.Abstract
             SetupShortcutView.UpdateViewState(SetupShortcutView.CurrentView);
             ShowHideShortcutWizard(SetupShortcutView.CurrentView.Visible);
             AddControl(SetupShortcutView.CurrentView as Panel, Alignment.Left, Alignment.Center, 0, 0, 0);
-            SetupShortcutView.CurrentView.onStart += OnShortcutRecorStarted;
-            SetupShortcutView.CurrentView.onStop += OnShortcutRecorStopped;
+            SetupShortcutView.CurrentView.onStart += OnShortcutRecordStarted;
+            SetupShortcutView.CurrentView.onStop += OnShortcutRecordStopped;
             SetupShortcutView.CurrentView.onFinish += OnShortcutFinished;
 
         }

@@ -54,7 +54,7 @@ namespace FENTETRO.Nevo.Controllers
                 OnFirstTimeFinished();
         }
 
-        private void TermsOfUseClickde()
+        private void OnTermsOfUseClicked()
         {
             _currentScreen = FirstTimeScreens.Eula;
             this.ShowView(_eulaView);
@@ -86,7 +86,7 @@ namespace FENTETRO.Nevo.Controllers
             parent.Add(0, 0, _backPnl);
 
             _splash = new FirstTimeLaunchScreen(themes, parent.Width, parent.Height);
-            _splash.TermsOfUseClicked += TermsOfUseClickde;
+            _splash.TermsOfUseClicked += OnTermsOfUseClicked;
             _splash.StartTourButtonClicked += StartTourClicked;
             _splash.Visible = false;
             parent.AddControl(_splash, Alignment.innerCenter, Alignment.innerCenter);

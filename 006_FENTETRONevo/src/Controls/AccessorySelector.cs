@@ -41,11 +41,11 @@ namespace FENTETRO.Nevo.Controls
 			unPressedIrBridgeBtnPanel.Add (65, 40, unpressedIrBridgeBtnImage);
 
 			Panel pressedIrBridgeBtnPanel = new Panel(300, 300);
-			Drawable pressedrIrBridgeBtnBorder = theme.CreatePortalItemBoxBorder (300, 320, true);
+			Drawable pressedIrBridgeBtnBorder = theme.CreatePortalItemBoxBorder (300, 320, true);
 			Shape pressedIrBridgeBtnBackground = new Shape (280, 300, ShapeType.Rectangle, NevoTheme.PortalItemBoxBackgroundColor);
 			Image pressedIrBridgeBtnImage = new Image (theme [NevoTheme.ImagePortal.bv_brige]);
 			pressedIrBridgeBtnPanel.Add (10, 20, pressedIrBridgeBtnBackground);
-			pressedIrBridgeBtnPanel.Add (0, 0, pressedrIrBridgeBtnBorder);
+			pressedIrBridgeBtnPanel.Add (0, 0, pressedIrBridgeBtnBorder);
 			pressedIrBridgeBtnPanel.Add (65, 40, pressedIrBridgeBtnImage);
 
 			// The two panels are the button's normal and pressed faces, built from identical parts
@@ -69,11 +69,11 @@ namespace FENTETRO.Nevo.Controls
 			unPressedPortalBtnPanel.Add(65, 80, unpressedPortalBtnImage);
 
 			Panel pressedPortalBtnPanel = new Panel(300, 320);
-			pressedrIrBridgeBtnBorder = theme.CreatePortalItemBoxBorder(300, 320, true);
+			pressedIrBridgeBtnBorder = theme.CreatePortalItemBoxBorder(300, 320, true);
 			pressedIrBridgeBtnBackground = new Shape(280, 300, ShapeType.Rectangle, NevoTheme.PortalItemBoxBackgroundColor);
 			Image pressedPortalBtnImage = new Image(theme[NevoTheme.ImagePortal.portal]);
 			pressedPortalBtnPanel.Add(10, 20, pressedIrBridgeBtnBackground);
-			pressedPortalBtnPanel.Add(0, 0, pressedrIrBridgeBtnBorder);
+			pressedPortalBtnPanel.Add(0, 0, pressedIrBridgeBtnBorder);
 			pressedPortalBtnPanel.Add(65, 80, pressedPortalBtnImage);
 
 			Button portalBtn = new Button(unPressedPortalBtnPanel, pressedPortalBtnPanel, null, null);

@@ -345,8 +345,8 @@ namespace FENTETRO.Nevo.Controls
             if (optionHeight > 0)
             {
                 //Calculates how many visible options can be showed using UI height considerating margins and header height
-                int alvalibleHeight = _theme.AppHeight - 100 - 65 - optionHeight - 25;
-                _defaultVisibleOptionItems = alvalibleHeight / optionHeight;
+                int availableHeight = _theme.AppHeight - 100 - 65 - optionHeight - 25;
+                _defaultVisibleOptionItems = availableHeight / optionHeight;
                 if (_defaultVisibleOptionItems > DefaultOptionItems)
                     _defaultVisibleOptionItems = DefaultOptionItems;
             }

@@ -200,7 +200,7 @@ namespace FENTETRO.Nevo.Controls
         {
             // A tap on the background opens the keyboard by sending a down event to the input,
             // unless the keyboard is already showing.
-            if (_background.IsPressed && !_input.IsKeyboardSHowing)
+            if (_background.IsPressed && !_input.IsKeyboardShowing)
             {
                 _input.HandleDown(0, 0);
             }

@@ -135,7 +135,7 @@ namespace FENTETRO.Nevo.Controls
             Close(PopupResult.Ok);
         }
 
-        void _runShortcutManager_ExecutingNeovAction(NevoAction action)
+        void _runShortcutManager_ExecutingNevoAction(NevoAction action)
         {
             // A null action is treated as the end of the run and closes the dialog.
             if (action == null)
@@ -213,7 +213,7 @@ namespace FENTETRO.Nevo.Controls
             {
                 if (_runShortcutManager != null)
                 {
-                    _runShortcutManager.ExecutingNeovAction -= new RunShortcutManager.ExecuteNevoAction(_runShortcutManager_ExecutingNeovAction);
+                    _runShortcutManager.ExecutingNevoAction -= new RunShortcutManager.ExecuteNevoAction(_runShortcutManager_ExecutingNevoAction);
                 }
             }
             catch (Exception e)
@@ -230,7 +230,7 @@ namespace FENTETRO.Nevo.Controls
             // Close does nothing until a manager has been attached by Show or Start.
             if (_runShortcutManager != null)
             {
-                _runShortcutManager.ExecutingNeovAction -= new RunShortcutManager.ExecuteNevoAction(_runShortcutManager_ExecutingNeovAction);
+                _runShortcutManager.ExecutingNevoAction -= new RunShortcutManager.ExecuteNevoAction(_runShortcutManager_ExecutingNevoAction);
                 // The handler is removed before closing so no more action callbacks arrive after
                 // the dialog is gone.
                 base.Close(r);
@@ -249,8 +249,8 @@ namespace FENTETRO.Nevo.Controls
             UpdateDisplay(_runShortcutManager.CurrentAction);
             // The handler is removed before it is added so calling Show or Start repeatedly never
             // subscribes twice.
-            _runShortcutManager.ExecutingNeovAction -= new RunShortcutManager.ExecuteNevoAction(_runShortcutManager_ExecutingNeovAction);
-            _runShortcutManager.ExecutingNeovAction += new RunShortcutManager.ExecuteNevoAction(_runShortcutManager_ExecutingNeovAction);
+            _runShortcutManager.ExecutingNevoAction -= new RunShortcutManager.ExecuteNevoAction(_runShortcutManager_ExecutingNevoAction);
+            _runShortcutManager.ExecutingNevoAction += new RunShortcutManager.ExecuteNevoAction(_runShortcutManager_ExecutingNevoAction);
             // Setting the shortcut disables Stop through UpdateDisplay, so it is enabled again on
             // the next line.
             CurrentShortcut = _runShortcutManager.CurrentShortcut;
@@ -286,8 +286,8 @@ namespace FENTETRO.Nevo.Controls
             {
                 _runShortcutManager = RunShortcutManager.Singleton;
             }
-            _runShortcutManager.ExecutingNeovAction -= new RunShortcutManager.ExecuteNevoAction(_runShortcutManager_ExecutingNeovAction);
-            _runShortcutManager.ExecutingNeovAction += new RunShortcutManager.ExecuteNevoAction(_runShortcutManager_ExecutingNeovAction);
+            _runShortcutManager.ExecutingNevoAction -= new RunShortcutManager.ExecuteNevoAction(_runShortcutManager_ExecutingNevoAction);
+            _runShortcutManager.ExecutingNevoAction += new RunShortcutManager.ExecuteNevoAction(_runShortcutManager_ExecutingNevoAction);
             // The manager is started only after the handler is attached, so the first action is
             // not missed.
             _runShortcutManager.Start(shortcut);

@@ -10,7 +10,7 @@ namespace FENTETRO.Nevo.Controls
     /// <summary>
     /// Runs a shortcut: its events become one batch of NevoActions (each key with its recorded
     /// duration, each delay, each stop) queued in order on NevoActionManager, the same way a
-    /// channel macro is sent. The key being sent is reported through ExecutingNeovAction; a null
+    /// channel macro is sent. The key being sent is reported through ExecutingNevoAction; a null
     /// action reports the end of the run, after which the shortcut's end state is applied.
     /// </summary>
     public class RunShortcutManager
@@ -28,7 +28,7 @@ namespace FENTETRO.Nevo.Controls
         /// Raised on the action thread when a key of the running shortcut is sent, and with null
         /// when the run ends or is stopped.
         /// </summary>
-        public event ExecuteNevoAction ExecutingNeovAction;
+        public event ExecuteNevoAction ExecutingNevoAction;
 
         private RunShortcutManager()
         {
@@ -135,7 +135,7 @@ namespace FENTETRO.Nevo.Controls
                 if (status == NevoActionStatus.SendIR && _isExecuting && _actions != null && _actions.Contains(action))
                 {
                     _currentAction = action;
-                    handler = ExecutingNeovAction;
+                    handler = ExecutingNevoAction;
                 }
             }
             if (handler != null)
@@ -163,7 +163,7 @@ namespace FENTETRO.Nevo.Controls
                 _actions = null;
                 _currentAction = null;
                 shortcut = _currentShortcut;
-                handler = notify ? ExecutingNeovAction : null;
+                handler = notify ? ExecutingNevoAction : null;
             }
 
             try

@@ -1191,17 +1191,17 @@ namespace FENTETRO.Nevo.Controls
             if (_aController.Context.CurrentDevice == null)
             {
                 UpdateWizardCaption(view);
-                string deviceRetrov;
+                string labelHint;
                 if (_aController is EditDeviceController)
                 {
-                    deviceRetrov = NevoResourceManager.GetString("Txt_SetupSelectDeviceTypeReplace");
+                    labelHint = NevoResourceManager.GetString("Txt_SetupSelectDeviceTypeReplace");
                 }
                 else
                 {
-                    deviceRetrov = NevoResourceManager.GetString("Txt_SetupSelectDeviceTypeAdd");
+                    labelHint = NevoResourceManager.GetString("Txt_SetupSelectDeviceTypeAdd");
                 }
 
-                view.RecreateTopTypeList(_aController.Context, OnDeviceTypeButtonClicked, deviceRetrov);
+                view.RecreateTopTypeList(_aController.Context, OnDeviceTypeButtonClicked, labelHint);
                 CurrentViewState.IsDeviceTypeVisible = true;
             }
             else
@@ -1209,10 +1209,10 @@ namespace FENTETRO.Nevo.Controls
                 if (_aController is EditDeviceController)
                 {
                     // Change one device
-                    string deviceRetrov = NevoResourceManager.GetString("Txt_SetupSelectDeviceTypeReplace");
+                    string labelHint = NevoResourceManager.GetString("Txt_SetupSelectDeviceTypeReplace");
 
                     ((SetupWizardViewBase)view).Caption = NevoResourceManager.GetString("EditDeviceWizardTitle");
-                    view.RecreateTopTypeList(_aController.Context, OnDeviceTypeButtonClicked, deviceRetrov);
+                    view.RecreateTopTypeList(_aController.Context, OnDeviceTypeButtonClicked, labelHint);
                     CurrentViewState.IsDeviceTypeVisible = true;
                 }
             }

@@ -92,7 +92,7 @@ namespace FENTETRO.Nevo.Helpers
         private bool _working = false;
         private object _lockQueue = new Object();
         private System.Threading.Thread _threadLoadImage;
-        private bool _threadLoadmageWorking = false;
+        private bool _threadLoadImageWorking = false;
         private ManualResetEvent _eventQueue = null;
 
         private ExternalResourcesManager()
@@ -226,7 +226,7 @@ namespace FENTETRO.Nevo.Helpers
                 // straight away.
                 _eventQueue = new ManualResetEvent(false);
                 _eventQueue.Reset();
-                _threadLoadmageWorking = true;
+                _threadLoadImageWorking = true;
                 _threadLoadImage.Start();
             }
         }
@@ -235,7 +235,7 @@ namespace FENTETRO.Nevo.Helpers
         {
             if (_threadLoadImage != null)
             {
-                _threadLoadmageWorking = false;
+                _threadLoadImageWorking = false;
 
                 // clean outstanding resources
                 ClearExternalResources();
@@ -304,7 +304,7 @@ namespace FENTETRO.Nevo.Helpers
         {
             try
             {
-                while (_threadLoadmageWorking && _threadLoadImage == Thread.CurrentThread)
+                while (_threadLoadImageWorking && _threadLoadImage == Thread.CurrentThread)
                 {
                     // Also blocks while the app is paused, because the pause handler resets the
                     // event.
@@ -312,7 +312,7 @@ namespace FENTETRO.Nevo.Helpers
 
                     // StopLoaderThread sets the event to wake this thread, so the flag is checked
                     // again before taking an item.
-                    if (!_threadLoadmageWorking || _threadLoadImage != Thread.CurrentThread)
+                    if (!_threadLoadImageWorking || _threadLoadImage != Thread.CurrentThread)
                         break;
 
                     ExternalResourceInfo r = NextExternalResource();

@@ -14,7 +14,7 @@ namespace FENTETRO.NevoSmart.Tools.IpDiscovery.Abstract
         private readonly string _servicebusNamespace;
         private readonly string _authorizationKey;
         private readonly string _authorizationKeyName;
-        private readonly IAzureStringToSignHasher _haser;
+        private readonly IAzureStringToSignHasher _hasher;
 
         protected AzureEventHubCredentialsBase(string servicebusNamespace,
             string eventHubPath,
@@ -31,7 +31,7 @@ namespace FENTETRO.NevoSmart.Tools.IpDiscovery.Abstract
             _eventHubPath = eventHubPath;
             _authorizationKey = authorizationKey;
             _authorizationKeyName = authorizationKeyName;
-            _haser = hasher;
+            _hasher = hasher;
         }
         /// <summary>
         /// Setting: the event hub service address ({0}, if present, is the service bus namespace); it points
@@ -52,7 +52,7 @@ namespace FENTETRO.NevoSmart.Tools.IpDiscovery.Abstract
                 string stringToSign = WebUtility.UrlEncode(PostLink) + "\n" + expiredTime;
                 // The hash is Base64 and then URL-encoded, because Base64 characters like + and /
                 // break the query.
-                var hash = Convert.ToBase64String(_haser.GetHash(_authorizationKey, stringToSign));
+                var hash = Convert.ToBase64String(_hasher.GetHash(_authorizationKey, stringToSign));
                 return string.Format(CultureInfo.InvariantCulture, "SharedAccessSignature sr={0}&sig={1}&se={2}&skn={3}",
                     WebUtility.UrlEncode(PostLink),
                     WebUtility.UrlEncode(hash),

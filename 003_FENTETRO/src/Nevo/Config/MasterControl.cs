@@ -262,10 +262,10 @@ namespace FENTETRO.Nevo.Config
             return LoadKeyMapFor(blaster).Keys.Max(s => s.KeyId);
         }
 
-        public string GetOutronByFuncId(BlasterVariant blaster, int funcrionId)
+        public string GetOutronByFuncId(BlasterVariant blaster, int functionId)
         {
 
-            var res = LoadKeyMapFor(blaster)?.Keys.FirstOrDefault(t => t.KeyId == funcrionId);
+            var res = LoadKeyMapFor(blaster)?.Keys.FirstOrDefault(t => t.KeyId == functionId);
 
             if (res != null)
             {

@@ -416,7 +416,7 @@ namespace FENTETRO.Nevo.Config
             if (users == null || users.Count() == 0)
                 return;
 
-            var oldSuppres = SuppressEvents;
+            var oldSuppress = SuppressEvents;
             int order = 0;
 
             // Events are suppressed while the four placeholder devices are created, so the
@@ -461,7 +461,7 @@ namespace FENTETRO.Nevo.Config
             // DefaultDevice is set while events are still suppressed, but its setter raises
             // DeviceChanged regardless.
             this.DefaultDevice = d0;
-            SuppressEvents = oldSuppres;
+            SuppressEvents = oldSuppress;
 
         }
         #endregion

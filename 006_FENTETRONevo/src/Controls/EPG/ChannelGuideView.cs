@@ -39,7 +39,7 @@ namespace FENTETRO.Nevo.Controls.EPG
         /// <summary>
         /// Milliseconds before a pending date pick is given up.
         /// </summary>
-        private const int TimerCheckforDteTimePicked = 20000;
+        private const int TimerCheckForDateTimePicked = 20000;
 
         
         #region Fields (22)
@@ -113,7 +113,7 @@ namespace FENTETRO.Nevo.Controls.EPG
             _topMask.Width = _bottomMask.Width = titleWidth;
 
             _timerCheckDateTimePicked = new System.Timers.Timer();
-            _timerCheckDateTimePicked.Interval = TimerCheckforDteTimePicked;
+            _timerCheckDateTimePicked.Interval = TimerCheckForDateTimePicked;
             _timerCheckDateTimePicked.Elapsed += _timerCheckDateTimePicked_Elapsed;
 
             _CheckInternetTimer = new System.Timers.Timer();
@@ -931,7 +931,7 @@ namespace FENTETRO.Nevo.Controls.EPG
         }
 
         /// <summary>
-        /// Safety net for a pick that never answers. After 20 s (TimerCheckforDteTimePicked), new
+        /// Safety net for a pick that never answers. After 20 s (TimerCheckForDateTimePicked), new
         /// picks are unlocked and the waiting dialog is hidden.
         /// </summary>
         private void _timerCheckDateTimePicked_Elapsed(object sender, System.Timers.ElapsedEventArgs e)

@@ -39,7 +39,7 @@ namespace FENTETRO.Nevo.Controls.KeyEdit
 			this._appView = appView;
 			// Backgrounds are added before the panel and buttons so they sit underneath them in
 			// the draw order.
-			AddBrackgrounds(theme);
+			AddBackgrounds(theme);
 
 			// Close button
 			var closeButton = theme.CreateDialogCloseButton();
@@ -65,7 +65,7 @@ namespace FENTETRO.Nevo.Controls.KeyEdit
 			}
 		}
 
-		private void AddBrackgrounds(NevoTheme theme)
+		private void AddBackgrounds(NevoTheme theme)
 		{
 			//Top
 			int Y = 0;

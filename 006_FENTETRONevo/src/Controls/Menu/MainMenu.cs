@@ -53,7 +53,7 @@ namespace FENTETRO.Nevo.Controls.Menu
             _theme = theme;
             _location = location;
             InitMenuItems();
-            UpdateButtonsEvalibility();
+            UpdateButtonsAvailability();
         }
 
         public MenuOption SelectedOption
@@ -138,7 +138,7 @@ namespace FENTETRO.Nevo.Controls.Menu
         /// Adding a device needs at least one room, so the item is disabled when Rooms is null or
         /// empty.
         /// </summary>
-        void UpdateButtonsEvalibility()
+        void UpdateButtonsAvailability()
         {
             _menuBtnAddDevice.Enabled = (_location.Rooms != null && _location.Rooms.Length > 0);
         }
@@ -159,7 +159,7 @@ namespace FENTETRO.Nevo.Controls.Menu
         /// </summary>
         public override bool HandleDown(int x, int y)
         {
-            UpdateButtonsEvalibility();
+            UpdateButtonsAvailability();
             return base.HandleDown(x, y);
         }
         #endregion

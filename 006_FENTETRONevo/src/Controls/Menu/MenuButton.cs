@@ -8,7 +8,7 @@ namespace FENTETRO.Nevo.Controls.Menu
     /// </summary>
     public class MenuButton : Toggle
     {
-        const int LabelDispalyHeight = 36;
+        const int LabelDisplayHeight = 36;
         const int labelShiftDistance = 35;
         const int TopMargin = 40; 
         public MenuButton(NevoTheme them,Drawable i, Text l, ContextEvent eventType = ContextEvent.Edit) : base(new Image(them[NevoTheme.Setup.editbubbleover]), new Image(them[NevoTheme.Setup.editbubbleover]), i, l, Orientation.Vertical)
@@ -67,7 +67,7 @@ namespace FENTETRO.Nevo.Controls.Menu
                 _label.X = (Width - _label.Width) / 2;
                 // The label is centred in a 36-pixel band under the icon; a label taller than 36
                 // gives a negative offset and rises into that band.
-                _label.Y = _icon.Y + _icon.Height + (LabelDispalyHeight - _label.Height) / 2;
+                _label.Y = _icon.Y + _icon.Height + (LabelDisplayHeight - _label.Height) / 2;
             }
         }
     }

@@ -36,7 +36,7 @@ namespace FENTETRO.Nevo.Controls.Portal
         private NevoPortalKeyGroup _currentKeyGroup;
         private DeviceItem _currentSelectedItem;
         private ListPanel _devicesList;
-        private Label _labelHiint;
+        private Label _labelHint;
         private NevoPortalKeysSelector _portalKeysSelector;
         private readonly ThemeManager _themes;
         #endregion // Fields      
@@ -81,11 +81,11 @@ namespace FENTETRO.Nevo.Controls.Portal
             this._portalKeysSelector = new NevoPortalKeysSelector(this._themes.AppTheme);
 
             Text labelFont = new Text(this._themes.AppTheme.GetFont(14), NevoResourceManager.GetString("EditPortalKeys_Hint"));
-            this._labelHiint = new Label(labelFont, 270, 66);
-            this._labelHiint.Truncate = false;
-            this._labelHiint.SetMaxLines(2);
-            this._labelHiint.LabelAlignnment = Alignment.Left | Alignment.CenterVertical;
-            base.Add (20, 75, this._labelHiint);
+            this._labelHint = new Label(labelFont, 270, 66);
+            this._labelHint.Truncate = false;
+            this._labelHint.SetMaxLines(2);
+            this._labelHint.LabelAlignnment = Alignment.Left | Alignment.CenterVertical;
+            base.Add (20, 75, this._labelHint);
 
             base.Add (20, 120, this._portalKeysSelector); 
 
@@ -369,7 +369,7 @@ namespace FENTETRO.Nevo.Controls.Portal
                     break;
             }
             LoadDevices();
-            this._labelHiint.Value = string.Format(NevoResourceManager.GetString("EditPortalKeys_SelectKeyGroup"), itemText);
+            this._labelHint.Value = string.Format(NevoResourceManager.GetString("EditPortalKeys_SelectKeyGroup"), itemText);
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace FENTETRO.Nevo.Controls.Settings
 
 		private Panel[] _dialogOptions;
 
-		private int _pageHeigth;
+		private int _pageHeight;
 
 		private List<SettingsPageBase> _settingsPages;
 
@@ -192,16 +192,16 @@ namespace FENTETRO.Nevo.Controls.Settings
 
 		private void CreatePages()
 		{
-			// On the first build _pageHeigth is still 0, so Height is kept. On a rebuild the
+			// On the first build _pageHeight is still 0, so Height is kept. On a rebuild the
 			// dialog takes the region page height recorded by the previous build.
-			if (_pageHeigth != 0)
+			if (_pageHeight != 0)
 			{
-				Height = _pageHeigth;
+				Height = _pageHeight;
 			}
 
 			var widgetSettingsPage = new WidgetSettingsPage(this, _config, _themes, _txtWidget);
 			var regionLanguageSettingsPage = new RegionLanguageSettingsPage(this, _config, _themes, _txtRegionLang);
-			_pageHeigth = regionLanguageSettingsPage.Height;
+			_pageHeight = regionLanguageSettingsPage.Height;
 			var orientationSettingsPage = new OrientationSettingsPage(this, _config, _themes, _txtOrientation);
 			var factoryResetSettingsPage = new FactoryResetSettingsPage(this, _config, _themes, _txtReset);
 			factoryResetSettingsPage.FactoryResetSelected += HandleFactoryResetSelected;

@@ -42,7 +42,7 @@ namespace FENTETRO.Nevo.Controls.Settings
 		/// Registration number of the chosen device, or -1 when nothing is selected; -1 is the "no
 		/// widget device" value stored in HomeScreenWidget.
 		/// </summary>
-		private int DeviceRegionstrationNumber
+		private int DeviceRegistrationNumber
 		{
 			get
 			{
@@ -107,7 +107,7 @@ namespace FENTETRO.Nevo.Controls.Settings
                             Rooms.Single(f => f.Devices.Contains(widgetActiveDevice)).Label);
                         Debug.DebugWriteLine("Widget active device is: " + widgetActiveDevice.Label);
                     }
-                    // Null clears the selection, which makes DeviceRegionstrationNumber return -1.
+                    // Null clears the selection, which makes DeviceRegistrationNumber return -1.
                     _deviceSelector.SelectedDevice = widgetActiveDevice;
                 }
             }
@@ -145,9 +145,9 @@ namespace FENTETRO.Nevo.Controls.Settings
         protected override void PushToConfig()
         {
         	AppSettings.Instance.StatusBarOn = StatusBarCheckBox.IsOn;
-            AppSettings.Instance.HomeScreenWidget = DeviceRegionstrationNumber;
+            AppSettings.Instance.HomeScreenWidget = DeviceRegistrationNumber;
             // Single here throws if the selected device is in more than one room or in none.
-            if (DeviceRegionstrationNumber != -1)
+            if (DeviceRegistrationNumber != -1)
             {
                 Debug.WriteLine("Selected widget active device room: " +
                     Rooms.Single(f => f.Devices.Contains(_deviceSelector.SelectedDevice)).Label);
@@ -169,11 +169,11 @@ namespace FENTETRO.Nevo.Controls.Settings
             {
                 _isDirty = _isDirty
                            || AppSettings.Instance.StatusBarOn != StatusBarCheckBox.IsOn
-                           || AppSettings.Instance.HomeScreenWidget != DeviceRegionstrationNumber;
+                           || AppSettings.Instance.HomeScreenWidget != DeviceRegistrationNumber;
                 if (_isDirty)
                 {
                     AppSettings.Instance.StatusBarOn = StatusBarCheckBox.IsOn;
-                    AppSettings.Instance.HomeScreenWidget = DeviceRegionstrationNumber;
+                    AppSettings.Instance.HomeScreenWidget = DeviceRegistrationNumber;
                 }
 
                 CommitChanges();

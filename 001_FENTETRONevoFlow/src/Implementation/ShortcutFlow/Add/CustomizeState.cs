@@ -11,7 +11,7 @@ namespace FENTETRO.Nevo.Flow.Implementation.ShortcutFlow.Add
 		/// Copies the label and icon chosen by the user onto the recorded shortcut. Optimization
 		/// runs only when it is requested.
 		/// </summary>
-		protected override void HadleState (ShortcutContext ctx)
+		protected override void HandleState (ShortcutContext ctx)
 		{
 			ctx.CurrentShortcut.Label = ctx.Label;
 			ctx.CurrentShortcut.Icon = ctx.Icon;

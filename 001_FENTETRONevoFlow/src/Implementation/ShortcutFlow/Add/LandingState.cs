@@ -10,7 +10,7 @@ namespace FENTETRO.Nevo.Flow.Implementation.ShortcutFlow.Add
 		/// <summary>
 		/// Sets where the shortcut ends. A device number is used only for an OfDevice target.
 		/// </summary>
-		protected override void HadleState (ShortcutContext ctx)
+		protected override void HandleState (ShortcutContext ctx)
 		{
 			var end = new EndState();
 			end.Target = ctx.Target;

@@ -16,7 +16,7 @@ namespace FENTETRO.Nevo.Flow.Implementation.ShortcutFlow.Add
 			// With customization skipped, no end state, label or icon is applied to the shortcut.
 			if (!ctx.SkipCustomization)
 			{
-				HadleState(ctx);
+				HandleState(ctx);
 			}
 			else
 			{
@@ -32,6 +32,6 @@ namespace FENTETRO.Nevo.Flow.Implementation.ShortcutFlow.Add
 
 		#endregion
 
-		protected abstract void HadleState(ShortcutContext ctx);
+		protected abstract void HandleState(ShortcutContext ctx);
 	}
 }

@@ -203,7 +203,7 @@ namespace FENTETRO.Nevo.Controls.EPG.About
                         Remove(_icon);
                         _picture = ProgramUIHelper.GetProgramImage(_credit.ImageURL, _theme[NevoTheme.Setup.defaultcast], false);
                         _icon = new com.fentetro.nevo.render.Image(_picture);
-                        UpdateIamgeSize();
+                        UpdateImageSize();
                         // Centered horizontally and vertically within the top 110 px, and inserted
                         // at index 0 so it is drawn beneath the label.
                         Insert(CenterX - _icon.CenterX, (110 - _icon.Height) / 2, _icon, 0);

@@ -95,7 +95,7 @@ namespace FENTETRO.Nevo.Controls.EPG.About
 		/// Repeats the fit once the real texture size is known, since a loading texture may report
 		/// placeholder dimensions.
 		/// </summary>
-		protected void UpdateIamgeSize()
+		protected void UpdateImageSize()
 		{
 			System.Drawing.Size sz = System.Drawing.Size.Empty;
 			ImageHelper.CalBitmapAspectRatio(new System.Drawing.Size(_picture.Width, _picture.Height), new System.Drawing.Size(PictureWidth, PictureHeight), true, out sz);
@@ -122,7 +122,7 @@ namespace FENTETRO.Nevo.Controls.EPG.About
 			if (_picture != null && _picture.Loaded && !_pictureUpdated)
 			{
 				_pictureUpdated = true;
-				UpdateIamgeSize();
+				UpdateImageSize();
 			}
 			return base.Draw(deltaMs);
 		}

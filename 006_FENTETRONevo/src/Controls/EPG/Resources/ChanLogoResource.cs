@@ -18,9 +18,9 @@ namespace FENTETRO.Nevo.Controls.EPG.Resources
         public string LocalFile = string.Empty;
         public string Url = string.Empty;
 
-        public ChanLogoResource(int soruceId, string url, string file)
+        public ChanLogoResource(int sourceId, string url, string file)
         {
-            SourceId = soruceId;
+            SourceId = sourceId;
             Url = url;
             LocalFile = file;
         }
@@ -52,7 +52,7 @@ namespace FENTETRO.Nevo.Controls.EPG.Resources
         /// This always returns true for a non-null reader. A missing or non-numeric Id leaves
         /// SourceId at 0, and a missing File attribute leaves LocalFile null.
         /// </summary>
-        public bool Read(XmlTextReader reader, string balseFolder)
+        public bool Read(XmlTextReader reader, string baseFolder)
         {
             bool r = false;
             if (reader != null)
@@ -61,7 +61,7 @@ namespace FENTETRO.Nevo.Controls.EPG.Resources
                 LocalFile = reader.GetAttribute(XmlTag_File);
                 if (!string.IsNullOrEmpty(LocalFile))
                 {
-                    LocalFile = Path.Combine(balseFolder, LocalFile);
+                    LocalFile = Path.Combine(baseFolder, LocalFile);
                 }
                 int.TryParse(reader.GetAttribute(XmlTag_Id), out SourceId);
                 r = true;
