@@ -15,12 +15,12 @@ namespace FENTETRO.NevoSmart.Tools.IpDiscovery
         {
             string result = string.Empty;
             if (!str.Any()) return result;
-            foreach (var sostr in str)
+            foreach (var item in str)
             {
                 if (wrapAsString)
-                    result += "\"" + sostr + "\",";
+                    result += "\"" + item + "\",";
                 else
-                    result += sostr + ",";
+                    result += item + ",";
             }
             // Drops the trailing comma added after the last item.
             result = result.Remove(result.Length - 1, 1);

@@ -1504,16 +1504,16 @@ namespace FENTETRO.Nevo.Abstract
             // The control panel fills the width between the device drawer handle and the visible
             // part of the volume drawer, so both drawers must be created before this call.
             int controlPanelWidth = Width - _deviceDrawer.HandleWidth - _volumeDrawer.VisibleWidth;
-            int Cheight = 0;
+            int bottomOffset = 0;
             // On screens 1200 px tall or more the panel is raised 30 px, matching the offset given
             // to the device drawer.
             if (Height >= 1200)
-                Cheight = 30;
+                bottomOffset = 30;
             int elementGap = themes.AppTheme.GetHeight(NevoTheme.Elements.Control);
 
             SetControlPanelView(new ControlPanel(themes, controlPanelWidth, controlPanelWidth, elementGap));
 
-            Insert(_deviceDrawer.HandleWidth, Height - _controlPanel.CurrentView.Height - Cheight, _controlPanel.CurrentView,
+            Insert(_deviceDrawer.HandleWidth, Height - _controlPanel.CurrentView.Height - bottomOffset, _controlPanel.CurrentView,
                    3);
         }
 

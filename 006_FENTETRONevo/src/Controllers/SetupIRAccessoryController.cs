@@ -252,7 +252,7 @@ namespace FENTETRO.Nevo.Controllers
 
         #region TIMER
 
-        private void ShowTimeoutDialog(object sincObject, ElapsedEventArgs args)
+        private void ShowTimeoutDialog(object sender, ElapsedEventArgs args)
         {
         }
         #endregion

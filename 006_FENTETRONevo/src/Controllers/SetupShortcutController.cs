@@ -249,7 +249,7 @@ namespace FENTETRO.Nevo.Controllers
         /// since the previous tick, for example 5 events then 5 again. The first tick compares
         /// against 0, as the count is reset when a recording starts.
         /// </summary>
-        private void ShowTimeoutDialog(object sincObject, ElapsedEventArgs args)
+        private void ShowTimeoutDialog(object sender, ElapsedEventArgs args)
         {
             try
             {

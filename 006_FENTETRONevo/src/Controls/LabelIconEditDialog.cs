@@ -3,7 +3,6 @@ using System.Drawing;
 
 using com.fentetro.nevo.render;
 using FENTETRO.Nevo.Config;
-using View = com.fentetro.nevo.render.Button;
 
 namespace FENTETRO.Nevo.Controls
 {
@@ -17,7 +16,7 @@ namespace FENTETRO.Nevo.Controls
         protected Configuration _config = null;
         protected DialogBox _errorMessageBox = null;
         protected Text _headerText;
-        protected View _imageComboBox;
+        protected Button _imageComboBox;
         protected ImageSelector<T> _imageSelector;
         private const int DialogHeight = 400;
         private const int DialogWidth = 580;

@@ -161,9 +161,9 @@ namespace FENTETRO.Nevo.ObjectStore
       if (list == null || target == null)
         throw new ArgumentException("null value");
 
-      foreach (int[] thissy in list)
+      foreach (int[] stored in list)
       {
-        if (ObjectStore.ArrayEquals(thissy, target))
+        if (ObjectStore.ArrayEquals(stored, target))
         {
           return true;
         }
