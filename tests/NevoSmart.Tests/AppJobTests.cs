@@ -17,7 +17,7 @@ using Xunit;
 
 namespace NevoSmart.Tests
 {
-    // Issue 16: terms of use, the tour's first-run result, about, feedback, update check, help, settings
+    // Terms of use, the tour's first-run result, about, feedback, update check, help, settings
     // and factory reset, from the start (the welcome screen and the tour themselves: StartTests).
     public class AppJobTests
     {

@@ -1,4 +1,4 @@
-// Tests of the TV guide's data (issue 5) as the app uses it, against the LocalServers listings server,
+// Tests of the TV guide's data as the app uses it, against the LocalServers listings server,
 // started in-process on a free port with the line-up of stubs/LocalServers/Data/lineup.json:
 // RoviDataManager (services, line-ups, logos, celebrities), and the guide's ChannelGuide and ProgramManager
 // fed with a window of listings as RoviDataManager's loader feeds them. Program details go through the

@@ -1,4 +1,4 @@
-// The TV guide as a user meets it (issue 15). The guide tabs show only for the Xtreme blaster variants
+// The TV guide as a user meets it. The guide tabs show only for the Xtreme blaster variants
 // (NevoTabControl.UpdateTabStates) and a tuning device with a code set: each job starts from the
 // configuration of the first start (welcome, tour), into which that blaster and a set-top box with code
 // set C0476 are written, as a tablet with such a blaster and such a box holds them. Jobs after the

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace NevoSmart.Tests
 {
-    // The remote (issue 11): keys, volume, power and input, key editing and the mini remote, each from
+    // The remote: keys, volume, power and input, key editing and the mini remote, each from
     // the first start: a Samsung TV is added through the app's Add device wizard (on the tablet's own
     // IR, LOCALIR), then the job. Then the rules those jobs rest on.
     public class RemoteTests
