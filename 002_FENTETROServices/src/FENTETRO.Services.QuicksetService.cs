@@ -54,7 +54,7 @@ namespace FENTETRO.Services {
                 // Flag 0 makes a blocking two-way call, so the reply is filled when Transact
                 // returns. Argument writes above must keep the exact order the service reads them
                 // in.
-                _quicksetService.Transact((int)TRANSACTION_activateQuicksetService, _data, _reply, 0);
+                _quicksetService.Transact(TRANSACTION_activateQuicksetService, _data, _reply, 0);
                 // Rethrows any exception the service wrote into the reply. This must come before
                 // reading results, or the error header would be read as data.
                 _reply.ReadException();
@@ -80,7 +80,7 @@ namespace FENTETRO.Services {
             try
             {
                 _data.WriteInterfaceToken(Descriptor);
-                _quicksetService.Transact((int)TRANSACTION_isOnlineRegistered, _data, _reply, 0);
+                _quicksetService.Transact(TRANSACTION_isOnlineRegistered, _data, _reply, 0);
                 _reply.ReadException();
                 return _reply.ReadInt() != 0;
             }
@@ -99,7 +99,7 @@ namespace FENTETRO.Services {
             try
             {
                 _data.WriteInterfaceToken(Descriptor);
-                _quicksetService.Transact((int)TRANSACTION_getAuthToken, _data, _reply, 0);
+                _quicksetService.Transact(TRANSACTION_getAuthToken, _data, _reply, 0);
                 _reply.ReadException();
                 return _reply.ReadString();
             }
@@ -124,7 +124,7 @@ namespace FENTETRO.Services {
                 _data.WriteString(label);
                 _data.WriteString(codeset);
                 _data.WriteString(brand);
-                _quicksetService.Transact((int)TRANSACTION_addDevice, _data, _reply, 0);
+                _quicksetService.Transact(TRANSACTION_addDevice, _data, _reply, 0);
                 _reply.ReadException();
 
                 // The service writes a presence flag before the device. Zero means no device
@@ -162,7 +162,7 @@ namespace FENTETRO.Services {
                 _data.WriteInterfaceToken(Descriptor);
                 _data.WriteString(authKey);
                 _data.WriteInt(deviceId);                
-                _quicksetService.Transact((int)TRANSACTION_getDeviceCodeset, _data, _reply, 0);
+                _quicksetService.Transact(TRANSACTION_getDeviceCodeset, _data, _reply, 0);
                 _reply.ReadException();
                 return _reply.ReadString();
             }
@@ -181,7 +181,7 @@ namespace FENTETRO.Services {
             {
                 _data.WriteInterfaceToken(Descriptor);
                 _data.WriteString(authKey);
-                _quicksetService.Transact((int)TRANSACTION_retrieveDeviceTypes, _data, _reply, 0);
+                _quicksetService.Transact(TRANSACTION_retrieveDeviceTypes, _data, _reply, 0);
                 _reply.ReadException();
                 return _reply.CreateStringArray();
             }
@@ -231,7 +231,7 @@ namespace FENTETRO.Services {
                 _data.WriteInt(brandIndex);
                 _data.WriteString(searchString);
                 _data.WriteString(authKey);
-                _quicksetService.Transact((int)TRANSACTION_retrieveModels, _data, _reply, 0);
+                _quicksetService.Transact(TRANSACTION_retrieveModels, _data, _reply, 0);
                 _reply.ReadException();
                 return _reply.CreateStringArray();
             }
@@ -251,7 +251,7 @@ namespace FENTETRO.Services {
                 _data.WriteInterfaceToken(Descriptor);
                 _data.WriteInt(modelIndex);
                 _data.WriteString(authKey);
-                _quicksetService.Transact((int)TRANSACTION_retrieveCodesets, _data, _reply, 0);
+                _quicksetService.Transact(TRANSACTION_retrieveCodesets, _data, _reply, 0);
                 _reply.ReadException();
                 return _reply.CreateStringArray();
             }
@@ -271,7 +271,7 @@ namespace FENTETRO.Services {
                 _data.WriteInterfaceToken(Descriptor);
                 _data.WriteInt(index);
                 _data.WriteString(authKey);
-                _quicksetService.Transact((int)TRANSACTION_retrieveCodesetsByBrand, _data, _reply, 0);
+                _quicksetService.Transact(TRANSACTION_retrieveCodesetsByBrand, _data, _reply, 0);
                 _reply.ReadException();
                 return _reply.CreateStringArray();
             }
@@ -295,7 +295,7 @@ namespace FENTETRO.Services {
                 _data.WriteInterfaceToken(Descriptor);
                 _data.WriteInt(count);
                 _data.WriteString(authKey);
-                _quicksetService.Transact((int)TRANSACTION_retrieveModelFuzzyValues, _data, _reply, 0);
+                _quicksetService.Transact(TRANSACTION_retrieveModelFuzzyValues, _data, _reply, 0);
                 _reply.ReadException();
                 return _reply.CreateIntArray();
             }
@@ -342,7 +342,7 @@ namespace FENTETRO.Services {
                 _data.WriteInterfaceToken(Descriptor);
                 _data.WriteString(authKey);
                 _data.WriteString(codeset);
-                _quicksetService.Transact((int)TRANSACTION_getCodesetBinary, _data, _reply, 0);
+                _quicksetService.Transact(TRANSACTION_getCodesetBinary, _data, _reply, 0);
                 _reply.ReadException();
                 return _reply.CreateByteArray();
             }
@@ -370,7 +370,7 @@ namespace FENTETRO.Services {
                 _data.WriteString(codeset);
                 _data.WriteString(brand);
                 _data.WriteString(model);
-                _quicksetService.Transact((int)TRANSACTION_addDeviceWithModel, _data, _reply, 0);
+                _quicksetService.Transact(TRANSACTION_addDeviceWithModel, _data, _reply, 0);
                 _reply.ReadException();
 
                 if (0 != _reply.ReadInt())
@@ -432,7 +432,7 @@ namespace FENTETRO.Services {
             {
                 _data.WriteInterfaceToken(Descriptor);
                 _data.WriteString(authKey);
-                _quicksetService.Transact((int)TRANSACTION_getDevicexXml, _data, _reply, 0);
+                _quicksetService.Transact(TRANSACTION_getDevicexXml, _data, _reply, 0);
                 _reply.ReadException();
                 // The service writes a leading int length. A length of zero or less leaves the
                 // result null rather than an empty array.

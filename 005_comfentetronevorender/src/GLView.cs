@@ -724,7 +724,7 @@ namespace com.fentetro.nevo.render
 							else
 							{
 								//---resize the bitmap data to fit into a valid openGL texture					
-								var temp = Bitmap.CreateBitmap((int)w, (int)h, bitmap.GetConfig());
+								var temp = Bitmap.CreateBitmap(w, h, bitmap.GetConfig());
 								using (var canvas = new Canvas(temp))
 								{
 									using (var paint = new Paint(PaintFlags.FilterBitmap))

@@ -249,7 +249,7 @@ namespace FENTETRO.Services.Blaster
 		/// <summary>
 		/// Serial links back off for SleepInterval between retries; others use the short interval.
 		/// </summary>
-		protected int RetrySleepInterval { get { return _isLocalIRBlaster ? (int)SleepInterval : ShortSleepInterval; } }
+		protected int RetrySleepInterval { get { return _isLocalIRBlaster ? SleepInterval : ShortSleepInterval; } }
 
 		public int StopIrTimeout { get { return NEVO_BLASTER_STOPIR_TIMEOUT; } }
 

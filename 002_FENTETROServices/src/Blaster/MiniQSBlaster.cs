@@ -125,7 +125,7 @@ namespace FENTETRO.Services.Blaster
                 {
                     List<byte> currParamBytes = listOfParams[currParam];
                     Array.Copy(currParamBytes.ToArray(), 0, commandBytes, index, currParamBytes.Count);
-                    index += (int)currParamBytes.Count;
+                    index += currParamBytes.Count;
                 }
 
                 UAPIPacket packet = UAPIPacket.CreateBlasterCommandPacket(commandBytes);

@@ -375,9 +375,7 @@ namespace FENTETRO.Services.Blaster
 
         public override bool WakeUp()
         {
-            bool bRet = true;
-
-            return bRet;
+            return true;
         }
 
         public override byte[] WaitForReply(int milliSeconds)

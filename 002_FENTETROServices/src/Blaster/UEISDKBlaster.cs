@@ -109,9 +109,7 @@ namespace FENTETRO.Services.Blaster
         /// </summary>
         public override bool DeleteLearnedCode(byte[] learnCodeId)
         {
-            bool bRet = false;
-
-            return bRet;
+            return false;
         }
 
         /// <summary>
@@ -232,9 +230,7 @@ namespace FENTETRO.Services.Blaster
         /// </summary>
         public override bool MasterReset(MasterResetCommand resetCommand)
         {
-            bool bRet = true;
-
-            return bRet;
+            return true;
         }
 
         public override bool SendKey(byte[] deviceTypeNum, byte keyCode, byte keyFlag, byte[] irCode)
@@ -342,8 +338,7 @@ namespace FENTETRO.Services.Blaster
 
         public override bool WakeUp()
         {
-            bool bRet = true;
-            return bRet;
+            return true;
         }
     }
 }

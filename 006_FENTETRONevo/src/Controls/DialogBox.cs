@@ -450,9 +450,9 @@ namespace FENTETRO.Nevo.Controls
             // Category rows get two new gray shapes of the same size per item, so each item owns
             // its shapes, unlike text items.
             return new Toggle(
-                new Shape((int)_textUp.Width, (int)TextHeight, 
+                new Shape(_textUp.Width, TextHeight, 
                     ShapeType.Rectangle, Color.Gray),
-                new Shape((int)_textUp.Width, (int)TextHeight, 
+                new Shape(_textUp.Width, TextHeight, 
                     ShapeType.Rectangle, Color.Gray), null, new Text(_font, text))
             {
                 Tag = tag,
