@@ -57,7 +57,7 @@ namespace FENTETRO.Nevo
             _options.Visible = false;
             _ok.Visible = false;
             
-            this.Height = _border.Height = 480;
+            this.Height = _border.Height = DialogHeight;
             SetCloseButton();
         }
  
@@ -103,7 +103,7 @@ namespace FENTETRO.Nevo
             // The delimiter key inserts "." no matter which label it shows.
             AddButtons(x, ref y, DelimiterButton, "0", _okBtnText); 
            
-            this.Height = 480;  
+            this.Height = DialogHeight;  
        }
 
         /// <summary>

@@ -121,7 +121,7 @@ namespace FENTETRO.Nevo.Controls
 		{
 			if (!this._moving && (this._arcOffset != 0.0))
 			{
-				if (Math.Abs(this._arcOffset) < 0.19634954084936207)
+				if (Math.Abs(this._arcOffset) < ArcThreshold)
 				{
 					this._arcOffset = 0.0;
 					return false;

@@ -90,7 +90,7 @@ namespace FENTETRO.Nevo.Views
             Add(_handle.Width, 2, overhang);
 
             // Height holds six rows, matching VolumeDisplayItems: 6 × 59 = 354.
-            _devices = new ListPanel(row.Width, 6 * VolumeItemHeight, Orientation.Vertical);
+            _devices = new ListPanel(row.Width, VolumeDisplayItems * VolumeItemHeight, Orientation.Vertical);
             _devices.IndexSelected += new IntDelegate(list_IndexSelected);
             _devices.ItemSize = new System.Drawing.Size(row.Width, VolumeItemHeight);
             _devices.Padding = 0;

@@ -166,7 +166,7 @@ namespace FENTETRO.Nevo.Controls.EPG
             /// area.
             /// </summary>
             public DateTimePickerPopup(NevoTheme theme, int width, int height)
-                : base(width + 20 + 19, height + 20 + 21)
+                : base(width + MarginLeft + MarginRight, height + MarginTop + MarginBottom)
             {
                 _theme = theme;
                 _font = _theme.GetFontFor(NevoTheme.Elements.Hint);
@@ -176,7 +176,7 @@ namespace FENTETRO.Nevo.Controls.EPG
                 int x = width/2 + 20 + 20;
 
                 Shape panelBG = new Shape(x, height, ShapeType.Square, Color.FromArgb(26, 26, 26));
-                Add(20, 20, panelBG);
+                Add(MarginLeft, MarginTop, panelBG);
 
                 _listDate = new ListPanel(width/2 + ListMargin + 20, height);
                 _listDate.AllowSorting = false;

@@ -82,7 +82,7 @@ namespace FENTETRO.Nevo.Controls.Settings
 		public event IntDelegate SettingsOptionIndexSelected;
 
 		public SettingsDialog(ThemeManager themes, Config.Configuration config)
-			: base(themes.AppTheme, string.Empty, string.Empty, themes.AppTheme.CreateOkButton(), null, 500, 320)
+			: base(themes.AppTheme, string.Empty, string.Empty, themes.AppTheme.CreateOkButton(), null, DialogWidth, DialogHeight)
 		{
 			_txtWidget = NevoResourceManager.GetString("txt_WidgetSettings");
 			_txtRegionLang = NevoResourceManager.GetString("txt_RegionLangSettings");
@@ -180,7 +180,7 @@ namespace FENTETRO.Nevo.Controls.Settings
 			// Vertically centres the caption. For example, text 19 px high gets (55 - 19) / 2 =
 			// 18.
 			int textOffset = (ItemRowHeight - widgetName.Height)/2;
-			panel.Add(25, textOffset, widgetName);
+			panel.Add(ItemRowTextLeftMargin, textOffset, widgetName);
 			if (selectable)
 			{
 				var arrow = new Image(_theme[NevoTheme.ImageResource.rightarrow]);
