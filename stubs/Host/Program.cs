@@ -64,9 +64,9 @@ namespace Host
 			if (env != null)
 				return Path.GetFullPath(env);
 			for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-				if (File.Exists(Path.Combine(dir.FullName, "006_FENTETRONevo", "Properties", "AndroidManifest.xml")))
-					return Path.Combine(dir.FullName, "006_FENTETRONevo");
-			throw new DirectoryNotFoundException("006_FENTETRONevo/Properties/AndroidManifest.xml not found; set NEVO_APP_DIR");
+				if (File.Exists(Path.Combine(dir.FullName, "FENTETRO.Nevo", "Properties", "AndroidManifest.xml")))
+					return Path.Combine(dir.FullName, "FENTETRO.Nevo");
+			throw new DirectoryNotFoundException("FENTETRO.Nevo/Properties/AndroidManifest.xml not found; set NEVO_APP_DIR");
 		}
 
 		static void ReadCommands(TextReader input)

@@ -1,4 +1,4 @@
-// Stand-in of a Wi-Fi IR bridge on the network, as the app finds and drives one (002_FENTETROServices:
+// Stand-in of a Wi-Fi IR bridge on the network, as the app finds and drives one (FENTETRO.Services:
 // NCDiscovery/BlasterDiscovery, MiniQSBlaster over TCPDataComm, the UAPI layer, FENTETROBlaster's
 // command set). The IR emitter is a device: every IR send is only written to the IR log.
 //  - Discovery (UDP, its address:58888): a "SEARCH UEIBLASTER" text packet is answered to the sender's

@@ -1,5 +1,5 @@
 // Stand-in of the UCE set-top box the app reaches over TCP (UCEBlaster, UCETCPDataComm and
-// UCECommandManager in 002_FENTETROServices): QS2 frames, "UEIc", type, subtype, a 16-bit big-endian
+// UCECommandManager in FENTETRO.Services): QS2 frames, "UEIc", type, subtype, a 16-bit big-endian
 // payload size, then the payload. It answers the requests from its data file (Data/UceBox.xml):
 //   'C' configuration -> <C><a i="TV" n="Watch TV" s="HDMI 1" />...</C>  (what UCE.Import reads)
 //   'M' current mode  -> <C m="TV" />      'V' firmware -> <V r="1.2.3" />

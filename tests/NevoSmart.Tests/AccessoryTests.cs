@@ -114,7 +114,7 @@ namespace NevoSmart.Tests
             Assert.Contains("\"Updating the Portal software. Please wait and keep the Portal close to the tablet.\"", Screen(output, 1));
             Assert.Contains("\"The Portal software was updated.\"", Screen(output, 2));
             // The whole X12.enc asset went once, at release 5; at release 6 the Portal is up to date.
-            long size = new FileInfo(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "006_FENTETRONevo", "Assets", "X12.enc")).Length;
+            long size = new FileInfo(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "..", "FENTETRO.Nevo", "Assets", "X12.enc")).Length;
             string update = Assert.Single(app.IrLog.Split('\n'), l => l.Contains("\tOTAUpdate\t"));
             Assert.Contains("\tblaster=5c:31:3e:00:12:7f\tbytes=" + size + "\trelease=5->6\tresult=0", update);
             Assert.DoesNotContain("SearchingDialog", Screen(output, 3));

@@ -30,9 +30,9 @@ namespace NevoSmart.Tests
         static string FindAppDirectory()
         {
             for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-                if (Directory.Exists(Path.Combine(dir.FullName, "006_FENTETRONevo", "Resources")))
-                    return Path.Combine(dir.FullName, "006_FENTETRONevo");
-            throw new DirectoryNotFoundException("006_FENTETRONevo");
+                if (Directory.Exists(Path.Combine(dir.FullName, "FENTETRO.Nevo", "Resources")))
+                    return Path.Combine(dir.FullName, "FENTETRO.Nevo");
+            throw new DirectoryNotFoundException("FENTETRO.Nevo");
         }
 
         static string[] Script(params string[][] parts) => parts.SelectMany(p => p).ToArray();

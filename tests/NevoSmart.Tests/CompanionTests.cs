@@ -18,8 +18,8 @@ namespace NevoSmart.Tests
         static BlasterManager Start()
         {
             for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-                if (Directory.Exists(Path.Combine(dir.FullName, "006_FENTETRONevo", "Resources")))
-                    StandInHost.AppDirectory = Path.Combine(dir.FullName, "006_FENTETRONevo");
+                if (Directory.Exists(Path.Combine(dir.FullName, "FENTETRO.Nevo", "Resources")))
+                    StandInHost.AppDirectory = Path.Combine(dir.FullName, "FENTETRO.Nevo");
             CompanionService.CompanionHost.Start("com.fentetro.companion", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "codes.txt"), IrLog);
             var app = new Application();
             // As NevoSmartApplication.ApplicationInit does.

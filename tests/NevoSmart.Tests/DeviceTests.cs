@@ -333,10 +333,10 @@ namespace NevoSmart.Tests
         public void SmartTestFollowsTheBrandsSetupMapToAMatch()
         {
             string app = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(app, "006_FENTETRONevo")))
+            while (!Directory.Exists(Path.Combine(app, "FENTETRO.Nevo")))
                 app = Path.GetDirectoryName(app.TrimEnd('/'));
             DeviceContext ctx = Start("Samsung", new CodeTestStateSmart(), null,
-                File.ReadAllBytes(Path.Combine(app, "006_FENTETRONevo", "Assets", "SetupMap", "Samsung_T.bin")));
+                File.ReadAllBytes(Path.Combine(app, "FENTETRO.Nevo", "Assets", "SetupMap", "Samsung_T.bin")));
             for (int i = 0; i < 8 && ctx.CurrentDevice == null; i++)
                 Answer(ctx, true);
             Assert.StartsWith("complete T", _events.Last());

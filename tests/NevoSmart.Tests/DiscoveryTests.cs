@@ -1,4 +1,4 @@
-// Tests of IP discovery (008_FENTETRONevoSmartToolsIpDiscover) from the README start: LocalServers advertises
+// Tests of IP discovery (FENTETRO.NevoSmart.Tools.IpDiscovery) from the README start: LocalServers advertises
 // a device of the test's own by SSDP and mDNS on the loopback interface and gives it a row in the ARP
 // table, the app's discovery at its start finds it, QuickSetLite identifies what was found and the Event Hub
 // sink takes the reports with the MAC the app's IpToMacResolver read; LocalServers prints each of these.

@@ -16,8 +16,8 @@ namespace NevoSmart.Tests
         static ShortcutTests()
         {
             for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-                if (Directory.Exists(Path.Combine(dir.FullName, "006_FENTETRONevo", "Assets")))
-                    StandInHost.AppDirectory = Path.Combine(dir.FullName, "006_FENTETRONevo");
+                if (Directory.Exists(Path.Combine(dir.FullName, "FENTETRO.Nevo", "Assets")))
+                    StandInHost.AppDirectory = Path.Combine(dir.FullName, "FENTETRO.Nevo");
             // The key maps (which keys break a shortcut) are templates among the app's assets.
             FENTETRO.Nevo.Config.Config.Context = new global::Android.App.Application();
         }

@@ -45,8 +45,8 @@ namespace NevoSmart.Tests
         static TestApp Start()
         {
             for (var dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); dir != null; dir = dir.Parent)
-                if (Directory.Exists(Path.Combine(dir.FullName, "006_FENTETRONevo", "Assets")))
-                    StandInHost.AppDirectory = Path.Combine(dir.FullName, "006_FENTETRONevo");
+                if (Directory.Exists(Path.Combine(dir.FullName, "FENTETRO.Nevo", "Assets")))
+                    StandInHost.AppDirectory = Path.Combine(dir.FullName, "FENTETRO.Nevo");
             TestActivity.App = new TestApp();
             StandInHost.LaunchActivity(typeof(TestActivity));
             Assert.True(TestActivity.App.Loaded.WaitOne(20000), "the atlases did not load");

@@ -120,7 +120,7 @@ def mask(name, size, regions):                          # the portal's key group
 
 if __name__ == '__main__':
     os.makedirs('Images', exist_ok=True)
-    glview = os.path.join(SRC, '..', '..', '..', '005_comfentetronevorender', 'src', 'GLView.cs')
+    glview = os.path.join(SRC, '..', '..', '..', 'com.fentetro.nevo.render', 'src', 'GLView.cs')
     atlas('loadingbg', [n for n in enum(glview, 'LoadingLogoResources')])
     atlas('resources', theme('NevoTheme.cs', 'ImageResource'), 1024)
     atlas('icons', theme('NevoTheme.cs', 'Icons'), 1024)
