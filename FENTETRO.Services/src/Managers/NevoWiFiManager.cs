@@ -358,15 +358,15 @@ namespace FENTETRO.Services.Managers
                 try
                 {
                     bool needToComplete = false;
+                    // Android stores network names wrapped in double quotes, so both the bare name
+                    // and the quoted name are compared against configured and connected networks.
+                    string newSsidName = "\"" + name + "\"";
 
                     // A call for the network already connected skips scanning and reports success
                     // without waiting.
-                    if (!string.IsNullOrEmpty(name) && !name.Equals(SSID) && !("\"" + name + "\"").Equals(SSID) && (AndroidWifiManager != null))
+                    if (!string.IsNullOrEmpty(name) && !name.Equals(SSID) && !newSsidName.Equals(SSID) && (AndroidWifiManager != null))
                     {
                         List<SSIDInfo> ssidsList = GetAllSSIDInfoInRange();
-                        // Android stores configured network names wrapped in double quotes, so both
-                        // the bare name and the quoted name are compared against configured networks.
-                        string newSsidName = "\"" + name + "\"";
                         if (ssidsList != null)
                         {
 
@@ -425,7 +425,7 @@ namespace FENTETRO.Services.Managers
                             needToComplete = result;
                         }
                     }
-                    else if (!string.IsNullOrEmpty(name) && ((name == SSID) || (("\"" + name + "\"") == SSID)))
+                    else if (!string.IsNullOrEmpty(name) && ((name == SSID) || (newSsidName == SSID)))
                     {
                         needToComplete = false;
                         result = true;
@@ -439,7 +439,7 @@ namespace FENTETRO.Services.Managers
                         while (((Math.Abs(Environment.TickCount - now)) < 20000))
                         {
                             Debug.WriteLine(" ------------------- Checking local IP: " + GetLocalAddress());
-                            if ((IsIPAddressValid()) && ((name == SSID) || (("\"" + name + "\"") == SSID)))
+                            if ((IsIPAddressValid()) && ((name == SSID) || (newSsidName == SSID)))
                             {
                                 Debug.WriteLine(" ------------------- Has valid local IP: " + GetLocalAddress());
                                 break;

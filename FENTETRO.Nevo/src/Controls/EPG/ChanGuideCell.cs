@@ -79,13 +79,20 @@ namespace FENTETRO.Nevo.Controls.EPG
         #region Private Methods
 
         /// <summary>
-        /// Takes PreviousAiring.Next only when it starts less than 5 minutes after the previous
-        /// airing ends, e.g. end 20:00 accepts up to 20:04, so a gap is not filled with a later
-        /// show.
+        /// True when PreviousAiring.Next starts less than 5 minutes after the previous airing ends,
+        /// e.g. end 20:00 accepts up to 20:04, so a gap is not filled with a later show.
+        /// </summary>
+        private bool IsNextAiringAdjacent
+        {
+            get { return PreviousAiring != null && PreviousAiring.Next != null && PreviousAiring.Next.AiringTime < PreviousAiring.AiringEndTime.AddMinutes(5); }
+        }
+
+        /// <summary>
+        /// Takes PreviousAiring.Next only when it is adjacent (IsNextAiringAdjacent).
         /// </summary>
         private void CheckData()
         {
-            if (Airing == null && PreviousAiring != null && PreviousAiring.Next != null && PreviousAiring.Next.AiringTime < PreviousAiring.AiringEndTime.AddMinutes(5))
+            if (Airing == null && IsNextAiringAdjacent)
             {
                 Airing = PreviousAiring.Next;
                 if (Airing != null)
@@ -171,7 +178,7 @@ namespace FENTETRO.Nevo.Controls.EPG
             }
             else
             {
-                if (PreviousAiring != null && PreviousAiring.Next != null && Airing != PreviousAiring.Next && PreviousAiring.Next.AiringTime < PreviousAiring.AiringEndTime.AddMinutes(5))
+                if (IsNextAiringAdjacent && Airing != PreviousAiring.Next)
                 {
                     Airing = PreviousAiring.Next;
                     UpdateDisplay();
