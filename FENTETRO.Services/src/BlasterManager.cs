@@ -659,9 +659,9 @@ namespace FENTETRO.Services
 
         public void Reset()
         {
-            // Reset disposes each blaster before ResetBlasters selects and resets them, so the
-            // resets run on blasters already disposed.
+            // ResetBlasters selects and resets each blaster before it is disposed.
             bool hasLocalIRBlaster = this.HasLocalIRBlaster;
+            ResetBlasters();
             foreach (KeyValuePair<string, FENTETROBlaster> pair in this._blasters)
             {
                 if (pair.Value != null)
@@ -669,7 +669,6 @@ namespace FENTETRO.Services
                     pair.Value.Dispose();
                 }
             }
-            ResetBlasters();
             this._blasters.Clear();
             this._codesets = new List<short>();
             this._codesetUsages = new List<CodesetRecord>();

@@ -614,9 +614,9 @@ namespace FENTETRO.Services
 			if (ret != null)
 			{
 				result = (int)ret["GetUserConfigurationResult"];
-				// This decodes without checking for null or empty, unlike GetCodeData. A null or
-				// invalid "data" value throws to the caller.
-				data = Convert.FromBase64String((String)ret["data"]);
+				// A reply with no data, such as an error, leaves data null.
+				string base64 = ret.ContainsKey("data") ? (string)ret["data"] : null;
+				data = base64 == null ? null : Convert.FromBase64String(base64);
 			}
 			else
 			{

@@ -420,12 +420,11 @@ namespace FENTETRO.Nevo.Controls
 				
 								if (SetListCoordinate != null && Container  != null)
 				{
-					SetListCoordinate(ref wasCorrection, ref x, ref y, Container, _popup);
-					// Once a handler is set and a container exists, x and y are always overwritten
-					// here, so wasCorrection only decides whether the alignment below replaces
-					// them.
+					// The handler starts from these coordinates; when it sets wasCorrection, its x
+					// and y are kept, otherwise the alignment below replaces them.
 					x = X + Width;
 					y = Y + heightIncrement - _popup.Height;					
+					SetListCoordinate(ref wasCorrection, ref x, ref y, Container, _popup);
 				}
 
 				if (!wasCorrection)

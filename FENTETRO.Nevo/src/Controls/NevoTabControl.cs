@@ -510,14 +510,16 @@ namespace FENTETRO.Nevo.Controls
                         _shortcutsItem.Enabled = hasCodes;
                     }    
                     
-                    // The list is rebuilt from scratch each time, so item indices can shift and
-                    // _curSelectedIndex may point past the end or at a different tab.
+                    // The list is rebuilt from scratch each time, so item indices can shift; when the
+                    // selected tab is no longer shown, _curSelectedIndex may point past the end or at a
+                    // different tab.
                     var selectedItem = _list.SelectedIndex >= 0 && _list.SelectedIndex < _list.Count ? _list[_list.SelectedIndex] : null;
                     _list.Clear();
                     _list.AddRange(itemToBeShown);
-                    // Clear drops the list's selection: the selected tab, if still shown, stays selected.
+                    // Clear drops the list's selection: the selected tab, if still shown, stays selected
+                    // under its new index.
                     if (itemToBeShown.IndexOf(selectedItem) >= 0)
-                        _list.SelectedIndex = itemToBeShown.IndexOf(selectedItem);
+                        _curSelectedIndex = _list.SelectedIndex = itemToBeShown.IndexOf(selectedItem);
                 }
                 catch (Exception)
                 {

@@ -336,6 +336,12 @@ namespace FENTETRO.Nevo.EPG
 
         private void UncacheBlock(string key)
         {
+            // No airings are cached to load back (CacheServiceAirings stores none), so the block is
+            // only marked done, which ends AssertUncached's wait for it.
+            lock (_uncached)
+            {
+                _uncached.Add(key);
+            }
         }
 
         #endregion

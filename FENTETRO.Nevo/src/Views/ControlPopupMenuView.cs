@@ -50,14 +50,17 @@ namespace FENTETRO.Nevo.Views
         }
 
         /// <summary>
-        /// Removes the item from the list only; its drawable stays on the panel. Negative indexes
-        /// throw from the list.
+        /// Removes the item from the list and the panel, and moves the items after it one slot
+        /// left. Negative indexes throw from the list.
         /// </summary>
         public void RemoveItem(int index)
         {
             if (_menuItems.Count > index)
             {
+                Remove(_menuItems[index]);
                 _menuItems.RemoveAt(index);
+                for (int i = index; i < _menuItems.Count; i++)
+                    _menuItems[i].X = _menuItems[i].Width*i;
             }
             else
                 throw new System.IndexOutOfRangeException();

@@ -986,12 +986,11 @@ namespace FENTETRO.Services.Blaster
 
 					List<byte> result = new List<byte>();
 					blast = ExecuteCommandWithOptions(list, commandOption, 1, b1, responseTimeout, result);
-					if (blast && CheckReturnPacketStatus(result))
+					// Only a macro's reply is checked; a non-macro send succeeds once it is sent.
+					if (blast && (!b1 || CheckReturnPacketStatus(result)))
 						b = true;
 
-					// With no reply read, the result check above fails, so a non-macro send
-					// returns false even when it was sent. The stop-IR flag records the sent
-					// state.
+					// The stop-IR flag records the sent state.
 					SetRequiresStopIr(blast && !b1);
 
 					if (RequiresStopIr)

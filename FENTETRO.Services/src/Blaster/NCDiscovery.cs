@@ -571,6 +571,11 @@ namespace FENTETRO.Services.Blaster
 			
 			this.SocketsOpen();
 			this.SocketsListenStart();
+			// Replies come to the receive socket's port: when another socket holds that port, no
+			// reply can arrive, so the discovery stops and reports failure.
+			result = _sockRecvNC.IsBound;
+			if (!result)
+				this.Stop();
 			return result;
 		}
 

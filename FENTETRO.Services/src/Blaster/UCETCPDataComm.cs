@@ -37,12 +37,19 @@ namespace FENTETRO.Services.Blaster
             try
             {
                 byte[] recvBytes = new byte[this._recvBufferSize];
+                // Bytes read past the end of a packet: the next pass takes them as its read.
+                byte[] nextPacket = null;
 
                 while (!_disconnectRequest)
                 {
-                    if (_socket != null && _socket.Connected && _socket.Available > 0)
+                    if (nextPacket != null || (_socket != null && _socket.Connected && _socket.Available > 0))
                     {
-                        int receivedLength = _socket.Receive(recvBytes);
+                        int receivedLength = nextPacket != null ? nextPacket.Length : _socket.Receive(recvBytes);
+                        if (nextPacket != null)
+                        {
+                            Array.Copy(nextPacket, recvBytes, receivedLength);
+                            nextPacket = null;
+                        }
                         if (receivedLength > 0)
                         {
                             // Any incoming data counts as proof of life, so the keep-alive count
@@ -94,14 +101,17 @@ namespace FENTETRO.Services.Blaster
                                                     lstMissingPayload.AddRange(tmp);
 
                                                     expectedPayloadSize -= receivedLength;
-                                                    // Can go below zero when a read brings bytes past
-                                                    // this packet; those extra bytes stay joined to this
-                                                    // frame and are not split off.
+                                                    // Goes below zero when a read brings bytes past
+                                                    // this packet; those extra bytes are split off as
+                                                    // the start of the next packet.
                                                     if (expectedPayloadSize <= 0)
                                                     {
-                                                        tmp = new byte[lstMissingPayload.Count + dataFrame.Length];
+                                                        int extra = -expectedPayloadSize;
+                                                        tmp = new byte[lstMissingPayload.Count - extra + dataFrame.Length];
                                                         Array.Copy(dataFrame, 0, tmp, 0, dataFrame.Length);
-                                                        Array.Copy(lstMissingPayload.ToArray(), 0, tmp, dataFrame.Length, lstMissingPayload.Count);
+                                                        Array.Copy(lstMissingPayload.ToArray(), 0, tmp, dataFrame.Length, lstMissingPayload.Count - extra);
+                                                        if (extra > 0)
+                                                            nextPacket = lstMissingPayload.GetRange(lstMissingPayload.Count - extra, extra).ToArray();
                                                         dataFrame = tmp;
                                                         Logger.DebugWriteLine("##### TCP RecvThreadMain: QS2 packet delayed : " + (Environment.TickCount - lastReceivedTime) + "ms");
                                                         break;
@@ -110,6 +120,12 @@ namespace FENTETRO.Services.Blaster
                                             }
                                             Thread.Sleep(10);
                                         }
+                                    }
+                                    else if (receivedLength > 8 + packet.PayloadSize)
+                                    {
+                                        nextPacket = new byte[receivedLength - 8 - packet.PayloadSize];
+                                        Array.Copy(dataFrame, 8 + packet.PayloadSize, nextPacket, 0, nextPacket.Length);
+                                        Array.Resize(ref dataFrame, 8 + packet.PayloadSize);
                                     }
                                 }
                             }

@@ -171,13 +171,15 @@ namespace FENTETRO.Services.Protocol
 
 		public static RAPIPacket SetCodeset(byte mode, ushort codeset)
 		{
-			byte[] payload = new byte[6];
+			byte[] payload = new byte[8];
 			payload[0] = 0x03;
 			payload[1]=0x00;
 			payload[2]=0xFF;
 			payload[3]=mode;
 			payload[4]=0xFF;
 			payload[5]=0x00;
+			payload[6] = (byte) ((codeset & 0xFF00) >> 8);
+			payload[7] = (byte) (codeset & 0xFF);
 		return new RAPIPacket(RAPICommand.XFFDRAWrite, payload);
 		}
 

@@ -18,7 +18,7 @@ namespace FENTETRO.Nevo.Config
 
          private void _check_dictionary()
         {
-            // Runs once; afterwards dict is set and Map is null.
+            // Runs once; afterwards dict is set.
             if (dict != null || Map == null) return;
 
             this.dict = new Dictionary<string,string>();
@@ -28,8 +28,6 @@ namespace FENTETRO.Nevo.Config
                 // throws.
                 dict.Add(pair[0],pair[1]);
             }
-            // Map is cleared after conversion, so serializing afterwards writes no map.
-            Map = null;
         }
 
         /// <summary>

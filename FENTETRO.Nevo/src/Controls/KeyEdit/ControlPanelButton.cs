@@ -119,12 +119,15 @@ namespace FENTETRO.Nevo.Controls.KeyEdit
 		
 		public override bool HandleUp(int x, int y) 
 		{
+			// x and y are relative to where the button was dragged, so the absolute point is
+			// taken before the button goes back.
+			int absoluteX = x + X;
+			int absoluteY = y + Y;
+
 			//Set the button back to its original position
 			this.X = _initPosition.X;
 			this.Y = _initPosition.Y;
 
-			int absoluteX = x + X;
-			int absoluteY = y + Y;
 			if (_menu != null && _menu.Visible)
 			{
 				_menu.HandleUp(absoluteX, absoluteY);

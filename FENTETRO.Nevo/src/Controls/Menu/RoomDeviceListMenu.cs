@@ -199,11 +199,10 @@ namespace FENTETRO.Nevo.Controls.Menu
 
 		void OnDeleteDeviceDialogResult(Popup p)
 		{
-			// OK calls FireDeleteEvent again, which re-shows the confirmation dialog; any other
-			// result rebuilds the list from _devices.
+			// OK deletes the selected device; any other result rebuilds the list from _devices.
 			if (p.DialogResult == PopupResult.OK)
 			{
-				FireDeleteEvent();
+				NevoSmart.Instance.SetupDeviceControl.DeleteRealDevice(SelectedDevice);
 				NevoSmart.Instance.RequestRedraw();
 			}
 			else if (_devices != null)

@@ -138,13 +138,15 @@ namespace FENTETRO.Services.EPG.Model
 		public List<TvAiring> Sorted() 
 		{    
 			// Sorts the backing list in place and returns it, so callers holding AsList see the
-			// new order too.
+			// new order too. Before the first add there is no list, and an empty one is returned.
+			if (_airings == null) return new List<TvAiring>();
 			_airings.Sort();
 			return _airings;
 		}
 
 		public List<TvAiring> Sorted(IComparer<TvAiring> comparer)
 		{
+			if (_airings == null) return new List<TvAiring>();
 			_airings.Sort(comparer);
 			return _airings;
 		}
